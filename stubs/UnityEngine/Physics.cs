@@ -1,0 +1,130 @@
+// Stand-in for the Unity engine (UnityEngine): colliders, the finger's raycast, trigger overlaps, and Rigidbody as a value holder (no forces simulated).
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine {
+	// A ray remembers the object the device stand-in's finger was on when the camera made it.
+	public struct Ray {
+		internal GameObject target;
+	}
+
+	public struct RaycastHit {
+		internal Transform m_transform;
+		internal Collider m_collider;
+		public Transform transform { get { return m_transform; } }
+		public Collider collider { get { return m_collider; } }
+	}
+
+	public class Collider : Component {
+		public bool enabled = true;
+		public bool isTrigger;
+		internal virtual Vector3 LocalCenter { get { return Vector3.zero; } }
+		internal virtual Vector3 LocalSize { get { return Vector3.one; } }
+	}
+
+	public class BoxCollider : Collider {
+		public Vector3 center;
+		public Vector3 size = Vector3.one;
+		internal override Vector3 LocalCenter { get { return center; } }
+		internal override Vector3 LocalSize { get { return size; } }
+	}
+
+	public class SphereCollider : Collider {
+		public Vector3 center;
+		public float radius = 0.5f;
+		internal override Vector3 LocalCenter { get { return center; } }
+	}
+
+	public class Rigidbody : Component {
+		public float mass = 1f;
+		public bool useGravity = true;
+		public bool isKinematic;
+		public RigidbodyConstraints constraints;
+		public Vector3 velocity, angularVelocity;
+
+		static float Scale(ForceMode mode, float mass) {
+			return mode == ForceMode.VelocityChange ? 1f : mode == ForceMode.Impulse ? 1f / mass
+				: mode == ForceMode.Acceleration ? Time.deltaTime : Time.deltaTime / mass;
+		}
+		public void AddForce(Vector3 force, ForceMode mode) { velocity = velocity + force * Scale(mode, mass); }
+		public void AddForceAtPosition(Vector3 force, Vector3 position, ForceMode mode) { AddForce(force, mode); }
+		public void AddTorque(float x, float y, float z, ForceMode mode) { angularVelocity = angularVelocity + new Vector3(x, y, z) * Scale(mode, mass); }
+	}
+
+	public static class Physics {
+		public const int DefaultRaycastLayers = ~(1 << 2);
+
+		public static bool Raycast(Ray ray, out RaycastHit hitInfo) { return Raycast(ray, out hitInfo, float.PositiveInfinity, DefaultRaycastLayers); }
+		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance) { return Raycast(ray, out hitInfo, maxDistance, DefaultRaycastLayers); }
+		// Hits the object under the finger when it is active, has an enabled collider and its layer is in the mask.
+		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask) {
+			hitInfo = new RaycastHit();
+			GameObject go = ray.target;
+			if (!go || !go.activeInHierarchy || ((1 << go.layer) & layerMask) == 0) return false;
+			foreach (Collider c in go.GetComponents<Collider>()) {
+				if (!c.enabled) continue;
+				hitInfo.m_collider = c;
+				hitInfo.m_transform = go.transform;
+				return true;
+			}
+			return false;
+		}
+
+		// ---- triggers: once a frame, OnTriggerEnter to both objects of each new overlapping pair ----
+
+		internal static readonly HashSet<(Collider, Collider)> contacts = new HashSet<(Collider, Collider)>();
+
+		struct Shape { public Collider c; public Vector3 center, half; public bool sphere, body; }
+
+		internal static void Triggers() {
+			var shapes = new List<Shape>();
+			foreach (GameObject go in EngineHost.live) {
+				if (!go.activeInHierarchy) continue;
+				bool body = go.GetComponent<Rigidbody>() != null;
+				foreach (Collider c in go.GetComponents<Collider>()) {
+					if (!c.enabled) continue;
+					Vector3 s = c.transform.lossyScale;
+					s = new Vector3(Math.Abs(s.x), Math.Abs(s.y), Math.Abs(s.z));
+					var sh = new Shape { c = c, body = body, sphere = c is SphereCollider };
+					sh.center = c.transform.position + Vector3.Scale(c.LocalCenter, c.transform.lossyScale);
+					sh.half = sh.sphere ? Vector3.one * (((SphereCollider)c).radius * Math.Max(s.x, Math.Max(s.y, s.z)))
+						: Vector3.Scale(c.LocalSize, s) * 0.5f;
+					shapes.Add(sh);
+				}
+			}
+			var now = new HashSet<(Collider, Collider)>();
+			var entered = new List<(Collider, Collider)>();
+			for (int i = 0; i < shapes.Count; i++) for (int j = i + 1; j < shapes.Count; j++) {
+				Shape a = shapes[i], b = shapes[j];
+				if (ReferenceEquals(a.c.gameObject, b.c.gameObject) || !(a.c.isTrigger || b.c.isTrigger || a.body || b.body) || !Overlap(a, b)) continue;
+				now.Add((a.c, b.c));
+				if (!contacts.Contains((a.c, b.c)) && !contacts.Contains((b.c, a.c))) entered.Add((a.c, b.c));
+			}
+			contacts.Clear();
+			contacts.UnionWith(now);
+			foreach (var (a, b) in entered) {
+				Send(a, b);
+				Send(b, a);
+			}
+		}
+
+		static void Send(Collider to, Collider other) {
+			if (!to || !to.gameObject.activeInHierarchy) return;
+			foreach (Component c in to.gameObject.components.ToArray())
+				if (c is MonoBehaviour b && !b.destroyed) EngineHost.Call(b, "OnTriggerEnter", new object[] { other });
+		}
+
+		// Touching is not overlapping: the shapes must go into each other by more than a rounding error.
+		static bool Overlap(Shape a, Shape b) {
+			Vector3 d = a.center - b.center, h = a.half + b.half;
+			if (Math.Abs(d.x) >= h.x * 0.9999f || Math.Abs(d.y) >= h.y * 0.9999f || Math.Abs(d.z) >= h.z * 0.9999f) return false;
+			if (!a.sphere && !b.sphere) return true;
+			if (a.sphere && b.sphere) return d.magnitude < h.x * 0.9999f;
+			Shape s = a.sphere ? a : b, box = a.sphere ? b : a;
+			Vector3 p = new Vector3(Mathf.Clamp(s.center.x, box.center.x - box.half.x, box.center.x + box.half.x),
+				Mathf.Clamp(s.center.y, box.center.y - box.half.y, box.center.y + box.half.y),
+				Mathf.Clamp(s.center.z, box.center.z - box.half.z, box.center.z + box.half.z));
+			return (s.center - p).magnitude < s.half.x * 0.9999f;
+		}
+	}
+}

@@ -1,0 +1,94 @@
+// Stand-in for the Unity engine (UnityEngine): renderers, materials, textures, sprites, fonts, TextMesh, ParticleSystem; they only hold values. Renders/plays nothing.
+using System;
+
+namespace UnityEngine {
+	public class Renderer : Component {
+		Material mat;
+		public bool enabled { get; set; } = true;
+		public int sortingOrder { get; set; }
+		// Like Unity, the first read gives this renderer its own copy (a copied object gets its own too).
+		public Material material {
+			get {
+				if (mat == null || mat.owner != this)
+					mat = new Material { owner = this, color = mat == null ? Color.white : mat.color, mainTexture = mat?.mainTexture };
+				return mat;
+			}
+			set { mat = value; }
+		}
+		// World box of what is drawn: for a TextMesh it follows the text (see TextMesh.Size), otherwise a unit square.
+		public Bounds bounds {
+			get {
+				TextMesh t = GetComponent<TextMesh>();
+				Vector3 s = transform.lossyScale, size = t != null ? t.Size() : new Vector3(1, 1, 0);
+				return new Bounds(transform.position, new Vector3(Math.Abs(size.x * s.x), Math.Abs(size.y * s.y), Math.Abs(size.z * s.z)));
+			}
+		}
+	}
+
+	public class MeshRenderer : Renderer { }
+
+	public class SpriteRenderer : Renderer {
+		public Color color { get; set; } = Color.white;
+		public Sprite sprite { get; set; }
+	}
+
+	public class Material : Object {
+		internal Renderer owner;
+		public Color color { get; set; } = Color.white;
+		public Texture mainTexture { get; set; }
+	}
+
+	public class Texture : Object {
+		public int width { get; protected set; }
+		public int height { get; protected set; }
+	}
+
+	public class Texture2D : Texture {
+		public Texture2D() { }
+		public Texture2D(int width, int height, TextureFormat format, bool mipChain) { this.width = width; this.height = height; }
+		// Takes the size from a PNG header; other non-empty data is accepted as it is.
+		public bool LoadImage(byte[] data) {
+			if (data == null || data.Length == 0)
+				return false;
+			if (data.Length >= 24 && data[0] == 0x89 && data[1] == 'P' && data[2] == 'N' && data[3] == 'G') {
+				width = data[16] << 24 | data[17] << 16 | data[18] << 8 | data[19];
+				height = data[20] << 24 | data[21] << 16 | data[22] << 8 | data[23];
+			}
+			return true;
+		}
+	}
+
+	public class Sprite : Object { }
+
+	public class Font : Object {
+		public delegate void FontTextureRebuildCallback();
+		public FontTextureRebuildCallback textureRebuildCallback { get; set; } = delegate { };
+	}
+
+	public class TextMesh : Component {
+		public string text { get; set; } = "";
+		public Color color { get; set; } = Color.white;
+		public int fontSize { get; set; }
+		public float characterSize { get; set; } = 1;
+		public FontStyle fontStyle { get; set; }
+		public TextAnchor anchor { get; set; }
+		public TextAlignment alignment { get; set; }
+		public Font font { get; set; } = new Font();
+
+		// Unscaled size of the text: a glyph is fontSize/10 high (13 when fontSize is 0) and half that wide.
+		internal Vector3 Size() {
+			if (string.IsNullOrEmpty(text))
+				return Vector3.zero;
+			string[] lines = text.Split('\n');
+			int longest = 0;
+			foreach (string l in lines)
+				longest = Math.Max(longest, l.TrimEnd('\r').Length);
+			float h = (fontSize > 0 ? fontSize : 13) / 10f * characterSize;
+			return new Vector3(longest * h * 0.5f, lines.Length * h, 0);
+		}
+	}
+
+	public class ParticleSystem : Component {
+		public float duration { get; set; } = 5;
+	}
+}
