@@ -16,6 +16,6 @@ namespace UnityEngine {
 			}
 		}
 
-		public Ray ScreenPointToRay(Vector3 position) { return new Ray { target = EngineHost.FingerOn }; }
+		public Ray ScreenPointToRay(Vector3 position) { return new Ray { camera = gameObject, target = EngineHost.FingerOn }; }
 	}
 }

@@ -86,11 +86,9 @@ namespace UnityEngine {
 
 		public static List<GameObject> RootObjects() { return live.FindAll(go => go.transform.m_parent == null); }
 
+		// Everything is destroyed as when the app closes (OnDisable, OnDestroy), then all state is cleared.
 		public static void Reset() {
-			foreach (GameObject go in live) {
-				go.destroyed = true;
-				foreach (Component c in go.components) c.destroyed = true;
-			}
+			foreach (GameObject root in RootObjects()) DestroyNow(root);
 			live.Clear(); coroutines.Clear(); invokes.Clear(); destroys.Clear(); scenes.Clear(); OpenedUrls.Clear();
 			Physics.contacts.Clear();
 			Resources.cache.Clear();
@@ -206,7 +204,11 @@ namespace UnityEngine {
 			return null;
 		}
 
-		internal static void LogException(Exception e) { Debug.LogError(e.GetType().Name + ": " + e.Message + "\n" + e.StackTrace); }
+		// Like Unity's console: the exception and the game's frames of its stack.
+		internal static void LogException(Exception e) {
+			string[] frames = Array.FindAll((e.StackTrace ?? "").Split('\n'), l => !l.Contains(" System.Reflection.") && !l.Contains(" UnityEngine.EngineHost."));
+			Debug.LogError(e.GetType().Name + ": " + e.Message + "\n" + string.Join("\n", frames));
+		}
 
 		internal static IEnumerator CallForRoutine(MonoBehaviour b, string name, object value) {
 			MethodInfo m = Method(b.GetType(), name, value == null ? 0 : 1);

@@ -3,9 +3,9 @@ using System;
 using System.Collections.Generic;
 
 namespace UnityEngine {
-	// A ray remembers the object the device stand-in's finger was on when the camera made it.
+	// A ray remembers the camera that made it and the object the device stand-in's finger was on at that moment.
 	public struct Ray {
-		internal GameObject target;
+		internal GameObject camera, target;
 	}
 
 	public struct RaycastHit {
@@ -56,18 +56,23 @@ namespace UnityEngine {
 
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo) { return Raycast(ray, out hitInfo, float.PositiveInfinity, DefaultRaycastLayers); }
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance) { return Raycast(ray, out hitInfo, maxDistance, DefaultRaycastLayers); }
-		// Hits the object under the finger when it is active, has an enabled collider and its layer is in the mask.
+		// A collider among the camera's children (an overlay in front of everything) is hit first; otherwise the object
+		// under the finger, when it is active, has an enabled collider and its layer is in the mask.
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask) {
 			hitInfo = new RaycastHit();
-			GameObject go = ray.target;
-			if (!go || !go.activeInHierarchy || ((1 << go.layer) & layerMask) == 0) return false;
-			foreach (Collider c in go.GetComponents<Collider>()) {
-				if (!c.enabled) continue;
-				hitInfo.m_collider = c;
-				hitInfo.m_transform = go.transform;
-				return true;
-			}
+			if (ray.camera) foreach (Collider c in ray.camera.GetComponentsInChildren<Collider>(false))
+				if (!ReferenceEquals(c.gameObject, ray.camera) && Hits(c, layerMask, ref hitInfo)) return true;
+			if (ray.target) foreach (Collider c in ray.target.GetComponents<Collider>())
+				if (Hits(c, layerMask, ref hitInfo)) return true;
 			return false;
+		}
+
+		static bool Hits(Collider c, int layerMask, ref RaycastHit hitInfo) {
+			GameObject go = c.gameObject;
+			if (!c.enabled || !go.activeInHierarchy || ((1 << go.layer) & layerMask) == 0) return false;
+			hitInfo.m_collider = c;
+			hitInfo.m_transform = go.transform;
+			return true;
 		}
 
 		// ---- triggers: once a frame, OnTriggerEnter to both objects of each new overlapping pair ----

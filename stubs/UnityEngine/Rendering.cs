@@ -15,14 +15,23 @@ namespace UnityEngine {
 			}
 			set { mat = value; }
 		}
-		// World box of what is drawn: for a TextMesh it follows the text (see TextMesh.Size), otherwise a unit square.
+		// World box of what is drawn: for a TextMesh, or the plugins' EasyFontTextMesh (its Text and Size), it follows the text; otherwise a unit square.
 		public Bounds bounds {
 			get {
+				Vector3 size = new Vector3(1, 1, 0);
 				TextMesh t = GetComponent<TextMesh>();
-				Vector3 s = transform.lossyScale, size = t != null ? t.Size() : new Vector3(1, 1, 0);
-				return new Bounds(transform.position, new Vector3(Math.Abs(size.x * s.x), Math.Abs(size.y * s.y), Math.Abs(size.z * s.z)));
+				if (t != null)
+					size = TextMesh.Measure(t.text, (t.fontSize > 0 ? t.fontSize : 13) / 10f * t.characterSize);
+				else
+					foreach (Component c in GetComponents<Component>())
+						if (c.GetType().Name == "EasyFontTextMesh")
+							size = TextMesh.Measure((string)Member(c, "Text"), Convert.ToSingle(Member(c, "Size")) / 10f);
+				Vector3 s = transform.lossyScale;
+				return new Bounds(transform.position, new Vector3(Math.Abs(size.x * s.x), Math.Abs(size.y * s.y), 0));
 			}
 		}
+
+		static object Member(Component c, string name) { return c.GetType().GetField(name)?.GetValue(c) ?? c.GetType().GetProperty(name)?.GetValue(c); }
 	}
 
 	public class MeshRenderer : Renderer { }
@@ -65,6 +74,7 @@ namespace UnityEngine {
 		public FontTextureRebuildCallback textureRebuildCallback { get; set; } = delegate { };
 	}
 
+	[RequireComponent(typeof(MeshRenderer))]
 	public class TextMesh : Component {
 		public string text { get; set; } = "";
 		public Color color { get; set; } = Color.white;
@@ -75,16 +85,15 @@ namespace UnityEngine {
 		public TextAlignment alignment { get; set; }
 		public Font font { get; set; } = new Font();
 
-		// Unscaled size of the text: a glyph is fontSize/10 high (13 when fontSize is 0) and half that wide.
-		internal Vector3 Size() {
+		// Unscaled size of a text whose glyphs are glyphHeight high and half as wide (TextMesh: fontSize/10, 13 when 0, times characterSize).
+		internal static Vector3 Measure(string text, float glyphHeight) {
 			if (string.IsNullOrEmpty(text))
 				return Vector3.zero;
 			string[] lines = text.Split('\n');
 			int longest = 0;
 			foreach (string l in lines)
 				longest = Math.Max(longest, l.TrimEnd('\r').Length);
-			float h = (fontSize > 0 ? fontSize : 13) / 10f * characterSize;
-			return new Vector3(longest * h * 0.5f, lines.Length * h, 0);
+			return new Vector3(longest * glyphHeight * 0.5f, lines.Length * glyphHeight, 0);
 		}
 	}
 
