@@ -5,18 +5,14 @@ using UnityEngine;
 using Xunit;
 
 public class GameDataTests : IDisposable {
-	string data = Path.Combine(Path.GetTempPath(), "gamedata-" + Guid.NewGuid().ToString("N"));
+	Game game = new Game();
 
 	public void Dispose() {
-		if (Directory.Exists(data)) {
-			Directory.Delete(data, true);
-		}
+		game.Dispose();
 	}
 
 	Host Launch() {
-		Host host = new Host(data, new StringWriter());
-		host.Start();
-		return host;
+		return game.Launch();
 	}
 
 	[Fact]
@@ -40,7 +36,7 @@ public class GameDataTests : IDisposable {
 		Launch();
 		Assert.Equal(500, Constants.COINS);
 		Assert.Equal(1, Constants.LAST_UNLOCKED_LEVEL);
-		Assert.False(File.Exists(Path.Combine(data, "GameData.xml")));
+		Assert.False(File.Exists(game.File("GameData.xml")));
 	}
 
 	[Fact]

@@ -5,12 +5,11 @@ using UnityEngine;
 using Xunit;
 
 public class PopupManagerTests : IDisposable {
-	string data = Path.Combine(Path.GetTempPath(), "popups-" + Guid.NewGuid().ToString("N"));
+	Game game = new Game();
 	Host host;
 
 	public PopupManagerTests() {
-		host = new Host(data, new StringWriter());
-		host.Start();
+		host = game.Launch();
 		host.Run("tap btn_agree");
 		host.Run("wait 2");
 		// The first launch may greet with popups (sign-in, language): back closes them.
@@ -20,9 +19,7 @@ public class PopupManagerTests : IDisposable {
 	}
 
 	public void Dispose() {
-		if (Directory.Exists(data)) {
-			Directory.Delete(data, true);
-		}
+		game.Dispose();
 	}
 
 	static string Text(string path) {
