@@ -2,10 +2,7 @@
 using System;
 using UnityEngine;
 
-public class DragInfo {
-	public Vector2 pos, delta;
-	public DragInfo(Vector2 pos, Vector2 delta) { this.pos = pos; this.delta = delta; }
-}
+public class DragInfo { }
 
 public class Gesture {
 	public delegate void ShortTapHandler(Vector2 pos);
@@ -32,7 +29,7 @@ public class Gesture {
 	}
 
 	public static void RaiseDrag(Vector2 pos, Vector2 delta) {
-		DragInfo info = new DragInfo(pos, delta);
+		DragInfo info = new DragInfo();
 		Raise(onDraggingE, h => ((DraggingHandler)h)(info));
 		Raise(onDraggingEndE, h => ((DraggingEndHandler)h)(info));
 	}

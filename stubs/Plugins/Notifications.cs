@@ -1,15 +1,12 @@
-// Stand-in for the local-notification plugin: records and prints the notifications the game schedules; the app counts as started from a notification only when the host says which one was opened.
+// Stand-in for the local-notification plugin: prints the notifications the game schedules; the app counts as started from a notification only when the host says which one was opened.
 // Host hook: LocalNotificationPlugin.opened — the payload of the notification that opened the app ("id|type|data", as scheduled and printed); it is handed over once.
-using System.Collections.Generic;
 using UnityEngine;
 
 public class LocalNotificationPlugin {
 	public static string opened = string.Empty;
-	public static readonly List<string> scheduled = new List<string>();
 
 	public void setNotification(float delaySeconds, string title, string message, string type, string data, string category, string icon, string sound, int id, bool flag) {
 		string payload = id + "|" + type + "|" + data;
-		scheduled.Add(payload);
 		Debug.Log("Notification stand-in: in " + delaySeconds + " s \"" + title + ": " + message + "\" (" + payload + ")");
 	}
 

@@ -51,7 +51,7 @@ public class tk2dSpriteAnimator : MonoBehaviour {
 	public tk2dSpriteAnimation Library;
 	public int DefaultClipId;
 	public bool playAutomatically;
-	public bool Playing { get; private set; }
+	public bool IsPlaying { get; private set; }
 
 	void Start() {
 		if (playAutomatically)
@@ -66,10 +66,10 @@ public class tk2dSpriteAnimator : MonoBehaviour {
 		return -1;
 	}
 
-	public void Play() { Playing = true; }
+	public void Play() { IsPlaying = true; }
 	public void PlayFrom(float clipStartTime) { Play(); }
 	public void PlayFromFrame(int frame) { Play(); }
-	public void Stop() { Playing = false; }
+	public void Stop() { IsPlaying = false; }
 }
 
 public class tk2dTiledSprite : MonoBehaviour {

@@ -2,7 +2,7 @@
 using System.IO;
 
 namespace UnityEngine {
-	public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
+	public enum NetworkReachability { NotReachable, ReachableViaLocalAreaNetwork = 2 }
 
 	public static class Application {
 		public static string persistentDataPath { get; internal set; } = Directory.GetCurrentDirectory();

@@ -75,13 +75,15 @@ namespace UnityEngine {
 
 		public static void PressBack() { backPending = true; }
 
-		public static void ApplicationPause(bool paused) {
-			foreach (MonoBehaviour b in Behaviours()) if (b.gameObject.activeInHierarchy && !b.destroyed) Call(b, "OnApplicationPause", new object[] { paused });
-		}
+		public static void ApplicationPause(bool paused) { CallActive("OnApplicationPause", new object[] { paused }); }
 
 		public static void Quit() {
-			foreach (MonoBehaviour b in Behaviours()) if (b.gameObject.activeInHierarchy && !b.destroyed) Call(b, "OnApplicationQuit", null);
+			CallActive("OnApplicationQuit", null);
 			PlayerPrefs.Save();
+		}
+
+		static void CallActive(string name, object[] args) {
+			foreach (MonoBehaviour b in Behaviours()) if (b.gameObject.activeInHierarchy && !b.destroyed) Call(b, name, args);
 		}
 
 		public static List<GameObject> RootObjects() { return live.FindAll(go => go.transform.m_parent == null); }

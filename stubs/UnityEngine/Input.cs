@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine (UnityEngine): keys of the device stand-in (the back key, pressed by the host).
 namespace UnityEngine {
-	public enum KeyCode { None = 0, Escape = 27 }
+	public enum KeyCode { Escape = 27 }
 
 	public static class Input {
 		internal static bool back;

@@ -24,20 +24,20 @@ namespace UnityEngine {
 
 		public static void Destroy(Object obj) { Destroy(obj, 0f); }
 		public static void Destroy(Object obj, float t) { if (Alive(obj)) EngineHost.ScheduleDestroy(obj, t); }
-		public static void DestroyImmediate(Object obj) { if (Alive(obj)) EngineHost.DestroyNow(obj); }
 		public static void DontDestroyOnLoad(Object target) {
-			GameObject go = target as GameObject ?? (target as Component)?.gameObject;
+			GameObject go = GameObjectOf(target);
 			if (go != null) go.transform.root.gameObject.keep = true;
 		}
 
-		public static Object Instantiate(Object original) { return Clone(original); }
 		public static T Instantiate<T>(T original) where T : Object { return (T)Clone(original); }
+
+		static GameObject GameObjectOf(Object o) { return o as GameObject ?? (o as Component)?.gameObject; }
 
 		// Copies the whole hierarchy of the original (a GameObject or a component's GameObject) with its components;
 		// references into the copied hierarchy point at the copies. The copy is live: Awake/OnEnable run once it is built.
 		static Object Clone(Object original) {
 			if (!Alive(original)) throw new ArgumentException("The Object you want to instantiate is null.");
-			GameObject src = original as GameObject ?? (original as Component)?.gameObject;
+			GameObject src = GameObjectOf(original);
 			if (src == null) {
 				Object o = (Object)original.MemberwiseClone();
 				o.name = original.name + "(Clone)";

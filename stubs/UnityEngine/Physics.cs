@@ -10,9 +10,7 @@ namespace UnityEngine {
 
 	public struct RaycastHit {
 		internal Transform m_transform;
-		internal Collider m_collider;
 		public Transform transform { get { return m_transform; } }
-		public Collider collider { get { return m_collider; } }
 	}
 
 	public class Collider : Component {
@@ -70,7 +68,6 @@ namespace UnityEngine {
 		static bool Hits(Collider c, int layerMask, ref RaycastHit hitInfo) {
 			GameObject go = c.gameObject;
 			if (!c.enabled || !go.activeInHierarchy || ((1 << go.layer) & layerMask) == 0) return false;
-			hitInfo.m_collider = c;
 			hitInfo.m_transform = go.transform;
 			return true;
 		}
@@ -114,9 +111,7 @@ namespace UnityEngine {
 		}
 
 		static void Send(Collider to, Collider other) {
-			if (!to || !to.gameObject.activeInHierarchy) return;
-			foreach (Component c in to.gameObject.components.ToArray())
-				if (c is MonoBehaviour b && !b.destroyed) EngineHost.Call(b, "OnTriggerEnter", new object[] { other });
+			if (to) to.gameObject.SendMessage("OnTriggerEnter", other, SendMessageOptions.DontRequireReceiver);
 		}
 
 		// Touching is not overlapping: the shapes must go into each other by more than a rounding error.

@@ -47,24 +47,13 @@ namespace UnityEngine {
 		public Texture mainTexture { get; set; }
 	}
 
-	public class Texture : Object {
-		public int width { get; protected set; }
-		public int height { get; protected set; }
-	}
+	public class Texture : Object { }
 
 	public class Texture2D : Texture {
 		public Texture2D() { }
-		public Texture2D(int width, int height, TextureFormat format, bool mipChain) { this.width = width; this.height = height; }
-		// Takes the size from a PNG header; other non-empty data is accepted as it is.
-		public bool LoadImage(byte[] data) {
-			if (data == null || data.Length == 0)
-				return false;
-			if (data.Length >= 24 && data[0] == 0x89 && data[1] == 'P' && data[2] == 'N' && data[3] == 'G') {
-				width = data[16] << 24 | data[17] << 16 | data[18] << 8 | data[19];
-				height = data[20] << 24 | data[21] << 16 | data[22] << 8 | data[23];
-			}
-			return true;
-		}
+		public Texture2D(int width, int height, TextureFormat format, bool mipChain) { }
+		// Any non-empty data is accepted.
+		public bool LoadImage(byte[] data) { return data != null && data.Length > 0; }
 	}
 
 	public class Sprite : Object { }
