@@ -41,14 +41,11 @@ public class Host {
 	}
 
 	public string TopScreen {
-		get { return TopObject() != null ? PopupManager.sInstance.getItemOnStack() : string.Empty; }
+		get { return PopupManager.sInstance != null ? PopupManager.sInstance.getItemOnStack() : string.Empty; }
 	}
 
 	static GameObject TopObject() {
-		if (PopupManager.sInstance == null || PopupManager.sInstance.getItemOnStack() == string.Empty) {
-			return null;
-		}
-		return PopupManager.sScreenFlowStack.Peek();
+		return PopupManager.sInstance != null ? PopupManager.sInstance.getTopScreen() : null;
 	}
 
 	public void Run(string command) {

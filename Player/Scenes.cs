@@ -48,17 +48,11 @@ public static class Scenes {
 		popups.SetActive(true);
 		cam.SetActive(true);
 		frequency.SetActive(true);
-		Spawn("loadingScreen");
-		GameObject main = Spawn("p_mainscreen");
+		manager.SpawnObjectFromResource("prefabs", "loadingScreen");
+		GameObject main = manager.SpawnObjectFromResource("prefabs", "p_mainscreen");
 		Transform energyText = main.transform.Find("buttons/upper_panel/btn_energy/txt_energy");
 		if (energyText != null) {
 			energy.txtEnergyButton = energyText.GetComponent<TextMesh>();
 		}
-	}
-
-	static GameObject Spawn(string view) {
-		GameObject go = (GameObject)Object.Instantiate(Resources.Load("prefabs/" + view));
-		go.name = view;
-		return go;
 	}
 }

@@ -32,11 +32,8 @@ public class LocaleManager
 	public static void init()
 	{
 		instance = new LocaleManager();
-		Locales saved = Locales.EN;
-		if (Enum.IsDefined(typeof(Locales), PlayerPrefs.GetString(LOCALE_KEY, "EN"))) {
-			saved = (Locales)Enum.Parse(typeof(Locales), PlayerPrefs.GetString(LOCALE_KEY, "EN"));
-		}
-		instance.LoadLocale(saved);
+		string saved = PlayerPrefs.GetString(LOCALE_KEY, "EN");
+		instance.LoadLocale(Enum.IsDefined(typeof(Locales), saved) ? (Locales)Enum.Parse(typeof(Locales), saved) : Locales.EN);
 		// Launches are counted up to 3, the value s_selectLanguage sets once a language is chosen.
 		int launchCount = PlayerPrefs.GetInt("launchCount", 0);
 		if (launchCount < 3) {

@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Linq;
 
 /// <summary>
 /// Screen flow of the game: the stack of open screens and popups, the device back key, the message
@@ -99,8 +98,10 @@ public class PopupManager : MonoBehaviour
 		return top != null ? top.name : string.Empty;
 	}
 
-	// Screens destroyed without a pop (self-destroying popups) are dropped from the top first.
-	GameObject getTopScreen()
+	/// <summary>
+	/// The top screen, or null; screens destroyed without a pop (self-destroying popups) are dropped from the top first.
+	/// </summary>
+	public GameObject getTopScreen()
 	{
 		while (sScreenFlowStack.Count > 0 && sScreenFlowStack.Peek() == null)
 		{
@@ -187,14 +188,12 @@ public class PopupManager : MonoBehaviour
 	/// </summary>
 	public void ShowMessage(string msg, string title = "", string extra = "", int type = (int)MESSAGETYPE.Ok)
 	{
-		GameObject popup = SpawnObjectFromResource("prefabs", "p_commonPopUp");
 		string text = getMessageText(msg);
 		if (!string.IsNullOrEmpty(extra))
 		{
 			text += "\n" + extra;
 		}
-		popup.GetComponent<s_commonPopUp>().Show(text, title, 0f);
-		pushScreen(popup);
+		pushScreen(showCommonPopUp(text, title, 0f));
 	}
 
 	/// <summary>
@@ -202,18 +201,20 @@ public class PopupManager : MonoBehaviour
 	/// </summary>
 	public void Show_tiny_Message(string msgId)
 	{
-		GameObject popup = SpawnObjectFromResource("prefabs", "p_commonPopUp");
-		popup.GetComponent<s_commonPopUp>().Show(getMessageText(msgId), string.Empty, 4f);
+		showCommonPopUp(getMessageText(msgId), string.Empty, 4f);
 	}
 
+	GameObject showCommonPopUp(string text, string title, float closeAfter)
+	{
+		GameObject popup = SpawnObjectFromResource("prefabs", "p_commonPopUp");
+		popup.GetComponent<s_commonPopUp>().Show(text, title, closeAfter);
+		return popup;
+	}
+
+	// GetLocaleString gives an unknown id back as itself, so plain text passes through.
 	string getMessageText(string msg)
 	{
-		LocaleManager locale = LocaleManager.instance;
-		if (locale != null && locale.xDocLocale != null && locale.xDocLocale.Descendants("string").Any(s => (string)s.Attribute("name") == msg))
-		{
-			return locale.GetLocaleString(msg);
-		}
-		return msg;
+		return LocaleManager.instance != null ? LocaleManager.instance.GetLocaleString(msg) : msg;
 	}
 	#endregion
 
@@ -278,6 +279,7 @@ public class PopupManager : MonoBehaviour
 	{
 		if (loadingIndicator == null)
 		{
+			// Named "Loading(Clone)", as s_megaBonusManager looks for it.
 			loadingIndicator = (GameObject)Instantiate(Resources.Load("prefabs/Loading"));
 		}
 	}

@@ -47,7 +47,7 @@ public class s_commonPopUp : MonoBehaviour
 	void close()
 	{
 		CancelInvoke("close");
-		if (PopupManager.sScreenFlowStack.Count > 0 && PopupManager.sScreenFlowStack.Peek() == gameObject)
+		if (PopupManager.sInstance.getTopScreen() == gameObject)
 		{
 			Destroy(PopupManager.sInstance.popScreen());
 		}

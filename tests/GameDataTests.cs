@@ -11,20 +11,16 @@ public class GameDataTests : IDisposable {
 		game.Dispose();
 	}
 
-	Host Launch() {
-		return game.Launch();
-	}
-
 	[Fact]
 	public void WrittenDataIsReadBackAfterARestart() {
-		Host host = Launch();
+		Host host = game.Launch();
 		host.Run("tap btn_agree");
 		GameDataManager.sInstance.setStatus_Gamedata("powerCount", "count", 2, 9);
 		Constants.COINS = 1234;
 		PopupManager.sInstance.UpdateGameCurrencyFromConstans();
 		host.Run("quit");
 
-		Launch();
+		game.Launch();
 		Assert.Equal(9, GameDataManager.sInstance.getStatus(GameDataManager.xDocGameData, "powerCount", "count", 2));
 		Assert.Equal(9, XMLParser.sInstance.mlist_PowerDetails[1].count);
 		Assert.Equal(1234, Constants.COINS);
@@ -33,7 +29,7 @@ public class GameDataTests : IDisposable {
 	[Fact]
 	public void BeforeConsentTheBundledDataIsUsedAndNothingIsSaved() {
 		Constants.COINS = 0;
-		Launch();
+		game.Launch();
 		Assert.Equal(500, Constants.COINS);
 		Assert.Equal(1, Constants.LAST_UNLOCKED_LEVEL);
 		Assert.False(File.Exists(game.File("GameData.xml")));
@@ -41,7 +37,7 @@ public class GameDataTests : IDisposable {
 
 	[Fact]
 	public void AGoalCountedInPlayIsSavedAsCompletedAndLeavesTheGoalList() {
-		Host host = Launch();
+		Host host = game.Launch();
 		host.Run("tap btn_agree");
 		GameDataManager.setGameplayGoals(7, 60);
 		GameDataManager.setGameplayGoals(7, 60);
@@ -50,7 +46,7 @@ public class GameDataTests : IDisposable {
 		}
 		host.Run("quit");
 
-		Launch();
+		game.Launch();
 		Assert.Equal("1", GameDataManager.sInstance.getGoalNode("blast_100_bubbles").Attribute("status").Value);
 		Assert.Equal("120", GameDataManager.sInstance.getGoalNode("blast_1000_bubbles").Attribute("totalcount").Value);
 		Assert.DoesNotContain(GameDataManager.mList_GamePlay_GoalList, g => g.goalId == "blast_100_bubbles");

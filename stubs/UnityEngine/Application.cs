@@ -12,10 +12,7 @@ namespace UnityEngine {
 		}
 
 		public static void LoadLevel(string name) { EngineHost.LoadScene(name); }
-		public static void OpenURL(string url) {
-			EngineHost.OpenedUrls.Add(url);
-			Debug.Log("OpenURL: " + url);
-		}
+		public static void OpenURL(string url) { Debug.Log("OpenURL: " + url); }
 		public static void Quit() { EngineHost.QuitRequested = true; }
 	}
 }

@@ -9,7 +9,6 @@ namespace UnityEngine {
 		float started;
 		public AudioClip clip { get; set; }
 		public float volume { get; set; } = 1;
-		public bool mute { get; set; }
 		public bool loop { get; set; }
 		public bool isPlaying { get { return playing && clip != null && (loop || Time.realtimeSinceStartup - started < clip.length); } }
 		public void Play() { playing = true; started = Time.realtimeSinceStartup; }

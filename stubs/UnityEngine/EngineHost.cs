@@ -13,7 +13,6 @@ namespace UnityEngine {
 		public static GameObject FingerOn;
 		public static bool InternetReachable = true;
 		public static bool QuitRequested;
-		public static List<string> OpenedUrls = new List<string>();
 
 		internal static readonly List<GameObject> live = new List<GameObject>();   // creation order
 		static readonly Dictionary<string, Action> scenes = new Dictionary<string, Action>();
@@ -75,8 +74,6 @@ namespace UnityEngine {
 
 		public static void PressBack() { backPending = true; }
 
-		public static void ApplicationPause(bool paused) { CallActive("OnApplicationPause", new object[] { paused }); }
-
 		public static void Quit() {
 			CallActive("OnApplicationQuit", null);
 			PlayerPrefs.Save();
@@ -91,7 +88,7 @@ namespace UnityEngine {
 		// Everything is destroyed as when the app closes (OnDisable, OnDestroy), then all state is cleared.
 		public static void Reset() {
 			foreach (GameObject root in RootObjects()) DestroyNow(root);
-			live.Clear(); coroutines.Clear(); invokes.Clear(); destroys.Clear(); scenes.Clear(); OpenedUrls.Clear();
+			live.Clear(); coroutines.Clear(); invokes.Clear(); destroys.Clear(); scenes.Clear();
 			Physics.contacts.Clear();
 			Resources.cache.Clear();
 			pendingScene = null;
