@@ -74,6 +74,9 @@ namespace UnityEngine {
 
 		public static void PressBack() { backPending = true; }
 
+		// The device sends the app to the background and back: OnApplicationPause(true/false).
+		public static void ApplicationPause(bool paused) { CallActive("OnApplicationPause", new object[] { paused }); }
+
 		public static void Quit() {
 			CallActive("OnApplicationQuit", null);
 			PlayerPrefs.Save();
