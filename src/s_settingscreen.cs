@@ -103,6 +103,7 @@ public class s_settingscreen : MonoBehaviour {
         language_btn.spriteId = language_btn.GetSpriteIdByName(LocaleManager.instance.currentLocale.ToString());
 
         tk2dSprite gdpr_btn = transform.Find("buttons/gdpr_tab/gdpr").GetComponent<tk2dSprite>();
+        gdpr_btn.spriteId = gdpr_btn.GetSpriteIdByName(PlayerPrefs.GetInt("AgreePolicy", 1) == 0 ? "enable" : "disable");
 
         if (Constants.EnableFacebook) {
             tk2dSprite FB_brag = transform.Find("buttons/brag_text/FB_brag").GetComponent<tk2dSprite>();

@@ -14,10 +14,11 @@ public class s_inapp_manager {
 		ServiceRunner.NextFrame(() => callback(paid, productId));
 	}
 
-	// The restore answer goes to the settings screen that asked, as its OnRestoreResponse.
+	// The restore answer: the game's short notice that nothing was found, then the settings screen that asked gets its OnRestoreResponse.
 	public static void RestoreNonConsumableInApps() {
 		Debug.Log("Billing stand-in: restore found no purchases");
 		ServiceRunner.NextFrame(() => {
+			GameObject.Find("PopupManager").SendMessage("Show_tiny_Message", "restore_NothingFound");
 			GameObject screen = GameObject.Find("p_settingscreen");
 			if (screen != null) screen.SendMessage("OnRestoreResponse", SendMessageOptions.DontRequireReceiver);
 		});
