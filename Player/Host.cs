@@ -77,6 +77,12 @@ public class Host {
 			case "online":
 				EngineHost.InternetReachable = true;
 				break;
+			case "pause":
+				EngineHost.ApplicationPause(true);
+				break;
+			case "resume":
+				EngineHost.ApplicationPause(false);
+				break;
 			case "show":
 				Show();
 				break;
