@@ -109,6 +109,17 @@ public class ShopTests : IDisposable {
 		Assert.Equal(1, Saved("purchaseStatus", "value", 1));
 	}
 
+	// A paid bundle adds its powers: the first is 2 Unicorn and 2 Mighty Mace.
+	[Fact]
+	public void APaidBundleAddsItsPowers() {
+		Start(24);
+		s_inapp_manager.paidForTest = true;
+		Do("tap btn_shop", "tap btn_bundles", "tap btnBundles");
+		Assert.Equal(LocaleManager.instance.GetLocaleString("purchaseSuccess"), Message());
+		Assert.Equal(new[] { 4, 2, 4, 2 }, new[] { 1, 2, 3, 4 }.Select(id => Saved("powerCount", "count", id)));
+		Assert.Equal(4, XMLParser.sInstance.mlist_PowerDetails[2].count);
+	}
+
 	[Fact]
 	public void AVideoInTheShopGives75CoinsAndClosingGoesBack() {
 		Start();
