@@ -182,7 +182,7 @@ public class Host {
 				}
 			}
 			tk2dSprite sprite = c.GetComponent<tk2dSprite>();
-			if (sprite != null && sprite.spriteName != string.Empty) {
+			if (sprite != null && sprite.spriteName != string.Empty && (r == null || r.enabled)) {
 				text = "<" + sprite.spriteName + ">";
 			}
 			bool button = c.GetComponent<Collider>() != null && c.GetComponent<Collider>().enabled;
