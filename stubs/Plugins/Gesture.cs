@@ -28,10 +28,12 @@ public class Gesture {
 		Raise(onShortTapE, h => ((ShortTapHandler)h)(pos));
 	}
 
+	// A drag ends as the finger lifts: touch-up where it stops.
 	public static void RaiseDrag(Vector2 pos, Vector2 delta) {
 		DragInfo info = new DragInfo();
 		Raise(onDraggingE, h => ((DraggingHandler)h)(info));
 		Raise(onDraggingEndE, h => ((DraggingEndHandler)h)(info));
+		Raise(onTouchUpE, h => ((TouchUpHandler)h)(new Vector2(pos.x + delta.x, pos.y + delta.y)));
 	}
 
 	// Handlers that subscribe or unsubscribe meanwhile do not disturb the list being called; an
