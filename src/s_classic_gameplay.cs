@@ -1,9 +1,12 @@
 using UnityEngine;
+using System.Collections;
+using System.Collections.Generic;
 
 /// <summary>
-/// The gameplay screen's controller (p_gameplay_classic, p_gameplay_fun, p_gameplay_dual): the level
-/// timer, reset, rescue rewards and game over that the other screens call. The bubble board itself
-/// is not written yet.
+/// The gameplay screen's controller (p_gameplay_classic, p_gameplay_fun, p_gameplay_dual): the board of
+/// bubbles built from Level-design.xml under Container as bubble_N (row by row, 6 a row), the taps on it,
+/// the keys hidden under bubbles, the level timer, the score from LevelScoring.xml, the progress bar
+/// that refills the popped bubbles from the next board, and winning the level once every key is found.
 /// </summary>
 public class s_classic_gameplay : MonoBehaviour
 {
@@ -11,6 +14,15 @@ public class s_classic_gameplay : MonoBehaviour
 	public static bool isHelpRunning;
 	public Transform Loading;
 	public Transform timer_box;
+	public Transform Container;
+	public Transform progress_bar;
+	public Transform power_container;
+	public Transform extra_bubbles;
+	public SpawnPool ParticlePool;
+	public TextMesh txt_timer;
+	public TextMesh txt_score;
+	public TextMesh txt_keys;
+	public TextMesh txt_level;
 	public bool rescueOnScreen;
 	public bool allowTouch;
 	public bool bubbleTapped;
@@ -18,6 +30,14 @@ public class s_classic_gameplay : MonoBehaviour
 	public static Texture2D Player_1, Player_2;
 	public static bool isPlayer_1_Avaiable, isPlayer_2_Avaiable;
 	public int time_value;
+	public int keys_found;
+	public int coins_earned;
+	// The progress bar, 0 to 100: each popped bubble adds the level's barFillValue.
+	public int bar_value;
+	int currentBoard;
+
+	const int COLUMNS = 6;
+	const float BUBBLE_SPACE = 0.9f;
 
 	void Awake()
 	{
@@ -25,17 +45,362 @@ public class s_classic_gameplay : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Called by Levelmanager once the level lists are read: the timer starts from the level's time.
+	/// Called by Levelmanager once the level lists are read: the board is laid out, a level above 5
+	/// costs a life, and the level starts.
 	/// </summary>
 	public void onLevelStart()
 	{
-		time_value = Levelmanager.LevelList[0].time;
-		Loading.gameObject.SetActive(false);
-		allowTouch = true;
+		sInstance = this;
+		level_init_details level = Levelmanager.LevelList[0];
+		stopTimerCall();
+		time_value = level.time;
+		keys_found = 0;
+		coins_earned = 0;
+		bar_value = 0;
+		Constants.CLASSIC_CURRENTSCORE = 0;
+		Constants.CLASSIC_BUBBLES = 0;
+		Constants.CLASSIC_BADBUBBLES = 0;
+		PlayerPrefs.SetInt("extraTime", 0);
 		bubbleTapped = false;
+		rescueOnScreen = false;
+		buildBoard(level);
+		if (Constants.GAMEMODETYPE != GameMode.MULTIPLAYER && Constants.CURRENT_LEVEL > 5)
+		{
+			useLife();
+		}
+		if (txt_level != null)
+		{
+			txt_level.text = Constants.CURRENT_LEVEL.ToString();
+		}
+		showTexts();
+		Loading.gameObject.SetActive(false);
+		startLevel();
+	}
+
+	/// <summary>
+	/// The level begins (also when a tutorial or the boost screen closes): taps count and the clock runs.
+	/// </summary>
+	public void startLevel()
+	{
+		allowTouch = true;
 		StartTimer();
 	}
 
+	/// <summary>
+	/// One life is taken; when the lives were full the refill timer starts.
+	/// </summary>
+	void useLife()
+	{
+		bool wasFull = Constants.energy >= Constants.FULL_ENERGY;
+		Constants.energy = Mathf.Max(Constants.energy - 1, 0);
+		PlayerPrefs.SetInt("energy", Constants.energy);
+		if (wasFull && Camera.main.GetComponent<s_Energy>() != null)
+		{
+			Camera.main.GetComponent<s_Energy>().StartTimer();
+		}
+	}
+
+	#region Board
+	/// <summary>
+	/// Lays out the level's starting board (statBoard) and hides the keys and the plain bubble kinds of
+	/// Level.xml under random bubbles.
+	/// </summary>
+	void buildBoard(level_init_details level)
+	{
+		// The old board goes at once, so the new bubble_N are the only ones of that name.
+		while (Container.childCount > 0)
+		{
+			Transform old = Container.GetChild(0);
+			old.parent = null;
+			Destroy(old.gameObject);
+		}
+		currentBoard = Mathf.Min(Mathf.Max(level.statBoard, 1), Levelmanager.leveldesignList.Count) - 1;
+		string[] rows = Levelmanager.leveldesignList[currentBoard].board.Split('|');
+		List<Transform> bubbles = new List<Transform>();
+		for (int row = 0; row < rows.Length; row++)
+		{
+			for (int column = 0; column < rows[row].Length; column++)
+			{
+				int number = row * COLUMNS + column + 1;
+				GameObject bubble = new GameObject("bubble_" + number);
+				bubble.transform.parent = Container;
+				bubble.transform.localPosition = new Vector3((column - (COLUMNS - 1) / 2f) * BUBBLE_SPACE, ((rows.Length - 1) / 2f - row) * BUBBLE_SPACE, 0f);
+				bubble.AddComponent<BoxCollider>().size = new Vector3(0.8f, 0.8f, 0.2f);
+				bubble.AddComponent<tk2dSprite>();
+				setBubble(bubble.transform, rows[row][column] - '0');
+				if (bubble.tag == "normal-active")
+				{
+					bubbles.Add(bubble.transform);
+				}
+			}
+		}
+		hideUnder(bubbles, level.keys, "Keybubble", null);
+		hideUnder(bubbles, level.doublebubble, "normal-active", "double");
+		hideUnder(bubbles, level.timeaddbubble, "normal-active", "time");
+		hideUnder(bubbles, level.coinBubble, "normal-active", "coin");
+		hideUnder(bubbles, level.joker, "joker", "joker");
+	}
+
+	/// <summary>
+	/// A board code: 0 leaves a gap, 1 to 5 is a bubble of that colour.
+	/// </summary>
+	void setBubble(Transform bubble, int colour)
+	{
+		tk2dSprite sprite = bubble.GetComponent<tk2dSprite>();
+		if (colour <= 0)
+		{
+			bubble.tag = "bubble-gap";
+			sprite.spriteId = sprite.GetSpriteIdByName(string.Empty);
+			bubble.GetComponent<Collider>().enabled = false;
+		}
+		else
+		{
+			bubble.tag = "normal-active";
+			sprite.spriteId = sprite.GetSpriteIdByName("active_" + colour + "_" + Constants.GamePlay_theme);
+			bubble.GetComponent<Collider>().enabled = true;
+		}
+	}
+
+	/// <summary>
+	/// Gives count random bubbles of the list the tag and, when kind is set, that kind's sprite; they leave the list.
+	/// </summary>
+	void hideUnder(List<Transform> bubbles, int count, string tag, string kind)
+	{
+		for (int i = 0; i < count && bubbles.Count > 0; i++)
+		{
+			int index = Random.Range(0, bubbles.Count);
+			Transform bubble = bubbles[index];
+			bubbles.RemoveAt(index);
+			bubble.tag = tag;
+			if (kind != null)
+			{
+				tk2dSprite sprite = bubble.GetComponent<tk2dSprite>();
+				sprite.spriteId = sprite.GetSpriteIdByName(kind + "_" + Constants.GamePlay_theme);
+			}
+		}
+	}
+	#endregion
+
+	#region Taps
+	void OnEnable()
+	{
+		Gesture.onTouchDownE += onTouchDown;
+		Gesture.onMouse1DownE += onTouchDown;
+	}
+
+	void OnDisable()
+	{
+		Gesture.onTouchDownE -= onTouchDown;
+		Gesture.onMouse1DownE -= onTouchDown;
+	}
+
+	void onTouchDown(Vector2 pos)
+	{
+		if (!allowTouch || isHelpRunning || Constants.isGamePaused || PopupManager.sInstance.getTopScreen() != gameObject)
+		{
+			return;
+		}
+		RaycastHit hit;
+		if (Physics.Raycast(PopupManager.sInstance.UICamera.ScreenPointToRay(pos), out hit, 20f, ~(1 << 9)) && hit.transform.parent == Container)
+		{
+			onBubbleClick(hit.transform, 0);
+		}
+	}
+
+	/// <summary>
+	/// Pops a bubble. type 0 is the player's tap, 1 a bubble destroyed by a power or a blast wave, 2 by a
+	/// blast bubble, 10 a frozen bubble broken by the hammer; only a tap fills the bar.
+	/// </summary>
+	public void onBubbleClick(Transform t, int type)
+	{
+		string tag = t.tag;
+		if (tag.Contains("disable") || tag.Contains("bubble-gap") || (!allowTouch && type == 0))
+		{
+			return;
+		}
+		tk2dSprite sprite = t.GetComponent<tk2dSprite>();
+		string kind = sprite.CurrentSprite.name;
+		string column = type == 0 ? "default" : "onpower";
+		bubbleTapped = true;
+		Constants.CLASSIC_BUBBLES++;
+		if (Constants.GAMEMODETYPE == GameMode.CLASSIC)
+		{
+			GameDataManager.setGameplayGoals(7, 1);
+		}
+		t.tag = "normal-disable";
+		sprite.spriteId = sprite.GetSpriteIdByName("disable_1_" + Constants.GamePlay_theme);
+		if (tag.Contains("Keybubble"))
+		{
+			// The key stays on the board where it was found.
+			t.tag = "disable";
+			sprite.spriteId = sprite.GetSpriteIdByName("key");
+			keys_found++;
+			UpdateScore_xml("Key", column, 1, 0);
+		}
+		else if (tag.Contains("joker"))
+		{
+			if (Constants.GAMEMODETYPE == GameMode.CLASSIC)
+			{
+				GameDataManager.setGameplayGoals(6, 1);
+			}
+			UpdateScore_xml("Joker", column, 1, 0);
+		}
+		else if (kind.StartsWith("double"))
+		{
+			UpdateScore_xml("Double", column, 1, 0);
+		}
+		else if (kind.StartsWith("time"))
+		{
+			// The extra seconds are counted so the time played can be worked out (s_gameover, s_pauseScreen).
+			time_value += Levelmanager.LevelList[0].timeontap;
+			PlayerPrefs.SetInt("extraTime", PlayerPrefs.GetInt("extraTime", 0) + 1);
+			UpdateScore_xml("Time", column, 1, 0);
+		}
+		else if (kind.StartsWith("coin"))
+		{
+			int coins = Levelmanager.LevelList[0].coinValue * Constants.coinMultiplier;
+			coins_earned += coins;
+			Constants.COINS += coins;
+			PopupManager.sInstance.UpdateGameCurrencyFromConstans();
+			showFloatingText(t, coins + ";1");
+			UpdateScore_xml("Coin", column, 1, 0);
+		}
+		else
+		{
+			UpdateScore_xml("Normal", column, 1, 0);
+		}
+		StartCoroutine(OnDestroyBubblesEnabled(t, type == 0, Levelmanager.LevelList[0].barFillValue));
+		showTexts();
+		if (keys_found >= Levelmanager.LevelList[0].keys)
+		{
+			onAllKeysFound();
+		}
+	}
+
+	/// <summary>
+	/// The popped bubble's effect plays; with fillBar the bar grows by barFillValue, and once full the
+	/// popped bubbles come back from the next board when the level refills (refillBubble).
+	/// </summary>
+	public IEnumerator OnDestroyBubblesEnabled(Transform t, bool fillBar, int barFillValue)
+	{
+		callParticle("pop effect", t, 0f, -0.2f);
+		if (!fillBar || !allowTouch)
+		{
+			yield break;
+		}
+		bar_value = Mathf.Min(bar_value + barFillValue, 100);
+		showBar();
+		if (bar_value >= 100)
+		{
+			bar_value = 0;
+			showBar();
+			if (Levelmanager.LevelList[0].refillBubble > 0)
+			{
+				refillBoard();
+			}
+		}
+	}
+
+	/// <summary>
+	/// Every popped bubble takes the bubble of the next board at its place.
+	/// </summary>
+	void refillBoard()
+	{
+		currentBoard = (currentBoard + 1) % Levelmanager.leveldesignList.Count;
+		string board = Levelmanager.leveldesignList[currentBoard].board.Replace("|", string.Empty);
+		foreach (Transform bubble in Container)
+		{
+			int number;
+			if (bubble.tag == "normal-disable" && int.TryParse(bubble.name.Replace("bubble_", string.Empty), out number) && number <= board.Length)
+			{
+				setBubble(bubble, board[number - 1] - '0');
+			}
+		}
+	}
+	#endregion
+
+	#region Score
+	/// <summary>
+	/// Adds count times the points of the named entry of LevelScoring.xml in the given column (default,
+	/// onfire, onpower); with negative set the points are taken away.
+	/// </summary>
+	public void UpdateScore_xml(string name, string column, int count, int negative)
+	{
+		score_details entry = XMLParser.sInstance.mlist_mode1_score.Find(s => s.object_type == name);
+		int points = count * (column == "onfire" ? entry.onfire_score : column == "onpower" ? entry.onpower_score : entry.default_score);
+		Constants.CLASSIC_CURRENTSCORE = Mathf.Max(0, Constants.CLASSIC_CURRENTSCORE + (negative == 0 ? points : -points));
+		showTexts();
+	}
+
+	void showTexts()
+	{
+		txt_score.text = Constants.CLASSIC_CURRENTSCORE.ToString();
+		txt_keys.text = keys_found + "/" + Levelmanager.LevelList[0].keys;
+		txt_timer.text = Mathf.Max(time_value, 0).ToString();
+	}
+
+	void showBar()
+	{
+		Transform bar = progress_bar.Find("bar");
+		bar.localScale = new Vector3(bar_value / 100f, 1f, 1f);
+	}
+
+	void showFloatingText(Transform at, string value)
+	{
+		GameObject text = PopupManager.sInstance.SpawnObjectFromResource("prefabs", "p_txt_anim");
+		text.transform.position = new Vector3(at.position.x, at.position.y, at.position.z - 0.5f);
+		text.SendMessage("setValue", value);
+	}
+
+	/// <summary>
+	/// A pooled effect at t, moved by dx and dz, given back to the pool after a second.
+	/// </summary>
+	public void callParticle(string name, Transform t, float dx, float dz)
+	{
+		Transform particle = ParticlePool.Spawn(ParticlePool.prefabs[name]);
+		particle.position = new Vector3(t.position.x + dx, t.position.y, t.position.z + dz);
+		despawnParticleForFreezeHelp(particle);
+	}
+
+	public void despawnParticleForFreezeHelp(Transform t)
+	{
+		StartCoroutine(despawnAfter(t, 1f));
+	}
+
+	IEnumerator despawnAfter(Transform t, float delay)
+	{
+		yield return new WaitForSeconds(delay);
+		if (t != null)
+		{
+			ParticlePool.Despawn(t);
+		}
+	}
+	#endregion
+
+	#region Winning
+	/// <summary>
+	/// The last key is found: the clock stops, the all-keys banner plays, then the level is complete.
+	/// </summary>
+	void onAllKeysFound()
+	{
+		allowTouch = false;
+		stopTimerCall();
+		PopupManager.sInstance.pushScreen(PopupManager.sInstance.SpawnObjectFromResource("prefabs", "p_allKeysFound"));
+		StartCoroutine(showLevelComplete());
+	}
+
+	IEnumerator showLevelComplete()
+	{
+		// The banner closes itself after about 3.1 seconds.
+		yield return new WaitForSeconds(3.2f);
+		GameObject levelComplete = PopupManager.sInstance.SpawnObjectFromResource("prefabs", "p_levelComplete");
+		PopupManager.sInstance.pushScreen(levelComplete);
+		int timeTaken = Levelmanager.LevelList[0].time + PlayerPrefs.GetInt("extraTime", 0) * Levelmanager.LevelList[0].timeontap - time_value;
+		levelComplete.GetComponent<s_levelcomplete>().set_data(Constants.CLASSIC_CURRENTSCORE, keys_found, timeTaken, time_value, coins_earned);
+	}
+	#endregion
+
+	#region Timer
 	public void StartTimer()
 	{
 		CancelInvoke("onSecond");
@@ -50,11 +415,13 @@ public class s_classic_gameplay : MonoBehaviour
 	void onSecond()
 	{
 		time_value--;
+		showTexts();
 		if (time_value <= 0)
 		{
 			CallMyGameOver();
 		}
 	}
+	#endregion
 
 	/// <summary>
 	/// Replays the level in Constants.CURRENT_LEVEL on this screen.
@@ -68,6 +435,7 @@ public class s_classic_gameplay : MonoBehaviour
 	public void CallMyGameOver()
 	{
 		stopTimerCall();
+		allowTouch = false;
 		GameObject gameover = PopupManager.sInstance.SpawnObjectFromResource("prefabs", "p_gameover");
 		PopupManager.sInstance.pushScreen(gameover);
 		gameover.GetComponent<s_gameover>().set_data("", Mathf.Max(time_value, 0));
@@ -89,6 +457,8 @@ public class s_classic_gameplay : MonoBehaviour
 	{
 		time_value += seconds;
 		Time.timeScale = 1;
+		allowTouch = true;
+		showTexts();
 		StartTimer();
 	}
 
