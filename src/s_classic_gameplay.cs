@@ -32,7 +32,7 @@ public class s_classic_gameplay : MonoBehaviour
 	public int time_value;
 	public int keys_found;
 	public int coins_earned;
-	// The progress bar, 0 to 100: each popped bubble adds the level's barFillValue.
+	// The progress bar: the bubbles popped since it was last full (it is full at the level's barFillValue).
 	public int bar_value;
 	int currentBoard;
 
@@ -57,6 +57,7 @@ public class s_classic_gameplay : MonoBehaviour
 		keys_found = 0;
 		coins_earned = 0;
 		bar_value = 0;
+		showBar(level.barFillValue);
 		Constants.CLASSIC_CURRENTSCORE = 0;
 		Constants.CLASSIC_BUBBLES = 0;
 		Constants.CLASSIC_BADBUBBLES = 0;
@@ -278,8 +279,8 @@ public class s_classic_gameplay : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The popped bubble's effect plays; with fillBar the bar grows by barFillValue, and once full the
-	/// popped bubbles come back from the next board when the level refills (refillBubble).
+	/// The popped bubble's effect plays; with fillBar the bar grows by one pop, and once barFillValue pops
+	/// fill it, the popped bubbles come back from the next board when the level refills (refillBubble).
 	/// </summary>
 	public IEnumerator OnDestroyBubblesEnabled(Transform t, bool fillBar, int barFillValue)
 	{
@@ -288,17 +289,16 @@ public class s_classic_gameplay : MonoBehaviour
 		{
 			yield break;
 		}
-		bar_value = Mathf.Min(bar_value + barFillValue, 100);
-		showBar();
-		if (bar_value >= 100)
+		bar_value++;
+		if (bar_value >= barFillValue)
 		{
 			bar_value = 0;
-			showBar();
 			if (Levelmanager.LevelList[0].refillBubble > 0)
 			{
 				refillBoard();
 			}
 		}
+		showBar(barFillValue);
 	}
 
 	/// <summary>
@@ -339,10 +339,10 @@ public class s_classic_gameplay : MonoBehaviour
 		txt_timer.text = Mathf.Max(time_value, 0).ToString();
 	}
 
-	void showBar()
+	void showBar(int barFillValue)
 	{
 		Transform bar = progress_bar.Find("bar");
-		bar.localScale = new Vector3(bar_value / 100f, 1f, 1f);
+		bar.localScale = new Vector3((float)bar_value / barFillValue, 1f, 1f);
 	}
 
 	void showFloatingText(Transform at, string value)

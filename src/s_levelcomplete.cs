@@ -49,7 +49,7 @@ public class s_levelcomplete : MonoBehaviour
 	/// <summary>
 	/// Stars from the time left: half the level's time or more gives 3, a quarter 2, else 1.
 	/// </summary>
-	public static int getStars(int timeLeft, int levelTime)
+	static int getStars(int timeLeft, int levelTime)
 	{
 		if (timeLeft * 2 >= levelTime)
 		{
