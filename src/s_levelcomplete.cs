@@ -131,7 +131,6 @@ public class s_levelcomplete : MonoBehaviour
 	/// </summary>
 	public void set_funModeData(int score, int coins)
 	{
-		PopupManager.logFlurryEvent("Fun Mode", "2_Fun_Mode_Complete", "Level_" + Constants.CURRENT_LEVEL);
 		if ((Constants.MarketPlace == "google" || Constants.MarketPlace == "samsung") && PlayGameServices.isSignedIn())
 		{
 			PlayGameServices.submitScore(XMLParser.sInstance.getLeaderBoardId(102), score);
