@@ -224,10 +224,8 @@ public class s_classic_gameplay : MonoBehaviour
 		string column = type == 0 ? "default" : "onpower";
 		bubbleTapped = true;
 		Constants.CLASSIC_BUBBLES++;
-		if (Constants.GAMEMODETYPE == GameMode.CLASSIC)
-		{
-			GameDataManager.setGameplayGoals(7, 1);
-		}
+		int score = Constants.CLASSIC_CURRENTSCORE;
+		countGoal(7);
 		t.tag = "normal-disable";
 		sprite.spriteId = sprite.GetSpriteIdByName("disable_1_" + Constants.GamePlay_theme);
 		if (tag.Contains("Keybubble"))
@@ -240,10 +238,7 @@ public class s_classic_gameplay : MonoBehaviour
 		}
 		else if (tag.Contains("joker"))
 		{
-			if (Constants.GAMEMODETYPE == GameMode.CLASSIC)
-			{
-				GameDataManager.setGameplayGoals(6, 1);
-			}
+			countGoal(6);
 			UpdateScore_xml("Joker", column, 1, 0);
 		}
 		else if (kind.StartsWith("double"))
@@ -270,6 +265,7 @@ public class s_classic_gameplay : MonoBehaviour
 		{
 			UpdateScore_xml("Normal", column, 1, 0);
 		}
+		showFloatingText(t, (Constants.CLASSIC_CURRENTSCORE - score) + ";0");
 		StartCoroutine(OnDestroyBubblesEnabled(t, type == 0, Levelmanager.LevelList[0].barFillValue));
 		showTexts();
 		if (keys_found >= Levelmanager.LevelList[0].keys)
@@ -320,6 +316,26 @@ public class s_classic_gameplay : MonoBehaviour
 	#endregion
 
 	#region Score
+	/// <summary>
+	/// In classic levels a popped bubble counts for the goals of that type (7 bubbles, 6 jokers); the
+	/// goal banner drops in when one is reached.
+	/// </summary>
+	void countGoal(int goalType)
+	{
+		if (Constants.GAMEMODETYPE != GameMode.CLASSIC)
+		{
+			return;
+		}
+		int reached = GameDataManager.mList_GamePlay_GoalList.FindAll(g => g.status == 1).Count;
+		GameDataManager.setGameplayGoals(goalType, 1);
+		if (GameDataManager.mList_GamePlay_GoalList.FindAll(g => g.status == 1).Count > reached)
+		{
+			GameObject banner = PopupManager.sInstance.SpawnObjectFromResource("prefabs", "p_goalCompleted");
+			// It drops in, stays three seconds and moves off the screen.
+			Destroy(banner, 5f);
+		}
+	}
+
 	/// <summary>
 	/// Adds count times the points of the named entry of LevelScoring.xml in the given column (default,
 	/// onfire, onpower); with negative set the points are taken away.

@@ -105,6 +105,19 @@ public class GameplayTests : IDisposable {
 		Assert.Equal("1", Saved(1).Attribute("status").Value);
 		Assert.Equal(2, Constants.LAST_UNLOCKED_LEVEL);
 		Assert.Contains("lastcompleted id=\"1\" levelid=\"2\"", File.ReadAllText(game.File("GameData.xml")));
+		Assert.Contains(XMLParser.sInstance.getLeaderBoardId(1) + "\t" + Constants.CLASSIC_CURRENTSCORE, File.ReadAllText(game.File("scores.txt")));
+	}
+
+	[Fact]
+	public void AGoalReachedInPlayShowsItsBannerAndIsSavedWithTheLevel() {
+		Start(1);
+		GameDataManager.mList_GamePlay_GoalList.First(g => g.goalId == "blast_100_bubbles").totalcount = 99;
+		Tap(Bubbles(Plain)[0]);
+		Assert.NotNull(GameObject.Find("p_goalCompleted"));
+		Tap(Bubbles(b => b.tag == "Keybubble")[0]);
+		host.Run("wait 4");
+		Assert.Contains("idgoogle=\"blast_100_bubbles\" totalcount=\"100\" status=\"1\"", File.ReadAllText(game.File("GoalData.xml")));
+		Assert.Null(GameObject.Find("p_goalCompleted"));
 	}
 
 	// The board is Level-design.xml's board: 8 rows of 6, 0 a gap, 1-5 a colour.
