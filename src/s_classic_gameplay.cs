@@ -50,7 +50,6 @@ public class s_classic_gameplay : MonoBehaviour
 	/// </summary>
 	public void onLevelStart()
 	{
-		sInstance = this;
 		level_init_details level = Levelmanager.LevelList[0];
 		stopTimerCall();
 		time_value = level.time;
@@ -69,10 +68,7 @@ public class s_classic_gameplay : MonoBehaviour
 		{
 			useLife();
 		}
-		if (txt_level != null)
-		{
-			txt_level.text = Constants.CURRENT_LEVEL.ToString();
-		}
+		txt_level.text = Constants.CURRENT_LEVEL.ToString();
 		showTexts();
 		Loading.gameObject.SetActive(false);
 		startLevel();
@@ -95,7 +91,7 @@ public class s_classic_gameplay : MonoBehaviour
 		bool wasFull = Constants.energy >= Constants.FULL_ENERGY;
 		Constants.energy = Mathf.Max(Constants.energy - 1, 0);
 		PlayerPrefs.SetInt("energy", Constants.energy);
-		if (wasFull && Camera.main.GetComponent<s_Energy>() != null)
+		if (wasFull)
 		{
 			Camera.main.GetComponent<s_Energy>().StartTimer();
 		}
