@@ -205,32 +205,33 @@ public class s_levelcomplete : MonoBehaviour
 	/// </summary>
 	void OnNextClick()
 	{
-		closeScreen();
 		if (Constants.CURRENT_LEVEL >= Constants.LAST_LEVEL)
 		{
+			closeScreen();
 			PopupManager.sInstance.pushScreen(PopupManager.sInstance.SpawnObjectFromResource("prefabs", "p_Alllevelcomplete"));
 			return;
 		}
-		if (Constants.energy <= 0 && Constants.CURRENT_LEVEL + 1 > 5)
-		{
-			OnMenuClick();
-			PopupManager.sInstance.callpopuponDelay("p_No_Energy_Left");
-			return;
-		}
-		Constants.CURRENT_LEVEL++;
-		s_classic_gameplay.sInstance.callReset();
+		playLevel(Constants.CURRENT_LEVEL + 1);
 	}
 
 	void OnReplayClick()
 	{
-		if (Constants.energy <= 0 && Constants.CURRENT_LEVEL > 5)
+		playLevel(Constants.CURRENT_LEVEL);
+	}
+
+	/// <summary>
+	/// A level above 5 needs a life: without one the map comes back with the out-of-lives popup.
+	/// </summary>
+	void playLevel(int level)
+	{
+		if (Constants.energy <= 0 && level > 5)
 		{
-			closeScreen();
 			OnMenuClick();
 			PopupManager.sInstance.callpopuponDelay("p_No_Energy_Left");
 			return;
 		}
 		closeScreen();
+		Constants.CURRENT_LEVEL = level;
 		s_classic_gameplay.sInstance.callReset();
 	}
 
@@ -239,10 +240,7 @@ public class s_levelcomplete : MonoBehaviour
 	/// </summary>
 	void OnMenuClick()
 	{
-		if (PopupManager.sInstance.getTopScreen() == gameObject)
-		{
-			closeScreen();
-		}
+		closeScreen();
 		Destroy(PopupManager.sInstance.popScreen());
 		Constants.isGamePlayMode = false;
 		PopupManager.sInstance.pushScreen(PopupManager.sInstance.SpawnObjectFromResource("prefabs", "p_levelScreen"));
