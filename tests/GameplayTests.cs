@@ -92,9 +92,13 @@ public class GameplayTests : IDisposable {
 		return GameObject.Find(screen).transform.Find(path).GetComponent<TextMesh>().text;
 	}
 
+	// Level 1 from the map, its bubbles tapped until the key is found, the result, and back to the map with level 2 open.
 	[Fact]
 	public void ALevelIsWonByTappingBubblesUntilTheKeysAreFound() {
-		Start(1);
+		host.Run("tap btn_classic");
+		host.Run("wait 2");
+		host.Run("tap level_1");
+		host.Run("wait 2");
 		Assert.Equal("p_gameplay_classic", host.TopScreen);
 		Assert.Equal(48, Level.Container.childCount);
 		Assert.Equal("0/1", Text("p_gameplay_classic", "key_box/txt_keys"));
@@ -103,9 +107,13 @@ public class GameplayTests : IDisposable {
 		Assert.Equal(Constants.CLASSIC_CURRENTSCORE.ToString(), Text("p_levelComplete", "container/txt_score"));
 		Assert.Equal("1/1", Text("p_levelComplete", "container/txt_keys"));
 		Assert.Equal("1", Saved(1).Attribute("status").Value);
-		Assert.Equal(2, Constants.LAST_UNLOCKED_LEVEL);
 		Assert.Contains("lastcompleted id=\"1\" levelid=\"2\"", File.ReadAllText(game.File("GameData.xml")));
 		Assert.Contains(XMLParser.sInstance.getLeaderBoardId(1) + "\t" + Constants.CLASSIC_CURRENTSCORE, File.ReadAllText(game.File("scores.txt")));
+		host.Run("tap btn_menu");
+		host.Run("wait 1");
+		Assert.Null(GameObject.Find("p_gameplay_classic"));
+		Assert.Equal("circle-active", Sprite(GameObject.Find("level_2").transform));
+		Assert.False(Constants.isGamePlayMode);
 	}
 
 	[Fact]
