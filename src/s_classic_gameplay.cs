@@ -198,7 +198,7 @@ public class s_classic_gameplay : MonoBehaviour
 			return;
 		}
 		RaycastHit hit;
-		if (Physics.Raycast(PopupManager.sInstance.UICamera.ScreenPointToRay(pos), out hit, 20f, ~(1 << 9)) && hit.transform.parent == Container)
+		if (Physics.Raycast(PopupManager.sInstance.UICamera.ScreenPointToRay(pos), out hit, 20f, ~(1 << 9)) && hit.transform.parent == Container && hit.transform.name.StartsWith("bubble_"))
 		{
 			onBubbleClick(hit.transform, 0);
 		}
@@ -264,7 +264,7 @@ public class s_classic_gameplay : MonoBehaviour
 		showFloatingText(t, (Constants.CLASSIC_CURRENTSCORE - score) + ";0");
 		StartCoroutine(OnDestroyBubblesEnabled(t, type == 0, Levelmanager.LevelList[0].barFillValue));
 		showTexts();
-		if (keys_found >= Levelmanager.LevelList[0].keys)
+		if (tag.Contains("Keybubble") && keys_found == Levelmanager.LevelList[0].keys)
 		{
 			onAllKeysFound();
 		}
