@@ -92,9 +92,13 @@ public class GameplayTests : IDisposable {
 		return GameObject.Find(screen).transform.Find(path).GetComponent<TextMesh>().text;
 	}
 
+	// Level 1 from the map, its bubbles tapped until the key is found, the result, and back to the map with level 2 open.
 	[Fact]
 	public void ALevelIsWonByTappingBubblesUntilTheKeysAreFound() {
-		Start(1);
+		host.Run("tap btn_classic");
+		host.Run("wait 2");
+		host.Run("tap level_1");
+		host.Run("wait 2");
 		Assert.Equal("p_gameplay_classic", host.TopScreen);
 		Assert.Equal(48, Level.Container.childCount);
 		Assert.Equal("0/1", Text("p_gameplay_classic", "key_box/txt_keys"));
@@ -103,8 +107,25 @@ public class GameplayTests : IDisposable {
 		Assert.Equal(Constants.CLASSIC_CURRENTSCORE.ToString(), Text("p_levelComplete", "container/txt_score"));
 		Assert.Equal("1/1", Text("p_levelComplete", "container/txt_keys"));
 		Assert.Equal("1", Saved(1).Attribute("status").Value);
-		Assert.Equal(2, Constants.LAST_UNLOCKED_LEVEL);
 		Assert.Contains("lastcompleted id=\"1\" levelid=\"2\"", File.ReadAllText(game.File("GameData.xml")));
+		Assert.Contains(XMLParser.sInstance.getLeaderBoardId(1) + "\t" + Constants.CLASSIC_CURRENTSCORE, File.ReadAllText(game.File("scores.txt")));
+		host.Run("tap btn_menu");
+		host.Run("wait 1");
+		Assert.Null(GameObject.Find("p_gameplay_classic"));
+		Assert.Equal("circle-active", Sprite(GameObject.Find("level_2").transform));
+		Assert.False(Constants.isGamePlayMode);
+	}
+
+	[Fact]
+	public void AGoalReachedInPlayShowsItsBannerAndIsSavedWithTheLevel() {
+		Start(1);
+		GameDataManager.mList_GamePlay_GoalList.First(g => g.goalId == "blast_100_bubbles").totalcount = 99;
+		Tap(Bubbles(Plain)[0]);
+		Assert.NotNull(GameObject.Find("p_goalCompleted"));
+		Tap(Bubbles(b => b.tag == "Keybubble")[0]);
+		host.Run("wait 4");
+		Assert.Contains("idgoogle=\"blast_100_bubbles\" totalcount=\"100\" status=\"1\"", File.ReadAllText(game.File("GoalData.xml")));
+		Assert.Null(GameObject.Find("p_goalCompleted"));
 	}
 
 	// The board is Level-design.xml's board: 8 rows of 6, 0 a gap, 1-5 a colour.
