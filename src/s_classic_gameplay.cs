@@ -34,6 +34,10 @@ public class s_classic_gameplay : MonoBehaviour
 		allowTouch = true;
 		bubbleTapped = false;
 		StartTimer();
+		if (Constants.GAMEMODETYPE == GameMode.MULTIPLAYER)
+		{
+			MultiplayerCommon.onDualLevelStart();
+		}
 	}
 
 	public void StartTimer()
@@ -50,7 +54,11 @@ public class s_classic_gameplay : MonoBehaviour
 	void onSecond()
 	{
 		time_value--;
-		if (time_value <= 0)
+		if (time_value <= 0 && Constants.GAMEMODETYPE == GameMode.MULTIPLAYER)
+		{
+			MultiplayerCommon.onTimeUp();
+		}
+		else if (time_value <= 0)
 		{
 			CallMyGameOver();
 		}
@@ -62,6 +70,26 @@ public class s_classic_gameplay : MonoBehaviour
 	public void callReset()
 	{
 		stopTimerCall();
+		if (Constants.GAMEMODETYPE == GameMode.MULTIPLAYER)
+		{
+			callRematch();
+			return;
+		}
+		Levelmanager.startLevel();
+	}
+
+	/// <summary>
+	/// A rematch plays the next dual level: its match screen comes on the next frame, once the
+	/// result screen that asked for it is closed.
+	/// </summary>
+	void callRematch()
+	{
+		PlayerPrefs.SetInt("rematchCount", PlayerPrefs.GetInt("rematchCount", 0) + 1);
+		Invoke("startDualLevel", 0f);
+	}
+
+	void startDualLevel()
+	{
 		Levelmanager.startLevel();
 	}
 

@@ -215,8 +215,13 @@ public class s_pauseScreen : MonoBehaviour
 	public void callQuitConfirm(bool levelRetry)
 	{
 		// Early levels and levels where no bubble was shot skip the confirmation; a level past 5
-		// with no shot gets its energy back, capped at FULL_ENERGY.
-		if(Constants.CURRENT_LEVEL <= 5 || s_classic_gameplay.sInstance.bubbleTapped == false)
+		// with no shot gets its energy back, capped at FULL_ENERGY. A match is left through the
+		// multiplayer banner.
+		if(Constants.GAMEMODETYPE == 2 && !levelRetry)
+		{
+			PopupManager.sInstance.pushScreen (PopupManager.sInstance.SpawnObjectFromResource("prefabs", "p_MultiplayerBanner"));
+		}
+		else if(Constants.CURRENT_LEVEL <= 5 || s_classic_gameplay.sInstance.bubbleTapped == false)
 		{
 			if(s_classic_gameplay.sInstance.bubbleTapped == false && Constants.CURRENT_LEVEL > 5)
 			{ 

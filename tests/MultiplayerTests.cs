@@ -1,0 +1,100 @@
+// Multiplayer: the main menu's dual button, the auto-match, the dual level against the seated opponent, the result and the rematch.
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+public class MultiplayerTests : IDisposable {
+	Game game = new Game();
+	Host host;
+
+	// Multiplayer unlocked, consent given and signed in by the first launch's sign-in, on the main menu.
+	public MultiplayerTests() {
+		Directory.CreateDirectory(game.data);
+		File.WriteAllText(game.File("PlayerPrefs.txt"), "i\tmultiplayerUnlocked\t2\n");
+		host = game.Launch();
+		host.Run("tap btn_agree");
+		host.Run("wait 2");
+		for (int i = 0; i < 5 && host.TopScreen != "p_mainscreen"; i++) {
+			host.Run("back");
+		}
+	}
+
+	public void Dispose() {
+		game.Dispose();
+	}
+
+	static string Text(string screen, string path) {
+		return GameObject.Find(screen).transform.Find(path).GetComponent<TextMesh>().text;
+	}
+
+	static bool Shown(string screen, string path) {
+		return GameObject.Find(screen).transform.Find(path).gameObject.activeSelf;
+	}
+
+	// From the main menu to the match screen, then play: the dual level runs.
+	string StartMatch() {
+		host.Run("tap btn_dual");
+		host.Run("wait 6");
+		Assert.Equal("p_automatchscreen", host.TopScreen);
+		string opponent = Text("p_automatchscreen", "player2/txt_name");
+		host.Run("tap btn_play");
+		host.Run("wait 2");
+		Assert.Equal("p_gameplay_dual", host.TopScreen);
+		return opponent;
+	}
+
+	[Fact]
+	public void AMatchThePlayerWaitsThroughIsLostToTheOpponentAndCostsALife() {
+		int lives = Constants.energy, coins = Constants.COINS;
+		string opponent = StartMatch();
+		Assert.NotEqual("Opponent", opponent);
+		Assert.Equal(opponent, Text("p_gameplay_dual", "key_container2/txt_title1"));
+		Assert.Equal(501, Constants.CURRENT_LEVEL);
+		Assert.Equal("0/2", Text("p_gameplay_dual", "key_container2/txt_keys"));
+		Assert.Equal(1, PlayerPrefs.GetInt("multiplayer_played"));
+
+		host.Run("wait 40");
+		Assert.Equal("p_losewinscreen", host.TopScreen);
+		Assert.True(Shown("p_losewinscreen", "BG/LOSE_header"));
+		Assert.False(Shown("p_losewinscreen", "BG/WIN_header"));
+		Assert.Equal(opponent, Text("p_losewinscreen", "player_winner/txt_name"));
+		Assert.Equal(lives - 1, Constants.energy);
+		Assert.Equal(coins - 50, Constants.COINS);
+		Assert.Contains("<coins id=\"1\" value=\"" + (coins - 50) + "\"", File.ReadAllText(game.File("GameData.xml")));
+		Assert.Equal(0, PlayerPrefs.GetInt("win_for_rateus"));
+	}
+
+	[Fact]
+	public void ARematchPlaysTheNextDualLevelAgainstTheSameOpponent() {
+		string opponent = StartMatch();
+		host.Run("wait 40");
+		host.Run("tap btn_rematch");
+		host.Run("wait 5");
+		Assert.Equal("p_automatchscreen", host.TopScreen);
+		Assert.Equal(opponent, Text("p_automatchscreen", "player2/txt_name"));
+		host.Run("tap btn_play");
+		host.Run("wait 2");
+		Assert.Equal("p_gameplay_dual", host.TopScreen);
+		Assert.Equal(502, Constants.CURRENT_LEVEL);
+		Assert.Equal("0/3", Text("p_gameplay_dual", "key_container/txt_keys"));
+	}
+
+	// Fewer than 50 coins or no sign-in: no match is sought.
+	[Fact]
+	public void TheDualButtonNeedsFiftyCoinsAndASignIn() {
+		Constants.COINS = 49;
+		host.Run("tap btn_dual");
+		host.Run("wait 6");
+		Assert.Null(GameObject.Find("Loading1"));
+		Assert.Null(GameObject.Find("p_automatchscreen"));
+
+		Constants.COINS = 50;
+		PlayGameServices.signOut();
+		host.Run("tap btn_dual");
+		host.Run("wait 6");
+		Assert.Null(GameObject.Find("p_automatchscreen"));
+		Assert.True(PlayGameServices.isSignedIn());
+		Assert.Equal("p_commonPopUp", host.TopScreen);
+	}
+}
