@@ -80,6 +80,31 @@ public class MultiplayerTests : IDisposable {
 		Assert.Equal("0/3", Text("p_gameplay_dual", "key_container/txt_keys"));
 	}
 
+	// The opponent's quit and its leaving the room reach the result screen, which then offers a new match.
+	[Fact]
+	public void AfterFiveMatchesTheOpponentQuitsAndTheResultOffersANewMatch() {
+		StartMatch();
+		host.Run("wait 62");
+		for (int level = 502; level <= 505; level++) {
+			host.Run("tap btn_rematch");
+			host.Run("wait 5");
+			host.Run("tap btn_play");
+			host.Run("wait 2");
+			Assert.Equal(level, Constants.CURRENT_LEVEL);
+			host.Run("wait 62");
+		}
+		host.Run("tap btn_rematch");
+		host.Run("wait 5");
+		Assert.Equal("p_losewinscreen", host.TopScreen);
+		Assert.Equal(LocaleManager.instance.GetLocaleString("multiplayer_message_4"), Text("p_losewinscreen", "player_winner/txt_message"));
+		Assert.False(Shown("p_losewinscreen", "btn_rematch"));
+		Assert.False(MultiplayerCommon._isGameInProgress);
+		host.Run("tap btn_automatch");
+		host.Run("wait 6");
+		Assert.Equal("p_automatchscreen", host.TopScreen);
+		Assert.True(MultiplayerCommon._isGameInProgress);
+	}
+
 	// Fewer than 50 coins or no sign-in: no match is sought.
 	[Fact]
 	public void TheDualButtonNeedsFiftyCoinsAndASignIn() {

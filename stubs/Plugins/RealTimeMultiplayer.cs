@@ -1,5 +1,5 @@
 // Stand-in for the real-time multiplayer service (Play Games real-time rooms) under the game's MultiplayerCommon. There is no server and nobody else here: while online and signed in, a quick match seats one stand-in opponent on this machine after a short search.
-// The opponent speaks the game's own message protocol ("kind;value"): it answers the player's name with its own, a play with its play, a rematch with its rematch (after its fifth match with a quit, and then it leaves the room), and while a level runs it finds a key every KeySeconds of real time and sends its count ("keys;N"). Messages reach the other side MessageSeconds later.
+// The opponent speaks the game's own message protocol ("kind;value"): it answers the player's name with its own, a play with its play (each starts a match), a rematch with its rematch (after its fifth match with a quit, and then it leaves the room), and while a level runs it finds a key every KeySeconds of real time and sends its count ("keys;N"). Messages reach the other side MessageSeconds later.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -93,13 +93,13 @@ internal class StandInOpponent : MonoBehaviour {
 			break;
 		case "playMulti":
 			due.Clear();
-			After(RealTimeMultiplayer.AnswerSeconds, () => Play("playMulti;"));
+			After(RealTimeMultiplayer.AnswerSeconds, Play);
 			break;
 		case "rematch":
 			due.Clear();
 			After(RealTimeMultiplayer.AnswerSeconds, () => {
 				if (matches < 5) {
-					Play("rematch;");
+					Say("rematch;");
 				} else {
 					Say("Quit;");
 					After(RealTimeMultiplayer.AnswerSeconds, () => RealTimeMultiplayer.Leave(this));
@@ -112,8 +112,8 @@ internal class StandInOpponent : MonoBehaviour {
 		}
 	}
 
-	void Play(string answer) {
-		Say(answer);
+	void Play() {
+		Say("playMulti;");
 		matches++;
 		keys = 0;
 		After(RealTimeMultiplayer.KeySeconds, FindKey);
