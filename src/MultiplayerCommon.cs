@@ -14,7 +14,7 @@ public class MultiplayerCommon
 
 	static bool isListening;
 	static bool isDualLevelRunning;
-	static int myKeys, opponentKeys;
+	static int opponentKeys;
 
 	public static void autoMatch(int minOpponents, int maxOpponents)
 	{
@@ -120,78 +120,75 @@ public class MultiplayerCommon
 	}
 
 	/// <summary>
-	/// The dual level has started on this side: both key counts start from none.
+	/// The dual level has started on this side: the opponent's keys start from none.
 	/// </summary>
 	public static void onDualLevelStart()
 	{
-		myKeys = 0;
 		opponentKeys = 0;
 		isDualLevelRunning = true;
-		showKeys("key_container", myKeys);
-		showKeys("key_container2", opponentKeys);
+		showOpponentKeys();
+	}
+
+	static bool isDualLevelOn()
+	{
+		return isDualLevelRunning && GameObject.Find("p_gameplay_dual") != null;
 	}
 
 	/// <summary>
-	/// The player found a key in the dual level: the opponent is told, and the last key wins.
+	/// The player found a key of the dual level: the opponent is told. With the last key the match is
+	/// won, and the gameplay shows it.
 	/// </summary>
-	public static void onKeyFound()
+	public static void onKeyFound(int keys)
 	{
-		if (!isDualLevelRunning || GameObject.Find("p_gameplay_dual") == null)
+		if (isDualLevelOn())
 		{
-			return;
-		}
-		myKeys++;
-		sendMessageToAll("keys;" + myKeys, true);
-		showKeys("key_container", myKeys);
-		if (myKeys >= Levelmanager.LevelList[0].keys)
-		{
-			showResult(true);
+			sendMessageToAll("keys;" + keys, true);
+			isDualLevelRunning = keys < Levelmanager.LevelList[0].keys;
 		}
 	}
 
 	static void onOpponentKeys(int keys)
 	{
-		if (!isDualLevelRunning || GameObject.Find("p_gameplay_dual") == null)
+		if (isDualLevelOn())
 		{
-			return;
-		}
-		opponentKeys = keys;
-		showKeys("key_container2", opponentKeys);
-		if (opponentKeys >= Levelmanager.LevelList[0].keys)
-		{
-			showResult(false);
+			opponentKeys = keys;
+			showOpponentKeys();
+			if (opponentKeys >= Levelmanager.LevelList[0].keys)
+			{
+				isDualLevelRunning = false;
+				GameObject.Find("p_gameplay_dual").GetComponent<s_classic_gameplay>().onOpponentAllKeysFound();
+			}
 		}
 	}
 
 	/// <summary>
 	/// The dual level's time is up: the side with more keys wins; a tie is lost on both sides.
 	/// </summary>
-	public static void onTimeUp()
+	public static void onTimeUp(int keys)
 	{
-		if (isDualLevelRunning && GameObject.Find("p_gameplay_dual") != null)
+		if (isDualLevelOn())
 		{
-			showResult(myKeys > opponentKeys);
+			isDualLevelRunning = false;
+			showResult(keys > opponentKeys);
 		}
 	}
 
-	static void showKeys(string container, int keys)
+	static void showOpponentKeys()
 	{
-		GameObject dual = GameObject.Find("p_gameplay_dual");
-		if (dual != null)
-		{
-			dual.transform.Find(container + "/txt_keys").GetComponent<TextMesh>().text = keys + "/" + Levelmanager.LevelList[0].keys;
-		}
+		GameObject.Find("p_gameplay_dual").transform.Find("key_container2/txt_keys").GetComponent<TextMesh>().text = opponentKeys + "/" + Levelmanager.LevelList[0].keys;
 	}
 
-	static void showResult(bool isWin)
+	/// <summary>
+	/// The result screen over the dual level; it settles the stake, the life and the scores.
+	/// </summary>
+	public static void showResult(bool isWin)
 	{
-		isDualLevelRunning = false;
 		s_classic_gameplay gameplay = GameObject.Find("p_gameplay_dual").GetComponent<s_classic_gameplay>();
 		gameplay.stopTimerCall();
 		gameplay.allowTouch = false;
 		GameObject result = PopupManager.sInstance.SpawnObjectFromResource("prefabs", "p_losewinscreen");
 		PopupManager.sInstance.pushScreen(result);
-		result.GetComponent<s_losewinscreen>().set_Data(isWin, Constants.COINS, 0, 0, 0, Constants.CURRENT_LEVEL, gameplay.time_value, myKeys);
+		result.GetComponent<s_losewinscreen>().set_Data(isWin, Constants.COINS, 0, 0, 0, Constants.CURRENT_LEVEL, gameplay.time_value, 0);
 		PopupManager.sInstance.UpdateGameCurrencyFromConstans();
 	}
 }

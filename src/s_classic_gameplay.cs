@@ -56,7 +56,7 @@ public class s_classic_gameplay : MonoBehaviour
 		time_value--;
 		if (time_value <= 0 && Constants.GAMEMODETYPE == GameMode.MULTIPLAYER)
 		{
-			MultiplayerCommon.onTimeUp();
+			MultiplayerCommon.onTimeUp(0);
 		}
 		else if (time_value <= 0)
 		{
@@ -91,6 +91,14 @@ public class s_classic_gameplay : MonoBehaviour
 	void startDualLevel()
 	{
 		Levelmanager.startLevel();
+	}
+
+	/// <summary>
+	/// The opponent found every key first: the match is lost.
+	/// </summary>
+	public void onOpponentAllKeysFound()
+	{
+		MultiplayerCommon.showResult(false);
 	}
 
 	public void CallMyGameOver()

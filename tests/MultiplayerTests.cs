@@ -77,7 +77,7 @@ public class MultiplayerTests : IDisposable {
 		host.Run("wait 2");
 		Assert.Equal("p_gameplay_dual", host.TopScreen);
 		Assert.Equal(502, Constants.CURRENT_LEVEL);
-		Assert.Equal("0/3", Text("p_gameplay_dual", "key_container/txt_keys"));
+		Assert.Equal("0/3", Text("p_gameplay_dual", "key_container2/txt_keys"));
 	}
 
 	// The opponent's quit and its leaving the room reach the result screen, which then offers a new match.
