@@ -113,6 +113,10 @@ public class MultiplayerTests : IDisposable {
 		host.Run("wait 6");
 		Assert.Null(GameObject.Find("Loading1"));
 		Assert.Null(GameObject.Find("p_automatchscreen"));
+		Assert.Equal("p_shopscreen", host.TopScreen);
+		host.Run("back");
+		host.Run("wait 2");
+		Assert.Equal("p_mainscreen", host.TopScreen);
 
 		Constants.COINS = 50;
 		PlayGameServices.signOut();
