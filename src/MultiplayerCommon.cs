@@ -188,7 +188,9 @@ public class MultiplayerCommon
 		gameplay.allowTouch = false;
 		GameObject result = PopupManager.sInstance.SpawnObjectFromResource("prefabs", "p_losewinscreen");
 		PopupManager.sInstance.pushScreen(result);
-		result.GetComponent<s_losewinscreen>().set_Data(isWin, Constants.COINS, 0, 0, 0, Constants.CURRENT_LEVEL, gameplay.time_value, 0);
+		int bubbles = Constants.CLASSIC_BUBBLES;
+		int accuracy = bubbles > 0 ? 100 * (bubbles - Constants.CLASSIC_BADBUBBLES) / bubbles : 0;
+		result.GetComponent<s_losewinscreen>().set_Data(isWin, gameplay.coins_earned, bubbles, Constants.CLASSIC_BADBUBBLES, accuracy, Constants.CURRENT_LEVEL, gameplay.time_value, gameplay.keys_found);
 		PopupManager.sInstance.UpdateGameCurrencyFromConstans();
 	}
 }

@@ -44,6 +44,28 @@ public class MultiplayerTests : IDisposable {
 		return opponent;
 	}
 
+	// The player taps the board's bubbles in order until every key is found, faster than the opponent.
+	[Fact]
+	public void AMatchThePlayerTapsThroughIsWonForTheStakeTwiceOver() {
+		int lives = Constants.energy, coins = Constants.COINS;
+		string opponent = StartMatch();
+		for (int n = 1; n <= 48 && host.TopScreen == "p_gameplay_dual"; n++) {
+			host.Run("tap bubble_" + n);
+		}
+		host.Run("wait 6");
+		Assert.Equal("p_losewinscreen", host.TopScreen);
+		Assert.True(Shown("p_losewinscreen", "BG/WIN_header"));
+		Assert.Equal(opponent, Text("p_losewinscreen", "player_loser/txt_name"));
+		// The stake of 50 comes back twice, beside the coin bubbles' coins.
+		coins += 50 + s_classic_gameplay.sInstance.coins_earned;
+		Assert.Equal(coins, Constants.COINS);
+		Assert.Equal(lives, Constants.energy);
+		Assert.Equal(1, PlayerPrefs.GetInt("multiplayer_won"));
+		Assert.Equal(1, GameDataManager.sInstance.getStatus(GameDataManager.xDocGameData, "multiplayer_won", "value", 1));
+		Assert.Equal("1", GameObject.Find("p_losewinscreen").transform.Find("Data_container_53/scroll_container/GoogleContainer_0/score").GetComponent<EasyFontTextMesh>().Text);
+		Assert.Contains("<coins id=\"1\" value=\"" + coins + "\"", File.ReadAllText(game.File("GameData.xml")));
+	}
+
 	[Fact]
 	public void AMatchThePlayerWaitsThroughIsLostToTheOpponentAndCostsALife() {
 		int lives = Constants.energy, coins = Constants.COINS;
@@ -54,7 +76,10 @@ public class MultiplayerTests : IDisposable {
 		Assert.Equal("0/2", Text("p_gameplay_dual", "key_container2/txt_keys"));
 		Assert.Equal(1, PlayerPrefs.GetInt("multiplayer_played"));
 
-		host.Run("wait 40");
+		host.Run("wait 29");
+		Assert.Equal("p_allKeysFound", host.TopScreen);
+		Assert.Equal(LocaleManager.instance.GetLocaleString("multiplayer_message_11"), GameObject.Find("p_allKeysFound").transform.Find("BG/ribbon/title_txt").GetComponent<EasyFontTextMesh>().Text);
+		host.Run("wait 5");
 		Assert.Equal("p_losewinscreen", host.TopScreen);
 		Assert.True(Shown("p_losewinscreen", "BG/LOSE_header"));
 		Assert.False(Shown("p_losewinscreen", "BG/WIN_header"));
