@@ -130,6 +130,18 @@ public class MultiplayerTests : IDisposable {
 		Assert.True(MultiplayerCommon._isGameInProgress);
 	}
 
+	[Fact]
+	public void WhenTheNetworkDropsDuringTheSearchNoOpponentIsSeated() {
+		host.Run("tap btn_dual");
+		Assert.Equal("Loading1", host.TopScreen);
+		host.Run("offline");
+		host.Run("wait 6");
+		Assert.Equal("p_commonPopUp", host.TopScreen);
+		Assert.Equal(LocaleManager.instance.GetLocaleString("multiplayer_message_5"), Text("p_commonPopUp", "message"));
+		Assert.Null(GameObject.Find("p_gameplay_dual"));
+		Assert.False(MultiplayerCommon._isGameInProgress);
+	}
+
 	// Fewer than 50 coins or no sign-in: no match is sought.
 	[Fact]
 	public void TheDualButtonNeedsFiftyCoinsAndASignIn() {

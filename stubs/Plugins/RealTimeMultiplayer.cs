@@ -14,15 +14,16 @@ public static class RealTimeMultiplayer {
 
 	public static void createQuickGame(int minOpponents, int maxOpponents) {
 		leaveRoom();
-		bool seated = ServiceRunner.Online && PlayGameServices.isSignedIn();
-		Debug.Log("Real-time stand-in: quick match for " + minOpponents + "-" + maxOpponents + " opponents" + (seated ? string.Empty : ": failed (" + (ServiceRunner.Online ? "not signed in" : "offline") + ")"));
+		Debug.Log("Real-time stand-in: quick match for " + minOpponents + "-" + maxOpponents + " opponents");
 		GameObject go = new GameObject("StandInOpponent");
 		UnityEngine.Object.DontDestroyOnLoad(go);
 		opponent = go.AddComponent<StandInOpponent>();
 		StandInOpponent seat = opponent;
 		seat.After(SearchSeconds, () => {
+			bool seated = ServiceRunner.Online && PlayGameServices.isSignedIn();
 			if (!seated) {
 				leaveRoom();
+				Debug.Log("Real-time stand-in: quick match failed (" + (ServiceRunner.Online ? "not signed in" : "offline") + ")");
 			} else {
 				Debug.Log("Real-time stand-in: " + seat.playerName + " joined the room");
 			}
