@@ -20,7 +20,13 @@ public class MultiplayerTests : IDisposable {
 		}
 	}
 
+	// A match left open would stay in the game's statics for the next test's launch, as a new process would not.
 	public void Dispose() {
+		MultiplayerCommon.leaveRoom();
+		Constants.GAMEMODETYPE = GameMode.CLASSIC;
+		Constants.isGamePlayMode = false;
+		Constants.CURRENT_LEVEL = 1;
+		s_classic_gameplay.sInstance = null;
 		game.Dispose();
 	}
 
