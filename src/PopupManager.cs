@@ -127,6 +127,22 @@ public class PopupManager : MonoBehaviour
 			}
 			return;
 		}
+		if (getItemOnStack() == "p_rescuescreen")
+		{
+			// Back on the rescue gives the level up, as its back button does.
+			Time.timeScale = 1;
+			getTopScreen().SendMessage("OnGameoverButton");
+			return;
+		}
+		if (getItemOnStack() == "p_gameover")
+		{
+			// Leaving a lost level closes it with its game over, as the pause screen's quit does.
+			Destroy(popScreen());
+			Destroy(popScreen());
+			Constants.isGamePlayMode = false;
+			pushScreen(SpawnObjectFromResource("prefabs", Constants.GAMEMODETYPE == GameMode.CLASSIC ? "p_levelScreen" : "p_mainscreen"));
+			return;
+		}
 		onCloseButtonPressed();
 	}
 

@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Collections;
 
 /// <summary>
 /// The gameplay screen's controller (p_gameplay_classic, p_gameplay_fun, p_gameplay_dual): the level
@@ -52,8 +53,27 @@ public class s_classic_gameplay : MonoBehaviour
 		time_value--;
 		if (time_value <= 0)
 		{
-			CallMyGameOver();
+			onTimeOut();
 		}
+	}
+
+	/// <summary>
+	/// The time is up: the time's-up banner plays, and once it has closed itself the rescue is offered.
+	/// </summary>
+	void onTimeOut()
+	{
+		stopTimerCall();
+		StartCoroutine(showRescueAfter(PopupManager.sInstance.SpawnObjectFromResource("prefabs", "p_timeOut")));
+	}
+
+	IEnumerator showRescueAfter(GameObject banner)
+	{
+		PopupManager.sInstance.pushScreen(banner);
+		while (banner != null)
+		{
+			yield return null;
+		}
+		PopupManager.sInstance.pushScreen(PopupManager.sInstance.SpawnObjectFromResource("prefabs", "p_rescuescreen"));
 	}
 
 	/// <summary>
