@@ -88,9 +88,12 @@ namespace UnityEngine {
 
 		public static List<GameObject> RootObjects() { return live.FindAll(go => go.transform.m_parent == null); }
 
-		// Everything is destroyed as when the app closes (OnDisable, OnDestroy), then all state is cleared.
+		// Everything is destroyed as when the app closes (OnDisable, OnDestroy), newest first so that a popup goes before
+		// the screen under it, then all state is cleared.
 		public static void Reset() {
-			foreach (GameObject root in RootObjects()) DestroyNow(root);
+			List<GameObject> roots = RootObjects();
+			roots.Reverse();
+			foreach (GameObject root in roots) DestroyNow(root);
 			live.Clear(); coroutines.Clear(); invokes.Clear(); destroys.Clear(); scenes.Clear();
 			Physics.contacts.Clear();
 			Resources.cache.Clear();
