@@ -157,7 +157,12 @@ public class LosingTests : IDisposable {
 	[Fact]
 	public void AfterATapAboveLevel5QuittingAsksFirst() {
 		StartLevel(6);
-		s_classic_gameplay.sInstance.bubbleTapped = true;
+		foreach (Transform bubble in s_classic_gameplay.sInstance.Container) {
+			if (bubble.tag == "normal-active") {
+				host.Run("tap " + bubble.name);
+				break;
+			}
+		}
 		int lives = Constants.energy;
 		Pause();
 		host.Run("tap btn_back");
