@@ -18,7 +18,9 @@ public class LevelMapTests : IDisposable {
 		}
 	}
 
+	// A level left open would stay in the game's statics for the next test's launch, as a new process would not.
 	public void Dispose() {
+		Constants.isGamePlayMode = false;
 		game.Dispose();
 	}
 

@@ -45,6 +45,12 @@ public class LosingTests : IDisposable {
 		Assert.Equal("p_rescuescreen", host.TopScreen);
 	}
 
+	void Pause() {
+		host.Run("back");
+		host.Run("wait 1");
+		Assert.Equal("p_pauseScreen", host.TopScreen);
+	}
+
 	static int Timer {
 		get { return s_classic_gameplay.sInstance.time_value; }
 	}
@@ -110,9 +116,7 @@ public class LosingTests : IDisposable {
 	[Fact]
 	public void ThePauseStopsTheTimerUntilResumedAndSavesTheSoundSettings() {
 		StartLevel(1);
-		host.Run("back");
-		host.Run("wait 1");
-		Assert.Equal("p_pauseScreen", host.TopScreen);
+		Pause();
 		int paused = Timer;
 		host.Run("wait 5");
 		Assert.Equal(paused, Timer);
@@ -133,12 +137,6 @@ public class LosingTests : IDisposable {
 		StartLevel(level);
 		RunOutOfTime();
 		Assert.Equal(price, GameObject.Find("p_rescuescreen").transform.Find("buttons/btn_continue/txt_coin").GetComponent<EasyFontTextMesh>().Text);
-	}
-
-	void Pause() {
-		host.Run("back");
-		host.Run("wait 1");
-		Assert.Equal("p_pauseScreen", host.TopScreen);
 	}
 
 	// Above level 5 a level left before any bubble was tapped gives its life back, with no question.
