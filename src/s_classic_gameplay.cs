@@ -463,10 +463,30 @@ public class s_classic_gameplay : MonoBehaviour
 		}
 		else if (time_value <= 0)
 		{
-			CallMyGameOver();
+			onTimeOut();
 		}
 	}
 	#endregion
+
+	/// <summary>
+	/// The time is up: the time's-up banner plays, and once it has closed itself the rescue is offered.
+	/// </summary>
+	void onTimeOut()
+	{
+		stopTimerCall();
+		allowTouch = false;
+		StartCoroutine(showRescueAfter(PopupManager.sInstance.SpawnObjectFromResource("prefabs", "p_timeOut")));
+	}
+
+	IEnumerator showRescueAfter(GameObject banner)
+	{
+		PopupManager.sInstance.pushScreen(banner);
+		while (banner != null)
+		{
+			yield return null;
+		}
+		PopupManager.sInstance.pushScreen(PopupManager.sInstance.SpawnObjectFromResource("prefabs", "p_rescuescreen"));
+	}
 
 	/// <summary>
 	/// Replays the level in Constants.CURRENT_LEVEL on this screen.
