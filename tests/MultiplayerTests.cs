@@ -136,6 +136,25 @@ public class MultiplayerTests : IDisposable {
 		Assert.True(MultiplayerCommon._isGameInProgress);
 	}
 
+	// Back pauses the dual level; its back button asks with the multiplayer banner, and yes seeks a new opponent.
+	[Fact]
+	public void LeavingAMatchAsksFirstAndThenSeeksANewOpponent() {
+		StartMatch();
+		host.Run("tap bubble_1");
+		host.Run("back");
+		host.Run("wait 1");
+		host.Run("tap btn_back");
+		host.Run("wait 1");
+		Assert.Equal("p_MultiplayerBanner", host.TopScreen);
+		Assert.Equal(LocaleManager.instance.GetLocaleFormattedTextID_TextMesh("quit_game_message_2", "###", "1"), Text("p_MultiplayerBanner", "msg_txt"));
+		host.Run("tap btn_Ok");
+		host.Run("wait 1");
+		Assert.Null(GameObject.Find("p_gameplay_dual"));
+		Assert.Equal("Loading1", host.TopScreen);
+		host.Run("wait 6");
+		Assert.Equal("p_automatchscreen", host.TopScreen);
+	}
+
 	[Fact]
 	public void WhenTheNetworkDropsDuringTheSearchNoOpponentIsSeated() {
 		host.Run("tap btn_dual");
