@@ -227,6 +227,9 @@ public class CloudDataController : MonoBehaviour
         xmlCloudFile.Load(Application.persistentDataPath + "/GameData_Temp.xml");
 
         XmlNode CloudMaxLevelNode = xmlCloudFile.SelectSingleNode("Resources/lastcompleted");
+        // The local side is the saved file, as the game saves its progress there after launch.
+        xml_GameData.Load(Application.persistentDataPath + "/GameData.xml");
+        RootNode_GameData = xml_GameData.SelectSingleNode("Resources");
         MaxLevelNode = xml_GameData.SelectSingleNode("Resources/lastcompleted");
         int CloudLastCompletedLevel = 0;
         int LocalLastCompletedLevel = 0;
@@ -325,6 +328,7 @@ public class CloudDataController : MonoBehaviour
         XmlDocument xmlCloudFile = new XmlDocument();
         xmlCloudFile.XmlResolver = null;
         xmlCloudFile.Load(Application.persistentDataPath + "/LevelManager_Temp.xml");//Loads the LevelManager file form the cloud
+        xml_Level.Load(Application.persistentDataPath + "/LevelManager.xml");
         yield return new WaitForSeconds(.5f);
         int CloudLastCompletedLevel = 0;
         // Compares against the level saved before GameData sync, since that sync may already have

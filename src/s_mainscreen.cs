@@ -238,6 +238,12 @@ public class s_mainscreen : MonoBehaviour
                 }
             }
         }
+        // Later launches offer the sign-in prompt (google_signIn) while signed out; its sign-in is
+        // logged as coming from the app launch when the main menu is up.
+        else if ((Constants.MarketPlace == "google" || Constants.MarketPlace == "samsung") && !PlayGameServices.isSignedIn() && PopupManager.sInstance.isInternetAvailable())
+        {
+            PopupManager.sInstance.pushScreen(PopupManager.sInstance.SpawnObjectFromResource("prefabs", "google_signIn"));
+        }
         // The rating prompt needs more than 15 unlocked levels, a review launch count divisible by
         // 3 (0, 3, 6...), no earlier rating and no prompt yet this session.
         if (Constants.LAST_UNLOCKED_LEVEL > 15 && PlayerPrefs.GetInt("AppLaunchCountForReview", 0) % 3 == 0 && PlayerPrefs.GetInt("rateusDone", 0) == 0 && GameDataManager.rate_us_showed == 0)

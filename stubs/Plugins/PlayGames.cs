@@ -1,4 +1,4 @@
-// Stand-in for the Play Games plugin (PlayGameServices, GPGManager, GPG* types): one local account (ServiceRunner.Account) signs in while online; scores, achievements and saved-state text are kept in files in Application.persistentDataPath and given back as stored. No server, no UI, no profile images.
+// Stand-in for the Play Games plugin (PlayGameServices, GPGManager, GPG* types): one local account (ServiceRunner.Account) signs in while online, and again by itself at init on later launches until it signs out (signed_in.txt); scores, achievements and saved-state text are kept in files in Application.persistentDataPath and given back as stored. No server, no UI, no profile images.
 // achievements.txt holds "id<TAB>completedSteps unlocked(0/1) numberOfSteps"; numberOfSteps is 0 (unknown) unless a host or test writes it, and then an increment reaching it unlocks.
 using System;
 using System.Collections.Generic;
@@ -86,11 +86,17 @@ public static class PlayGameServices {
 
 	public static void init(string clientId, bool requestAppStateScope, bool fetchMetadataAfterAuthentication, bool pauseUnityWhileShowingFullScreenViews) {
 		Debug.Log("Play Games stand-in: init for " + clientId);
+		signedIn = false;
+		if (File.Exists(DataFile("signed_in.txt"))) {
+			signedIn = ServiceRunner.Online;
+			authenticate();
+		}
 	}
 
 	public static void authenticate() {
 		ServiceRunner.NextFrame(() => {
 			signedIn = ServiceRunner.Online;
+			if (signedIn) File.WriteAllText(DataFile("signed_in.txt"), ServiceRunner.Account()[0]);
 			Debug.Log("Play Games stand-in: sign-in " + (signedIn ? "succeeded" : "failed (offline)"));
 			GPGManager.Authenticated(signedIn, signedIn ? ServiceRunner.Account()[0] : "offline");
 		});
@@ -100,6 +106,7 @@ public static class PlayGameServices {
 
 	public static void signOut() {
 		signedIn = false;
+		File.Delete(DataFile("signed_in.txt"));
 		Debug.Log("Play Games stand-in: signed out");
 	}
 
@@ -164,12 +171,14 @@ public static class PlayGameServices {
 	}
 
 	public static void showAchievements() {
+		Debug.Log("Play Games stand-in: achievements list");
 		foreach (GPGAchievementMetadata a in getAllAchievementMetadata()) {
 			Debug.Log("Play Games stand-in: achievement " + a.achievementId + " steps " + a.completedSteps + (a.progress == 1 ? ", unlocked" : string.Empty));
 		}
 	}
 
 	public static void showLeaderboards() {
+		Debug.Log("Play Games stand-in: leaderboards list");
 		foreach (KeyValuePair<string, string> kv in Read("scores.txt")) {
 			Debug.Log("Play Games stand-in: leaderboard " + kv.Key + " best " + kv.Value);
 		}

@@ -1,0 +1,224 @@
+// Google Play from the screens: sign-in, the leaderboard and achievement lists, the sign-in prompt, the messages and the cloud save.
+using System;
+using System.IO;
+using System.Linq;
+using System.Xml.Linq;
+using UnityEngine;
+using Xunit;
+
+public class GooglePlayTests : IDisposable {
+	Game game = new Game();
+	StringWriter log = new StringWriter();
+	TextWriter stderr = Console.Error;
+
+	public GooglePlayTests() {
+		Console.SetError(log);
+	}
+
+	public void Dispose() {
+		Console.SetError(stderr);
+		game.Dispose();
+	}
+
+	// A device that agreed on its first launch while offline, so it never signed in; launched again online.
+	Host SignedOutDevice() {
+		Host host = game.Launch();
+		host.Run("offline");
+		host.Run("tap btn_agree");
+		host.Run("wait 2");
+		host.Run("quit");
+		host = game.Launch();
+		while (host.TopScreen == "p_languageSelection") {
+			host.Run("back");
+		}
+		return host;
+	}
+
+	Host SignedInDevice() {
+		Host host = game.Launch();
+		host.Run("tap btn_agree");
+		host.Run("wait 2");
+		host.Run("tap btn_msgOk");
+		host.Run("wait 1");
+		return host;
+	}
+
+	static string Message() {
+		return GameObject.Find("p_commonPopUp").transform.Find("message").GetComponent<TextMesh>().text;
+	}
+
+	static string Text(string id) {
+		return LocaleManager.instance.GetLocaleString(id);
+	}
+
+	static XDocument Saved(string path) {
+		return XDocument.Load(path);
+	}
+
+	static int LastCompleted(XDocument gameData) {
+		return int.Parse(gameData.Root.Element("lastcompleted").Attribute("levelid").Value);
+	}
+
+	// GameData and LevelManager as a run that reached level 'level' with 'coins' coins saves them.
+	void Progress(XDocument gameData, XDocument levels, int level, int coins) {
+		gameData.Root.Element("lastcompleted").SetAttributeValue("levelid", level);
+		gameData.Root.Element("coins").SetAttributeValue("value", coins);
+		foreach (XElement l in levels.Root.Elements("level").Where(l => int.Parse(l.Attribute("id").Value) < level)) {
+			l.SetAttributeValue("status", 1);
+		}
+	}
+
+	[Fact]
+	public void SignedOutTheLeaderboardButtonSignsInAndThenOpensTheList() {
+		Host host = SignedOutDevice();
+		Assert.Equal("google_signIn", host.TopScreen);
+		host.Run("back");
+		host.Run("tap btn_leaderboard");
+		Assert.DoesNotContain("leaderboards list", log.ToString());
+		host.Run("wait 4");
+		Assert.Contains("Play Games stand-in: leaderboards list", log.ToString());
+		Assert.Equal(Text("g_LoginSuccess"), Message());
+		host.Run("tap btn_msgOk");
+		Assert.False(GameObject.Find("p_mainscreen").transform.Find("buttons/bottom_panel/btn_login").gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void SignedInTheAchievementsButtonListsTheGoalsProgress() {
+		Host host = SignedInDevice();
+		GameDataManager.setGameplayGoals(7, 60);
+		foreach (GamePlay_goalList goal in GameDataManager.mList_GamePlay_GoalList.Where(g => g.totalcount > 0)) {
+			GameDataManager.setGoalDetails(goal.goalId, goal.totalcount, goal.status);
+		}
+		host.Run("tap btn_achievements");
+		Assert.Equal("p_mainscreen", host.TopScreen);
+		Assert.Contains("Play Games stand-in: achievements list\nPlay Games stand-in: achievement blast_100_bubbles steps 60\n", log.ToString().Replace("\r", ""));
+		Assert.Contains("achievement blast_1000_bubbles steps 60\n", log.ToString().Replace("\r", ""));
+	}
+
+	[Fact]
+	public void OfflineTheButtonsAskForTheNetworkWithoutSigningIn() {
+		Host host = SignedOutDevice();
+		host.Run("back");
+		host.Run("offline");
+		host.Run("tap btn_achievements");
+		Assert.Equal(Text("NoInternet"), Message());
+		Assert.False(PlayGameServices.isSignedIn());
+	}
+
+	[Fact]
+	public void TheSignInPromptOfALaterLaunchSignsInOrCloses() {
+		Host host = SignedOutDevice();
+		Assert.Equal("google_signIn", host.TopScreen);
+		Assert.StartsWith(Text("google_signin_screen_msg_7"), GameObject.Find("google_signIn").transform.Find("sign_later").GetComponent<TextMesh>().text);
+		host.Run("tap btn_google_close");
+		Assert.Equal("p_mainscreen", host.TopScreen);
+		Assert.False(PlayGameServices.isSignedIn());
+		host.Run("quit");
+
+		host = game.Launch();
+		Assert.Equal("google_signIn", host.TopScreen);
+		host.Run("tap btn_g+");
+		host.Run("wait 4");
+		Assert.True(PlayGameServices.isSignedIn());
+		Assert.Equal(Text("g_LoginSuccess"), Message());
+		host.Run("quit");
+
+		// Signed in, later launches sign in by themselves and do not ask again.
+		host = game.Launch();
+		Assert.True(PlayGameServices.isSignedIn());
+		Assert.Equal("p_mainscreen", host.TopScreen);
+	}
+
+	// Another device reached level 5: signing in here takes its files, coins and level, keeping this device's powers.
+	[Fact]
+	public void SignInTakesTheCloudSaveWithFurtherProgress() {
+		Host host = SignedOutDevice();
+		XDocument gameData = Saved(game.File("GameData.xml")), levels = Saved(game.File("LevelManager.xml"));
+		Progress(gameData, levels, 5, 900);
+		gameData.Root.Elements("powerCount").First().SetAttributeValue("count", 7);
+		File.WriteAllText(game.File("cloud_0.txt"), gameData.ToString());
+		File.WriteAllText(game.File("cloud_1.txt"), levels.ToString());
+		GameDataManager.sInstance.setStatus_Gamedata("powerCount", "count", 1, 3);
+		host.Run("back");
+		host.Run("tap btn_login");
+		host.Run("wait 5");
+		Assert.Equal(Text("g_cloudSuccess"), Message());
+		Assert.Equal(5, Constants.LAST_UNLOCKED_LEVEL);
+		Assert.Equal(900, Constants.COINS);
+		Assert.Equal(5, LastCompleted(Saved(game.File("GameData.xml"))));
+		Assert.Equal("3", Saved(game.File("GameData.xml")).Root.Element("powerCount").Attribute("count").Value);
+		Assert.Equal("1", Saved(game.File("LevelManager.xml")).Root.Elements("level").ElementAt(3).Attribute("status").Value);
+		Assert.Equal(5, GameDataManager.sInstance.getStatus(GameDataManager.xDocGameData, "lastcompleted", "levelid", 1));
+	}
+
+	[Fact]
+	public void SignInUploadsTheLocalFilesOverACloudSaveWithLessProgress() {
+		Host host = SignedOutDevice();
+		File.WriteAllText(game.File("cloud_0.txt"), File.ReadAllText(game.File("GameData.xml")));
+		File.WriteAllText(game.File("cloud_1.txt"), File.ReadAllText(game.File("LevelManager.xml")));
+		host.Run("quit");
+		XDocument gameData = Saved(game.File("GameData.xml")), levels = Saved(game.File("LevelManager.xml"));
+		Progress(gameData, levels, 4, 650);
+		gameData.Save(game.File("GameData.xml"));
+		levels.Save(game.File("LevelManager.xml"));
+
+		host = game.Launch();
+		host.Run("tap btn_g+");
+		host.Run("wait 5");
+		Assert.Equal(Text("g_cloudSuccess"), Message());
+		Assert.Equal(4, LastCompleted(XDocument.Parse(File.ReadAllText(game.File("cloud_0.txt")))));
+		Assert.Equal("1", XDocument.Parse(File.ReadAllText(game.File("cloud_1.txt"))).Root.Elements("level").ElementAt(2).Attribute("status").Value);
+		Assert.Equal(4, Constants.LAST_UNLOCKED_LEVEL);
+		Assert.Equal(650, Constants.COINS);
+	}
+
+	[Fact]
+	public void ASignInThatFailsOrLoadsHalfTheCloudSaveSaysSo() {
+		Host host = SignedOutDevice();
+		host.Run("back");
+		GooglePlayGameServices.sinstance.RequestManager("mainScreen");
+		host.Run("offline");
+		host.Run("wait 1");
+		Assert.Equal(Text("g_LoginFailed"), Message());
+		host.Run("tap btn_msgOk");
+		host.Run("online");
+		File.WriteAllText(game.File("cloud_0.txt"), File.ReadAllText(game.File("GameData.xml")));
+		host.Run("tap btn_login");
+		host.Run("wait 5");
+		Assert.Equal(Text("g_cloudFailed"), Message());
+	}
+
+	// The goals count up in play; the achievement unlocks when its goal reaches its count, not before.
+	[Fact]
+	public void AnAchievementUnlocksAtItsGoalsCount() {
+		Host host = SignedInDevice();
+		File.WriteAllText(game.File("achievements.txt"), "blast_100_bubbles\t0 0 100\n");
+		GameDataManager.setGameplayGoals(7, 99);
+		GameDataManager.setGoalDetails("blast_100_bubbles", GameDataManager.mList_GamePlay_GoalList[0].totalcount, GameDataManager.mList_GamePlay_GoalList[0].status);
+		Assert.Contains(PlayGameServices.getAllAchievementMetadata(), a => a.achievementId == "blast_100_bubbles" && a.completedSteps == 99 && a.progress == 0);
+		GameDataManager.setGameplayGoals(7, 1);
+		GameDataManager.setGoalDetails("blast_100_bubbles", GameDataManager.mList_GamePlay_GoalList[0].totalcount, GameDataManager.mList_GamePlay_GoalList[0].status);
+		Assert.Contains(PlayGameServices.getAllAchievementMetadata(), a => a.achievementId == "blast_100_bubbles" && a.progress == 1);
+		Assert.Equal("1", GameDataManager.sInstance.getGoalNode("blast_100_bubbles").Attribute("status").Value);
+	}
+
+	// At sign-in the goals and the achievements meet: the side that is ahead wins.
+	[Fact]
+	public void SignInSyncsTheGoalsWithTheAchievements() {
+		Host host = SignedInDevice();
+		// Signed out as the settings' sign-out does, then the achievements move on elsewhere.
+		PlayGameServices.signOut();
+		GooglePlayGameServices.sinstance.Logout();
+		File.WriteAllText(game.File("achievements.txt"), "blast_1000_bubbles\t300 0 1000\nblast_100_bubbles\t20 0 100\ncure_10_infections\t10 1 10\n");
+		GameDataManager.sInstance.getGoalNode("blast_100_bubbles").SetAttributeValue("totalcount", 50);
+		GameDataManager.xDocGoalData.Save(GameDataManager.goalDataURL);
+		host.Run("tap btn_login");
+		host.Run("wait 4");
+		XDocument goals = Saved(game.File("GoalData.xml"));
+		Func<string, XElement> goal = id => goals.Root.Elements("goal").First(g => g.Attribute("idgoogle").Value == id);
+		Assert.Equal("300", goal("blast_1000_bubbles").Attribute("totalcount").Value);
+		Assert.Equal("1", goal("cure_10_infections").Attribute("status").Value);
+		Assert.Contains(PlayGameServices.getAllAchievementMetadata(), a => a.achievementId == "blast_100_bubbles" && a.completedSteps == 50);
+		Assert.DoesNotContain(GameDataManager.mList_GamePlay_GoalList, g => g.goalId == "cure_10_infections");
+	}
+}
