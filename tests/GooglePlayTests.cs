@@ -96,6 +96,34 @@ public class GooglePlayTests : IDisposable {
 	}
 
 	[Fact]
+	public void TheSettingsButtonSignsOutAndInAgain() {
+		Host host = SignedInDevice();
+		host.Run("tap btn_settings");
+		host.Run("wait 1");
+		Assert.Equal(Text("common_popup_message_5"), GameObject.Find("p_settingscreen").transform.Find("buttons/g+_login/txt").GetComponent<TextMesh>().text);
+		host.Run("tap g+_login");
+		Assert.Equal(Text("g_Logout"), Message());
+		Assert.False(PlayGameServices.isSignedIn());
+		Assert.Equal(Text("google_signin_screen_msg_7"), GameObject.Find("p_settingscreen").transform.Find("buttons/g+_login/txt").GetComponent<TextMesh>().text);
+		host.Run("wait 1");
+		host.Run("tap btn_msgOk");
+		host.Run("wait 1");
+		host.Run("tap g+_login");
+		host.Run("wait 4");
+		Assert.Equal(Text("g_LoginSuccess"), Message());
+		Assert.True(PlayGameServices.isSignedIn());
+		host.Run("tap btn_msgOk");
+		host.Run("wait 1");
+		host.Run("tap g+_login");
+		host.Run("quit");
+
+		// Signed out, the next launch stays signed out and offers the sign-in prompt.
+		host = game.Launch();
+		Assert.False(PlayGameServices.isSignedIn());
+		Assert.Contains(PopupManager.sScreenFlowStack, s => s.name == "google_signIn");
+	}
+
+	[Fact]
 	public void OfflineTheButtonsAskForTheNetworkWithoutSigningIn() {
 		Host host = SignedOutDevice();
 		host.Run("back");
@@ -206,13 +234,15 @@ public class GooglePlayTests : IDisposable {
 	[Fact]
 	public void SignInSyncsTheGoalsWithTheAchievements() {
 		Host host = SignedInDevice();
-		// Signed out as the settings' sign-out does, then the achievements move on elsewhere.
-		PlayGameServices.signOut();
-		GooglePlayGameServices.sinstance.Logout();
+		host.Run("tap btn_settings");
+		host.Run("wait 1");
+		host.Run("tap g+_login");
+		host.Run("wait 1");
+		host.Run("tap btn_msgOk");
 		File.WriteAllText(game.File("achievements.txt"), "blast_1000_bubbles\t300 0 1000\nblast_100_bubbles\t20 0 100\ncure_10_infections\t10 1 10\n");
 		GameDataManager.sInstance.getGoalNode("blast_100_bubbles").SetAttributeValue("totalcount", 50);
 		GameDataManager.xDocGoalData.Save(GameDataManager.goalDataURL);
-		host.Run("tap btn_login");
+		host.Run("tap g+_login");
 		host.Run("wait 4");
 		XDocument goals = Saved(game.File("GoalData.xml"));
 		Func<string, XElement> goal = id => goals.Root.Elements("goal").First(g => g.Attribute("idgoogle").Value == id);
