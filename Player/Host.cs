@@ -77,6 +77,12 @@ public class Host {
 			case "online":
 				EngineHost.InternetReachable = true;
 				break;
+			case "pause":
+				EngineHost.ApplicationPause(true);
+				break;
+			case "resume":
+				EngineHost.ApplicationPause(false);
+				break;
 			case "show":
 				Show();
 				break;
@@ -182,7 +188,7 @@ public class Host {
 				}
 			}
 			tk2dSprite sprite = c.GetComponent<tk2dSprite>();
-			if (sprite != null && sprite.spriteName != string.Empty) {
+			if (sprite != null && sprite.spriteName != string.Empty && (r == null || r.enabled)) {
 				text = "<" + sprite.spriteName + ">";
 			}
 			bool button = c.GetComponent<Collider>() != null && c.GetComponent<Collider>().enabled;
