@@ -82,6 +82,37 @@ public class GooglePlayTests : IDisposable {
 		Assert.False(GameObject.Find("p_mainscreen").transform.Find("buttons/bottom_panel/btn_login").gameObject.activeSelf);
 	}
 
+	// A won level submits its score to the level's leaderboard: the list shows it, and the next start of the level fetches it.
+	[Fact]
+	public void AWonLevelsScoreReachesItsLeaderboard() {
+		Host host = SignedInDevice();
+		host.Run("tap btn_classic");
+		host.Run("wait 2");
+		host.Run("tap level_1");
+		host.Run("wait 2");
+		for (int n = 1; n <= 48 && host.TopScreen == "p_gameplay_classic"; n++) {
+			host.Run("tap bubble_" + n);
+		}
+		host.Run("wait 4");
+		string score = GameObject.Find("p_levelComplete").transform.Find("container/txt_score").GetComponent<TextMesh>().text;
+		Assert.NotEqual("0", score);
+		host.Run("tap btn_menu");
+		host.Run("wait 2");
+		host.Run("back");
+		host.Run("wait 1");
+		host.Run("tap level_1");
+		host.Run("wait 2");
+		Assert.Equal("p_gameplay_classic", host.TopScreen);
+		Assert.Equal(score, GooglePlayGameServices.sinstance.GoogleLeaderBoard_Fetchdate(1).Single().level.ToString());
+		Constants.isGamePlayMode = false;
+		s_classic_gameplay.sInstance = null;
+		host.Run("quit");
+
+		host = game.Launch();
+		host.Run("tap btn_leaderboard");
+		Assert.Contains("Play Games stand-in: leaderboards list\nPlay Games stand-in: leaderboard leaderboard_level_1 best " + score + "\n", log.ToString().Replace("\r", ""));
+	}
+
 	[Fact]
 	public void SignedInTheAchievementsButtonListsTheGoalsProgress() {
 		Host host = SignedInDevice();
