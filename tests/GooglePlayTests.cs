@@ -210,6 +210,24 @@ public class GooglePlayTests : IDisposable {
 		Assert.Equal(5, GameDataManager.sInstance.getStatus(GameDataManager.xDocGameData, "lastcompleted", "levelid", 1));
 	}
 
+	// Signed in, a launch loads the cloud save by itself and takes the further progress without a message.
+	[Fact]
+	public void ALaunchSignedInTakesTheCloudSaveQuietly() {
+		Host host = SignedInDevice();
+		XDocument gameData = Saved(game.File("GameData.xml")), levels = Saved(game.File("LevelManager.xml"));
+		Progress(gameData, levels, 3, 800);
+		File.WriteAllText(game.File("cloud_0.txt"), gameData.ToString());
+		File.WriteAllText(game.File("cloud_1.txt"), levels.ToString());
+		host.Run("quit");
+
+		host = game.Launch();
+		host.Run("wait 5");
+		Assert.Equal(3, LastCompleted(Saved(game.File("GameData.xml"))));
+		Assert.Equal(3, Constants.LAST_UNLOCKED_LEVEL);
+		Assert.Equal(800, Constants.COINS);
+		Assert.Null(GameObject.Find("p_commonPopUp"));
+	}
+
 	[Fact]
 	public void SignInUploadsTheLocalFilesOverACloudSaveWithLessProgress() {
 		Host host = SignedOutDevice();
