@@ -50,7 +50,6 @@ public class s_classic_gameplay : MonoBehaviour
 	/// </summary>
 	public void onLevelStart()
 	{
-		sInstance = this;
 		level_init_details level = Levelmanager.LevelList[0];
 		stopTimerCall();
 		time_value = level.time;
@@ -69,10 +68,7 @@ public class s_classic_gameplay : MonoBehaviour
 		{
 			useLife();
 		}
-		if (txt_level != null)
-		{
-			txt_level.text = Constants.CURRENT_LEVEL.ToString();
-		}
+		txt_level.text = Constants.CURRENT_LEVEL.ToString();
 		showTexts();
 		Loading.gameObject.SetActive(false);
 		startLevel();
@@ -95,7 +91,7 @@ public class s_classic_gameplay : MonoBehaviour
 		bool wasFull = Constants.energy >= Constants.FULL_ENERGY;
 		Constants.energy = Mathf.Max(Constants.energy - 1, 0);
 		PlayerPrefs.SetInt("energy", Constants.energy);
-		if (wasFull && Camera.main.GetComponent<s_Energy>() != null)
+		if (wasFull)
 		{
 			Camera.main.GetComponent<s_Energy>().StartTimer();
 		}
@@ -202,7 +198,7 @@ public class s_classic_gameplay : MonoBehaviour
 			return;
 		}
 		RaycastHit hit;
-		if (Physics.Raycast(PopupManager.sInstance.UICamera.ScreenPointToRay(pos), out hit, 20f, ~(1 << 9)) && hit.transform.parent == Container)
+		if (Physics.Raycast(PopupManager.sInstance.UICamera.ScreenPointToRay(pos), out hit, 20f, ~(1 << 9)) && hit.transform.parent == Container && hit.transform.name.StartsWith("bubble_"))
 		{
 			onBubbleClick(hit.transform, 0);
 		}
@@ -224,10 +220,8 @@ public class s_classic_gameplay : MonoBehaviour
 		string column = type == 0 ? "default" : "onpower";
 		bubbleTapped = true;
 		Constants.CLASSIC_BUBBLES++;
-		if (Constants.GAMEMODETYPE == GameMode.CLASSIC)
-		{
-			GameDataManager.setGameplayGoals(7, 1);
-		}
+		int score = Constants.CLASSIC_CURRENTSCORE;
+		countGoal(7);
 		t.tag = "normal-disable";
 		sprite.spriteId = sprite.GetSpriteIdByName("disable_1_" + Constants.GamePlay_theme);
 		if (tag.Contains("Keybubble"))
@@ -240,10 +234,7 @@ public class s_classic_gameplay : MonoBehaviour
 		}
 		else if (tag.Contains("joker"))
 		{
-			if (Constants.GAMEMODETYPE == GameMode.CLASSIC)
-			{
-				GameDataManager.setGameplayGoals(6, 1);
-			}
+			countGoal(6);
 			UpdateScore_xml("Joker", column, 1, 0);
 		}
 		else if (kind.StartsWith("double"))
@@ -270,9 +261,10 @@ public class s_classic_gameplay : MonoBehaviour
 		{
 			UpdateScore_xml("Normal", column, 1, 0);
 		}
+		showFloatingText(t, (Constants.CLASSIC_CURRENTSCORE - score) + ";0");
 		StartCoroutine(OnDestroyBubblesEnabled(t, type == 0, Levelmanager.LevelList[0].barFillValue));
 		showTexts();
-		if (keys_found >= Levelmanager.LevelList[0].keys)
+		if (tag.Contains("Keybubble") && keys_found == Levelmanager.LevelList[0].keys)
 		{
 			onAllKeysFound();
 		}
@@ -320,6 +312,26 @@ public class s_classic_gameplay : MonoBehaviour
 	#endregion
 
 	#region Score
+	/// <summary>
+	/// In classic levels a popped bubble counts for the goals of that type (7 bubbles, 6 jokers); the
+	/// goal banner drops in when one is reached.
+	/// </summary>
+	void countGoal(int goalType)
+	{
+		if (Constants.GAMEMODETYPE != GameMode.CLASSIC)
+		{
+			return;
+		}
+		int reached = GameDataManager.mList_GamePlay_GoalList.FindAll(g => g.status == 1).Count;
+		GameDataManager.setGameplayGoals(goalType, 1);
+		if (GameDataManager.mList_GamePlay_GoalList.FindAll(g => g.status == 1).Count > reached)
+		{
+			GameObject banner = PopupManager.sInstance.SpawnObjectFromResource("prefabs", "p_goalCompleted");
+			// It drops in, stays three seconds and moves off the screen.
+			Destroy(banner, 5f);
+		}
+	}
+
 	/// <summary>
 	/// Adds count times the points of the named entry of LevelScoring.xml in the given column (default,
 	/// onfire, onpower); with negative set the points are taken away.
@@ -418,10 +430,30 @@ public class s_classic_gameplay : MonoBehaviour
 		showTexts();
 		if (time_value <= 0)
 		{
-			CallMyGameOver();
+			onTimeOut();
 		}
 	}
 	#endregion
+
+	/// <summary>
+	/// The time is up: the time's-up banner plays, and once it has closed itself the rescue is offered.
+	/// </summary>
+	void onTimeOut()
+	{
+		stopTimerCall();
+		allowTouch = false;
+		StartCoroutine(showRescueAfter(PopupManager.sInstance.SpawnObjectFromResource("prefabs", "p_timeOut")));
+	}
+
+	IEnumerator showRescueAfter(GameObject banner)
+	{
+		PopupManager.sInstance.pushScreen(banner);
+		while (banner != null)
+		{
+			yield return null;
+		}
+		PopupManager.sInstance.pushScreen(PopupManager.sInstance.SpawnObjectFromResource("prefabs", "p_rescuescreen"));
+	}
 
 	/// <summary>
 	/// Replays the level in Constants.CURRENT_LEVEL on this screen.
