@@ -15,7 +15,10 @@ public class GooglePlayTests : IDisposable {
 		Console.SetError(log);
 	}
 
+	// A level left open must not carry into the next test's launch.
 	public void Dispose() {
+		Constants.isGamePlayMode = false;
+		s_classic_gameplay.sInstance = null;
 		Console.SetError(stderr);
 		game.Dispose();
 	}
@@ -104,8 +107,6 @@ public class GooglePlayTests : IDisposable {
 		host.Run("wait 2");
 		Assert.Equal("p_gameplay_classic", host.TopScreen);
 		Assert.Equal(score, GooglePlayGameServices.sinstance.GoogleLeaderBoard_Fetchdate(1).Single().level.ToString());
-		Constants.isGamePlayMode = false;
-		s_classic_gameplay.sInstance = null;
 		host.Run("quit");
 
 		host = game.Launch();
@@ -152,6 +153,26 @@ public class GooglePlayTests : IDisposable {
 		host = game.Launch();
 		Assert.False(PlayGameServices.isSignedIn());
 		Assert.Contains(PopupManager.sScreenFlowStack, s => s.name == "google_signIn");
+	}
+
+	// Signed out, game over offers Play Games (btn_multiplayer, as btn_google): it goes to the main menu and signs in there.
+	[Fact]
+	public void GameOverSignsInFromTheMainMenu() {
+		Host host = SignedOutDevice();
+		host.Run("back");
+		host.Run("tap btn_classic");
+		host.Run("wait 4");
+		host.Run("tap level_1");
+		host.Run("wait 2");
+		host.Run("wait " + (s_classic_gameplay.sInstance.time_value + 5));
+		host.Run("tap btn_back");
+		host.Run("wait 1");
+		Assert.Equal("p_gameover", host.TopScreen);
+		host.Run("tap btn_multiplayer");
+		host.Run("wait 4");
+		Assert.Equal(new[] { "p_commonPopUp", "p_mainscreen" }, Array.ConvertAll(PopupManager.sScreenFlowStack.ToArray(), s => s.name));
+		Assert.Equal(Text("g_LoginSuccess"), Message());
+		Assert.True(PlayGameServices.isSignedIn());
 	}
 
 	[Fact]
