@@ -42,7 +42,7 @@ public class FunModeTests : IDisposable {
 	}
 
 	[Fact]
-	public void AFunLevelEndsWhenItsTimeRunsOutWithTheScoreOnTheFunLevelCompleteScreen() {
+	public void AFunLevelEndsWhenItsTimeIsUpWithTheScoreOnTheFunLevelCompleteScreen() {
 		host.Run("tap btn_login");
 		host.Run("wait 2");
 		PlayFunMode(603);
@@ -62,8 +62,11 @@ public class FunModeTests : IDisposable {
 			}
 		}
 		Assert.Equal("p_gameplay_fun", host.TopScreen);
-		// The time bubbles among them may have added 10 seconds to the 45.
-		host.Run("wait 60");
+		// Once the time is up the rescue is offered; given up, the level ends.
+		host.Run("wait " + (s_classic_gameplay.sInstance.time_value + 5));
+		Assert.Equal("p_rescuescreen", host.TopScreen);
+		host.Run("tap btn_back");
+		host.Run("wait 1");
 		Assert.Equal("p_levelComplete_funMode", host.TopScreen);
 		int score = Constants.CLASSIC_CURRENTSCORE;
 		Assert.True(score > 0);
