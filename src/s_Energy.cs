@@ -196,6 +196,13 @@ public class s_Energy : MonoBehaviour
 
 				// Formats as minutes and seconds, e.g. 125 s shows 02:05.
 				txtDisplayTime = string.Format("{0:D2}:{1:D2}",((int)StartTime/60),((int)StartTime % 60));
+				// The main menu's energy button shows the count and the countdown while lives are short.
+				if (txtEnergyButton != null)
+				{
+					txtEnergyButton.transform.parent.GetComponent<Collider>().enabled = true;
+					txtEnergyButton.text = Constants.energy.ToString();
+					txtEnergyButton.transform.parent.Find("txt-EnergyTimer").GetComponent<TextMesh>().text = txtDisplayTime;
+				}
 				
 				if ( Constants.energy < 0 )
 				{	

@@ -434,6 +434,9 @@ public class s_mainscreen : MonoBehaviour
 			} else if (hit.transform.name.Contains ("btn_freeCoins") && allow_touch == true) {
 				onButtonClick (hit.transform.gameObject);
 				Invoke ("OnFreeCoinsClick", delay / 2);
+			} else if (hit.transform.name.Contains ("btn_energy") && allow_touch == true) {
+				onButtonClick (hit.transform.gameObject);
+				Invoke ("OnEnergyClick", delay / 2);
 			} else if (hit.transform.name.Contains ("btn_bonus") && allow_touch == true) {
 				onButtonClick (hit.transform.gameObject);
 				Invoke ("OnBonusClick", delay / 2);
@@ -451,6 +454,11 @@ public class s_mainscreen : MonoBehaviour
 		
 		GameObject bonus_popup = PopupManager.sInstance.SpawnObjectFromResource ("prefabs", "p_bonusPopup");
 		PopupManager.sInstance.pushScreen (bonus_popup);
+	}
+
+	void OnEnergyClick ()
+	{
+		PopupManager.sInstance.pushScreen (PopupManager.sInstance.SpawnObjectFromResource ("prefabs", "p_Want_More_Life"));
 	}
 
 	void OnGPlusClick ()
