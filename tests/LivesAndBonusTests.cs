@@ -1,0 +1,293 @@
+// Lives and bonuses: the refill timer, out of lives, the free refill, want more lives and the mega bonus, driven as a person drives the game.
+using System;
+using System.IO;
+using System.Xml.Linq;
+using UnityEngine;
+using Xunit;
+
+public class LivesAndBonusTests : IDisposable {
+	Game game = new Game();
+
+	public void Dispose() {
+		LocalNotificationPlugin.opened = string.Empty;
+		game.Dispose();
+	}
+
+	// A device past the consent and the language prompt, at the given level, with these saved prefs (key, value pairs).
+	Host Launch(int level, params object[] prefs) {
+		EngineHost.SetDataPath(game.data);
+		Set("AgreePolicy", 1, "launchCount", 3, "AppLaunchCount", 1, "rateusDone", 1);
+		Set(prefs);
+		PlayerPrefs.Save();
+		if (!File.Exists(game.File("GameData.xml"))) {
+			XDocument data = XDocument.Load(Path.Combine(EngineHost.ResourcesRoot, "DataFiles/GameDataXML/GameData.xml"));
+			data.Root.Element("lastcompleted").SetAttributeValue("levelid", level);
+			data.Save(game.File("GameData.xml"));
+		}
+		Host host = game.Launch();
+		host.Run("wait 1");
+		return host;
+	}
+
+	static void Set(params object[] prefs) {
+		for (int i = 0; i < prefs.Length; i += 2) {
+			if (prefs[i + 1] is int n) {
+				PlayerPrefs.SetInt((string)prefs[i], n);
+			} else {
+				PlayerPrefs.SetString((string)prefs[i], (string)prefs[i + 1]);
+			}
+		}
+	}
+
+	// The mega bonus stamps of a first launch that was this many seconds ago.
+	static object[] FirstLaunchAgo(double seconds) {
+		int first = (int)(DateTimeOffset.UtcNow.ToUnixTimeSeconds() - seconds);
+		return new object[] { "FirstLaunchTime", 1, "LastLaunchTime", first.ToString(), "day1_unlock", (first + 86400).ToString(), "day2_unlock", (first + 2 * 86400).ToString(),
+			"day3_Time", (first + 3 * 86400).ToString(), "day7_Time", (first + 7 * 86400).ToString(), "day14_Time", (first + 14 * 86400).ToString(), "day28_Time", (first + 28 * 86400).ToString() };
+	}
+
+	// "root/child/path": the child of an active root object.
+	static Transform Find(string path) {
+		return GameObject.Find(path.Substring(0, path.IndexOf('/'))).transform.Find(path.Substring(path.IndexOf('/') + 1));
+	}
+
+	static string Text(string path) {
+		Transform t = Find(path);
+		return t.GetComponent<TextMesh>() != null ? t.GetComponent<TextMesh>().text : t.GetComponent<EasyFontTextMesh>().Text;
+	}
+
+	static bool Shown(string path) {
+		return Find(path).gameObject.activeSelf;
+	}
+
+	int Saved(string node, string attribute, int id) {
+		foreach (XElement e in XDocument.Load(game.File("GameData.xml")).Root.Elements(node)) {
+			if ((string)e.Attribute("id") == id.ToString()) {
+				return (int)e.Attribute(attribute);
+			}
+		}
+		return -1;
+	}
+
+	[Fact]
+	public void LivesComeBackOneEveryTenMinutesAcrossARelaunchAndShowOnTheEnergyButton() {
+		Host host = Launch(10, "energy", 2, "LocalTime", DateTime.Now.AddMinutes(-25).ToBinary().ToString());
+		Assert.Equal(4, Constants.energy);
+		host.Run("wait 1");
+		Assert.Equal("4", Text("p_mainscreen/buttons/upper_panel/btn_energy/txt_energy"));
+		Assert.StartsWith("04:5", Text("p_mainscreen/buttons/upper_panel/btn_energy/txt-EnergyTimer"));
+		host.Run("quit");
+
+		// Two hours later the lives are full, and no more.
+		host = Launch(10, "LocalTime", DateTime.Now.AddHours(-2).ToBinary().ToString());
+		Assert.Equal(7, Constants.energy);
+		Assert.Equal("7", Text("p_mainscreen/buttons/upper_panel/btn_energy/txt_energy"));
+		Assert.Equal("", Text("p_mainscreen/buttons/upper_panel/btn_energy/txt-EnergyTimer"));
+	}
+
+	[Fact]
+	public void TheLastLifeRefillsOnTheHourAndTheButtonGoesQuietWhenFull() {
+		Host host = Launch(10, "energy", 6, "LocalTime", DateTime.Now.AddMinutes(-9).ToBinary().ToString());
+		Assert.Equal(6, Constants.energy);
+		host.Run("wait 55");
+		Assert.Equal(6, Constants.energy);
+		host.Run("wait 8");
+		Assert.Equal(7, Constants.energy);
+		Assert.Equal("7", Text("p_mainscreen/buttons/upper_panel/btn_energy/txt_energy"));
+		Assert.False(Find("p_mainscreen/buttons/upper_panel/btn_energy").GetComponent<Collider>().enabled);
+	}
+
+	[Fact]
+	public void OutOfLivesRefillsWithCoins() {
+		Host host = Launch(1, "energy", 0, "freeEnergy_given", 1, "funModeUnlocked", 1);
+		host.Run("tap btn_funMode");
+		host.Run("wait 1");
+		Assert.Equal("p_No_Energy_Left", host.TopScreen);
+		Assert.Equal("Refill all 7 lives for 200 coins", Text("p_No_Energy_Left/txt"));
+		Assert.True(Shown("p_No_Energy_Left/watchVideo"));
+		host.Run("tap Reload_Energy");
+		host.Run("wait 1");
+		Assert.Equal(7, Constants.energy);
+		Assert.Equal(300, Saved("coins", "value", 1));
+		Assert.Equal("p_mainscreen", host.TopScreen);
+		Assert.Null(GameObject.Find("p_No_Energy_Left"));
+	}
+
+	[Fact]
+	public void TheFreeRefillComesOnlyTheFirstTimeLivesRunOut() {
+		Host host = Launch(1, "energy", 0, "funModeUnlocked", 1);
+		host.Run("tap btn_funMode");
+		host.Run("wait 1");
+		Assert.Equal(new[] { "p_freeEnergyReload", "p_No_Energy_Left", "p_mainscreen" }, Array.ConvertAll(PopupManager.sScreenFlowStack.ToArray(), s => s.name));
+		host.Run("tap btn_rifill");
+		host.Run("wait 1");
+		Assert.Equal(7, Constants.energy);
+		Assert.Equal("p_mainscreen", host.TopScreen);
+		Assert.Equal(500, Saved("coins", "value", 1));
+
+		// The lives run out again (the level's loss): now the popup itself, offline without the video.
+		Constants.energy = 0;
+		Camera.main.GetComponent<s_Energy>().StartTimer();
+		host.Run("offline");
+		host.Run("tap btn_funMode");
+		host.Run("wait 1");
+		Assert.Equal("p_No_Energy_Left", host.TopScreen);
+		Assert.Equal(2, PlayerPrefs.GetInt("freeEnergy_given"));
+		Assert.False(Shown("p_No_Energy_Left/watchVideo"));
+		Assert.Equal("0", Text("p_No_Energy_Left/vedioalternate/txtEnergy"));
+		Assert.Matches("^  09:[0-5][0-9]$", Text("p_No_Energy_Left/vedioalternate/txtTimer"));
+		host.Run("tap btn_close");
+		host.Run("wait 1");
+		Assert.Equal("p_mainscreen", host.TopScreen);
+		Assert.Equal(0, Constants.energy);
+	}
+
+	[Fact]
+	public void TheEnergyButtonOffersMoreLivesForCoins() {
+		Host host = Launch(10, "energy", 3);
+		host.Run("tap btn_energy");
+		host.Run("wait 1");
+		Assert.Equal("p_Want_More_Life", host.TopScreen);
+		Assert.Equal("You have 3 lives left. Watch a video to get a free life!", Text("p_Want_More_Life/txt1"));
+		Assert.Equal("200", Text("p_Want_More_Life/refilBG/txt_2"));
+		host.Run("tap Refil_Energy");
+		host.Run("wait 1");
+		Assert.Equal(7, Constants.energy);
+		Assert.Equal(300, Saved("coins", "value", 1));
+		Assert.Equal("p_mainscreen", host.TopScreen);
+	}
+
+	// The video fills the lives, and the popup closes itself once they are full.
+	[Fact]
+	public void AVideoFillsTheLivesWhenOneIsAvailable() {
+		Host host = Launch(10, "energy", 3);
+		host.Run("offline");
+		host.Run("tap btn_energy");
+		host.Run("wait 1");
+		host.Run("tap WatchVideo");
+		host.Run("wait 1");
+		Assert.Equal("p_commonPopUp", host.TopScreen);
+		Assert.Equal(3, Constants.energy);
+		host.Run("tap btn_msgOk");
+		host.Run("online");
+		host.Run("wait 1");
+		host.Run("tap WatchVideo");
+		host.Run("wait 2");
+		Assert.Equal(7, Constants.energy);
+		Assert.Equal("p_mainscreen", host.TopScreen);
+		Assert.Equal(500, Saved("coins", "value", 1));
+	}
+
+	[Fact]
+	public void TheRefillPriceGrowsWithTheLevel() {
+		Launch(1, "energy", 0, "freeEnergy_given", 2);
+		foreach (int[] levelPrice in new[] { new[] { 3, 200 }, new[] { 20, 400 }, new[] { 35, 500 }, new[] { 45, 750 } }) {
+			Constants.LAST_UNLOCKED_LEVEL = levelPrice[0];
+			foreach (string popup in new[] { "p_No_Energy_Left", "p_Want_More_Life" }) {
+				GameObject go = PopupManager.sInstance.SpawnObjectFromResource("prefabs", popup);
+				Assert.Equal(levelPrice[1].ToString(), Text(popup == "p_No_Energy_Left" ? popup + "/Reload_Energy/20bg/20" : popup + "/refilBG/txt_2"));
+				UnityEngine.Object.Destroy(go);
+				EngineHost.RunFrame();
+			}
+		}
+	}
+
+	[Fact]
+	public void OutOfLivesShowsItsMessageInEveryLanguage() {
+		Host host = Launch(1, "energy", 0, "freeEnergy_given", 2, "funModeUnlocked", 1);
+		host.Run("offline");
+		foreach (LocaleManager.Locales locale in Enum.GetValues(typeof(LocaleManager.Locales))) {
+			LocaleManager.instance.ChangeLocale(locale);
+			GameObject go = PopupManager.sInstance.SpawnObjectFromResource("prefabs", "p_No_Energy_Left");
+			EngineHost.RunFrame();
+			Assert.NotEqual("", Text("p_No_Energy_Left/vedioalternate/txt1"));
+			Assert.Matches("^  09:[0-5][0-9]$", Text("p_No_Energy_Left/vedioalternate/txtTimer"));
+			UnityEngine.Object.Destroy(go);
+			EngineHost.RunFrame();
+		}
+	}
+
+	[Fact]
+	public void OnTheThirdDayTheBonusComesAtLaunchAndClaimingAddsTwoFreezePowers() {
+		Host host = Launch(1, FirstLaunchAgo(3 * 86400 + 60));
+		Assert.Equal("p_bonusTinyPopup", host.TopScreen);
+		Assert.True(Shown("p_bonusTinyPopup/bonus_container_1"));
+		host.Run("tap Bonus_btn_Claim");
+		host.Run("wait 1");
+		Assert.Equal(4, Saved("powerCount", "count", 2));
+		Assert.Equal(2, PlayerPrefs.GetInt("reward_Day_3_got"));
+		Assert.Equal("p_mainscreen", host.TopScreen);
+		host.Run("quit");
+		Assert.Equal("p_mainscreen", Launch(1).TopScreen);
+	}
+
+	[Fact]
+	public void TheBonusPopupCountsDownToEachDayAndMarksAMissedOne() {
+		Host host = Launch(1, FirstLaunchAgo(86400 + 60));
+		host.Run("tap btn_bonus");
+		host.Run("wait 1");
+		Assert.Equal("p_bonusPopup", host.TopScreen);
+		Assert.Equal("Day 3", Text("p_bonusPopup/bonus_container_1/daytext"));
+		Assert.Equal("1 Days 23 Hrs", Text("p_bonusPopup/timertext"));
+		Assert.False(Shown("p_bonusPopup/claim_bonus"));
+
+		// Twelve hours before the day: the clock ticks.
+		Set(FirstLaunchAgo(2.5 * 86400 + 60));
+		EngineHost.ApplicationPause(true);
+		EngineHost.ApplicationPause(false);
+		Assert.True(Shown("p_bonusPopup/timertext_2"));
+		Assert.Matches("^11:5[89]:[0-5][0-9]$", Text("p_bonusPopup/timertext_2"));
+		host.Run("tap close_bonus");
+		host.Run("wait 1");
+		host.Run("quit");
+
+		// Four days on, the third day's bonus was missed; the seventh is next.
+		host = Launch(1, FirstLaunchAgo(4 * 86400 + 60));
+		host.Run("tap btn_bonus");
+		host.Run("wait 1");
+		Assert.Equal("btn_disable", Find("p_bonusPopup/bonus_container_1/bonus_design/over_btn").GetComponent<tk2dSprite>().spriteName);
+		Assert.Equal("2 Days 23 Hrs", Text("p_bonusPopup/timertext"));
+		Assert.False(Shown("p_bonusPopup/claim_bonus"));
+	}
+
+	[Fact]
+	public void TheBonusOfADayThatOpensWhileTheGameIsAwayComesOnResume() {
+		Host host = Launch(1, FirstLaunchAgo(2 * 86400));
+		Assert.Equal("p_mainscreen", host.TopScreen);
+		EngineHost.ApplicationPause(true);
+		PlayerPrefs.SetString("day3_Time", (DateTimeOffset.UtcNow.ToUnixTimeSeconds() - 60).ToString());
+		EngineHost.ApplicationPause(false);
+		host.Run("wait 1");
+		Assert.Equal("p_bonusTinyPopup", host.TopScreen);
+		Assert.Equal(3, GameObject.Find("p_bonusTinyPopup").GetComponent<s_bonusTinypopup>().bonus_idToShow);
+	}
+
+	[Fact]
+	public void EachDayGivesItsRewardAndAfterTheLastTheBonusButtonGoes() {
+		foreach (int day in new[] { 7, 14, 28 }) {
+			Host host = Launch(30, FirstLaunchAgo(day * 86400 + 60));
+			Assert.Equal("p_bonusTinyPopup", host.TopScreen);
+			Assert.True(Shown("p_mainscreen/buttons/bottom_panel/btn_bonus"));
+			host.Run("tap Bonus_btn_Claim");
+			host.Run("wait 1");
+			host.Run("quit");
+		}
+		Assert.Equal(2 + 2 + 4, Saved("powerCount", "count", 1));
+		Assert.Equal(2 + 3, Saved("powerCount", "count", 3));
+		Assert.Equal(2 + 5, Saved("powerCount", "count", 4));
+		Assert.Equal(500 + 1000, Saved("coins", "value", 1));
+		Launch(30);
+		Assert.False(Shown("p_mainscreen/buttons/bottom_panel/btn_bonus"));
+	}
+
+	[Fact]
+	public void ALaunchFromTheFunModeNotificationUnlocksFunMode() {
+		LocalNotificationPlugin.opened = "1|FUNMODE|1";
+		Host host = Launch(1);
+		host.Run("wait 1");
+		Assert.Equal("fun-mode", Find("p_mainscreen/buttons/middle_plane/btn_funMode/icon").GetComponent<tk2dSprite>().spriteName);
+		Assert.Equal(2, PlayerPrefs.GetInt("funModeUnlocked"));
+		Assert.Equal("p_commonPopUp", host.TopScreen);
+		Assert.Equal("Fun Mode is unlocked! Play it from the main menu.", Text("p_commonPopUp/message"));
+	}
+}
