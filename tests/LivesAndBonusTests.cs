@@ -7,6 +7,7 @@ using Xunit;
 
 public class LivesAndBonusTests : IDisposable {
 	Game game = new Game();
+	Host host;
 
 	public void Dispose() {
 		LocalNotificationPlugin.opened = string.Empty;
@@ -24,9 +25,26 @@ public class LivesAndBonusTests : IDisposable {
 			data.Root.Element("lastcompleted").SetAttributeValue("levelid", level);
 			data.Save(game.File("GameData.xml"));
 		}
-		Host host = game.Launch();
+		host = game.Launch();
 		host.Run("wait 1");
 		return host;
+	}
+
+	// Lives lost in play (the level's part): the count drops and the refill clock starts, as a loss does.
+	static void LoseLivesTo(int left) {
+		Constants.energy = left;
+		Camera.main.GetComponent<s_Energy>().StartTimer();
+	}
+
+	// The screen stack, top first.
+	static string[] Screens() {
+		return Array.ConvertAll(PopupManager.sScreenFlowStack.ToArray(), s => s.name);
+	}
+
+	void Do(params string[] commands) {
+		foreach (string command in commands) {
+			host.Run(command);
+		}
 	}
 
 	static void Set(params object[] prefs) {
@@ -71,15 +89,15 @@ public class LivesAndBonusTests : IDisposable {
 
 	[Fact]
 	public void LivesComeBackOneEveryTenMinutesAcrossARelaunchAndShowOnTheEnergyButton() {
-		Host host = Launch(10, "energy", 2, "LocalTime", DateTime.Now.AddMinutes(-25).ToBinary().ToString());
+		Launch(10, "energy", 2, "LocalTime", DateTime.Now.AddMinutes(-25).ToBinary().ToString());
 		Assert.Equal(4, Constants.energy);
-		host.Run("wait 1");
+		Do("wait 1");
 		Assert.Equal("4", Text("p_mainscreen/buttons/upper_panel/btn_energy/txt_energy"));
 		Assert.StartsWith("04:5", Text("p_mainscreen/buttons/upper_panel/btn_energy/txt-EnergyTimer"));
-		host.Run("quit");
+		Do("quit");
 
 		// Two hours later the lives are full, and no more.
-		host = Launch(10, "LocalTime", DateTime.Now.AddHours(-2).ToBinary().ToString());
+		Launch(10, "LocalTime", DateTime.Now.AddHours(-2).ToBinary().ToString());
 		Assert.Equal(7, Constants.energy);
 		Assert.Equal("7", Text("p_mainscreen/buttons/upper_panel/btn_energy/txt_energy"));
 		Assert.Equal("", Text("p_mainscreen/buttons/upper_panel/btn_energy/txt-EnergyTimer"));
@@ -87,71 +105,85 @@ public class LivesAndBonusTests : IDisposable {
 
 	[Fact]
 	public void TheLastLifeRefillsOnTheHourAndTheButtonGoesQuietWhenFull() {
-		Host host = Launch(10, "energy", 6, "LocalTime", DateTime.Now.AddMinutes(-9).ToBinary().ToString());
+		Launch(10, "energy", 6, "LocalTime", DateTime.Now.AddMinutes(-9).ToBinary().ToString());
 		Assert.Equal(6, Constants.energy);
-		host.Run("wait 55");
+		Do("wait 55");
 		Assert.Equal(6, Constants.energy);
-		host.Run("wait 8");
+		Do("wait 8");
 		Assert.Equal(7, Constants.energy);
 		Assert.Equal("7", Text("p_mainscreen/buttons/upper_panel/btn_energy/txt_energy"));
 		Assert.False(Find("p_mainscreen/buttons/upper_panel/btn_energy").GetComponent<Collider>().enabled);
 	}
 
 	[Fact]
-	public void OutOfLivesRefillsWithCoins() {
-		Host host = Launch(1, "energy", 0, "freeEnergy_given", 1, "funModeUnlocked", 1);
-		host.Run("tap btn_funMode");
-		host.Run("wait 1");
+	public void OutOfLivesRefillsWithCoinsOrAVideo() {
+		Launch(1, "energy", 0, "freeEnergy_given", 1, "funModeUnlocked", 1);
+		Do("tap btn_funMode", "wait 1");
 		Assert.Equal("p_No_Energy_Left", host.TopScreen);
 		Assert.Equal("Refill all 7 lives for 200 coins", Text("p_No_Energy_Left/txt"));
 		Assert.True(Shown("p_No_Energy_Left/watchVideo"));
-		host.Run("tap Reload_Energy");
-		host.Run("wait 1");
+		Do("tap Reload_Energy", "wait 1");
 		Assert.Equal(7, Constants.energy);
 		Assert.Equal(300, Saved("coins", "value", 1));
 		Assert.Equal("p_mainscreen", host.TopScreen);
 		Assert.Null(GameObject.Find("p_No_Energy_Left"));
+
+		LoseLivesTo(0);
+		Do("tap btn_funMode", "wait 1", "tap WatchVideo", "wait 2");
+		Assert.Equal(7, Constants.energy);
+		Assert.Equal("p_mainscreen", host.TopScreen);
+		Assert.Equal(300, Saved("coins", "value", 1));
+	}
+
+	[Fact]
+	public void TooFewCoinsForARefillOpenTheShop() {
+		Launch(45, "energy", 0, "freeEnergy_given", 2, "funModeUnlocked", 1);
+		Do("tap btn_funMode", "wait 1");
+		Assert.Equal("750", Text("p_No_Energy_Left/Reload_Energy/20bg/20"));
+		Do("tap Reload_Energy", "wait 1");
+		Assert.Equal(new[] { "p_shopscreen", "p_mainscreen" }, Screens());
+		Assert.Equal("Not_Enough_Energy", GameObject.Find("p_shopscreen").GetComponent<s_shopscreen>().Location);
+		Do("tap btnshop_Close", "wait 1");
+
+		// Want more lives keeps its popup under the shop.
+		LoseLivesTo(3);
+		Do("wait 1", "tap btn_energy", "wait 1", "tap Refil_Energy", "wait 1");
+		Assert.Equal(new[] { "p_shopscreen", "p_Want_More_Life", "p_mainscreen" }, Screens());
+		Assert.Equal(3, Constants.energy);
+		Assert.Equal(500, Saved("coins", "value", 1));
 	}
 
 	[Fact]
 	public void TheFreeRefillComesOnlyTheFirstTimeLivesRunOut() {
-		Host host = Launch(1, "energy", 0, "funModeUnlocked", 1);
-		host.Run("tap btn_funMode");
-		host.Run("wait 1");
-		Assert.Equal(new[] { "p_freeEnergyReload", "p_No_Energy_Left", "p_mainscreen" }, Array.ConvertAll(PopupManager.sScreenFlowStack.ToArray(), s => s.name));
-		host.Run("tap btn_rifill");
-		host.Run("wait 1");
+		Launch(1, "energy", 0, "funModeUnlocked", 1);
+		Do("tap btn_funMode", "wait 1");
+		Assert.Equal(new[] { "p_freeEnergyReload", "p_No_Energy_Left", "p_mainscreen" }, Screens());
+		Do("tap btn_rifill", "wait 1");
 		Assert.Equal(7, Constants.energy);
 		Assert.Equal("p_mainscreen", host.TopScreen);
 		Assert.Equal(500, Saved("coins", "value", 1));
 
-		// The lives run out again (the level's loss): now the popup itself, offline without the video.
-		Constants.energy = 0;
-		Camera.main.GetComponent<s_Energy>().StartTimer();
-		host.Run("offline");
-		host.Run("tap btn_funMode");
-		host.Run("wait 1");
+		// The lives run out again: now the popup itself, offline without the video.
+		LoseLivesTo(0);
+		Do("offline", "tap btn_funMode", "wait 1");
 		Assert.Equal("p_No_Energy_Left", host.TopScreen);
 		Assert.Equal(2, PlayerPrefs.GetInt("freeEnergy_given"));
 		Assert.False(Shown("p_No_Energy_Left/watchVideo"));
 		Assert.Equal("0", Text("p_No_Energy_Left/vedioalternate/txtEnergy"));
 		Assert.Matches("^  09:[0-5][0-9]$", Text("p_No_Energy_Left/vedioalternate/txtTimer"));
-		host.Run("tap btn_close");
-		host.Run("wait 1");
+		Do("tap btn_close", "wait 1");
 		Assert.Equal("p_mainscreen", host.TopScreen);
 		Assert.Equal(0, Constants.energy);
 	}
 
 	[Fact]
 	public void TheEnergyButtonOffersMoreLivesForCoins() {
-		Host host = Launch(10, "energy", 3);
-		host.Run("tap btn_energy");
-		host.Run("wait 1");
+		Launch(10, "energy", 3);
+		Do("tap btn_energy", "wait 1");
 		Assert.Equal("p_Want_More_Life", host.TopScreen);
 		Assert.Equal("You have 3 lives left. Watch a video to get a free life!", Text("p_Want_More_Life/txt1"));
 		Assert.Equal("200", Text("p_Want_More_Life/refilBG/txt_2"));
-		host.Run("tap Refil_Energy");
-		host.Run("wait 1");
+		Do("tap Refil_Energy", "wait 1");
 		Assert.Equal(7, Constants.energy);
 		Assert.Equal(300, Saved("coins", "value", 1));
 		Assert.Equal("p_mainscreen", host.TopScreen);
@@ -160,19 +192,11 @@ public class LivesAndBonusTests : IDisposable {
 	// The video fills the lives, and the popup closes itself once they are full.
 	[Fact]
 	public void AVideoFillsTheLivesWhenOneIsAvailable() {
-		Host host = Launch(10, "energy", 3);
-		host.Run("offline");
-		host.Run("tap btn_energy");
-		host.Run("wait 1");
-		host.Run("tap WatchVideo");
-		host.Run("wait 1");
+		Launch(10, "energy", 3);
+		Do("offline", "tap btn_energy", "wait 1", "tap WatchVideo", "wait 1");
 		Assert.Equal("p_commonPopUp", host.TopScreen);
 		Assert.Equal(3, Constants.energy);
-		host.Run("tap btn_msgOk");
-		host.Run("online");
-		host.Run("wait 1");
-		host.Run("tap WatchVideo");
-		host.Run("wait 2");
+		Do("tap btn_msgOk", "online", "wait 1", "tap WatchVideo", "wait 2");
 		Assert.Equal(7, Constants.energy);
 		Assert.Equal("p_mainscreen", host.TopScreen);
 		Assert.Equal(500, Saved("coins", "value", 1));
@@ -194,8 +218,8 @@ public class LivesAndBonusTests : IDisposable {
 
 	[Fact]
 	public void OutOfLivesShowsItsMessageInEveryLanguage() {
-		Host host = Launch(1, "energy", 0, "freeEnergy_given", 2, "funModeUnlocked", 1);
-		host.Run("offline");
+		Launch(1, "energy", 0, "freeEnergy_given", 2, "funModeUnlocked", 1);
+		Do("offline");
 		foreach (LocaleManager.Locales locale in Enum.GetValues(typeof(LocaleManager.Locales))) {
 			LocaleManager.instance.ChangeLocale(locale);
 			GameObject go = PopupManager.sInstance.SpawnObjectFromResource("prefabs", "p_No_Energy_Left");
@@ -209,23 +233,21 @@ public class LivesAndBonusTests : IDisposable {
 
 	[Fact]
 	public void OnTheThirdDayTheBonusComesAtLaunchAndClaimingAddsTwoFreezePowers() {
-		Host host = Launch(1, FirstLaunchAgo(3 * 86400 + 60));
+		Launch(1, FirstLaunchAgo(3 * 86400 + 60));
 		Assert.Equal("p_bonusTinyPopup", host.TopScreen);
 		Assert.True(Shown("p_bonusTinyPopup/bonus_container_1"));
-		host.Run("tap Bonus_btn_Claim");
-		host.Run("wait 1");
+		Do("tap Bonus_btn_Claim", "wait 1");
 		Assert.Equal(4, Saved("powerCount", "count", 2));
 		Assert.Equal(2, PlayerPrefs.GetInt("reward_Day_3_got"));
 		Assert.Equal("p_mainscreen", host.TopScreen);
-		host.Run("quit");
+		Do("quit");
 		Assert.Equal("p_mainscreen", Launch(1).TopScreen);
 	}
 
 	[Fact]
 	public void TheBonusPopupCountsDownToEachDayAndMarksAMissedOne() {
-		Host host = Launch(1, FirstLaunchAgo(86400 + 60));
-		host.Run("tap btn_bonus");
-		host.Run("wait 1");
+		Launch(1, FirstLaunchAgo(86400 + 60));
+		Do("tap btn_bonus", "wait 1");
 		Assert.Equal("p_bonusPopup", host.TopScreen);
 		Assert.Equal("Day 3", Text("p_bonusPopup/bonus_container_1/daytext"));
 		Assert.Equal("1 Days 23 Hrs", Text("p_bonusPopup/timertext"));
@@ -233,44 +255,47 @@ public class LivesAndBonusTests : IDisposable {
 
 		// Twelve hours before the day: the clock ticks.
 		Set(FirstLaunchAgo(2.5 * 86400 + 60));
-		EngineHost.ApplicationPause(true);
-		EngineHost.ApplicationPause(false);
+		Do("pause", "resume");
 		Assert.True(Shown("p_bonusPopup/timertext_2"));
 		Assert.Matches("^11:5[89]:[0-5][0-9]$", Text("p_bonusPopup/timertext_2"));
-		host.Run("tap close_bonus");
-		host.Run("wait 1");
-		host.Run("quit");
+		Do("tap close_bonus", "wait 1", "quit");
 
 		// Four days on, the third day's bonus was missed; the seventh is next.
-		host = Launch(1, FirstLaunchAgo(4 * 86400 + 60));
-		host.Run("tap btn_bonus");
-		host.Run("wait 1");
+		Launch(1, FirstLaunchAgo(4 * 86400 + 60));
+		Do("tap btn_bonus", "wait 1");
 		Assert.Equal("btn_disable", Find("p_bonusPopup/bonus_container_1/bonus_design/over_btn").GetComponent<tk2dSprite>().spriteName);
 		Assert.Equal("2 Days 23 Hrs", Text("p_bonusPopup/timertext"));
 		Assert.False(Shown("p_bonusPopup/claim_bonus"));
 	}
 
+	// A day that opens while the game is away comes on resume; over the shop it waits until the shop closes.
 	[Fact]
 	public void TheBonusOfADayThatOpensWhileTheGameIsAwayComesOnResume() {
-		Host host = Launch(1, FirstLaunchAgo(2 * 86400));
+		Launch(1, FirstLaunchAgo(2 * 86400));
 		Assert.Equal("p_mainscreen", host.TopScreen);
-		EngineHost.ApplicationPause(true);
+		Do("pause");
 		PlayerPrefs.SetString("day3_Time", (DateTimeOffset.UtcNow.ToUnixTimeSeconds() - 60).ToString());
-		EngineHost.ApplicationPause(false);
-		host.Run("wait 1");
+		Do("resume", "wait 1");
 		Assert.Equal("p_bonusTinyPopup", host.TopScreen);
 		Assert.Equal(3, GameObject.Find("p_bonusTinyPopup").GetComponent<s_bonusTinypopup>().bonus_idToShow);
+		Do("tap closeBtn", "wait 1");
+
+		Do("tap btn_shop", "wait 1", "pause");
+		PlayerPrefs.SetString("day7_Time", (DateTimeOffset.UtcNow.ToUnixTimeSeconds() - 60).ToString());
+		Do("resume", "wait 1");
+		Assert.Equal("p_shopscreen", host.TopScreen);
+		Do("tap btnshop_Close", "wait 1");
+		Assert.Equal("p_bonusTinyPopup", host.TopScreen);
+		Assert.Equal(7, GameObject.Find("p_bonusTinyPopup").GetComponent<s_bonusTinypopup>().bonus_idToShow);
 	}
 
 	[Fact]
 	public void EachDayGivesItsRewardAndAfterTheLastTheBonusButtonGoes() {
 		foreach (int day in new[] { 7, 14, 28 }) {
-			Host host = Launch(30, FirstLaunchAgo(day * 86400 + 60));
+			Launch(30, FirstLaunchAgo(day * 86400 + 60));
 			Assert.Equal("p_bonusTinyPopup", host.TopScreen);
 			Assert.True(Shown("p_mainscreen/buttons/bottom_panel/btn_bonus"));
-			host.Run("tap Bonus_btn_Claim");
-			host.Run("wait 1");
-			host.Run("quit");
+			Do("tap Bonus_btn_Claim", "wait 1", "quit");
 		}
 		Assert.Equal(2 + 2 + 4, Saved("powerCount", "count", 1));
 		Assert.Equal(2 + 3, Saved("powerCount", "count", 3));
@@ -283,8 +308,8 @@ public class LivesAndBonusTests : IDisposable {
 	[Fact]
 	public void ALaunchFromTheFunModeNotificationUnlocksFunMode() {
 		LocalNotificationPlugin.opened = "1|FUNMODE|1";
-		Host host = Launch(1);
-		host.Run("wait 1");
+		Launch(1);
+		Do("wait 1");
 		Assert.Equal("fun-mode", Find("p_mainscreen/buttons/middle_plane/btn_funMode/icon").GetComponent<tk2dSprite>().spriteName);
 		Assert.Equal(2, PlayerPrefs.GetInt("funModeUnlocked"));
 		Assert.Equal("p_commonPopUp", host.TopScreen);
