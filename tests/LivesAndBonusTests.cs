@@ -9,8 +9,10 @@ public class LivesAndBonusTests : IDisposable {
 	Game game = new Game();
 	Host host;
 
+	// The game's statics as a new process has them, for the next test's launch.
 	public void Dispose() {
 		LocalNotificationPlugin.opened = string.Empty;
+		s_megaBonusManager.currentDay = 0;
 		game.Dispose();
 	}
 
@@ -117,21 +119,22 @@ public class LivesAndBonusTests : IDisposable {
 
 	[Fact]
 	public void OutOfLivesRefillsWithCoinsOrAVideo() {
-		Launch(1, "energy", 0, "freeEnergy_given", 1, "funModeUnlocked", 1);
-		Do("tap btn_funMode", "wait 1");
-		Assert.Equal("p_No_Energy_Left", host.TopScreen);
+		Launch(1, "energy", 0, "freeEnergy_given", 1);
+		Do("tap btn_classic", "wait 2", "tap level_1", "wait 1");
+		Assert.Equal(new[] { "p_No_Energy_Left", "p_levelScreen" }, Screens());
+		Assert.Equal("Energy_Complete", GameObject.Find("p_No_Energy_Left").GetComponent<s_no_energy_left>().Location);
 		Assert.Equal("Refill all 7 lives for 200 coins", Text("p_No_Energy_Left/txt"));
 		Assert.True(Shown("p_No_Energy_Left/watchVideo"));
 		Do("tap Reload_Energy", "wait 1");
 		Assert.Equal(7, Constants.energy);
 		Assert.Equal(300, Saved("coins", "value", 1));
-		Assert.Equal("p_mainscreen", host.TopScreen);
+		Assert.Equal("p_levelScreen", host.TopScreen);
 		Assert.Null(GameObject.Find("p_No_Energy_Left"));
 
 		LoseLivesTo(0);
-		Do("tap btn_funMode", "wait 1", "tap WatchVideo", "wait 2");
+		Do("tap level_1", "wait 1", "tap WatchVideo", "wait 2");
 		Assert.Equal(7, Constants.energy);
-		Assert.Equal("p_mainscreen", host.TopScreen);
+		Assert.Equal("p_levelScreen", host.TopScreen);
 		Assert.Equal(300, Saved("coins", "value", 1));
 	}
 
