@@ -171,6 +171,8 @@ public class s_Energy : MonoBehaviour
 	{
 		StopTimer ();
 		StartTime = initialtimer;
+		// The first life lost starts the interval now, so time spent with full lives earns none.
+		ReadSavedTime();
 
 		StartCoroutine("CallTimer");
 	}

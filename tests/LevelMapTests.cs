@@ -18,7 +18,11 @@ public class LevelMapTests : IDisposable {
 		}
 	}
 
+	// A level started from the map would stay in the game's statics for the next test's launch, as a new process would not.
 	public void Dispose() {
+		Constants.isGamePlayMode = false;
+		Constants.CURRENT_LEVEL = 1;
+		s_classic_gameplay.sInstance = null;
 		game.Dispose();
 	}
 

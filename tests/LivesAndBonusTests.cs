@@ -105,6 +105,17 @@ public class LivesAndBonusTests : IDisposable {
 		Assert.Equal("", Text("p_mainscreen/buttons/upper_panel/btn_energy/txt-EnergyTimer"));
 	}
 
+	// An hour at full lives, then one lost and the game quit at once: the relaunch gives nothing for the hour.
+	[Fact]
+	public void TimeSpentWithFullLivesEarnsNone() {
+		Launch(10);
+		PlayerPrefs.SetString("LocalTime", DateTime.Now.AddHours(-1).ToBinary().ToString());
+		LoseLivesTo(6);
+		Do("quit");
+		Launch(10);
+		Assert.Equal(6, Constants.energy);
+	}
+
 	[Fact]
 	public void TheLastLifeRefillsOnTheHourAndTheButtonGoesQuietWhenFull() {
 		Launch(10, "energy", 6, "LocalTime", DateTime.Now.AddMinutes(-9).ToBinary().ToString());
