@@ -8,6 +8,8 @@ public static class Program {
 		for (int i = 0; i < args.Length; i++) {
 			if (args[i] == "--data" && i + 1 < args.Length) {
 				dataDir = args[++i];
+			} else if (args[i] == "--notification" && i + 1 < args.Length) {
+				LocalNotificationPlugin.opened = args[++i];
 			} else {
 				commandsFile = args[i];
 			}
