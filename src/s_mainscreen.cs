@@ -36,6 +36,10 @@ public class s_mainscreen : MonoBehaviour
         if (instance == null)
         {
             instance = this;
+            // A menu spawned again (back from the map) hands its energy button to s_Energy, which shows the lives on it.
+            s_Energy energy = Camera.main.GetComponent<s_Energy>();
+            energy.txtEnergyButton = transform.Find("buttons/upper_panel/btn_energy/txt_energy").GetComponent<TextMesh>();
+            energy.txtEnergyButton.text = Constants.energy.ToString();
         }
         else
         {

@@ -105,6 +105,15 @@ public class LivesAndBonusTests : IDisposable {
 		Assert.Equal("", Text("p_mainscreen/buttons/upper_panel/btn_energy/txt-EnergyTimer"));
 	}
 
+	[Fact]
+	public void TheEnergyButtonStillShowsTheLivesAfterTheMap() {
+		Launch(10, "energy", 3);
+		Do("tap btn_classic", "wait 2", "tap btn_close", "wait 2");
+		Assert.Equal("p_mainscreen", host.TopScreen);
+		Assert.Equal("3", Text("p_mainscreen/buttons/upper_panel/btn_energy/txt_energy"));
+		Assert.Matches("^09:[0-5][0-9]$", Text("p_mainscreen/buttons/upper_panel/btn_energy/txt-EnergyTimer"));
+	}
+
 	// An hour at full lives, then one lost and the game quit at once: the relaunch gives nothing for the hour.
 	[Fact]
 	public void TimeSpentWithFullLivesEarnsNone() {
