@@ -268,6 +268,19 @@ public class LivesAndBonusTests : IDisposable {
 	}
 
 	[Fact]
+	public void ABonusClosedAtLaunchIsClaimedThroughTheBonusButton() {
+		Launch(1, FirstLaunchAgo(3 * 86400 + 60));
+		Do("tap closeBtn", "wait 1", "tap btn_bonus", "wait 1");
+		Assert.Equal("p_bonusPopup", host.TopScreen);
+		Assert.True(Shown("p_bonusPopup/claim_bonus"));
+		Assert.True(Shown("p_bonusPopup/bonus_container_1/bonus_design/bg_gift_3"));
+		Do("tap claim_bonus", "wait 1");
+		Assert.Equal(new[] { "p_bonusTinyPopup", "p_mainscreen" }, Screens());
+		Do("tap Bonus_btn_Claim", "wait 1");
+		Assert.Equal(4, Saved("powerCount", "count", 2));
+	}
+
+	[Fact]
 	public void TheBonusPopupCountsDownToEachDayAndMarksAMissedOne() {
 		Launch(1, FirstLaunchAgo(86400 + 60));
 		Do("tap btn_bonus", "wait 1");
