@@ -241,7 +241,7 @@ public class LivesAndBonusTests : IDisposable {
 
 	[Fact]
 	public void OutOfLivesShowsItsMessageInEveryLanguage() {
-		Launch(1, "energy", 0, "freeEnergy_given", 2, "funModeUnlocked", 1);
+		Launch(1, "energy", 0, "freeEnergy_given", 2);
 		Do("offline");
 		foreach (LocaleManager.Locales locale in Enum.GetValues(typeof(LocaleManager.Locales))) {
 			LocaleManager.instance.ChangeLocale(locale);
