@@ -223,6 +223,10 @@ public class GameplayTests : IDisposable {
 		host.Run("wait 85");
 		Assert.False(Level.allowTouch);
 		Assert.Equal(0, Level.time_value);
+		// The rescue is offered; giving up leaves no paused game to the next test's launch.
+		Assert.Equal("p_rescuescreen", host.TopScreen);
+		host.Run("tap btn_back");
+		host.Run("wait 1");
 	}
 
 	[Fact]
