@@ -225,6 +225,7 @@ public class s_mainscreen : MonoBehaviour
     /// </summary>
     public void CallPopups()
     {
+        bool offerSignIn = GameDataManager.ad_showed == 0 && PlayerPrefs.GetInt("AppLaunchCount", 0) != 0;
         GameDataManager.ad_showed = 1;
         // First launch on google or samsung builds: the counter is set to 1 so the automatic Play
         // Games sign-in request is made only once.
@@ -241,12 +242,6 @@ public class s_mainscreen : MonoBehaviour
                     }
                 }
             }
-        }
-        // Later launches offer the sign-in prompt (google_signIn) while signed out; its sign-in is
-        // logged as coming from the app launch when the main menu is up.
-        else if ((Constants.MarketPlace == "google" || Constants.MarketPlace == "samsung") && !PlayGameServices.isSignedIn() && PopupManager.sInstance.isInternetAvailable())
-        {
-            PopupManager.sInstance.pushScreen(PopupManager.sInstance.SpawnObjectFromResource("prefabs", "google_signIn"));
         }
         // The rating prompt needs more than 15 unlocked levels, a review launch count divisible by
         // 3 (0, 3, 6...), no earlier rating and no prompt yet this session.
@@ -273,6 +268,12 @@ public class s_mainscreen : MonoBehaviour
         }
         // Reset after use so the language popup shows at most once.
         LocaleManager.instance.showLanguagePopup = 0;
+        // Later launches offer the sign-in prompt (google_signIn) once a session while signed out and no
+        // other popup came; its sign-in is logged as coming from the app launch.
+        if (offerSignIn && PopupManager.sInstance.getItemOnStack() == "p_mainscreen" && (Constants.MarketPlace == "google" || Constants.MarketPlace == "samsung") && !PlayGameServices.isSignedIn() && PopupManager.sInstance.isInternetAvailable())
+        {
+            PopupManager.sInstance.pushScreen(PopupManager.sInstance.SpawnObjectFromResource("prefabs", "google_signIn"));
+        }
         if (Constants.EnableFacebook)
         {
             if (FacebookHelper.facebookInstance.IsUserLogedIn())

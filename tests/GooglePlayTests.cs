@@ -30,11 +30,13 @@ public class GooglePlayTests : IDisposable {
 		host.Run("tap btn_agree");
 		host.Run("wait 2");
 		host.Run("quit");
+		// The second launch offers the languages; the sign-in prompt comes on a launch that shows nothing else.
 		host = game.Launch();
 		while (host.TopScreen == "p_languageSelection") {
 			host.Run("back");
 		}
-		return host;
+		host.Run("quit");
+		return game.Launch();
 	}
 
 	Host SignedInDevice() {
@@ -149,7 +151,9 @@ public class GooglePlayTests : IDisposable {
 		host.Run("tap g+_login");
 		host.Run("quit");
 
-		// Signed out, the next launch stays signed out and offers the sign-in prompt.
+		// Signed out, the next launch stays signed out and offers the sign-in prompt (once the second launch's languages are past).
+		host = game.Launch();
+		host.Run("quit");
 		host = game.Launch();
 		Assert.False(PlayGameServices.isSignedIn());
 		Assert.Contains(PopupManager.sScreenFlowStack, s => s.name == "google_signIn");

@@ -29,6 +29,11 @@ public class LivesAndBonusTests : IDisposable {
 		}
 		host = game.Launch();
 		host.Run("wait 1");
+		// A signed-out device is offered the sign-in at launch when nothing else shows: the player says later.
+		if (host.TopScreen == "google_signIn") {
+			host.Run("tap btn_google_close");
+			host.Run("wait 1");
+		}
 		return host;
 	}
 
@@ -140,7 +145,8 @@ public class LivesAndBonusTests : IDisposable {
 	[Fact]
 	public void OutOfLivesRefillsWithCoinsOrAVideo() {
 		Launch(1, "energy", 0, "freeEnergy_given", 1);
-		Do("tap btn_classic", "wait 2", "tap level_1", "wait 1");
+		// The popup checks the lives every half second and closes itself once they are full: the refill comes between two checks.
+		Do("tap btn_classic", "wait 2", "tap level_1", "wait 1.2");
 		Assert.Equal(new[] { "p_No_Energy_Left", "p_levelScreen" }, Screens());
 		Assert.Equal("Energy_Complete", GameObject.Find("p_No_Energy_Left").GetComponent<s_no_energy_left>().Location);
 		Assert.Equal("Refill all 7 lives for 200 coins", Text("p_No_Energy_Left/txt"));
@@ -344,6 +350,9 @@ public class LivesAndBonusTests : IDisposable {
 	[Fact]
 	public void ALaunchFromTheFunModeNotificationUnlocksFunMode() {
 		LocalNotificationPlugin.opened = "1|FUNMODE|1";
+		// A device that stays signed in to Play Games, so the launch offers no sign-in.
+		Directory.CreateDirectory(game.data);
+		File.WriteAllText(game.File("signed_in.txt"), "local");
 		Launch(1);
 		Do("wait 1");
 		Assert.Equal("fun-mode", Find("p_mainscreen/buttons/middle_plane/btn_funMode/icon").GetComponent<tk2dSprite>().spriteName);
