@@ -35,6 +35,22 @@ public class s_classic_gameplay : MonoBehaviour
 	// The progress bar: the bubbles popped since it was last full (it is full at the level's barFillValue).
 	public int bar_value;
 	int currentBoard;
+	// The key locator's marker (an inspector reference to a prefab in the game).
+	public Transform GO_hint;
+	public AudioClip infection_die;
+	// The infected bubbles with what they were before, and the bubbles next to one that s_chocolate finds.
+	public List<bubbleDetails> mlist_ChocolateBubbles = new List<bubbleDetails>();
+	public List<int> mlist_ChocolateAdjecentBubbles = new List<int>();
+	// The bubbles a freeze bubble froze, and those the key locator marked, with what they were before.
+	public List<bubbleDetails> mlist_FreezeAdjecentBubbles = new List<bubbleDetails>();
+	public List<bubbleDetails> mlist_keyAdjecentBubble = new List<bubbleDetails>();
+	// The bubbles the skulls step onto at their next move.
+	public List<int> mlist_SkullGeneration = new List<int>();
+	// Power 1 doubles the points while it lasts; power 2 stops the clock; power 3 waits for the bubble to smash.
+	public bool onFire;
+	public bool timerFrozen;
+	public bool hammerReady;
+	List<GamePowers> inGamePowersGiven = new List<GamePowers>();
 
 	const int COLUMNS = 6;
 	const float BUBBLE_SPACE = 0.9f;
@@ -65,6 +81,7 @@ public class s_classic_gameplay : MonoBehaviour
 		bubbleTapped = false;
 		rescueOnScreen = false;
 		buildBoard(level);
+		setPowers();
 		if (Constants.GAMEMODETYPE != GameMode.MULTIPLAYER && Constants.CURRENT_LEVEL > 5)
 		{
 			useLife();
@@ -206,6 +223,10 @@ public class s_classic_gameplay : MonoBehaviour
 		{
 			onBubbleClick(hit.transform, 0);
 		}
+		else if (hit.transform != null && hit.transform.parent == power_container)
+		{
+			onPowerClick(int.Parse(hit.transform.name.Split('_')[1]));
+		}
 	}
 
 	/// <summary>
@@ -219,12 +240,17 @@ public class s_classic_gameplay : MonoBehaviour
 		{
 			return;
 		}
+		if (onSpecialBubbleClick(t, type))
+		{
+			return;
+		}
 		tk2dSprite sprite = t.GetComponent<tk2dSprite>();
 		string kind = sprite.CurrentSprite.name;
-		string column = type == 0 ? "default" : "onpower";
+		string column = type == 0 ? (onFire ? "onfire" : "default") : "onpower";
 		bubbleTapped = true;
 		Constants.CLASSIC_BUBBLES++;
-		if (Constants.GAMEMODETYPE == GameMode.CLASSIC)
+		// A blast bubble's wave (type 2) counts its goals itself (s_blastBubble).
+		if (Constants.GAMEMODETYPE == GameMode.CLASSIC && type != 2)
 		{
 			GameDataManager.setGameplayGoals(7, 1);
 		}
@@ -240,7 +266,7 @@ public class s_classic_gameplay : MonoBehaviour
 		}
 		else if (tag.Contains("joker"))
 		{
-			if (Constants.GAMEMODETYPE == GameMode.CLASSIC)
+			if (Constants.GAMEMODETYPE == GameMode.CLASSIC && type != 2)
 			{
 				GameDataManager.setGameplayGoals(6, 1);
 			}
@@ -271,6 +297,7 @@ public class s_classic_gameplay : MonoBehaviour
 			UpdateScore_xml("Normal", column, 1, 0);
 		}
 		StartCoroutine(OnDestroyBubblesEnabled(t, type == 0, Levelmanager.LevelList[0].barFillValue));
+		afterPop(t, tag);
 		showTexts();
 		if (keys_found >= Levelmanager.LevelList[0].keys)
 		{
@@ -290,6 +317,7 @@ public class s_classic_gameplay : MonoBehaviour
 			yield break;
 		}
 		bar_value++;
+		checkInGamePowers(barFillValue);
 		if (bar_value >= barFillValue)
 		{
 			bar_value = 0;
@@ -377,6 +405,236 @@ public class s_classic_gameplay : MonoBehaviour
 	}
 	#endregion
 
+	#region Powers
+	const float ON_FIRE_TIME = 10f;
+	const float FREEZE_TIME = 10f;
+	// The level from which each power is offered: the level of its tutorial (and of the shop's unlock).
+	static readonly int[] POWER_LEVEL = { 6, 15, 20, 24 };
+
+	/// <summary>
+	/// A new level: the powers of the last one end, and the buttons of the powers unlocked so far show their counts.
+	/// </summary>
+	void setPowers()
+	{
+		CancelInvoke("stopOnFire");
+		CancelInvoke("stopFreezeTimer");
+		onFire = false;
+		timerFrozen = false;
+		hammerReady = false;
+		inGamePowersGiven.Clear();
+		timer_box.Find("timer_bg/freezeTimer").gameObject.SetActive(false);
+		for (int id = 1; id <= 4; id++)
+		{
+			power_container.Find("power_" + id).gameObject.SetActive(Constants.LAST_UNLOCKED_LEVEL >= POWER_LEVEL[id - 1]);
+		}
+		showPowerCounts();
+	}
+
+	void showPowerCounts()
+	{
+		for (int id = 1; id <= 4; id++)
+		{
+			power_container.Find("power_" + id + "/txt_count").GetComponent<TextMesh>().text = XMLParser.sInstance.mlist_PowerDetails[id - 1].count.ToString();
+		}
+	}
+
+	void setPowerCount(int id, int count)
+	{
+		XMLParser.sInstance.mlist_PowerDetails[id - 1].count = count;
+		GameDataManager.sInstance.setStatus_Gamedata("powerCount", "count", id, count);
+		showPowerCounts();
+	}
+
+	/// <summary>
+	/// A power button (power_1..4): one of the power is used and the power starts; with none left the shop opens.
+	/// A power that is still running is not used again.
+	/// </summary>
+	public void onPowerClick(int id)
+	{
+		int count = XMLParser.sInstance.mlist_PowerDetails[id - 1].count;
+		if (count <= 0)
+		{
+			GameObject shop = PopupManager.sInstance.SpawnObjectFromResource("prefabs", "p_shopscreen");
+			shop.GetComponent<s_shopscreen>().Location = "GamePlay_Power_Purchase";
+			PopupManager.sInstance.pushScreen(shop);
+			return;
+		}
+		if ((id == 1 && onFire) || (id == 2 && timerFrozen) || (id == 3 && hammerReady))
+		{
+			return;
+		}
+		setPowerCount(id, count - 1);
+		if (id == 1)
+		{
+			StartOnFire();
+		}
+		else if (id == 2)
+		{
+			startFreezeTimerPowerCall();
+		}
+		else if (id == 3)
+		{
+			StartHammer();
+		}
+		else
+		{
+			startHintPower();
+		}
+	}
+
+	/// <summary>
+	/// Power 1, the unicorn: the board is on fire for a while and every tap scores its onfire points.
+	/// </summary>
+	public void StartOnFire()
+	{
+		onFire = true;
+		CancelInvoke("stopOnFire");
+		Invoke("stopOnFire", ON_FIRE_TIME);
+	}
+
+	void stopOnFire()
+	{
+		onFire = false;
+	}
+
+	/// <summary>
+	/// Power 2: the clock stops for a while (StartTimer waits for it too), with the frozen timer's sound.
+	/// </summary>
+	public void startFreezeTimerPowerCall()
+	{
+		timerFrozen = true;
+		stopTimerCall();
+		timer_box.Find("timer_bg/freezeTimer").gameObject.SetActive(true);
+		CancelInvoke("stopFreezeTimer");
+		Invoke("stopFreezeTimer", FREEZE_TIME);
+	}
+
+	void stopFreezeTimer()
+	{
+		timerFrozen = false;
+		timer_box.Find("timer_bg/freezeTimer").gameObject.SetActive(false);
+		if (allowTouch)
+		{
+			StartTimer();
+		}
+	}
+
+	/// <summary>
+	/// Power 3, the mace: the next bubble tapped is smashed with the bubbles around it.
+	/// </summary>
+	public void StartHammer()
+	{
+		hammerReady = true;
+	}
+
+	/// <summary>
+	/// The mace comes down on t: its hitter (s_hammer) pops what it touches, breaks freeze bubbles and cures infection.
+	/// </summary>
+	void swingHammer(Transform t)
+	{
+		hammerReady = false;
+		Transform hammer = PopupManager.sInstance.SpawnObjectFromResource("prefabs", "Hammer-hitter").transform;
+		hammer.parent = Container;
+		hammer.position = t.position;
+		hammer.Find("hitter").gameObject.SetActive(true);
+		callParticle("hammer power", t, 0f, -0.2f);
+		Destroy(hammer.gameObject, 1f);
+	}
+
+	/// <summary>
+	/// Power 4, the key locator: s_hintPower, put on a hidden key, marks the bubbles around one bubble next to it.
+	/// </summary>
+	public void startHintPower()
+	{
+		List<Transform> keys = new List<Transform>();
+		foreach (Transform bubble in Container)
+		{
+			if (bubble.tag == "Keybubble")
+			{
+				keys.Add(bubble);
+			}
+		}
+		if (keys.Count == 0)
+		{
+			return;
+		}
+		Transform locator = PopupManager.sInstance.SpawnObjectFromResource("prefabs", "Key-locator").transform;
+		locator.parent = Container;
+		locator.position = keys[Random.Range(0, keys.Count)].position;
+		Destroy(locator.gameObject, 1f);
+	}
+
+	/// <summary>
+	/// A popped bubble loses its key locator mark; a found key takes all the marks it made.
+	/// </summary>
+	void removeHints(Transform t, string tag)
+	{
+		int number = bubbleNumber(t);
+		for (int i = mlist_keyAdjecentBubble.Count - 1; i >= 0; i--)
+		{
+			bubbleDetails marked = mlist_keyAdjecentBubble[i];
+			if (marked.bubbleNumber == number || (tag.Contains("Keybubble") && marked.ownerBubbleNumber == number))
+			{
+				Transform hint = Container.Find("hint_bubble_" + marked.bubbleNumber);
+				if (hint != null)
+				{
+					Destroy(hint.gameObject);
+				}
+				mlist_keyAdjecentBubble.RemoveAt(i);
+			}
+		}
+	}
+
+	/// <summary>
+	/// The in-level powers of Level.xml: each is given once the bar reaches its progress (a percentage).
+	/// </summary>
+	void checkInGamePowers(int barFillValue)
+	{
+		if (Levelmanager.inGamePowerList == null)
+		{
+			return;
+		}
+		foreach (GamePowers power in Levelmanager.inGamePowerList)
+		{
+			if (!inGamePowersGiven.Contains(power) && bar_value * 100 >= power.progress * barFillValue)
+			{
+				inGamePowersGiven.Add(power);
+				setPowerCount(power.id, XMLParser.sInstance.mlist_PowerDetails[power.id - 1].count + 1);
+				GameObject reward = PopupManager.sInstance.SpawnObjectFromResource("UIPrefabs", "Power_reward");
+				reward.transform.localPosition = new Vector3(0f, -2f, -8.1f);
+			}
+		}
+	}
+	#endregion
+
+	#region Special bubbles
+	static int bubbleNumber(Transform bubble)
+	{
+		return int.Parse(bubble.name.Split('_')[1]);
+	}
+
+	/// <summary>
+	/// What a special bubble or an armed power does instead of a plain pop; true when the pop is not to go on.
+	/// </summary>
+	bool onSpecialBubbleClick(Transform t, int type)
+	{
+		if (type == 0 && hammerReady)
+		{
+			swingHammer(t);
+			return true;
+		}
+		return false;
+	}
+
+	/// <summary>
+	/// After a pop: the bubbles around it feel it.
+	/// </summary>
+	void afterPop(Transform t, string tag)
+	{
+		removeHints(t, tag);
+	}
+	#endregion
+
 	#region Winning
 	/// <summary>
 	/// The last key is found: the clock stops, the all-keys banner plays, then the level is complete.
@@ -404,6 +662,10 @@ public class s_classic_gameplay : MonoBehaviour
 	public void StartTimer()
 	{
 		CancelInvoke("onSecond");
+		if (timerFrozen)
+		{
+			return;
+		}
 		InvokeRepeating("onSecond", 1f, 1f);
 	}
 

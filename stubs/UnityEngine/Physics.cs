@@ -14,7 +14,15 @@ namespace UnityEngine {
 	}
 
 	public class Collider : Component {
-		public bool enabled = true;
+		bool m_enabled = true;
+		// A collider turned off leaves its contacts: turned on again, it enters what it overlaps anew.
+		public bool enabled {
+			get { return m_enabled; }
+			set {
+				m_enabled = value;
+				if (!value) Physics.contacts.RemoveWhere(pair => ReferenceEquals(pair.Item1, this) || ReferenceEquals(pair.Item2, this));
+			}
+		}
 		public bool isTrigger;
 		internal virtual Vector3 LocalCenter { get { return Vector3.zero; } }
 		internal virtual Vector3 LocalSize { get { return Vector3.one; } }
