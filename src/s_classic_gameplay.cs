@@ -81,6 +81,7 @@ public class s_classic_gameplay : MonoBehaviour
 		bubbleTapped = false;
 		rescueOnScreen = false;
 		buildBoard(level);
+		setSpecialBubbles(level);
 		setPowers();
 		if (Constants.GAMEMODETYPE != GameMode.MULTIPLAYER && Constants.CURRENT_LEVEL > 5)
 		{
@@ -102,6 +103,7 @@ public class s_classic_gameplay : MonoBehaviour
 	{
 		allowTouch = true;
 		StartTimer();
+		startSpecialBubbles();
 	}
 
 	/// <summary>
@@ -292,12 +294,12 @@ public class s_classic_gameplay : MonoBehaviour
 			showFloatingText(t, coins + ";1");
 			UpdateScore_xml("Coin", column, 1, 0);
 		}
-		else
+		else if (!popSpecialBubble(t, tag, column, type))
 		{
 			UpdateScore_xml("Normal", column, 1, 0);
 		}
 		StartCoroutine(OnDestroyBubblesEnabled(t, type == 0, Levelmanager.LevelList[0].barFillValue));
-		afterPop(t, tag);
+		afterPop(t, tag, type);
 		showTexts();
 		if (keys_found >= Levelmanager.LevelList[0].keys)
 		{
@@ -623,15 +625,332 @@ public class s_classic_gameplay : MonoBehaviour
 			swingHammer(t);
 			return true;
 		}
-		return false;
+		if (t.tag.Contains("skull"))
+		{
+			if (type == 0)
+			{
+				onSkullClick(t);
+			}
+			return true;
+		}
+		// An infected bubble is cured, not popped, and a frozen one waits for a pop next to it.
+		return t.tag.Contains("chocolate") || t.tag.Contains("freeze-active");
 	}
 
 	/// <summary>
-	/// After a pop: the bubbles around it feel it.
+	/// The points and the part of a special bubble that is popped; false for a plain one.
 	/// </summary>
-	void afterPop(Transform t, string tag)
+	bool popSpecialBubble(Transform t, string tag, string column, int type)
+	{
+		if (tag.Contains("blast-bubble"))
+		{
+			UpdateScore_xml("Blast", column, 1, 0);
+			StartCoroutine(onBlastClick(t));
+		}
+		else if (tag.Contains("freeze-bubble"))
+		{
+			// Broken by the mace (type 10) it freezes nothing.
+			UpdateScore_xml("Freeze", column, 1, 0);
+			if (type != 10)
+			{
+				spawnAt("Freeze-detector", t, 0.3f).GetComponent<s_detectInfection>().freezeBubbleNumber = bubbleNumber(t);
+			}
+		}
+		else if (tag.Contains("clown"))
+		{
+			UpdateScore_xml("Clown", column, 1, 0);
+			Destroy(t.GetComponent<tk2dSpriteAnimator>());
+		}
+		else
+		{
+			return false;
+		}
+		return true;
+	}
+
+	/// <summary>
+	/// After a pop: its key locator marks go, the frozen bubbles around it thaw, and a tap next to infected
+	/// bubbles cures them (s_detectInfection).
+	/// </summary>
+	void afterPop(Transform t, string tag, int type)
 	{
 		removeHints(t, tag);
+		foreach (Transform bubble in around(t, true))
+		{
+			if (bubble.tag == "freeze-active")
+			{
+				thaw(bubble);
+			}
+		}
+		if (type == 0 && mlist_ChocolateBubbles.Count > 0)
+		{
+			spawnAt("Infection-cure", t, 0.3f);
+		}
+	}
+
+	/// <summary>
+	/// A helper prefab with a trigger (its script does the rest) put on the board at bubble t for a while.
+	/// </summary>
+	Transform spawnAt(string prefab, Transform t, float lifetime)
+	{
+		Transform helper = PopupManager.sInstance.SpawnObjectFromResource("prefabs", prefab).transform;
+		helper.parent = Container;
+		helper.position = t.position;
+		Destroy(helper.gameObject, lifetime);
+		return helper;
+	}
+
+	/// <summary>
+	/// The bubbles next to one: the four beside it, and with diagonals the eight around it.
+	/// </summary>
+	List<Transform> around(Transform bubble, bool diagonals)
+	{
+		List<Transform> found = new List<Transform>();
+		int number = bubbleNumber(bubble) - 1;
+		int row = number / COLUMNS, column = number % COLUMNS;
+		for (int dr = -1; dr <= 1; dr++)
+		{
+			for (int dc = -1; dc <= 1; dc++)
+			{
+				if ((dr == 0 && dc == 0) || (!diagonals && dr != 0 && dc != 0) || column + dc < 0 || column + dc >= COLUMNS || row + dr < 0)
+				{
+					continue;
+				}
+				Transform next = Container.Find("bubble_" + ((row + dr) * COLUMNS + column + dc + 1));
+				if (next != null)
+				{
+					found.Add(next);
+				}
+			}
+		}
+		return found;
+	}
+
+	void setSprite(Transform bubble, string name)
+	{
+		tk2dSprite sprite = bubble.GetComponent<tk2dSprite>();
+		sprite.spriteId = sprite.GetSpriteIdByName(name);
+	}
+
+	/// <summary>
+	/// A sprite animation (a blank placeholder here) playing on a bubble: the clowns' and the frozen bubbles'.
+	/// </summary>
+	void setAnimation(Transform bubble, string library)
+	{
+		tk2dSpriteAnimator animator = bubble.gameObject.AddComponent<tk2dSpriteAnimator>();
+		animator.playAutomatically = true;
+		animator.Library = Resources.Load(library, typeof(tk2dSpriteAnimation)) as tk2dSpriteAnimation;
+		animator.DefaultClipId = animator.GetClipIdByName(animator.Library.clips[0].name);
+	}
+
+	/// <summary>
+	/// Level.xml's special bubbles take the places of plain bubbles: skulls, dynamite (blast), freeze, clown
+	/// and infected bubbles.
+	/// </summary>
+	void setSpecialBubbles(level_init_details level)
+	{
+		mlist_ChocolateBubbles.Clear();
+		mlist_ChocolateAdjecentBubbles.Clear();
+		mlist_FreezeAdjecentBubbles.Clear();
+		mlist_keyAdjecentBubble.Clear();
+		specialSeconds = 0;
+		List<Transform> plain = new List<Transform>();
+		foreach (Transform bubble in Container)
+		{
+			if (bubble.tag == "normal-active" && bubble.GetComponent<tk2dSprite>().CurrentSprite.name.StartsWith("active_"))
+			{
+				plain.Add(bubble);
+			}
+		}
+		hideUnder(plain, level.skull, "skull", "skull");
+		hideUnder(plain, level.blastBubble, "blast-bubble", "blast");
+		hideUnder(plain, level.freezeBubble, "freeze-bubble", "freeze");
+		hideUnder(plain, level.clownBubble, "clown", "clown");
+		for (int i = 0; i < level.infectionBubble && plain.Count > 0; i++)
+		{
+			int index = Random.Range(0, plain.Count);
+			infect(plain[index], bubbleNumber(plain[index]));
+			plain.RemoveAt(index);
+		}
+		foreach (Transform bubble in Container)
+		{
+			if (bubble.tag == "clown")
+			{
+				setAnimation(bubble, "Animations/clown_animation");
+			}
+		}
+		chooseSkullSteps();
+	}
+
+	int specialSeconds;
+
+	void startSpecialBubbles()
+	{
+		CancelInvoke("onSpecialSecond");
+		InvokeRepeating("onSpecialSecond", 1f, 1f);
+	}
+
+	/// <summary>
+	/// While the level runs, the skulls move every skullMove seconds and the infection spreads every infectionTime.
+	/// </summary>
+	void onSpecialSecond()
+	{
+		if (!allowTouch || rescueOnScreen || isHelpRunning || Constants.isGamePaused)
+		{
+			return;
+		}
+		specialSeconds++;
+		level_init_details level = Levelmanager.LevelList[0];
+		if (level.skullMove > 0 && specialSeconds % level.skullMove == 0)
+		{
+			moveSkulls();
+		}
+		if (level.infectionTime > 0 && specialSeconds % level.infectionTime == 0 && mlist_ChocolateBubbles.Count > 0)
+		{
+			StartCoroutine(spreadInfection());
+		}
+	}
+
+	/// <summary>
+	/// Each skull steps onto a bubble of mlist_SkullGeneration next to it (one still plain: the freeze and the key
+	/// locator take their bubbles out of the list); the bubble it leaves takes the one it stepped on. Then the next
+	/// steps are chosen.
+	/// </summary>
+	void moveSkulls()
+	{
+		List<Transform> moved = new List<Transform>();
+		foreach (int number in mlist_SkullGeneration)
+		{
+			Transform target = Container.Find("bubble_" + number);
+			if (target.tag != "normal-active")
+			{
+				continue;
+			}
+			Transform skull = around(target, false).Find(b => b.tag == "skull" && !moved.Contains(b));
+			if (skull == null)
+			{
+				continue;
+			}
+			skull.GetComponent<tk2dSprite>().spriteId = target.GetComponent<tk2dSprite>().spriteId;
+			skull.tag = "normal-active";
+			target.tag = "skull";
+			setSprite(target, "skull_" + Constants.GamePlay_theme);
+			moved.Add(target);
+		}
+		chooseSkullSteps();
+	}
+
+	void chooseSkullSteps()
+	{
+		mlist_SkullGeneration.Clear();
+		foreach (Transform skull in Container)
+		{
+			if (skull.tag != "skull")
+			{
+				continue;
+			}
+			List<Transform> free = around(skull, false).FindAll(b => b.tag == "normal-active" && !mlist_SkullGeneration.Contains(bubbleNumber(b)));
+			if (free.Count > 0)
+			{
+				mlist_SkullGeneration.Add(bubbleNumber(free[Random.Range(0, free.Count)]));
+			}
+		}
+	}
+
+	/// <summary>
+	/// A tapped skull bites: its points are taken away.
+	/// </summary>
+	void onSkullClick(Transform t)
+	{
+		UpdateScore_xml("Skull", "default", 1, 1);
+		showFloatingText(t, "-" + XMLParser.sInstance.mlist_mode1_score.Find(s => s.object_type == "Skull").default_score + ";0");
+	}
+
+	/// <summary>
+	/// A skull caught in a blast is blown off the board (Skull_Blast) and leaves a popped bubble; with
+	/// scored set it wins its points.
+	/// </summary>
+	public void destroySkullOnBlast(Transform t, bool scored)
+	{
+		Transform blast = PopupManager.sInstance.SpawnObjectFromResource("Particles", "Skull_Blast").transform;
+		blast.position = new Vector3(t.position.x, t.position.y, t.position.z - 1f);
+		if (Constants.SOUND_STATUS == 1)
+		{
+			blast.GetComponent<AudioSource>().Play();
+		}
+		Destroy(blast.gameObject, 3.5f);
+		t.tag = "normal-disable";
+		setSprite(t, "disable_1_" + Constants.GamePlay_theme);
+		if (scored)
+		{
+			UpdateScore_xml("Skull", "onpower", 1, 0);
+		}
+	}
+
+	/// <summary>
+	/// A dynamite bubble goes off: set off by another blast it pops first (and goes off from there); popped,
+	/// its blast (s_blastBubble) pops the bubbles around it, blows up skulls, cures infection and sets off
+	/// other dynamite.
+	/// </summary>
+	public IEnumerator onBlastClick(Transform t)
+	{
+		if (t.tag.Contains("blast-bubble"))
+		{
+			onBubbleClick(t, 2);
+			yield break;
+		}
+		yield return new WaitForSeconds(0.1f);
+		spawnAt("Dynamite-blast", t, 1f);
+	}
+
+	/// <summary>
+	/// A bubble catches the infection: it keeps what it was (to be cured back to it) and shows chocolate.
+	/// </summary>
+	void infect(Transform bubble, int from)
+	{
+		tk2dSprite sprite = bubble.GetComponent<tk2dSprite>();
+		mlist_ChocolateBubbles.Add(new bubbleDetails(from, bubble.tag, bubbleNumber(bubble), sprite.spriteId));
+		Destroy(bubble.GetComponent<tk2dSpriteAnimator>());
+		bubble.tag = "chocolate";
+		sprite.spriteId = sprite.GetSpriteIdByName("bubble-chocolate");
+	}
+
+	/// <summary>
+	/// One infected bubble passes the infection to a bubble beside it, found by s_chocolate's trigger.
+	/// </summary>
+	IEnumerator spreadInfection()
+	{
+		bubbleDetails source = mlist_ChocolateBubbles[Random.Range(0, mlist_ChocolateBubbles.Count)];
+		Transform from = Container.Find("bubble_" + source.bubbleNumber);
+		mlist_ChocolateAdjecentBubbles.Clear();
+		spawnAt("Infection-spread", from, 0.25f).GetComponent<s_chocolate>().chocolate_bubble = from;
+		yield return new WaitForSeconds(0.3f);
+		List<int> free = mlist_ChocolateAdjecentBubbles.FindAll(n => !Container.Find("bubble_" + n).tag.Contains("skull") && !Container.Find("bubble_" + n).tag.Contains("freeze"));
+		if (free.Count == 0 || from.tag != "chocolate" || !allowTouch)
+		{
+			yield break;
+		}
+		Transform next = Container.Find("bubble_" + free[Random.Range(0, free.Count)]);
+		infect(next, source.bubbleNumber);
+		callParticle("infected generate", next, 0f, -0.2f);
+	}
+
+	/// <summary>
+	/// A frozen bubble thaws back to what it was, with the sound of breaking glass.
+	/// </summary>
+	void thaw(Transform bubble)
+	{
+		int index = mlist_FreezeAdjecentBubbles.FindIndex(frozen => frozen.bubbleNumber == bubbleNumber(bubble));
+		bubbleDetails was = mlist_FreezeAdjecentBubbles[index];
+		mlist_FreezeAdjecentBubbles.RemoveAt(index);
+		Destroy(bubble.GetComponent<tk2dSpriteAnimator>());
+		bubble.GetComponent<tk2dSprite>().spriteId = was.bubbleSprite;
+		bubble.tag = was.bubbleTag;
+		if (was.bubbleTag.Contains("clown"))
+		{
+			setAnimation(bubble, "Animations/clown_animation");
+		}
+		callParticle("glass break", bubble, 0f, -0.2f);
 	}
 	#endregion
 

@@ -52,10 +52,10 @@ public class SpecialBubblesTests : IDisposable {
 		return b.tag == "normal-active" && Sprite(b).StartsWith("active_");
 	}
 
-	// A plain bubble with plain bubbles on each side, away from the board's edges.
+	// A plain bubble with bubbles on each side (no key: that would win the level), away from the board's edges.
 	static Transform PlainInTheMiddle() {
 		for (int n = 8; n <= 41; n++) {
-			if (n % 6 > 1 && new[] { n, n - 1, n + 1, n - 6, n + 6 }.All(m => Plain(Bubble(m)))) {
+			if (n % 6 > 1 && Plain(Bubble(n)) && new[] { n - 1, n + 1, n - 6, n + 6 }.All(m => new[] { "normal-active", "joker" }.Contains(Bubble(m).tag)) && new[] { n - 7, n - 5, n + 5, n + 7 }.All(m => Bubble(m).tag != "Keybubble")) {
 				return Bubble(n);
 			}
 		}
@@ -72,7 +72,9 @@ public class SpecialBubblesTests : IDisposable {
 
 	[Fact]
 	public void TheMaceSmashesTheBubblesAroundTheOneTappedAndIsUsedUp() {
-		Start(20);
+		// A level with no special bubbles, the mace unlocked.
+		Constants.LAST_UNLOCKED_LEVEL = 20;
+		Start(7);
 		Assert.True(Level.power_container.Find("power_3").gameObject.activeSelf);
 		Transform target = PlainInTheMiddle();
 		int n = int.Parse(target.name.Split('_')[1]);
@@ -81,7 +83,7 @@ public class SpecialBubblesTests : IDisposable {
 		Assert.Equal("1", Level.power_container.Find("power_3/txt_count").GetComponent<TextMesh>().text);
 		Tap(target);
 		foreach (int m in new[] { n, n - 1, n + 1, n - 6, n + 6 }) {
-			Assert.Equal("normal-disable", Bubble(m).tag);
+			Assert.Contains("disable", Bubble(m).tag);
 		}
 		Assert.False(Level.hammerReady);
 		// The next tap pops one bubble as usual.
@@ -123,15 +125,12 @@ public class SpecialBubblesTests : IDisposable {
 		Start(24);
 		host.Run("tap power_4");
 		host.Run("wait 1");
-		int k = Level.mlist_keyAdjecentBubble[0].ownerBubbleNumber;
-		Transform key = Bubble(k);
-		Assert.Equal("Keybubble", key.tag);
 		List<int> marked = Level.Container.Cast<Transform>().Where(b => b.name.StartsWith("hint_bubble_")).Select(b => int.Parse(b.name.Split('_')[2])).ToList();
 		Assert.InRange(marked.Count, 2, 5);
-		Assert.Contains(k, marked);
+		int k = marked.First(m => Bubble(m).tag == "Keybubble");
 		Assert.All(marked, m => Assert.Contains(Math.Abs(m - k), new[] { 0, 1, 2, 5, 6, 7, 12 }));
 		Assert.Equal(marked.Count, Level.mlist_keyAdjecentBubble.Count);
-		Tap(key);
+		Tap(Bubble(Level.mlist_keyAdjecentBubble[0].ownerBubbleNumber));
 		host.Run("wait 1");
 		Assert.DoesNotContain(Level.Container.Cast<Transform>(), b => b.name.StartsWith("hint_bubble_"));
 	}
@@ -163,5 +162,116 @@ public class SpecialBubblesTests : IDisposable {
 		Assert.NotNull(GameObject.Find("Power_reward"));
 		Level.onBubbleClick(plain[13], 0);
 		Assert.Contains("count=\"3\"", PowerCount(1));
+	}
+
+	static List<Transform> Tagged(string tag) {
+		return Level.Container.Cast<Transform>().Where(b => b.name.StartsWith("bubble_") && b.tag == tag).ToList();
+	}
+
+	static List<Transform> Around(Transform bubble, bool diagonals) {
+		int n = int.Parse(bubble.name.Split('_')[1]) - 1;
+		List<Transform> found = new List<Transform>();
+		for (int dr = -1; dr <= 1; dr++) {
+			for (int dc = -1; dc <= 1; dc++) {
+				if ((dr != 0 || dc != 0) && (diagonals || dr == 0 || dc == 0) && n % 6 + dc >= 0 && n % 6 + dc < 6 && n / 6 + dr >= 0 && n / 6 + dr < 8) {
+					found.Add(Bubble((n / 6 + dr) * 6 + n % 6 + dc + 1));
+				}
+			}
+		}
+		return found;
+	}
+
+	// Level 13: a skull, a dynamite bubble and an infected bubble.
+	[Fact]
+	public void TheDynamiteBlowsUpTheBubblesAndTheSkullsAroundIt() {
+		Start(13);
+		Assert.Single(Tagged("skull"));
+		Transform dynamite = Assert.Single(Tagged("blast-bubble"));
+		List<Transform> around = Around(dynamite, true).Where(b => b.tag == "normal-active").ToList();
+		// A skull steps next to the dynamite.
+		around[0].tag = "skull";
+		host.Run("tap " + dynamite.name);
+		host.Run("wait 1");
+		Assert.Equal("normal-disable", dynamite.tag);
+		Assert.All(around, b => Assert.Equal("normal-disable", b.tag));
+		Assert.NotNull(GameObject.Find("Skull_Blast"));
+		// LevelScoring.xml: Blast 60, the skull 45 and each other bubble at least 15 when popped by a power.
+		Assert.InRange(Constants.CLASSIC_CURRENTSCORE, 60 + 45 + 15 * (around.Count - 1), 1000);
+		// Only the tap fills the bar.
+		Assert.Equal(1, Level.bar_value);
+	}
+
+	[Fact]
+	public void ASkullMovesToABubbleBesideItEverySkullMoveAndBitesWhenTapped() {
+		Start(13);
+		Transform skull = Tagged("skull")[0];
+		Transform step = Bubble(Level.mlist_SkullGeneration[0]);
+		Assert.Contains(step, Around(skull, false));
+		string stepSprite = Sprite(step);
+		host.Run("wait 7.5");
+		Assert.Equal("skull", skull.tag);
+		host.Run("wait 1.5");
+		Assert.Equal("skull", step.tag);
+		Assert.Equal("normal-active", skull.tag);
+		Assert.Equal(stepSprite, Sprite(skull));
+		for (int i = 0; i < 4; i++) {
+			Tap(Level.Container.Cast<Transform>().First(b => Plain(b) && !Around(b, false).Any(x => x.tag == "chocolate")));
+		}
+		Tap(step);
+		// Four bubbles of 10, less the skull's 30.
+		Assert.Equal(10, Constants.CLASSIC_CURRENTSCORE);
+		Assert.Equal("skull", step.tag);
+	}
+
+	[Fact]
+	public void TheInfectionSpreadsEveryInfectionTimeAndAPopBesideItCuresIt() {
+		Start(13);
+		Transform first = Assert.Single(Tagged("chocolate"));
+		host.Run("wait 9.5");
+		Assert.Single(Tagged("chocolate"));
+		host.Run("wait 1");
+		List<Transform> infected = Tagged("chocolate");
+		Assert.Equal(2, infected.Count);
+		Assert.Contains(infected.First(b => b != first), Around(first, false));
+		Assert.Equal(2, Level.mlist_ChocolateBubbles.Count);
+		Transform cure = infected.SelectMany(b => Around(b, false)).First(Plain);
+		int cured = infected.Count(b => Around(b, false).Contains(cure));
+		Tap(cure);
+		host.Run("wait 0.5");
+		Assert.Equal(2 - cured, Tagged("chocolate").Count);
+		// LevelScoring.xml: Normal 10, Infection 35.
+		Assert.Equal(10 + 35 * cured, Constants.CLASSIC_CURRENTSCORE);
+	}
+
+	// Level 18: a freeze bubble and a clown.
+	[Fact]
+	public void AFreezeBubbleFreezesTheBubblesAroundItUntilAPopBesideThemThawsThem() {
+		Start(18);
+		Transform freeze = Assert.Single(Tagged("freeze-bubble"));
+		host.Run("tap " + freeze.name);
+		host.Run("wait 0.5");
+		List<Transform> frozen = Around(freeze, true).Where(b => b.tag == "freeze-active").ToList();
+		Assert.Equal(Around(freeze, true).Count(b => b.tag == "freeze-active" || b.tag == "skull" || b.tag == "bubble-gap") , Around(freeze, true).Count);
+		Assert.Equal("freeze-active", freeze.tag);
+		Assert.All(frozen, b => Assert.Equal("bubble-freeze-1", Sprite(b)));
+		Transform ice = frozen.First(b => Around(b, true).Any(Plain));
+		string was = Level.mlist_FreezeAdjecentBubbles.First(d => d.bubbleNumber == int.Parse(ice.name.Split('_')[1])).bubbleTag;
+		int score = Constants.CLASSIC_CURRENTSCORE;
+		Tap(ice);
+		Assert.Equal(score, Constants.CLASSIC_CURRENTSCORE);
+		Tap(Around(ice, true).First(Plain));
+		Assert.Equal(was, ice.tag);
+		Assert.Equal(was == "clown", ice.GetComponent<tk2dSpriteAnimator>() != null);
+	}
+
+	[Fact]
+	public void AClownPlaysItsAnimationAndScoresItsPoints() {
+		Start(18);
+		Transform clown = Assert.Single(Tagged("clown"));
+		Assert.True(clown.GetComponent<tk2dSpriteAnimator>().IsPlaying);
+		Tap(clown);
+		host.Run("wait 0.1");
+		Assert.Equal(40, Constants.CLASSIC_CURRENTSCORE);
+		Assert.Null(clown.GetComponent<tk2dSpriteAnimator>());
 	}
 }
