@@ -93,7 +93,10 @@ public class s_classic_gameplay : MonoBehaviour
 		}
 		showTexts();
 		Loading.gameObject.SetActive(false);
-		startLevel();
+		if (!offerBoost())
+		{
+			startLevel();
+		}
 	}
 
 	/// <summary>
@@ -327,6 +330,8 @@ public class s_classic_gameplay : MonoBehaviour
 			{
 				refillBoard();
 			}
+			// The full bar sends a wave (s_destroyBubbles) along the row and the column of the bubble that filled it.
+			spawnAt("Bar-wave", t, 2f);
 		}
 		showBar(barFillValue);
 	}
@@ -430,6 +435,20 @@ public class s_classic_gameplay : MonoBehaviour
 			power_container.Find("power_" + id).gameObject.SetActive(Constants.LAST_UNLOCKED_LEVEL >= POWER_LEVEL[id - 1]);
 		}
 		showPowerCounts();
+	}
+
+	/// <summary>
+	/// Before a level from the unicorn's level on, with no unicorn left and a video to watch, the boost screen
+	/// offers to start the level on fire for a video; the level starts when it closes.
+	/// </summary>
+	bool offerBoost()
+	{
+		if (Constants.GAMEMODETYPE != GameMode.CLASSIC || Constants.CURRENT_LEVEL < POWER_LEVEL[0] || XMLParser.sInstance.mlist_PowerDetails[0].count > 0 || !SuperSonicController.Instance.IsVideoAvailable(true))
+		{
+			return false;
+		}
+		PopupManager.sInstance.pushScreen(PopupManager.sInstance.SpawnObjectFromResource("prefabs", "BoostScreen"));
+		return true;
 	}
 
 	void showPowerCounts()

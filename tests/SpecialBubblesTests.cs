@@ -31,7 +31,10 @@ public class SpecialBubblesTests : IDisposable {
 		Constants.LAST_UNLOCKED_LEVEL = Math.Max(Constants.LAST_UNLOCKED_LEVEL, level);
 		Constants.CURRENT_LEVEL = level;
 		Constants.GAMEMODETYPE = 1;
-		UnityEngine.Object.Destroy(PopupManager.sInstance.popScreen());
+		// The menu closes; a level already on screen is reused.
+		if (host.TopScreen != "p_gameplay_classic") {
+			UnityEngine.Object.Destroy(PopupManager.sInstance.popScreen());
+		}
 		Levelmanager.startLevel();
 		host.Run("wait 1");
 	}
@@ -273,5 +276,42 @@ public class SpecialBubblesTests : IDisposable {
 		host.Run("wait 0.1");
 		Assert.Equal(40, Constants.CLASSIC_CURRENTSCORE);
 		Assert.Null(clown.GetComponent<tk2dSpriteAnimator>());
+	}
+
+	// The bar full (level 1: 21 pops), a wave pops the row and the column of the bubble that filled it.
+	[Fact]
+	public void AFullBarSendsAWaveAlongTheRowAndColumnOfTheLastPop() {
+		Start(1);
+		List<Transform> plain = Level.Container.Cast<Transform>().Where(Plain).ToList();
+		Transform last = plain.First(b => Around(b, false).Count == 4);
+		plain.Remove(last);
+		for (int i = 0; i < 20; i++) {
+			Level.onBubbleClick(plain[i], 0);
+		}
+		Level.onBubbleClick(last, 0);
+		host.Run("wait 1");
+		int n = int.Parse(last.name.Split('_')[1]) - 1;
+		List<Transform> cross = Level.Container.Cast<Transform>().Where(b => b.name.StartsWith("bubble_") && b.tag != "bubble-gap"
+			&& ((int.Parse(b.name.Split('_')[1]) - 1) / 6 == n / 6 || (int.Parse(b.name.Split('_')[1]) - 1) % 6 == n % 6)).ToList();
+		Assert.All(cross, b => Assert.Contains("disable", b.tag));
+		Assert.Equal(cross.Count, Level.Container.Cast<Transform>().Count(b => b.tag.Contains("disable")));
+	}
+
+	[Fact]
+	public void WithNoUnicornLeftTheBoostScreenOffersToStartTheLevelOnFireForAVideo() {
+		XMLParser.sInstance.mlist_PowerDetails[0].count = 0;
+		Start(6);
+		Assert.Equal("BoostScreen", host.TopScreen);
+		Assert.False(Level.allowTouch);
+		host.Run("tap black");
+		Assert.Equal("p_gameplay_classic", host.TopScreen);
+		Assert.True(Level.allowTouch);
+		Assert.False(Level.onFire);
+		Start(6);
+		host.Run("tap btn_watchVideo");
+		host.Run("wait 4");
+		Assert.Equal("p_gameplay_classic", host.TopScreen);
+		Assert.True(Level.onFire);
+		Assert.True(Level.allowTouch);
 	}
 }

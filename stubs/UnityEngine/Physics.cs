@@ -118,8 +118,16 @@ namespace UnityEngine {
 			}
 		}
 
+		// The collider's object gets the message, and so does the object of the Rigidbody it belongs to (its own or a parent's).
 		static void Send(Collider to, Collider other) {
-			if (to) to.gameObject.SendMessage("OnTriggerEnter", other, SendMessageOptions.DontRequireReceiver);
+			if (!to) return;
+			to.gameObject.SendMessage("OnTriggerEnter", other, SendMessageOptions.DontRequireReceiver);
+			for (Transform t = to.transform.parent; t != null && to.GetComponent<Rigidbody>() == null; t = t.parent) {
+				if (t.GetComponent<Rigidbody>() != null) {
+					t.gameObject.SendMessage("OnTriggerEnter", other, SendMessageOptions.DontRequireReceiver);
+					break;
+				}
+			}
 		}
 
 		// Touching is not overlapping: the shapes must go into each other by more than a rounding error.
