@@ -19,7 +19,11 @@ public class SpecialBubblesTests : IDisposable {
 		}
 	}
 
+	// A level left open (a shop over it stops the time) would stay in the statics for the next test's launch.
 	public void Dispose() {
+		Time.timeScale = 1;
+		Constants.isGamePaused = false;
+		s_classic_gameplay.isHelpRunning = false;
 		Constants.isGamePlayMode = false;
 		Constants.CURRENT_LEVEL = 1;
 		s_classic_gameplay.sInstance = null;
