@@ -261,14 +261,16 @@ public class SpecialBubblesTests : IDisposable {
 		Assert.Equal(Around(freeze, true).Count(b => b.tag == "freeze-active" || b.tag == "skull" || b.tag == "bubble-gap") , Around(freeze, true).Count);
 		Assert.Equal("freeze-active", freeze.tag);
 		Assert.All(frozen, b => Assert.Equal("bubble-freeze-1", Sprite(b)));
-		Transform ice = frozen.First(b => Around(b, true).Any(Plain));
-		string was = Level.mlist_FreezeAdjecentBubbles.First(d => d.bubbleNumber == int.Parse(ice.name.Split('_')[1])).bubbleTag;
+		Func<Transform, string> was = b => Level.mlist_FreezeAdjecentBubbles.First(d => d.bubbleNumber == int.Parse(b.name.Split('_')[1])).bubbleTag;
+		// (A frozen infected bubble that thaws is cured at once by the same pop beside it.)
+		Transform ice = frozen.First(b => Around(b, true).Any(Plain) && was(b) != "chocolate");
+		string before = was(ice);
 		int score = Constants.CLASSIC_CURRENTSCORE;
 		Tap(ice);
 		Assert.Equal(score, Constants.CLASSIC_CURRENTSCORE);
 		Tap(Around(ice, true).First(Plain));
-		Assert.Equal(was, ice.tag);
-		Assert.Equal(was == "clown", ice.GetComponent<tk2dSpriteAnimator>() != null);
+		Assert.Equal(before, ice.tag);
+		Assert.Equal(before == "clown", ice.GetComponent<tk2dSpriteAnimator>() != null);
 	}
 
 	[Fact]
@@ -276,9 +278,11 @@ public class SpecialBubblesTests : IDisposable {
 		Start(18);
 		Transform clown = Assert.Single(Tagged("clown"));
 		Assert.True(clown.GetComponent<tk2dSpriteAnimator>().IsPlaying);
+		int cured = Around(clown, false).Count(b => b.tag == "chocolate");
 		Tap(clown);
 		host.Run("wait 0.1");
-		Assert.Equal(40, Constants.CLASSIC_CURRENTSCORE);
+		// Clown 40, and 35 for each infected bubble beside it that the tap cures.
+		Assert.Equal(40 + 35 * cured, Constants.CLASSIC_CURRENTSCORE);
 		Assert.Null(clown.GetComponent<tk2dSpriteAnimator>());
 	}
 
