@@ -35,6 +35,22 @@ public class s_classic_gameplay : MonoBehaviour
 	// The progress bar: the bubbles popped since it was last full (it is full at the level's barFillValue).
 	public int bar_value;
 	int currentBoard;
+	// The key locator's marker (an inspector reference to a prefab in the game).
+	public Transform GO_hint;
+	public AudioClip infection_die;
+	// The infected bubbles with what they were before, and the bubbles next to one that s_chocolate finds.
+	public List<bubbleDetails> mlist_ChocolateBubbles = new List<bubbleDetails>();
+	public List<int> mlist_ChocolateAdjecentBubbles = new List<int>();
+	// The bubbles a freeze bubble froze, and those the key locator marked, with what they were before.
+	public List<bubbleDetails> mlist_FreezeAdjecentBubbles = new List<bubbleDetails>();
+	public List<bubbleDetails> mlist_keyAdjecentBubble = new List<bubbleDetails>();
+	// The bubbles the skulls step onto at their next move.
+	public List<int> mlist_SkullGeneration = new List<int>();
+	// Power 1 doubles the points while it lasts; power 2 stops the clock; power 3 waits for the bubble to smash.
+	public bool onFire;
+	public bool timerFrozen;
+	public bool hammerReady;
+	List<GamePowers> inGamePowersGiven = new List<GamePowers>();
 
 	const int COLUMNS = 6;
 	const float BUBBLE_SPACE = 0.9f;
@@ -64,6 +80,8 @@ public class s_classic_gameplay : MonoBehaviour
 		bubbleTapped = false;
 		rescueOnScreen = false;
 		buildBoard(level);
+		setSpecialBubbles(level);
+		setPowers();
 		if (Constants.GAMEMODETYPE != GameMode.MULTIPLAYER && Constants.CURRENT_LEVEL > 5)
 		{
 			useLife();
@@ -75,7 +93,10 @@ public class s_classic_gameplay : MonoBehaviour
 		{
 			MultiplayerCommon.onDualLevelStart();
 		}
-		startLevel();
+		if (!offerBoost())
+		{
+			startLevel();
+		}
 	}
 
 	/// <summary>
@@ -85,6 +106,7 @@ public class s_classic_gameplay : MonoBehaviour
 	{
 		allowTouch = true;
 		StartTimer();
+		startSpecialBubbles();
 	}
 
 	/// <summary>
@@ -206,6 +228,10 @@ public class s_classic_gameplay : MonoBehaviour
 		{
 			onBubbleClick(hit.transform, 0);
 		}
+		else if (hit.transform != null && hit.transform.parent == power_container)
+		{
+			onPowerClick(int.Parse(hit.transform.name.Split('_')[1]));
+		}
 	}
 
 	/// <summary>
@@ -219,13 +245,21 @@ public class s_classic_gameplay : MonoBehaviour
 		{
 			return;
 		}
+		if (onSpecialBubbleClick(t, type))
+		{
+			return;
+		}
 		tk2dSprite sprite = t.GetComponent<tk2dSprite>();
 		string kind = sprite.CurrentSprite.name;
-		string column = type == 0 ? "default" : "onpower";
+		string column = type == 0 ? (onFire ? "onfire" : "default") : "onpower";
 		bubbleTapped = true;
 		Constants.CLASSIC_BUBBLES++;
 		int score = Constants.CLASSIC_CURRENTSCORE;
-		countGoal(7);
+		// A blast bubble's wave (type 2) counts its goals itself (s_blastBubble).
+		if (type != 2)
+		{
+			countGoal(7);
+		}
 		t.tag = "normal-disable";
 		sprite.spriteId = sprite.GetSpriteIdByName("disable_1_" + Constants.GamePlay_theme);
 		if (tag.Contains("Keybubble"))
@@ -242,7 +276,10 @@ public class s_classic_gameplay : MonoBehaviour
 		}
 		else if (tag.Contains("joker"))
 		{
-			countGoal(6);
+			if (type != 2)
+			{
+				countGoal(6);
+			}
 			UpdateScore_xml("Joker", column, 1, 0);
 		}
 		else if (kind.StartsWith("double"))
@@ -265,12 +302,13 @@ public class s_classic_gameplay : MonoBehaviour
 			showFloatingText(t, coins + ";1");
 			UpdateScore_xml("Coin", column, 1, 0);
 		}
-		else
+		else if (!popSpecialBubble(t, tag, column, type))
 		{
 			UpdateScore_xml("Normal", column, 1, 0);
 		}
 		showFloatingText(t, (Constants.CLASSIC_CURRENTSCORE - score) + ";0");
 		StartCoroutine(OnDestroyBubblesEnabled(t, type == 0, Levelmanager.LevelList[0].barFillValue));
+		afterPop(t, tag, type);
 		showTexts();
 		if (tag.Contains("Keybubble") && keys_found == Levelmanager.LevelList[0].keys)
 		{
@@ -290,6 +328,7 @@ public class s_classic_gameplay : MonoBehaviour
 			yield break;
 		}
 		bar_value++;
+		checkInGamePowers(barFillValue);
 		if (bar_value >= barFillValue)
 		{
 			bar_value = 0;
@@ -297,6 +336,8 @@ public class s_classic_gameplay : MonoBehaviour
 			{
 				refillBoard();
 			}
+			// The full bar sends a wave (s_destroyBubbles) along the row and the column of the bubble that filled it.
+			spawnAt("Bar-wave", t, 2f);
 		}
 		showBar(barFillValue);
 	}
@@ -397,6 +438,567 @@ public class s_classic_gameplay : MonoBehaviour
 	}
 	#endregion
 
+	#region Powers
+	const float ON_FIRE_TIME = 10f;
+	const float FREEZE_TIME = 10f;
+	// The level from which each power is offered: the level of its tutorial (and of the shop's unlock).
+	static readonly int[] POWER_LEVEL = { 6, 15, 20, 24 };
+
+	/// <summary>
+	/// A new level: the powers of the last one end, and the buttons of the powers unlocked so far show their counts.
+	/// </summary>
+	void setPowers()
+	{
+		CancelInvoke("stopOnFire");
+		CancelInvoke("stopFreezeTimer");
+		onFire = false;
+		timerFrozen = false;
+		hammerReady = false;
+		inGamePowersGiven.Clear();
+		timer_box.Find("timer_bg/freezeTimer").gameObject.SetActive(false);
+		for (int id = 1; id <= 4; id++)
+		{
+			power_container.Find("power_" + id).gameObject.SetActive(Constants.LAST_UNLOCKED_LEVEL >= POWER_LEVEL[id - 1]);
+		}
+		showPowerCounts();
+	}
+
+	/// <summary>
+	/// Before a level from the unicorn's level on, with no unicorn left and a video to watch, the boost screen
+	/// offers to start the level on fire for a video; the level starts when it closes.
+	/// </summary>
+	bool offerBoost()
+	{
+		if (Constants.GAMEMODETYPE != GameMode.CLASSIC || Constants.CURRENT_LEVEL < POWER_LEVEL[0] || XMLParser.sInstance.mlist_PowerDetails[0].count > 0 || !SuperSonicController.Instance.IsVideoAvailable(true))
+		{
+			return false;
+		}
+		PopupManager.sInstance.pushScreen(PopupManager.sInstance.SpawnObjectFromResource("prefabs", "BoostScreen"));
+		return true;
+	}
+
+	void showPowerCounts()
+	{
+		for (int id = 1; id <= 4; id++)
+		{
+			power_container.Find("power_" + id + "/txt_count").GetComponent<TextMesh>().text = XMLParser.sInstance.mlist_PowerDetails[id - 1].count.ToString();
+		}
+	}
+
+	void setPowerCount(int id, int count)
+	{
+		XMLParser.sInstance.mlist_PowerDetails[id - 1].count = count;
+		GameDataManager.sInstance.setStatus_Gamedata("powerCount", "count", id, count);
+		showPowerCounts();
+	}
+
+	/// <summary>
+	/// A power button (power_1..4): one of the power is used and the power starts; with none left the shop opens.
+	/// A power that is still running is not used again.
+	/// </summary>
+	public void onPowerClick(int id)
+	{
+		int count = XMLParser.sInstance.mlist_PowerDetails[id - 1].count;
+		if (count <= 0)
+		{
+			GameObject shop = PopupManager.sInstance.SpawnObjectFromResource("prefabs", "p_shopscreen");
+			shop.GetComponent<s_shopscreen>().Location = "GamePlay_Power_Purchase";
+			PopupManager.sInstance.pushScreen(shop);
+			return;
+		}
+		if ((id == 1 && onFire) || (id == 2 && timerFrozen) || (id == 3 && hammerReady))
+		{
+			return;
+		}
+		setPowerCount(id, count - 1);
+		if (id == 1)
+		{
+			StartOnFire();
+		}
+		else if (id == 2)
+		{
+			startFreezeTimerPowerCall();
+		}
+		else if (id == 3)
+		{
+			StartHammer();
+		}
+		else
+		{
+			startHintPower();
+		}
+	}
+
+	/// <summary>
+	/// Power 1, the unicorn: the board is on fire for a while and every tap scores its onfire points.
+	/// </summary>
+	public void StartOnFire()
+	{
+		onFire = true;
+		CancelInvoke("stopOnFire");
+		Invoke("stopOnFire", ON_FIRE_TIME);
+	}
+
+	void stopOnFire()
+	{
+		onFire = false;
+	}
+
+	/// <summary>
+	/// Power 2: the clock stops for a while (StartTimer waits for it too), with the frozen timer's sound.
+	/// </summary>
+	public void startFreezeTimerPowerCall()
+	{
+		timerFrozen = true;
+		stopTimerCall();
+		timer_box.Find("timer_bg/freezeTimer").gameObject.SetActive(true);
+		CancelInvoke("stopFreezeTimer");
+		Invoke("stopFreezeTimer", FREEZE_TIME);
+	}
+
+	void stopFreezeTimer()
+	{
+		timerFrozen = false;
+		timer_box.Find("timer_bg/freezeTimer").gameObject.SetActive(false);
+		if (allowTouch)
+		{
+			StartTimer();
+		}
+	}
+
+	/// <summary>
+	/// Power 3, the mace: the next bubble tapped is smashed with the bubbles around it.
+	/// </summary>
+	public void StartHammer()
+	{
+		hammerReady = true;
+	}
+
+	/// <summary>
+	/// The mace comes down on t: its hitter (s_hammer) pops what it touches, breaks freeze bubbles and cures infection.
+	/// </summary>
+	void swingHammer(Transform t)
+	{
+		hammerReady = false;
+		Transform hammer = PopupManager.sInstance.SpawnObjectFromResource("prefabs", "Hammer-hitter").transform;
+		hammer.parent = Container;
+		hammer.position = t.position;
+		hammer.Find("hitter").gameObject.SetActive(true);
+		callParticle("hammer power", t, 0f, -0.2f);
+		Destroy(hammer.gameObject, 1f);
+	}
+
+	/// <summary>
+	/// Power 4, the key locator: s_hintPower, put on a hidden key, marks the bubbles around one bubble next to it.
+	/// </summary>
+	public void startHintPower()
+	{
+		List<Transform> keys = new List<Transform>();
+		foreach (Transform bubble in Container)
+		{
+			if (bubble.tag == "Keybubble")
+			{
+				keys.Add(bubble);
+			}
+		}
+		if (keys.Count == 0)
+		{
+			return;
+		}
+		Transform locator = PopupManager.sInstance.SpawnObjectFromResource("prefabs", "Key-locator").transform;
+		locator.parent = Container;
+		locator.position = keys[Random.Range(0, keys.Count)].position;
+		Destroy(locator.gameObject, 1f);
+	}
+
+	/// <summary>
+	/// A popped bubble loses its key locator mark; a found key takes all the marks it made.
+	/// </summary>
+	void removeHints(Transform t, string tag)
+	{
+		int number = bubbleNumber(t);
+		for (int i = mlist_keyAdjecentBubble.Count - 1; i >= 0; i--)
+		{
+			bubbleDetails marked = mlist_keyAdjecentBubble[i];
+			if (marked.bubbleNumber == number || (tag.Contains("Keybubble") && marked.ownerBubbleNumber == number))
+			{
+				Transform hint = Container.Find("hint_bubble_" + marked.bubbleNumber);
+				if (hint != null)
+				{
+					Destroy(hint.gameObject);
+				}
+				mlist_keyAdjecentBubble.RemoveAt(i);
+			}
+		}
+	}
+
+	/// <summary>
+	/// The in-level powers of Level.xml: each is given once the bar reaches its progress (a percentage).
+	/// </summary>
+	void checkInGamePowers(int barFillValue)
+	{
+		if (Levelmanager.inGamePowerList == null)
+		{
+			return;
+		}
+		foreach (GamePowers power in Levelmanager.inGamePowerList)
+		{
+			if (!inGamePowersGiven.Contains(power) && bar_value * 100 >= power.progress * barFillValue)
+			{
+				inGamePowersGiven.Add(power);
+				setPowerCount(power.id, XMLParser.sInstance.mlist_PowerDetails[power.id - 1].count + 1);
+				GameObject reward = PopupManager.sInstance.SpawnObjectFromResource("UIPrefabs", "Power_reward");
+				reward.transform.localPosition = new Vector3(0f, -2f, -8.1f);
+			}
+		}
+	}
+	#endregion
+
+	#region Special bubbles
+	static int bubbleNumber(Transform bubble)
+	{
+		return int.Parse(bubble.name.Split('_')[1]);
+	}
+
+	/// <summary>
+	/// What a special bubble or an armed power does instead of a plain pop; true when the pop is not to go on.
+	/// </summary>
+	bool onSpecialBubbleClick(Transform t, int type)
+	{
+		if (type == 0 && hammerReady)
+		{
+			swingHammer(t);
+			return true;
+		}
+		if (t.tag.Contains("skull"))
+		{
+			if (type == 0)
+			{
+				onSkullClick(t);
+			}
+			return true;
+		}
+		// An infected bubble is cured, not popped, and a frozen one waits for a pop next to it.
+		return t.tag.Contains("chocolate") || t.tag.Contains("freeze-active");
+	}
+
+	/// <summary>
+	/// The points and the part of a special bubble that is popped; false for a plain one.
+	/// </summary>
+	bool popSpecialBubble(Transform t, string tag, string column, int type)
+	{
+		if (tag.Contains("blast-bubble"))
+		{
+			UpdateScore_xml("Blast", column, 1, 0);
+			StartCoroutine(onBlastClick(t));
+		}
+		else if (tag.Contains("freeze-bubble"))
+		{
+			// Broken by the mace (type 10) it freezes nothing.
+			UpdateScore_xml("Freeze", column, 1, 0);
+			if (type != 10)
+			{
+				spawnAt("Freeze-detector", t, 0.3f).GetComponent<s_detectInfection>().freezeBubbleNumber = bubbleNumber(t);
+			}
+		}
+		else if (tag.Contains("clown"))
+		{
+			UpdateScore_xml("Clown", column, 1, 0);
+			Destroy(t.GetComponent<tk2dSpriteAnimator>());
+		}
+		else
+		{
+			return false;
+		}
+		return true;
+	}
+
+	/// <summary>
+	/// After a pop: its key locator marks go, the frozen bubbles around it thaw, and a tap next to infected
+	/// bubbles cures them (s_detectInfection).
+	/// </summary>
+	void afterPop(Transform t, string tag, int type)
+	{
+		removeHints(t, tag);
+		foreach (Transform bubble in around(t, true))
+		{
+			if (bubble.tag == "freeze-active")
+			{
+				thaw(bubble);
+			}
+		}
+		if (type == 0 && mlist_ChocolateBubbles.Count > 0)
+		{
+			spawnAt("Infection-cure", t, 0.3f);
+		}
+	}
+
+	/// <summary>
+	/// A helper prefab with a trigger (its script does the rest) put on the board at bubble t for a while.
+	/// </summary>
+	Transform spawnAt(string prefab, Transform t, float lifetime)
+	{
+		Transform helper = PopupManager.sInstance.SpawnObjectFromResource("prefabs", prefab).transform;
+		helper.parent = Container;
+		helper.position = t.position;
+		Destroy(helper.gameObject, lifetime);
+		return helper;
+	}
+
+	/// <summary>
+	/// The bubbles next to one: the four beside it, and with diagonals the eight around it.
+	/// </summary>
+	List<Transform> around(Transform bubble, bool diagonals)
+	{
+		List<Transform> found = new List<Transform>();
+		int number = bubbleNumber(bubble) - 1;
+		int row = number / COLUMNS, column = number % COLUMNS;
+		for (int dr = -1; dr <= 1; dr++)
+		{
+			for (int dc = -1; dc <= 1; dc++)
+			{
+				if ((dr == 0 && dc == 0) || (!diagonals && dr != 0 && dc != 0) || column + dc < 0 || column + dc >= COLUMNS || row + dr < 0)
+				{
+					continue;
+				}
+				Transform next = Container.Find("bubble_" + ((row + dr) * COLUMNS + column + dc + 1));
+				if (next != null)
+				{
+					found.Add(next);
+				}
+			}
+		}
+		return found;
+	}
+
+	void setSprite(Transform bubble, string name)
+	{
+		tk2dSprite sprite = bubble.GetComponent<tk2dSprite>();
+		sprite.spriteId = sprite.GetSpriteIdByName(name);
+	}
+
+	/// <summary>
+	/// A sprite animation (a blank placeholder here) playing on a bubble: the clowns' and the frozen bubbles'.
+	/// </summary>
+	void setAnimation(Transform bubble, string library)
+	{
+		tk2dSpriteAnimator animator = bubble.gameObject.AddComponent<tk2dSpriteAnimator>();
+		animator.playAutomatically = true;
+		animator.Library = Resources.Load(library, typeof(tk2dSpriteAnimation)) as tk2dSpriteAnimation;
+		animator.DefaultClipId = animator.GetClipIdByName(animator.Library.clips[0].name);
+	}
+
+	/// <summary>
+	/// Level.xml's special bubbles take the places of plain bubbles: skulls, dynamite (blast), freeze, clown
+	/// and infected bubbles.
+	/// </summary>
+	void setSpecialBubbles(level_init_details level)
+	{
+		mlist_ChocolateBubbles.Clear();
+		mlist_ChocolateAdjecentBubbles.Clear();
+		mlist_FreezeAdjecentBubbles.Clear();
+		mlist_keyAdjecentBubble.Clear();
+		specialSeconds = 0;
+		List<Transform> plain = new List<Transform>();
+		foreach (Transform bubble in Container)
+		{
+			if (bubble.tag == "normal-active" && bubble.GetComponent<tk2dSprite>().CurrentSprite.name.StartsWith("active_"))
+			{
+				plain.Add(bubble);
+			}
+		}
+		hideUnder(plain, level.skull, "skull", "skull");
+		hideUnder(plain, level.blastBubble, "blast-bubble", "blast");
+		hideUnder(plain, level.freezeBubble, "freeze-bubble", "freeze");
+		hideUnder(plain, level.clownBubble, "clown", "clown");
+		for (int i = 0; i < level.infectionBubble && plain.Count > 0; i++)
+		{
+			int index = Random.Range(0, plain.Count);
+			infect(plain[index], bubbleNumber(plain[index]));
+			plain.RemoveAt(index);
+		}
+		foreach (Transform bubble in Container)
+		{
+			if (bubble.tag == "clown")
+			{
+				setAnimation(bubble, "Animations/clown_animation");
+			}
+		}
+		chooseSkullSteps();
+	}
+
+	int specialSeconds;
+
+	void startSpecialBubbles()
+	{
+		CancelInvoke("onSpecialSecond");
+		InvokeRepeating("onSpecialSecond", 1f, 1f);
+	}
+
+	/// <summary>
+	/// While the level runs, the skulls move every skullMove seconds and the infection spreads every infectionTime.
+	/// </summary>
+	void onSpecialSecond()
+	{
+		if (!allowTouch || rescueOnScreen || isHelpRunning || Constants.isGamePaused)
+		{
+			return;
+		}
+		specialSeconds++;
+		level_init_details level = Levelmanager.LevelList[0];
+		if (level.skullMove > 0 && specialSeconds % level.skullMove == 0)
+		{
+			moveSkulls();
+		}
+		if (level.infectionTime > 0 && specialSeconds % level.infectionTime == 0 && mlist_ChocolateBubbles.Count > 0)
+		{
+			StartCoroutine(spreadInfection());
+		}
+	}
+
+	/// <summary>
+	/// Each skull steps onto a bubble of mlist_SkullGeneration next to it (one still plain: the freeze and the key
+	/// locator take their bubbles out of the list); the bubble it leaves takes the one it stepped on. Then the next
+	/// steps are chosen.
+	/// </summary>
+	void moveSkulls()
+	{
+		List<Transform> moved = new List<Transform>();
+		foreach (int number in mlist_SkullGeneration)
+		{
+			Transform target = Container.Find("bubble_" + number);
+			if (target.tag != "normal-active")
+			{
+				continue;
+			}
+			Transform skull = around(target, false).Find(b => b.tag == "skull" && !moved.Contains(b));
+			if (skull == null)
+			{
+				continue;
+			}
+			skull.GetComponent<tk2dSprite>().spriteId = target.GetComponent<tk2dSprite>().spriteId;
+			skull.tag = "normal-active";
+			target.tag = "skull";
+			setSprite(target, "skull_" + Constants.GamePlay_theme);
+			moved.Add(target);
+		}
+		chooseSkullSteps();
+	}
+
+	void chooseSkullSteps()
+	{
+		mlist_SkullGeneration.Clear();
+		foreach (Transform skull in Container)
+		{
+			if (skull.tag != "skull")
+			{
+				continue;
+			}
+			List<Transform> free = around(skull, false).FindAll(b => b.tag == "normal-active" && !mlist_SkullGeneration.Contains(bubbleNumber(b)));
+			if (free.Count > 0)
+			{
+				mlist_SkullGeneration.Add(bubbleNumber(free[Random.Range(0, free.Count)]));
+			}
+		}
+	}
+
+	/// <summary>
+	/// A tapped skull bites: its points are taken away.
+	/// </summary>
+	void onSkullClick(Transform t)
+	{
+		UpdateScore_xml("Skull", "default", 1, 1);
+		showFloatingText(t, "-" + XMLParser.sInstance.mlist_mode1_score.Find(s => s.object_type == "Skull").default_score + ";0");
+	}
+
+	/// <summary>
+	/// A skull caught in a blast is blown off the board (Skull_Blast) and leaves a popped bubble; with
+	/// scored set it wins its points.
+	/// </summary>
+	public void destroySkullOnBlast(Transform t, bool scored)
+	{
+		Transform blast = PopupManager.sInstance.SpawnObjectFromResource("Particles", "Skull_Blast").transform;
+		blast.position = new Vector3(t.position.x, t.position.y, t.position.z - 1f);
+		if (Constants.SOUND_STATUS == 1)
+		{
+			blast.GetComponent<AudioSource>().Play();
+		}
+		Destroy(blast.gameObject, 3.5f);
+		t.tag = "normal-disable";
+		setSprite(t, "disable_1_" + Constants.GamePlay_theme);
+		if (scored)
+		{
+			UpdateScore_xml("Skull", "onpower", 1, 0);
+		}
+	}
+
+	/// <summary>
+	/// A dynamite bubble goes off: set off by another blast it pops first (and goes off from there); popped,
+	/// its blast (s_blastBubble) pops the bubbles around it, blows up skulls, cures infection and sets off
+	/// other dynamite.
+	/// </summary>
+	public IEnumerator onBlastClick(Transform t)
+	{
+		if (t.tag.Contains("blast-bubble"))
+		{
+			onBubbleClick(t, 2);
+			yield break;
+		}
+		yield return new WaitForSeconds(0.1f);
+		spawnAt("Dynamite-blast", t, 1f);
+	}
+
+	/// <summary>
+	/// A bubble catches the infection: it keeps what it was (to be cured back to it) and shows chocolate.
+	/// </summary>
+	void infect(Transform bubble, int from)
+	{
+		tk2dSprite sprite = bubble.GetComponent<tk2dSprite>();
+		mlist_ChocolateBubbles.Add(new bubbleDetails(from, bubble.tag, bubbleNumber(bubble), sprite.spriteId));
+		Destroy(bubble.GetComponent<tk2dSpriteAnimator>());
+		bubble.tag = "chocolate";
+		sprite.spriteId = sprite.GetSpriteIdByName("bubble-chocolate");
+	}
+
+	/// <summary>
+	/// One infected bubble passes the infection to a bubble beside it, found by s_chocolate's trigger.
+	/// </summary>
+	IEnumerator spreadInfection()
+	{
+		bubbleDetails source = mlist_ChocolateBubbles[Random.Range(0, mlist_ChocolateBubbles.Count)];
+		Transform from = Container.Find("bubble_" + source.bubbleNumber);
+		mlist_ChocolateAdjecentBubbles.Clear();
+		spawnAt("Infection-spread", from, 0.25f).GetComponent<s_chocolate>().chocolate_bubble = from;
+		yield return new WaitForSeconds(0.3f);
+		List<int> free = mlist_ChocolateAdjecentBubbles.FindAll(n => !Container.Find("bubble_" + n).tag.Contains("skull") && !Container.Find("bubble_" + n).tag.Contains("freeze"));
+		if (free.Count == 0 || from.tag != "chocolate" || !allowTouch)
+		{
+			yield break;
+		}
+		Transform next = Container.Find("bubble_" + free[Random.Range(0, free.Count)]);
+		infect(next, source.bubbleNumber);
+		callParticle("infected generate", next, 0f, -0.2f);
+	}
+
+	/// <summary>
+	/// A frozen bubble thaws back to what it was, with the sound of breaking glass.
+	/// </summary>
+	void thaw(Transform bubble)
+	{
+		int index = mlist_FreezeAdjecentBubbles.FindIndex(frozen => frozen.bubbleNumber == bubbleNumber(bubble));
+		bubbleDetails was = mlist_FreezeAdjecentBubbles[index];
+		mlist_FreezeAdjecentBubbles.RemoveAt(index);
+		Destroy(bubble.GetComponent<tk2dSpriteAnimator>());
+		bubble.GetComponent<tk2dSprite>().spriteId = was.bubbleSprite;
+		bubble.tag = was.bubbleTag;
+		if (was.bubbleTag.Contains("clown"))
+		{
+			setAnimation(bubble, "Animations/clown_animation");
+		}
+		callParticle("glass break", bubble, 0f, -0.2f);
+	}
+	#endregion
+
 	#region Winning
 	/// <summary>
 	/// The last key is found: the clock stops, the all-keys banner plays, then the level is complete
@@ -445,6 +1047,10 @@ public class s_classic_gameplay : MonoBehaviour
 	public void StartTimer()
 	{
 		CancelInvoke("onSecond");
+		if (timerFrozen)
+		{
+			return;
+		}
 		InvokeRepeating("onSecond", 1f, 1f);
 	}
 
