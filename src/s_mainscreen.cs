@@ -36,6 +36,10 @@ public class s_mainscreen : MonoBehaviour
         if (instance == null)
         {
             instance = this;
+            // A menu spawned again (back from the map) hands its energy button to s_Energy, which shows the lives on it.
+            s_Energy energy = Camera.main.GetComponent<s_Energy>();
+            energy.txtEnergyButton = transform.Find("buttons/upper_panel/btn_energy/txt_energy").GetComponent<TextMesh>();
+            energy.txtEnergyButton.text = Constants.energy.ToString();
         }
         else
         {
@@ -221,6 +225,7 @@ public class s_mainscreen : MonoBehaviour
     /// </summary>
     public void CallPopups()
     {
+        bool offerSignIn = GameDataManager.ad_showed == 0 && PlayerPrefs.GetInt("AppLaunchCount", 0) != 0;
         GameDataManager.ad_showed = 1;
         // First launch on google or samsung builds: the counter is set to 1 so the automatic Play
         // Games sign-in request is made only once.
@@ -237,12 +242,6 @@ public class s_mainscreen : MonoBehaviour
                     }
                 }
             }
-        }
-        // Later launches offer the sign-in prompt (google_signIn) while signed out; its sign-in is
-        // logged as coming from the app launch when the main menu is up.
-        else if ((Constants.MarketPlace == "google" || Constants.MarketPlace == "samsung") && !PlayGameServices.isSignedIn() && PopupManager.sInstance.isInternetAvailable())
-        {
-            PopupManager.sInstance.pushScreen(PopupManager.sInstance.SpawnObjectFromResource("prefabs", "google_signIn"));
         }
         // The rating prompt needs more than 15 unlocked levels, a review launch count divisible by
         // 3 (0, 3, 6...), no earlier rating and no prompt yet this session.
@@ -269,6 +268,12 @@ public class s_mainscreen : MonoBehaviour
         }
         // Reset after use so the language popup shows at most once.
         LocaleManager.instance.showLanguagePopup = 0;
+        // Later launches offer the sign-in prompt (google_signIn) once a session while signed out and no
+        // other popup came; its sign-in is logged as coming from the app launch.
+        if (offerSignIn && PopupManager.sInstance.getItemOnStack() == "p_mainscreen" && (Constants.MarketPlace == "google" || Constants.MarketPlace == "samsung") && !PlayGameServices.isSignedIn() && PopupManager.sInstance.isInternetAvailable())
+        {
+            PopupManager.sInstance.pushScreen(PopupManager.sInstance.SpawnObjectFromResource("prefabs", "google_signIn"));
+        }
         if (Constants.EnableFacebook)
         {
             if (FacebookHelper.facebookInstance.IsUserLogedIn())
@@ -440,6 +445,9 @@ public class s_mainscreen : MonoBehaviour
 			} else if (hit.transform.name.Contains ("btn_freeCoins") && allow_touch == true) {
 				onButtonClick (hit.transform.gameObject);
 				Invoke ("OnFreeCoinsClick", delay / 2);
+			} else if (hit.transform.name.Contains ("btn_energy") && allow_touch == true) {
+				onButtonClick (hit.transform.gameObject);
+				Invoke ("OnEnergyClick", delay / 2);
 			} else if (hit.transform.name.Contains ("btn_bonus") && allow_touch == true) {
 				onButtonClick (hit.transform.gameObject);
 				Invoke ("OnBonusClick", delay / 2);
@@ -457,6 +465,11 @@ public class s_mainscreen : MonoBehaviour
 		
 		GameObject bonus_popup = PopupManager.sInstance.SpawnObjectFromResource ("prefabs", "p_bonusPopup");
 		PopupManager.sInstance.pushScreen (bonus_popup);
+	}
+
+	void OnEnergyClick ()
+	{
+		PopupManager.sInstance.pushScreen (PopupManager.sInstance.SpawnObjectFromResource ("prefabs", "p_Want_More_Life"));
 	}
 
 	void OnGPlusClick ()

@@ -14,7 +14,15 @@ namespace UnityEngine {
 	}
 
 	public class Collider : Component {
-		public bool enabled = true;
+		bool m_enabled = true;
+		// A collider turned off leaves its contacts: turned on again, it enters what it overlaps anew.
+		public bool enabled {
+			get { return m_enabled; }
+			set {
+				m_enabled = value;
+				if (!value) Physics.contacts.RemoveWhere(pair => ReferenceEquals(pair.Item1, this) || ReferenceEquals(pair.Item2, this));
+			}
+		}
 		public bool isTrigger;
 		internal virtual Vector3 LocalCenter { get { return Vector3.zero; } }
 		internal virtual Vector3 LocalSize { get { return Vector3.one; } }
@@ -110,8 +118,16 @@ namespace UnityEngine {
 			}
 		}
 
+		// The collider's object gets the message, and so does the object of the Rigidbody it belongs to (its own or a parent's).
 		static void Send(Collider to, Collider other) {
-			if (to) to.gameObject.SendMessage("OnTriggerEnter", other, SendMessageOptions.DontRequireReceiver);
+			if (!to) return;
+			to.gameObject.SendMessage("OnTriggerEnter", other, SendMessageOptions.DontRequireReceiver);
+			for (Transform t = to.transform.parent; t != null && to.GetComponent<Rigidbody>() == null; t = t.parent) {
+				if (t.GetComponent<Rigidbody>() != null) {
+					t.gameObject.SendMessage("OnTriggerEnter", other, SendMessageOptions.DontRequireReceiver);
+					break;
+				}
+			}
 		}
 
 		// Touching is not overlapping: the shapes must go into each other by more than a rounding error.
