@@ -75,11 +75,6 @@ public class s_classic_gameplay : MonoBehaviour
 		}
 		showTexts();
 		Loading.gameObject.SetActive(false);
-		if (Constants.GAMEMODETYPE == GameMode.FUN)
-		{
-			showFunModeInstruction();
-			return;
-		}
 		startLevel();
 	}
 
@@ -202,11 +197,6 @@ public class s_classic_gameplay : MonoBehaviour
 
 	void onTouchDown(Vector2 pos)
 	{
-		if (PopupManager.sInstance.getItemOnStack() == "p_funModeInstruction")
-		{
-			onFunModeInstructionTap(pos);
-			return;
-		}
 		if (!allowTouch || isHelpRunning || Constants.isGamePaused || PopupManager.sInstance.getTopScreen() != gameObject)
 		{
 			return;
@@ -282,7 +272,7 @@ public class s_classic_gameplay : MonoBehaviour
 		}
 		StartCoroutine(OnDestroyBubblesEnabled(t, type == 0, Levelmanager.LevelList[0].barFillValue));
 		showTexts();
-		if (Constants.GAMEMODETYPE != GameMode.FUN && keys_found >= Levelmanager.LevelList[0].keys)
+		if (keys_found >= Levelmanager.LevelList[0].keys)
 		{
 			onAllKeysFound();
 		}
@@ -410,42 +400,6 @@ public class s_classic_gameplay : MonoBehaviour
 	}
 	#endregion
 
-	#region Fun mode
-	/// <summary>
-	/// A fun level begins behind its instruction, which starts it once closed (s_funModeInstruction).
-	/// </summary>
-	void showFunModeInstruction()
-	{
-		PopupManager.sInstance.pushScreen(PopupManager.sInstance.SpawnObjectFromResource("prefabs", "p_funModeInstruction"));
-	}
-
-	void onFunModeInstructionTap(Vector2 pos)
-	{
-		RaycastHit hit;
-		if (Physics.Raycast(PopupManager.sInstance.UICamera.ScreenPointToRay(pos), out hit, 20f, ~(1 << 9)) && hit.transform.name == "txt_continue")
-		{
-			PopupManager.sInstance.onCloseButtonPressed();
-		}
-	}
-
-	public void startFunMode()
-	{
-		startLevel();
-	}
-
-	/// <summary>
-	/// A fun level has no keys: it ends when the time runs out, with the score on the fun level-complete screen.
-	/// </summary>
-	void showFunModeComplete()
-	{
-		stopTimerCall();
-		allowTouch = false;
-		GameObject levelComplete = PopupManager.sInstance.SpawnObjectFromResource("prefabs", "p_levelComplete_funMode");
-		PopupManager.sInstance.pushScreen(levelComplete);
-		levelComplete.GetComponent<s_levelcomplete>().set_funModeData(Constants.CLASSIC_CURRENTSCORE, coins_earned);
-	}
-	#endregion
-
 	#region Timer
 	public void StartTimer()
 	{
@@ -480,11 +434,6 @@ public class s_classic_gameplay : MonoBehaviour
 
 	public void CallMyGameOver()
 	{
-		if (Constants.GAMEMODETYPE == GameMode.FUN)
-		{
-			showFunModeComplete();
-			return;
-		}
 		stopTimerCall();
 		allowTouch = false;
 		GameObject gameover = PopupManager.sInstance.SpawnObjectFromResource("prefabs", "p_gameover");

@@ -126,22 +126,6 @@ public class s_levelcomplete : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Shows the result of a fun level and submits its score to the fun mode leaderboard (102); a fun
-	/// level unlocks nothing and keeps no level data, and levelfun already points at the next one.
-	/// </summary>
-	public void set_funModeData(int score, int coins)
-	{
-		PopupManager.logFlurryEvent("Fun Mode", "2_Fun_Mode_Complete", "Level_" + Constants.CURRENT_LEVEL);
-		if ((Constants.MarketPlace == "google" || Constants.MarketPlace == "samsung") && PlayGameServices.isSignedIn())
-		{
-			PlayGameServices.submitScore(XMLParser.sInstance.getLeaderBoardId(102), score);
-		}
-		Transform container = transform.Find("container");
-		container.Find("txt_score").GetComponent<TextMesh>().text = score.ToString();
-		container.Find("txt_coins").GetComponent<TextMesh>().text = coins.ToString();
-	}
-
-	/// <summary>
 	/// The next level opens (up to the last); multiplayer from level 10 and fun mode from level 7 are
 	/// unlocked and announced on the map (s_levelscreen.checkUnlockPopup).
 	/// </summary>
@@ -251,7 +235,7 @@ public class s_levelcomplete : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Back to the map (to the main menu from fun mode): this screen and the gameplay screen close.
+	/// Back to the map: this screen and the gameplay screen close.
 	/// </summary>
 	void OnMenuClick()
 	{
@@ -261,7 +245,7 @@ public class s_levelcomplete : MonoBehaviour
 		}
 		Destroy(PopupManager.sInstance.popScreen());
 		Constants.isGamePlayMode = false;
-		PopupManager.sInstance.pushScreen(PopupManager.sInstance.SpawnObjectFromResource("prefabs", Constants.GAMEMODETYPE == GameMode.FUN ? "p_mainscreen" : "p_levelScreen"));
+		PopupManager.sInstance.pushScreen(PopupManager.sInstance.SpawnObjectFromResource("prefabs", "p_levelScreen"));
 	}
 
 	void OnBonusClick()
