@@ -75,7 +75,7 @@ public class s_classic_gameplay : MonoBehaviour
 		}
 		showTexts();
 		Loading.gameObject.SetActive(false);
-		startLevel();
+		startLevelOrHelp();
 	}
 
 	/// <summary>
@@ -197,7 +197,7 @@ public class s_classic_gameplay : MonoBehaviour
 
 	void onTouchDown(Vector2 pos)
 	{
-		if (!allowTouch || isHelpRunning || Constants.isGamePaused || PopupManager.sInstance.getTopScreen() != gameObject)
+		if (!allowTouch || isHelpRunning || Constants.isGamePaused || !boardOnTop())
 		{
 			return;
 		}
@@ -275,6 +275,10 @@ public class s_classic_gameplay : MonoBehaviour
 		if (keys_found >= Levelmanager.LevelList[0].keys)
 		{
 			onAllKeysFound();
+		}
+		else if (type == 0)
+		{
+			nextBarHelp();
 		}
 	}
 
@@ -373,6 +377,94 @@ public class s_classic_gameplay : MonoBehaviour
 		if (t != null)
 		{
 			ParticlePool.Despawn(t);
+		}
+	}
+	#endregion
+
+	#region Help
+	/// <summary>
+	/// A classic level that help.xml names (XMLParser.getLevelNode keeps its entry in currentHelpNode)
+	/// opens its tutorial over the board; the tutorial sets isHelpRunning and its close starts the level.
+	/// Level 12 plays the bar tutorial on the "11-1" settings while bar_help is 0: the board takes taps
+	/// between its steps and the clock stays stopped until it restarts the level. On level 1 the level
+	/// starts and the first-move hint holds it (Time.timeScale 0) over the bubble to tap.
+	/// </summary>
+	void startLevelOrHelp()
+	{
+		string help = null;
+		if (Constants.GAMEMODETYPE == GameMode.CLASSIC && XMLParser.sInstance.getLevelNode(Constants.CURRENT_LEVEL) == 1)
+		{
+			help = helpScreen(Constants.CURRENT_LEVEL);
+		}
+		if (help == null || help == "p_inGameHelp")
+		{
+			startLevel();
+		}
+		else if (help == "p_BarHelp")
+		{
+			allowTouch = true;
+		}
+		if (help == null)
+		{
+			return;
+		}
+		GameObject screen = PopupManager.sInstance.SpawnObjectFromResource("prefabs/Help", help);
+		PopupManager.sInstance.pushScreen(screen);
+		if (help == "p_inGameHelp")
+		{
+			screen.SendMessage("setValue", firstMoveBubble());
+		}
+	}
+
+	/// <summary>
+	/// The tutorial of each level with a help.xml entry: the new bubble kind or power of that level.
+	/// </summary>
+	static string helpScreen(int level)
+	{
+		switch (level)
+		{
+		case 1:
+			return "p_inGameHelp";
+		case 12:
+			return PlayerPrefs.GetInt("bar_help", 0) == 0 ? "p_BarHelp" : null;
+		}
+		return null;
+	}
+
+	/// <summary>
+	/// The bubble the first-move hint points at: a plain bubble near the middle of the board.
+	/// </summary>
+	GameObject firstMoveBubble()
+	{
+		Transform best = null;
+		foreach (Transform bubble in Container)
+		{
+			if (bubble.tag == "normal-active" && (best == null || bubble.localPosition.magnitude < best.localPosition.magnitude))
+			{
+				best = bubble;
+			}
+		}
+		return best.gameObject;
+	}
+
+	/// <summary>
+	/// The board takes taps when it is the top screen, or under the bar tutorial between its steps.
+	/// </summary>
+	bool boardOnTop()
+	{
+		GameObject top = PopupManager.sInstance.getTopScreen();
+		return top == gameObject || (top != null && top.name == "p_BarHelp");
+	}
+
+	/// <summary>
+	/// The bar tutorial shows its next step at the player's next pop once a step is closed.
+	/// </summary>
+	void nextBarHelp()
+	{
+		GameObject barHelp = GameObject.Find("p_BarHelp");
+		if (barHelp != null && !isHelpRunning)
+		{
+			barHelp.GetComponent<s_barHelp>().enable_help();
 		}
 	}
 	#endregion

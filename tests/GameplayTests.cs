@@ -38,6 +38,10 @@ public class GameplayTests : IDisposable {
 		}
 		Levelmanager.startLevel();
 		host.Run("wait 1");
+		// A level's tutorial is closed with the back key, as a player may close it.
+		if (s_classic_gameplay.isHelpRunning) {
+			host.Run("back");
+		}
 	}
 
 	static s_classic_gameplay Level {

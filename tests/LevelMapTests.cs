@@ -38,6 +38,9 @@ public class LevelMapTests : IDisposable {
 		Assert.Equal("circle-active", Sprite(Level(1)));
 		host.Run("tap level_1");
 		host.Run("wait 1");
+		// Level 1 opens under its first-move hint, which back closes.
+		Assert.Equal("p_inGameHelp", host.TopScreen);
+		host.Run("back");
 		Assert.Equal("p_gameplay_classic", host.TopScreen);
 		Assert.Null(GameObject.Find("p_levelScreen"));
 		Assert.Equal(1, Constants.CURRENT_LEVEL);
@@ -95,7 +98,7 @@ public class LevelMapTests : IDisposable {
 		Assert.Equal("p_levelScreen", host.TopScreen);
 		host.Run("tap level_1");
 		host.Run("wait 1");
-		Assert.Equal("p_gameplay_classic", host.TopScreen);
+		Assert.Equal("p_inGameHelp", host.TopScreen);
 	}
 
 	[Fact]

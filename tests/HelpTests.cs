@@ -1,0 +1,116 @@
+// The tutorials that open over a level before it starts (help.xml), driven as a person plays them.
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+public class HelpTests : IDisposable {
+	Game game = new Game();
+	Host host;
+
+	public HelpTests() {
+		host = game.Launch();
+		host.Run("tap btn_agree");
+		host.Run("wait 2");
+		for (int i = 0; i < 5 && host.TopScreen != "p_mainscreen"; i++) {
+			host.Run("back");
+		}
+	}
+
+	// A level or tutorial left open would stay in the game's statics for the next test's launch.
+	public void Dispose() {
+		Constants.isGamePlayMode = false;
+		Constants.CURRENT_LEVEL = 1;
+		s_classic_gameplay.sInstance = null;
+		s_classic_gameplay.isHelpRunning = false;
+		game.Dispose();
+	}
+
+	// Starts a level as the map does once a level is tapped.
+	void Start(int level) {
+		Constants.CURRENT_LEVEL = level;
+		Constants.GAMEMODETYPE = 1;
+		if (host.TopScreen != "p_gameplay_classic") {
+			UnityEngine.Object.Destroy(PopupManager.sInstance.popScreen());
+		}
+		Levelmanager.startLevel();
+		host.Run("wait 1");
+	}
+
+	static s_classic_gameplay Level {
+		get { return s_classic_gameplay.sInstance; }
+	}
+
+	static List<Transform> Bubbles(string tag) {
+		List<Transform> found = new List<Transform>();
+		foreach (Transform b in Level.Container) {
+			if (b.tag == tag) {
+				found.Add(b);
+			}
+		}
+		return found;
+	}
+
+	// Level 1 starts held under its first-move hint; the hinted bubble's tap pops it and the clock runs.
+	[Fact]
+	public void LevelOneOpensTheFirstMoveHintAndItsTapStartsTheClock() {
+		Start(1);
+		Assert.Equal("p_inGameHelp", host.TopScreen);
+		Assert.True(s_classic_gameplay.isHelpRunning);
+		Transform mask = GameObject.Find("p_inGameHelp").transform.Find("helpContainer_3/mask_2");
+		Transform hinted = Bubbles("normal-active").Find(b => b.position.x == mask.position.x && b.position.y == mask.position.y);
+		Assert.NotNull(hinted);
+		Assert.Equal(LocaleManager.instance.GetLocaleString("inst_1_e"), GameObject.Find("p_inGameHelp").transform.Find("helpContainer_3/bg/text_1").GetComponent<TextMesh>().text);
+		host.Run("wait 3");
+		Assert.Equal(90, Level.time_value);
+		host.Run("tap bubble_1");
+		Assert.Empty(Bubbles("normal-disable"));
+		host.Run("tap mask_2");
+		Assert.Equal("p_gameplay_classic", host.TopScreen);
+		Assert.False(s_classic_gameplay.isHelpRunning);
+		Assert.Equal(new[] { hinted }, Bubbles("normal-disable"));
+		host.Run("wait 2");
+		Assert.InRange(Level.time_value, 87, 88);
+	}
+
+	// Level 12 plays the bar tutorial on the "11-1" settings while bar_help is 0, then restarts with its own.
+	[Fact]
+	public void TheBarTutorialPlaysOnTheElevenOneSettingsThenLevelTwelveRestarts() {
+		PlayerPrefs.SetInt("bar_help", 0);
+		Start(12);
+		Assert.Equal("p_BarHelp", host.TopScreen);
+		Assert.Equal(31, Levelmanager.LevelList[0].barFillValue);
+		Assert.False(Level.timer_box.gameObject.activeSelf);
+		Transform help = GameObject.Find("p_BarHelp").transform;
+		Assert.Equal("This bar fills as you pop bubbles.", help.Find("helpContainer_1/text_1").GetComponent<TextMesh>().text);
+		host.Run("wait 1");
+		host.Run("tap nextbutton");
+		host.Run("wait 1");
+		host.Run("tap bubble_1");
+		Assert.True(help.Find("helpContainer_2").gameObject.activeSelf);
+		host.Run("tap bubble_2");
+		Assert.Equal(1, Level.bar_value);
+		host.Run("tap nextbutton");
+		host.Run("wait 1");
+		host.Run("tap bubble_2");
+		Assert.True(help.Find("helpContainer_3").gameObject.activeSelf);
+		Assert.Equal(Level.Container.Find("bubble_22").position.x, help.Find("helpContainer_3/mask_2").position.x);
+		host.Run("tap thumb_obj");
+		Assert.Equal("normal-disable", Level.Container.Find("bubble_22").tag);
+		Assert.Equal(3, Level.bar_value);
+		int time = Level.time_value;
+		host.Run("wait 2");
+		Assert.Equal(time, Level.time_value);
+		host.Run("tap nextbutton");
+		host.Run("wait 1");
+		Assert.Equal("p_gameplay_classic", host.TopScreen);
+		Assert.Equal(1, PlayerPrefs.GetInt("bar_help"));
+		Assert.Equal(32, Levelmanager.LevelList[0].barFillValue);
+		Assert.Equal(0, Level.bar_value);
+		Assert.True(Level.timer_box.gameObject.activeSelf);
+		host.Run("wait 2");
+		Assert.InRange(Level.time_value, 81, 83);
+		Start(12);
+		Assert.Equal("p_gameplay_classic", host.TopScreen);
+	}
+}
