@@ -427,6 +427,8 @@ public class s_classic_gameplay : MonoBehaviour
 			return "p_inGameHelp";
 		case 12:
 			return PlayerPrefs.GetInt("bar_help", 0) == 0 ? "p_BarHelp" : null;
+		case 14:
+			return "p_behaviourHelp";
 		}
 		return null;
 	}

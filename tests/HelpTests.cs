@@ -73,6 +73,21 @@ public class HelpTests : IDisposable {
 		Assert.InRange(Level.time_value, 87, 88);
 	}
 
+	// Level 14, the first with clown bubbles, opens their help; its continue starts the clock.
+	[Fact]
+	public void TheClownHelpOpensBeforeItsLevelAndContinueStartsIt() {
+		Start(14);
+		Assert.Equal("p_behaviourHelp", host.TopScreen);
+		Assert.Equal("Leave the sad bubbles alone: they cost you points!", GameObject.Find("p_behaviourHelp").transform.Find("helpContainer/text_3").GetComponent<TextMesh>().text);
+		host.Run("wait 2");
+		Assert.Equal(83, Level.time_value);
+		host.Run("tap txt_continue");
+		Assert.Equal("p_gameplay_classic", host.TopScreen);
+		Assert.False(s_classic_gameplay.isHelpRunning);
+		host.Run("wait 2");
+		Assert.InRange(Level.time_value, 81, 82);
+	}
+
 	// Level 12 plays the bar tutorial on the "11-1" settings while bar_help is 0, then restarts with its own.
 	[Fact]
 	public void TheBarTutorialPlaysOnTheElevenOneSettingsThenLevelTwelveRestarts() {
