@@ -425,6 +425,8 @@ public class s_classic_gameplay : MonoBehaviour
 		{
 		case 1:
 			return "p_inGameHelp";
+		case 3:
+			return "p_onfireHelp";
 		case 12:
 			return PlayerPrefs.GetInt("bar_help", 0) == 0 ? "p_BarHelp" : null;
 		case 14:

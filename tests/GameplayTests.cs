@@ -230,6 +230,10 @@ public class GameplayTests : IDisposable {
 		Assert.Equal("0", first.Attribute("retry").Value);
 		host.Run("tap btn_replay");
 		host.Run("wait 1");
+		// Level 3's tutorial opens again on a replay; back closes it and the clock starts.
+		Assert.Equal("p_onfireHelp", host.TopScreen);
+		host.Run("back");
+		host.Run("wait 1");
 		Assert.Equal("p_gameplay_classic", host.TopScreen);
 		Assert.Equal(0, Constants.CLASSIC_CURRENTSCORE);
 		Tap(Bubbles(Plain)[0]);

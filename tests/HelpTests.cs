@@ -88,6 +88,23 @@ public class HelpTests : IDisposable {
 		Assert.InRange(Level.time_value, 81, 82);
 	}
 
+	// Level 3's help swipes a thumb over its bubbles, which burn as it passes; any tap closes it and starts the level.
+	[Fact]
+	public void TheOnFireHelpBurnsTheBubblesItsThumbCrossesAndAnyTapStartsTheLevel() {
+		Start(3);
+		Assert.Equal("p_onfireHelp", host.TopScreen);
+		Transform help = GameObject.Find("p_onfireHelp").transform;
+		Assert.Equal("Pop bubbles quickly to set the board on fire and double your points!", help.Find("helpContainer/text_1").GetComponent<TextMesh>().text);
+		host.Run("wait 3");
+		Func<int, string> sprite = n => help.Find("bubble_container/bubble_fire_" + n).GetComponent<tk2dSprite>().CurrentSprite.name;
+		Assert.Equal(new[] { "disable_1_0", "disable_1_0", "active_1_0" }, new[] { sprite(2), sprite(12), sprite(8) });
+		Assert.Equal(89, Level.time_value);
+		host.Run("tap bubble_fire_8");
+		Assert.Equal("p_gameplay_classic", host.TopScreen);
+		host.Run("wait 2");
+		Assert.InRange(Level.time_value, 87, 88);
+	}
+
 	// Level 12 plays the bar tutorial on the "11-1" settings while bar_help is 0, then restarts with its own.
 	[Fact]
 	public void TheBarTutorialPlaysOnTheElevenOneSettingsThenLevelTwelveRestarts() {
@@ -101,13 +118,13 @@ public class HelpTests : IDisposable {
 		host.Run("wait 1");
 		host.Run("tap nextbutton");
 		host.Run("wait 1");
-		host.Run("tap bubble_1");
+		host.Run("tap " + Bubbles("normal-active")[0].name);
 		Assert.True(help.Find("helpContainer_2").gameObject.activeSelf);
-		host.Run("tap bubble_2");
+		host.Run("tap " + Bubbles("normal-active")[0].name);
 		Assert.Equal(1, Level.bar_value);
 		host.Run("tap nextbutton");
 		host.Run("wait 1");
-		host.Run("tap bubble_2");
+		host.Run("tap " + Bubbles("normal-active")[0].name);
 		Assert.True(help.Find("helpContainer_3").gameObject.activeSelf);
 		Assert.Equal(Level.Container.Find("bubble_22").position.x, help.Find("helpContainer_3/mask_2").position.x);
 		host.Run("tap thumb_obj");
