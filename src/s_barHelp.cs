@@ -152,6 +152,7 @@ private bool isBackButtonAvailable =  true;
 		s_classic_gameplay.sInstance.timer_box.gameObject.SetActive(true);
 		s_classic_gameplay.sInstance.power_container.gameObject.SetActive(true);
 		s_classic_gameplay.isHelpRunning = false;	
+		PopupManager.isbackButtonAvailable = true;
 		Gesture.onTouchUpE -= new Gesture.TouchUpHandler(shortTapEvent);
 		Gesture.onMouse1UpE -= new Gesture.Mouse1UpHandler (shortTapEvent);
 		

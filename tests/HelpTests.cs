@@ -137,6 +137,7 @@ public class HelpTests : IDisposable {
 		host.Run("wait 1");
 		Assert.Equal("p_gameplay_classic", host.TopScreen);
 		Assert.Equal(1, PlayerPrefs.GetInt("bar_help"));
+		Assert.True(PopupManager.isbackButtonAvailable);
 		Assert.Equal(32, Levelmanager.LevelList[0].barFillValue);
 		Assert.Equal(0, Level.bar_value);
 		Assert.True(Level.timer_box.gameObject.activeSelf);
