@@ -71,6 +71,10 @@ public class s_classic_gameplay : MonoBehaviour
 		txt_level.text = Constants.CURRENT_LEVEL.ToString();
 		showTexts();
 		Loading.gameObject.SetActive(false);
+		if (Constants.GAMEMODETYPE == GameMode.MULTIPLAYER)
+		{
+			MultiplayerCommon.onDualLevelStart();
+		}
 		startLevelOrHelp();
 	}
 
@@ -231,6 +235,10 @@ public class s_classic_gameplay : MonoBehaviour
 			sprite.spriteId = sprite.GetSpriteIdByName("key");
 			keys_found++;
 			UpdateScore_xml("Key", column, 1, 0);
+			if (Constants.GAMEMODETYPE == GameMode.MULTIPLAYER)
+			{
+				MultiplayerCommon.onKeyFound(keys_found);
+			}
 		}
 		else if (tag.Contains("joker"))
 		{
@@ -487,14 +495,35 @@ public class s_classic_gameplay : MonoBehaviour
 
 	#region Winning
 	/// <summary>
-	/// The last key is found: the clock stops, the all-keys banner plays, then the level is complete.
+	/// The last key is found: the clock stops, the all-keys banner plays, then the level is complete
+	/// (in a match, the match is won).
 	/// </summary>
 	void onAllKeysFound()
 	{
 		allowTouch = false;
 		stopTimerCall();
 		PopupManager.sInstance.pushScreen(PopupManager.sInstance.SpawnObjectFromResource("prefabs", "p_allKeysFound"));
-		StartCoroutine(showLevelComplete());
+		StartCoroutine(Constants.GAMEMODETYPE == GameMode.MULTIPLAYER ? showDualResult(true) : showLevelComplete());
+	}
+
+	/// <summary>
+	/// The opponent found every key first: the clock stops, the banner says the opponent wins, then the
+	/// match is lost.
+	/// </summary>
+	public void onOpponentAllKeysFound()
+	{
+		allowTouch = false;
+		stopTimerCall();
+		GameObject banner = PopupManager.sInstance.SpawnObjectFromResource("prefabs", "p_allKeysFound");
+		PopupManager.sInstance.pushScreen(banner);
+		banner.GetComponent<s_AllKeyFoundAnim>().changeRibbon();
+		StartCoroutine(showDualResult(false));
+	}
+
+	IEnumerator showDualResult(bool isWin)
+	{
+		yield return new WaitForSeconds(3.2f);
+		MultiplayerCommon.showResult(isWin);
 	}
 
 	IEnumerator showLevelComplete()
@@ -524,7 +553,11 @@ public class s_classic_gameplay : MonoBehaviour
 	{
 		time_value--;
 		showTexts();
-		if (time_value <= 0)
+		if (time_value <= 0 && Constants.GAMEMODETYPE == GameMode.MULTIPLAYER)
+		{
+			MultiplayerCommon.onTimeUp(keys_found);
+		}
+		else if (time_value <= 0)
 		{
 			onTimeOut();
 		}
@@ -557,6 +590,26 @@ public class s_classic_gameplay : MonoBehaviour
 	public void callReset()
 	{
 		stopTimerCall();
+		if (Constants.GAMEMODETYPE == GameMode.MULTIPLAYER)
+		{
+			callRematch();
+			return;
+		}
+		Levelmanager.startLevel();
+	}
+
+	/// <summary>
+	/// A rematch plays the next dual level: its match screen comes on the next frame, once the
+	/// result screen that asked for it is closed.
+	/// </summary>
+	void callRematch()
+	{
+		PlayerPrefs.SetInt("rematchCount", PlayerPrefs.GetInt("rematchCount", 0) + 1);
+		Invoke("startDualLevel", 0f);
+	}
+
+	void startDualLevel()
+	{
 		Levelmanager.startLevel();
 	}
 
