@@ -36,6 +36,10 @@ public class s_mainscreen : MonoBehaviour
         if (instance == null)
         {
             instance = this;
+            // A menu spawned again (back from the map) hands its energy button to s_Energy, which shows the lives on it.
+            s_Energy energy = Camera.main.GetComponent<s_Energy>();
+            energy.txtEnergyButton = transform.Find("buttons/upper_panel/btn_energy/txt_energy").GetComponent<TextMesh>();
+            energy.txtEnergyButton.text = Constants.energy.ToString();
         }
         else
         {
@@ -238,6 +242,12 @@ public class s_mainscreen : MonoBehaviour
                 }
             }
         }
+        // Later launches offer the sign-in prompt (google_signIn) while signed out; its sign-in is
+        // logged as coming from the app launch when the main menu is up.
+        else if ((Constants.MarketPlace == "google" || Constants.MarketPlace == "samsung") && !PlayGameServices.isSignedIn() && PopupManager.sInstance.isInternetAvailable())
+        {
+            PopupManager.sInstance.pushScreen(PopupManager.sInstance.SpawnObjectFromResource("prefabs", "google_signIn"));
+        }
         // The rating prompt needs more than 15 unlocked levels, a review launch count divisible by
         // 3 (0, 3, 6...), no earlier rating and no prompt yet this session.
         if (Constants.LAST_UNLOCKED_LEVEL > 15 && PlayerPrefs.GetInt("AppLaunchCountForReview", 0) % 3 == 0 && PlayerPrefs.GetInt("rateusDone", 0) == 0 && GameDataManager.rate_us_showed == 0)
@@ -434,6 +444,9 @@ public class s_mainscreen : MonoBehaviour
 			} else if (hit.transform.name.Contains ("btn_freeCoins") && allow_touch == true) {
 				onButtonClick (hit.transform.gameObject);
 				Invoke ("OnFreeCoinsClick", delay / 2);
+			} else if (hit.transform.name.Contains ("btn_energy") && allow_touch == true) {
+				onButtonClick (hit.transform.gameObject);
+				Invoke ("OnEnergyClick", delay / 2);
 			} else if (hit.transform.name.Contains ("btn_bonus") && allow_touch == true) {
 				onButtonClick (hit.transform.gameObject);
 				Invoke ("OnBonusClick", delay / 2);
@@ -451,6 +464,11 @@ public class s_mainscreen : MonoBehaviour
 		
 		GameObject bonus_popup = PopupManager.sInstance.SpawnObjectFromResource ("prefabs", "p_bonusPopup");
 		PopupManager.sInstance.pushScreen (bonus_popup);
+	}
+
+	void OnEnergyClick ()
+	{
+		PopupManager.sInstance.pushScreen (PopupManager.sInstance.SpawnObjectFromResource ("prefabs", "p_Want_More_Life"));
 	}
 
 	void OnGPlusClick ()
