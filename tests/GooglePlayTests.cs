@@ -93,6 +93,8 @@ public class GooglePlayTests : IDisposable {
 		host.Run("wait 2");
 		host.Run("tap level_1");
 		host.Run("wait 2");
+		// Level 1 opens under its first-move hint; back closes it.
+		host.Run("back");
 		for (int n = 1; n <= 48 && host.TopScreen == "p_gameplay_classic"; n++) {
 			host.Run("tap bubble_" + n);
 		}
@@ -105,6 +107,8 @@ public class GooglePlayTests : IDisposable {
 		host.Run("wait 1");
 		host.Run("tap level_1");
 		host.Run("wait 2");
+		// Level 1 opens under its first-move hint; back closes it.
+		host.Run("back");
 		Assert.Equal("p_gameplay_classic", host.TopScreen);
 		Assert.Equal(score, GooglePlayGameServices.sinstance.GoogleLeaderBoard_Fetchdate(1).Single().level.ToString());
 		host.Run("quit");
@@ -164,6 +168,8 @@ public class GooglePlayTests : IDisposable {
 		host.Run("wait 4");
 		host.Run("tap level_1");
 		host.Run("wait 2");
+		// Level 1 opens under its first-move hint; back closes it.
+		host.Run("back");
 		host.Run("wait " + (s_classic_gameplay.sInstance.time_value + 5));
 		host.Run("tap btn_back");
 		host.Run("wait 1");
