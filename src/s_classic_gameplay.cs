@@ -105,6 +105,8 @@ public class s_classic_gameplay : MonoBehaviour
 	public void startLevel()
 	{
 		allowTouch = true;
+		// A tutorial may have hidden the bar while it showed.
+		progress_bar.gameObject.SetActive(true);
 		StartTimer();
 		startSpecialBubbles();
 	}
@@ -1051,10 +1053,21 @@ public class s_classic_gameplay : MonoBehaviour
 			return "p_inGameHelp";
 		case 3:
 			return "p_onfireHelp";
+		case 6:
+		case 15:
+		case 20:
+		case 24:
+			return "p_powerHelp";
+		case 8:
+			return "p_skullDynamiteHelp";
+		case 10:
+			return "p_infectionHelp";
 		case 12:
 			return PlayerPrefs.GetInt("bar_help", 0) == 0 ? "p_BarHelp" : null;
 		case 14:
 			return "p_behaviourHelp";
+		case 18:
+			return "p_freezeHelp";
 		}
 		return null;
 	}

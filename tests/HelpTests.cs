@@ -146,4 +146,45 @@ public class HelpTests : IDisposable {
 		Start(12);
 		Assert.Equal("p_gameplay_classic", host.TopScreen);
 	}
+
+	// The special-bubble helps play their demo until it has run once, then continue starts the level.
+	[Theory]
+	[InlineData(8, "p_skullDynamiteHelp")]
+	[InlineData(10, "p_infectionHelp")]
+	[InlineData(18, "p_freezeHelp")]
+	public void ASpecialBubbleHelpShowsContinueAfterItsDemoAndContinueStartsTheLevel(int level, string help) {
+		Start(level);
+		Assert.Equal(help, host.TopScreen);
+		Assert.False(Level.progress_bar.gameObject.activeSelf && level != 18);
+		Assert.Null(GameObject.Find("txt_continue"));
+		int time = Level.time_value;
+		host.Run("wait 12");
+		Assert.Equal(time, Level.time_value);
+		host.Run("tap txt_continue");
+		host.Run("wait 1");
+		Assert.Equal("p_gameplay_classic", host.TopScreen);
+		Assert.False(s_classic_gameplay.isHelpRunning);
+		Assert.True(Level.progress_bar.gameObject.activeSelf);
+		host.Run("wait 2");
+		Assert.InRange(Level.time_value, time - 3, time - 2);
+	}
+
+	// The power help of level 6 shows the Unicorn; continue points at its button, and a tap there sets the board on fire.
+	[Fact]
+	public void ThePowerHelpFiresItsPowerFromItsButtonAndStartsTheLevel() {
+		Start(6);
+		Assert.Equal("p_powerHelp", host.TopScreen);
+		Transform help = GameObject.Find("p_powerHelp").transform;
+		Assert.True(help.Find("onfire_power").gameObject.activeSelf);
+		Assert.False(help.Find("hammer_power").gameObject.activeSelf);
+		host.Run("wait 12");
+		host.Run("tap txt_continue");
+		Assert.True(help.Find("button_next").gameObject.activeSelf);
+		Assert.Equal(-2.8f, help.Find("button_next/mask").localPosition.x);
+		host.Run("tap mask");
+		host.Run("wait 1");
+		Assert.Equal("p_gameplay_classic", host.TopScreen);
+		Assert.True(Level.onFire);
+		Assert.True(Level.allowTouch);
+	}
 }

@@ -136,7 +136,8 @@ public class LevelMapTests : IDisposable {
 		host.Run("tap level_6");
 		Assert.NotNull(GameObject.Find("p_levelScreen").transform.Find("life loss"));
 		host.Run("wait 1");
-		Assert.Equal("p_gameplay_classic", host.TopScreen);
+		// Level 6 opens under its power help.
+		Assert.Equal("p_powerHelp", host.TopScreen);
 		Assert.Equal(6, Constants.CURRENT_LEVEL);
 	}
 

@@ -312,14 +312,15 @@ public class SpecialBubblesTests : IDisposable {
 	[Fact]
 	public void WithNoUnicornLeftTheBoostScreenOffersToStartTheLevelOnFireForAVideo() {
 		XMLParser.sInstance.mlist_PowerDetails[0].count = 0;
-		Start(6);
+		// Level 7: level 6 opens with the power help instead.
+		Start(7);
 		Assert.Equal("BoostScreen", host.TopScreen);
 		Assert.False(Level.allowTouch);
 		host.Run("tap black");
 		Assert.Equal("p_gameplay_classic", host.TopScreen);
 		Assert.True(Level.allowTouch);
 		Assert.False(Level.onFire);
-		Start(6);
+		Start(7);
 		host.Run("tap btn_watchVideo");
 		host.Run("wait 4");
 		Assert.Equal("p_gameplay_classic", host.TopScreen);
