@@ -169,22 +169,24 @@ public class HelpTests : IDisposable {
 		Assert.InRange(Level.time_value, time - 3, time - 2);
 	}
 
-	// The power help of level 6 shows the Unicorn; continue points at its button, and a tap there sets the board on fire.
-	[Fact]
-	public void ThePowerHelpFiresItsPowerFromItsButtonAndStartsTheLevel() {
-		Start(6);
+	// A power help shows its power; continue points at the power's button, and a tap there fires it (on fire, the frozen clock).
+	[Theory]
+	[InlineData(6, "onfire_power", -2.8f)]
+	[InlineData(15, "freeze_Power", -1.95f)]
+	public void ThePowerHelpFiresItsPowerFromItsButtonAndStartsTheLevel(int level, string panel, float button) {
+		Start(level);
 		Assert.Equal("p_powerHelp", host.TopScreen);
 		Transform help = GameObject.Find("p_powerHelp").transform;
-		Assert.True(help.Find("onfire_power").gameObject.activeSelf);
+		Assert.True(help.Find(panel).gameObject.activeSelf);
 		Assert.False(help.Find("hammer_power").gameObject.activeSelf);
 		host.Run("wait 12");
 		host.Run("tap txt_continue");
-		Assert.True(help.Find("button_next").gameObject.activeSelf);
-		Assert.Equal(-2.8f, help.Find("button_next/mask").localPosition.x);
+		Assert.False(help.Find(panel).gameObject.activeSelf);
+		Assert.Equal(button, help.Find("button_next/mask").localPosition.x);
 		host.Run("tap mask");
 		host.Run("wait 1");
 		Assert.Equal("p_gameplay_classic", host.TopScreen);
-		Assert.True(Level.onFire);
+		Assert.True(level == 6 ? Level.onFire : Level.timerFrozen);
 		Assert.True(Level.allowTouch);
 	}
 }
