@@ -40,6 +40,9 @@ public class LevelMapTests : IDisposable {
 		Assert.Equal("circle-active", Sprite(Level(1)));
 		host.Run("tap level_1");
 		host.Run("wait 1");
+		// Level 1 opens under its first-move hint, which back closes.
+		Assert.Equal("p_inGameHelp", host.TopScreen);
+		host.Run("back");
 		Assert.Equal("p_gameplay_classic", host.TopScreen);
 		Assert.Null(GameObject.Find("p_levelScreen"));
 		Assert.Equal(1, Constants.CURRENT_LEVEL);
@@ -97,7 +100,7 @@ public class LevelMapTests : IDisposable {
 		Assert.Equal("p_levelScreen", host.TopScreen);
 		host.Run("tap level_1");
 		host.Run("wait 1");
-		Assert.Equal("p_gameplay_classic", host.TopScreen);
+		Assert.Equal("p_inGameHelp", host.TopScreen);
 	}
 
 	[Fact]
@@ -133,7 +136,8 @@ public class LevelMapTests : IDisposable {
 		host.Run("tap level_6");
 		Assert.NotNull(GameObject.Find("p_levelScreen").transform.Find("life loss"));
 		host.Run("wait 1");
-		Assert.Equal("p_gameplay_classic", host.TopScreen);
+		// Level 6 opens under its power help.
+		Assert.Equal("p_powerHelp", host.TopScreen);
 		Assert.Equal(6, Constants.CURRENT_LEVEL);
 	}
 
