@@ -98,7 +98,7 @@ public class s_classic_gameplay : MonoBehaviour
 		{
 			MultiplayerCommon.onDualLevelStart();
 		}
-		if (!offerBoost())
+		if (!showLevelHelp() && !offerBoost())
 		{
 			startLevel();
 		}
@@ -110,6 +110,8 @@ public class s_classic_gameplay : MonoBehaviour
 	public void startLevel()
 	{
 		allowTouch = true;
+		// A tutorial may have hidden the bar while it showed.
+		progress_bar.gameObject.SetActive(true);
 		StartTimer();
 		startSpecialBubbles();
 	}
@@ -229,7 +231,7 @@ public class s_classic_gameplay : MonoBehaviour
 			onFunModeInstructionTap(pos);
 			return;
 		}
-		if (!allowTouch || isHelpRunning || Constants.isGamePaused || PopupManager.sInstance.getTopScreen() != gameObject)
+		if (!allowTouch || isHelpRunning || Constants.isGamePaused || !boardOnTop())
 		{
 			return;
 		}
@@ -323,6 +325,10 @@ public class s_classic_gameplay : MonoBehaviour
 		if (tag.Contains("Keybubble") && keys_found == Levelmanager.LevelList[0].keys)
 		{
 			onAllKeysFound();
+		}
+		else if (type == 0)
+		{
+			nextBarHelp();
 		}
 	}
 
@@ -1006,6 +1012,111 @@ public class s_classic_gameplay : MonoBehaviour
 			setAnimation(bubble, "Animations/clown_animation");
 		}
 		callParticle("glass break", bubble, 0f, -0.2f);
+	}
+	#endregion
+
+	#region Help
+	/// <summary>
+	/// A classic level that help.xml names (XMLParser.getLevelNode keeps its entry in currentHelpNode)
+	/// opens its tutorial over the board; the tutorial sets isHelpRunning and its close starts the level.
+	/// Level 12 plays the bar tutorial on the "11-1" settings while bar_help is 0: the board takes taps
+	/// between its steps and the clock stays stopped until it restarts the level. On level 1 the level
+	/// starts and the first-move hint holds it (Time.timeScale 0) over the bubble to tap. Returns false
+	/// when the level has no help.
+	/// </summary>
+	bool showLevelHelp()
+	{
+		string help = null;
+		if (Constants.GAMEMODETYPE == GameMode.CLASSIC && XMLParser.sInstance.getLevelNode(Constants.CURRENT_LEVEL) == 1)
+		{
+			help = helpScreen(Constants.CURRENT_LEVEL);
+		}
+		if (help == null)
+		{
+			return false;
+		}
+		if (help == "p_inGameHelp")
+		{
+			startLevel();
+		}
+		else if (help == "p_BarHelp")
+		{
+			allowTouch = true;
+		}
+		GameObject screen = PopupManager.sInstance.SpawnObjectFromResource("prefabs/Help", help);
+		PopupManager.sInstance.pushScreen(screen);
+		if (help == "p_inGameHelp")
+		{
+			screen.SendMessage("setValue", firstMoveBubble());
+		}
+		return true;
+	}
+
+	/// <summary>
+	/// The tutorial of each level with a help.xml entry: the new bubble kind or power of that level.
+	/// </summary>
+	static string helpScreen(int level)
+	{
+		switch (level)
+		{
+		case 1:
+			return "p_inGameHelp";
+		case 3:
+			return "p_onfireHelp";
+		case 6:
+		case 15:
+		case 20:
+		case 24:
+			return "p_powerHelp";
+		case 8:
+			return "p_skullDynamiteHelp";
+		case 10:
+			return "p_infectionHelp";
+		case 12:
+			return PlayerPrefs.GetInt("bar_help", 0) == 0 ? "p_BarHelp" : null;
+		case 14:
+			return "p_behaviourHelp";
+		case 18:
+			return "p_freezeHelp";
+		}
+		return null;
+	}
+
+	/// <summary>
+	/// The bubble the first-move hint points at: a plain bubble near the middle of the board.
+	/// </summary>
+	GameObject firstMoveBubble()
+	{
+		Transform best = null;
+		foreach (Transform bubble in Container)
+		{
+			if (bubble.tag == "normal-active" && (best == null || bubble.localPosition.magnitude < best.localPosition.magnitude))
+			{
+				best = bubble;
+			}
+		}
+		return best.gameObject;
+	}
+
+	/// <summary>
+	/// The board takes taps when it is the top screen, or under the bar tutorial between its steps.
+	/// </summary>
+	bool boardOnTop()
+	{
+		GameObject top = PopupManager.sInstance.getTopScreen();
+		return top == gameObject || (top != null && top.name == "p_BarHelp");
+	}
+
+	/// <summary>
+	/// The bar tutorial shows its next step at the player's next pop once a step is closed.
+	/// </summary>
+	void nextBarHelp()
+	{
+		GameObject barHelp = GameObject.Find("p_BarHelp");
+		if (barHelp != null && !isHelpRunning)
+		{
+			barHelp.GetComponent<s_barHelp>().enable_help();
+		}
 	}
 	#endregion
 

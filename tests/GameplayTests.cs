@@ -38,6 +38,10 @@ public class GameplayTests : IDisposable {
 		}
 		Levelmanager.startLevel();
 		host.Run("wait 1");
+		// A level's tutorial is closed with the back key, as a player may close it.
+		if (s_classic_gameplay.isHelpRunning) {
+			host.Run("back");
+		}
 	}
 
 	static s_classic_gameplay Level {
@@ -99,6 +103,8 @@ public class GameplayTests : IDisposable {
 		host.Run("wait 2");
 		host.Run("tap level_1");
 		host.Run("wait 2");
+		// Level 1 opens under its first-move hint; back closes it.
+		host.Run("back");
 		Assert.Equal("p_gameplay_classic", host.TopScreen);
 		Assert.Equal(48, Level.Container.childCount);
 		Assert.Equal("0/1", Text("p_gameplay_classic", "key_box/txt_keys"));
@@ -250,6 +256,10 @@ public class GameplayTests : IDisposable {
 		Assert.Equal("3", first.Attribute("ratings").Value);
 		Assert.Equal("0", first.Attribute("retry").Value);
 		host.Run("tap btn_replay");
+		host.Run("wait 1");
+		// Level 3's tutorial opens again on a replay; back closes it and the clock starts.
+		Assert.Equal("p_onfireHelp", host.TopScreen);
+		host.Run("back");
 		host.Run("wait 1");
 		Assert.Equal("p_gameplay_classic", host.TopScreen);
 		Assert.Equal(0, Constants.CLASSIC_CURRENTSCORE);

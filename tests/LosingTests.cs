@@ -34,6 +34,10 @@ public class LosingTests : IDisposable {
 		}
 		host.Run("tap level_" + level);
 		host.Run("wait 2");
+		// A level's tutorial is closed with the back key, as a player may close it.
+		if (s_classic_gameplay.isHelpRunning) {
+			host.Run("back");
+		}
 		Assert.Equal("p_gameplay_classic", host.TopScreen);
 	}
 
@@ -72,7 +76,8 @@ public class LosingTests : IDisposable {
 		Assert.Contains("failedCount=\"1\"", System.IO.File.ReadAllText(game.File("cloud_0.txt")));
 		host.Run("tap btn_playagain");
 		host.Run("wait 1");
-		Assert.Equal("p_gameplay_classic", host.TopScreen);
+		// Level 1 starts over under its first-move hint.
+		Assert.Equal("p_inGameHelp", host.TopScreen);
 		Assert.InRange(Timer, 88, 90);
 	}
 
