@@ -89,6 +89,11 @@ public class s_classic_gameplay : MonoBehaviour
 		txt_level.text = Constants.CURRENT_LEVEL.ToString();
 		showTexts();
 		Loading.gameObject.SetActive(false);
+		if (Constants.GAMEMODETYPE == GameMode.FUN)
+		{
+			showFunModeInstruction();
+			return;
+		}
 		if (Constants.GAMEMODETYPE == GameMode.MULTIPLAYER)
 		{
 			MultiplayerCommon.onDualLevelStart();
@@ -221,6 +226,11 @@ public class s_classic_gameplay : MonoBehaviour
 
 	void onTouchDown(Vector2 pos)
 	{
+		if (PopupManager.sInstance.getItemOnStack() == "p_funModeInstruction")
+		{
+			onFunModeInstructionTap(pos);
+			return;
+		}
 		if (!allowTouch || isHelpRunning || Constants.isGamePaused || !boardOnTop())
 		{
 			return;
@@ -1154,6 +1164,42 @@ public class s_classic_gameplay : MonoBehaviour
 	}
 	#endregion
 
+	#region Fun mode
+	/// <summary>
+	/// A fun level begins behind its instruction, which starts it once closed (s_funModeInstruction).
+	/// </summary>
+	void showFunModeInstruction()
+	{
+		PopupManager.sInstance.pushScreen(PopupManager.sInstance.SpawnObjectFromResource("prefabs", "p_funModeInstruction"));
+	}
+
+	void onFunModeInstructionTap(Vector2 pos)
+	{
+		RaycastHit hit;
+		if (Physics.Raycast(PopupManager.sInstance.UICamera.ScreenPointToRay(pos), out hit, 20f, ~(1 << 9)) && hit.transform.name == "txt_continue")
+		{
+			PopupManager.sInstance.onCloseButtonPressed();
+		}
+	}
+
+	public void startFunMode()
+	{
+		startLevel();
+	}
+
+	/// <summary>
+	/// A fun level has no keys: it ends when its time is up and no rescue is taken, with the score on the fun level-complete screen.
+	/// </summary>
+	void showFunModeComplete()
+	{
+		stopTimerCall();
+		allowTouch = false;
+		GameObject levelComplete = PopupManager.sInstance.SpawnObjectFromResource("prefabs", "p_levelComplete_funMode");
+		PopupManager.sInstance.pushScreen(levelComplete);
+		levelComplete.GetComponent<s_levelcomplete>().set_funModeData(Constants.CLASSIC_CURRENTSCORE, coins_earned);
+	}
+	#endregion
+
 	#region Timer
 	public void StartTimer()
 	{
@@ -1236,6 +1282,11 @@ public class s_classic_gameplay : MonoBehaviour
 
 	public void CallMyGameOver()
 	{
+		if (Constants.GAMEMODETYPE == GameMode.FUN)
+		{
+			showFunModeComplete();
+			return;
+		}
 		stopTimerCall();
 		allowTouch = false;
 		GameObject gameover = PopupManager.sInstance.SpawnObjectFromResource("prefabs", "p_gameover");
