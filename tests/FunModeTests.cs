@@ -9,24 +9,13 @@ public class FunModeTests : IDisposable {
 	Host host;
 
 	public FunModeTests() {
-		host = game.Launch();
-		host.Run("tap btn_agree");
-		host.Run("wait 2");
-		for (int i = 0; i < 5 && host.TopScreen != "p_mainscreen"; i++) {
-			host.Run("back");
-		}
+		host = game.LaunchAgreed();
 		// As the mode unlock popup leaves it once fun mode is unlocked.
 		PlayerPrefs.SetInt("funModeUnlocked", 2);
 		s_mainscreen.instance.manage_buttons();
 	}
 
-	// A level left open would stay in the game's statics for the next test's launch, as a new process would not.
 	public void Dispose() {
-		Constants.isGamePlayMode = false;
-		Constants.CURRENT_LEVEL = 1;
-		Constants.GAMEMODETYPE = 1;
-		s_classic_gameplay.sInstance = null;
-		s_classic_gameplay.isHelpRunning = false;
 		PlayGameServices.signOut();
 		game.Dispose();
 	}

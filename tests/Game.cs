@@ -2,12 +2,23 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using UnityEngine;
 using Xunit;
 
 public class Game : IDisposable {
 	public readonly string data = Path.Combine(Path.GetTempPath(), "game-" + Guid.NewGuid().ToString("N"));
 
+	// The game's statics go back to what a new process has, for the next test's launch in this process.
 	public void Dispose() {
+		Constants.isGamePlayMode = false;
+		Constants.isGamePaused = false;
+		Constants.CURRENT_LEVEL = 1;
+		Constants.GAMEMODETYPE = GameMode.CLASSIC;
+		Time.timeScale = 1;
+		s_classic_gameplay.isHelpRunning = false;
+		s_megaBonusManager.currentDay = 0;
+		LocalNotificationPlugin.opened = string.Empty;
+		s_inapp_manager.paidForTest = false;
 		if (Directory.Exists(data)) {
 			Directory.Delete(data, true);
 		}
@@ -17,6 +28,17 @@ public class Game : IDisposable {
 	public Host Launch() {
 		Host host = new Host(data, new StringWriter());
 		host.Start();
+		return host;
+	}
+
+	// A launch on which the player agrees to the policy and closes what comes over the main menu.
+	public Host LaunchAgreed() {
+		Host host = Launch();
+		host.Run("tap btn_agree");
+		host.Run("wait 2");
+		for (int i = 0; i < 5 && host.TopScreen != "p_mainscreen"; i++) {
+			host.Run("back");
+		}
 		return host;
 	}
 

@@ -15,10 +15,7 @@ public class GooglePlayTests : IDisposable {
 		Console.SetError(log);
 	}
 
-	// A level left open must not carry into the next test's launch.
 	public void Dispose() {
-		Constants.isGamePlayMode = false;
-		s_classic_gameplay.sInstance = null;
 		Console.SetError(stderr);
 		game.Dispose();
 	}

@@ -9,20 +9,10 @@ public class HelpTests : IDisposable {
 	Host host;
 
 	public HelpTests() {
-		host = game.Launch();
-		host.Run("tap btn_agree");
-		host.Run("wait 2");
-		for (int i = 0; i < 5 && host.TopScreen != "p_mainscreen"; i++) {
-			host.Run("back");
-		}
+		host = game.LaunchAgreed();
 	}
 
-	// A level or tutorial left open would stay in the game's statics for the next test's launch.
 	public void Dispose() {
-		Constants.isGamePlayMode = false;
-		Constants.CURRENT_LEVEL = 1;
-		s_classic_gameplay.sInstance = null;
-		s_classic_gameplay.isHelpRunning = false;
 		game.Dispose();
 	}
 

@@ -10,17 +10,10 @@ public class LevelMapTests : IDisposable {
 	Host host;
 
 	public LevelMapTests() {
-		host = game.Launch();
-		host.Run("tap btn_agree");
-		host.Run("wait 2");
-		for (int i = 0; i < 5 && host.TopScreen != "p_mainscreen"; i++) {
-			host.Run("back");
-		}
+		host = game.LaunchAgreed();
 	}
 
-	// A level left open would stay in the game's statics for the next test's launch, as a new process would not.
 	public void Dispose() {
-		Constants.isGamePlayMode = false;
 		game.Dispose();
 	}
 

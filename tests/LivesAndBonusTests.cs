@@ -9,10 +9,7 @@ public class LivesAndBonusTests : IDisposable {
 	Game game = new Game();
 	Host host;
 
-	// The game's statics as a new process has them, for the next test's launch.
 	public void Dispose() {
-		LocalNotificationPlugin.opened = string.Empty;
-		s_megaBonusManager.currentDay = 0;
 		game.Dispose();
 	}
 

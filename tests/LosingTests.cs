@@ -9,17 +9,10 @@ public class LosingTests : IDisposable {
 	Host host;
 
 	public LosingTests() {
-		host = game.Launch();
-		host.Run("tap btn_agree");
-		host.Run("wait 2");
-		for (int i = 0; i < 5 && host.TopScreen != "p_mainscreen"; i++) {
-			host.Run("back");
-		}
+		host = game.LaunchAgreed();
 	}
 
-	// The game's statics outlive a launch in this process: a level left open must not carry into the next test's launch.
 	public void Dispose() {
-		Constants.isGamePlayMode = false;
 		game.Dispose();
 	}
 

@@ -12,21 +12,11 @@ public class MultiplayerTests : IDisposable {
 	public MultiplayerTests() {
 		Directory.CreateDirectory(game.data);
 		File.WriteAllText(game.File("PlayerPrefs.txt"), "i\tmultiplayerUnlocked\t2\n");
-		host = game.Launch();
-		host.Run("tap btn_agree");
-		host.Run("wait 2");
-		for (int i = 0; i < 5 && host.TopScreen != "p_mainscreen"; i++) {
-			host.Run("back");
-		}
+		host = game.LaunchAgreed();
 	}
 
-	// A match left open would stay in the game's statics for the next test's launch, as a new process would not.
 	public void Dispose() {
 		MultiplayerCommon.leaveRoom();
-		Constants.GAMEMODETYPE = GameMode.CLASSIC;
-		Constants.isGamePlayMode = false;
-		Constants.CURRENT_LEVEL = 1;
-		s_classic_gameplay.sInstance = null;
 		game.Dispose();
 	}
 

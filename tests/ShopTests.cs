@@ -11,7 +11,6 @@ public class ShopTests : IDisposable {
 	Host host;
 
 	public void Dispose() {
-		s_inapp_manager.paidForTest = false;
 		game.Dispose();
 	}
 
@@ -24,12 +23,7 @@ public class ShopTests : IDisposable {
 			Directory.CreateDirectory(game.data);
 			saved.Save(game.File("GameData.xml"));
 		}
-		host = game.Launch();
-		host.Run("tap btn_agree");
-		host.Run("wait 2");
-		for (int i = 0; i < 5 && host.TopScreen != "p_mainscreen"; i++) {
-			host.Run("back");
-		}
+		host = game.LaunchAgreed();
 		Assert.Equal("p_mainscreen", host.TopScreen);
 	}
 

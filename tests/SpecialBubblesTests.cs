@@ -11,22 +11,10 @@ public class SpecialBubblesTests : IDisposable {
 	Host host;
 
 	public SpecialBubblesTests() {
-		host = game.Launch();
-		host.Run("tap btn_agree");
-		host.Run("wait 2");
-		for (int i = 0; i < 5 && host.TopScreen != "p_mainscreen"; i++) {
-			host.Run("back");
-		}
+		host = game.LaunchAgreed();
 	}
 
-	// A level left open (a shop over it stops the time) would stay in the statics for the next test's launch.
 	public void Dispose() {
-		Time.timeScale = 1;
-		Constants.isGamePaused = false;
-		s_classic_gameplay.isHelpRunning = false;
-		Constants.isGamePlayMode = false;
-		Constants.CURRENT_LEVEL = 1;
-		s_classic_gameplay.sInstance = null;
 		game.Dispose();
 	}
 
