@@ -22,7 +22,7 @@ public static class Scenes {
 		cam.AddComponent<GooglePlayGameServices>();
 		cam.AddComponent<CloudDataController>();
 		cam.AddComponent<s_megaBonusManager>();
-		s_Energy energy = cam.AddComponent<s_Energy>();
+		cam.AddComponent<s_Energy>();
 		cam.AddComponent<XMLParser>().UICamera = camera;
 		cam.AddComponent<FacebookHelper>();
 
@@ -49,10 +49,6 @@ public static class Scenes {
 		cam.SetActive(true);
 		frequency.SetActive(true);
 		manager.SpawnObjectFromResource("prefabs", "loadingScreen");
-		GameObject main = manager.SpawnObjectFromResource("prefabs", "p_mainscreen");
-		Transform energyText = main.transform.Find("buttons/upper_panel/btn_energy/txt_energy");
-		if (energyText != null) {
-			energy.txtEnergyButton = energyText.GetComponent<TextMesh>();
-		}
+		manager.SpawnObjectFromResource("prefabs", "p_mainscreen");
 	}
 }
