@@ -42,6 +42,18 @@ public class Game : IDisposable {
 		return host;
 	}
 
+	// Starts a classic level as the map does once a level is tapped: the screen on top (the map, the menu
+	// or the result over a level) closes; a level already on screen is reused.
+	public void StartLevel(Host host, int level) {
+		Constants.CURRENT_LEVEL = level;
+		Constants.GAMEMODETYPE = GameMode.CLASSIC;
+		if (host.TopScreen != "p_gameplay_classic") {
+			UnityEngine.Object.Destroy(PopupManager.sInstance.popScreen());
+		}
+		Levelmanager.startLevel();
+		host.Run("wait 1");
+	}
+
 	// A launch of Player.dll in its own process, as a person runs it, with the commands on standard input.
 	public string Play(params string[] commands) {
 		string dir = Path.GetDirectoryName(typeof(Host).Assembly.Location);

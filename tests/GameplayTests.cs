@@ -21,14 +21,7 @@ public class GameplayTests : IDisposable {
 
 	// Starts a level as the map does once a level is tapped.
 	void Start(int level) {
-		Constants.CURRENT_LEVEL = level;
-		Constants.GAMEMODETYPE = 1;
-		// The map (or the result over a level) closes; a level already on screen is reused.
-		if (host.TopScreen != "p_gameplay_classic") {
-			UnityEngine.Object.Destroy(PopupManager.sInstance.popScreen());
-		}
-		Levelmanager.startLevel();
-		host.Run("wait 1");
+		game.StartLevel(host, level);
 		// A level's tutorial is closed with the back key, as a player may close it.
 		if (s_classic_gameplay.isHelpRunning) {
 			host.Run("back");

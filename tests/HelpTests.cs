@@ -16,17 +16,6 @@ public class HelpTests : IDisposable {
 		game.Dispose();
 	}
 
-	// Starts a level as the map does once a level is tapped.
-	void Start(int level) {
-		Constants.CURRENT_LEVEL = level;
-		Constants.GAMEMODETYPE = 1;
-		if (host.TopScreen != "p_gameplay_classic") {
-			UnityEngine.Object.Destroy(PopupManager.sInstance.popScreen());
-		}
-		Levelmanager.startLevel();
-		host.Run("wait 1");
-	}
-
 	static s_classic_gameplay Level {
 		get { return s_classic_gameplay.sInstance; }
 	}
@@ -44,7 +33,7 @@ public class HelpTests : IDisposable {
 	// Level 1 starts held under its first-move hint; the hinted bubble's tap pops it and the clock runs.
 	[Fact]
 	public void LevelOneOpensTheFirstMoveHintAndItsTapStartsTheClock() {
-		Start(1);
+		game.StartLevel(host, 1);
 		Assert.Equal("p_inGameHelp", host.TopScreen);
 		Assert.True(s_classic_gameplay.isHelpRunning);
 		Transform mask = GameObject.Find("p_inGameHelp").transform.Find("helpContainer_3/mask_2");
@@ -66,7 +55,7 @@ public class HelpTests : IDisposable {
 	// Level 14, the first with clown bubbles, opens their help; its continue starts the clock.
 	[Fact]
 	public void TheClownHelpOpensBeforeItsLevelAndContinueStartsIt() {
-		Start(14);
+		game.StartLevel(host, 14);
 		Assert.Equal("p_behaviourHelp", host.TopScreen);
 		Assert.Equal("Leave the sad bubbles alone: they cost you points!", GameObject.Find("p_behaviourHelp").transform.Find("helpContainer/text_3").GetComponent<TextMesh>().text);
 		host.Run("wait 2");
@@ -81,7 +70,7 @@ public class HelpTests : IDisposable {
 	// Level 3's help swipes a thumb over its bubbles, which burn as it passes; any tap closes it and starts the level.
 	[Fact]
 	public void TheOnFireHelpBurnsTheBubblesItsThumbCrossesAndAnyTapStartsTheLevel() {
-		Start(3);
+		game.StartLevel(host, 3);
 		Assert.Equal("p_onfireHelp", host.TopScreen);
 		Transform help = GameObject.Find("p_onfireHelp").transform;
 		Assert.Equal("Pop bubbles quickly to set the board on fire and double your points!", help.Find("helpContainer/text_1").GetComponent<TextMesh>().text);
@@ -99,7 +88,7 @@ public class HelpTests : IDisposable {
 	[Fact]
 	public void TheBarTutorialPlaysOnTheElevenOneSettingsThenLevelTwelveRestarts() {
 		PlayerPrefs.SetInt("bar_help", 0);
-		Start(12);
+		game.StartLevel(host, 12);
 		Assert.Equal("p_BarHelp", host.TopScreen);
 		Assert.Equal(31, Levelmanager.LevelList[0].barFillValue);
 		Assert.False(Level.timer_box.gameObject.activeSelf);
@@ -133,7 +122,7 @@ public class HelpTests : IDisposable {
 		Assert.True(Level.timer_box.gameObject.activeSelf);
 		host.Run("wait 2");
 		Assert.InRange(Level.time_value, 81, 83);
-		Start(12);
+		game.StartLevel(host, 12);
 		Assert.Equal("p_gameplay_classic", host.TopScreen);
 	}
 
@@ -143,7 +132,7 @@ public class HelpTests : IDisposable {
 	[InlineData(10, "p_infectionHelp")]
 	[InlineData(18, "p_freezeHelp")]
 	public void ASpecialBubbleHelpShowsContinueAfterItsDemoAndContinueStartsTheLevel(int level, string help) {
-		Start(level);
+		game.StartLevel(host, level);
 		Assert.Equal(help, host.TopScreen);
 		Assert.False(Level.progress_bar.gameObject.activeSelf && level != 18);
 		Assert.Null(GameObject.Find("txt_continue"));
@@ -164,7 +153,7 @@ public class HelpTests : IDisposable {
 	[InlineData(6, "onfire_power", -2.8f)]
 	[InlineData(15, "freeze_Power", -1.95f)]
 	public void ThePowerHelpFiresItsPowerFromItsButtonAndStartsTheLevel(int level, string panel, float button) {
-		Start(level);
+		game.StartLevel(host, level);
 		Assert.Equal("p_powerHelp", host.TopScreen);
 		Transform help = GameObject.Find("p_powerHelp").transform;
 		Assert.True(help.Find(panel).gameObject.activeSelf);

@@ -21,14 +21,7 @@ public class SpecialBubblesTests : IDisposable {
 	// Starts a level as the map does, with the levels up to it unlocked (and so their powers).
 	void Start(int level) {
 		Constants.LAST_UNLOCKED_LEVEL = Math.Max(Constants.LAST_UNLOCKED_LEVEL, level);
-		Constants.CURRENT_LEVEL = level;
-		Constants.GAMEMODETYPE = 1;
-		// The menu closes; a level already on screen is reused.
-		if (host.TopScreen != "p_gameplay_classic") {
-			UnityEngine.Object.Destroy(PopupManager.sInstance.popScreen());
-		}
-		Levelmanager.startLevel();
-		host.Run("wait 1");
+		game.StartLevel(host, level);
 		// A level's tutorial is closed with the back key, as a player may close it.
 		if (s_classic_gameplay.isHelpRunning) {
 			host.Run("back");
