@@ -138,7 +138,7 @@ public class Host {
 		if (!t.gameObject.activeInHierarchy) {
 			return null;
 		}
-		if (t.name == name) {
+		if (Ends(t, name)) {
 			return t.gameObject;
 		}
 		for (int i = 0; i < t.childCount; i++) {
@@ -148,6 +148,15 @@ public class Host {
 			}
 		}
 		return null;
+	}
+
+	// NAME, or a path as show prints it (Container_3/btnPower), matched against the end of the object's path.
+	static bool Ends(Transform t, string path) {
+		int cut = path.LastIndexOf('/');
+		if (t == null || t.name != path.Substring(cut + 1)) {
+			return false;
+		}
+		return cut < 0 || Ends(t.parent, path.Substring(0, cut));
 	}
 
 	// Active root objects, the screen stack, then what is visible: the top screen and the objects that are not screens under it (covered screens by their buttons).

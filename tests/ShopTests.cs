@@ -71,6 +71,16 @@ public class ShopTests : IDisposable {
 		Assert.Equal(3, XMLParser.sInstance.mlist_PowerDetails[0].count);
 	}
 
+	// The rows share one button name; a path as show prints it reaches the fourth row's button.
+	[Fact]
+	public void APowerFurtherDownIsBoughtByItsPath() {
+		Start(24, 1000);
+		Do("tap btn_shop", "tap btn_power", "tap Container_4/btnPower");
+		Assert.Equal("1 Key Locator", Text("p_commonPopUp", "title"));
+		Assert.Equal(250, Saved("coins", "value", 1));
+		Assert.Equal(new[] { 2, 2, 2, 3 }, new[] { 1, 2, 3, 4 }.Select(id => Saved("powerCount", "count", id)));
+	}
+
 	// Below level 6 only the gift is offered; with too few coins the shop says so, takes nothing and shows the coin packs.
 	[Fact]
 	public void LockedPowersAreNotOfferedAndTooFewCoinsBuyNothing() {
