@@ -63,7 +63,8 @@ public class PopupManager : MonoBehaviour
 					pushScreen(SpawnObjectFromResource("prefabs", "p_pauseScreen"));
 				}
 			}
-			else
+			// The bar tutorial takes the back key itself (s_barHelp.Update), also after a pause over it turned back on.
+			else if (top == null || top.name != "p_BarHelp")
 			{
 				onBackButtonPressed();
 			}

@@ -126,6 +126,25 @@ public class HelpTests : IDisposable {
 		Assert.Equal("p_gameplay_classic", host.TopScreen);
 	}
 
+	// While the bar tutorial is open, back is its own, also once a pause over it has closed: back takes its next step.
+	[Fact]
+	public void TheBarTutorialKeepsTheBackKeyAfterAPause() {
+		PlayerPrefs.SetInt("bar_help", 0);
+		game.StartLevel(host, 12);
+		Transform help = GameObject.Find("p_BarHelp").transform;
+		host.Run("back");
+		host.Run("wait 1");
+		host.Run("back");
+		host.Run("wait 1");
+		host.Run("tap btn_resume");
+		host.Run("wait 2");
+		host.Run("tap " + Bubbles("normal-active")[0].name);
+		Assert.True(help.Find("helpContainer_2").gameObject.activeSelf);
+		host.Run("back");
+		Assert.Equal("p_BarHelp", host.TopScreen);
+		Assert.False(help.Find("helpContainer_2").gameObject.activeSelf);
+	}
+
 	// The special-bubble helps play their demo until it has run once, then continue starts the level.
 	[Theory]
 	[InlineData(8, "p_skullDynamiteHelp")]
