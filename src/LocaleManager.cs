@@ -96,7 +96,13 @@ public class LocaleManager
 	{
 		LocaleText localeText = go.GetComponent<LocaleText>();
 		if (localeText != null && go.activeInHierarchy) {
-			localeText.SetLocaleTextID(id);
+			// A screen's OnEnable can come before its texts' Awake, where LocaleText learns its mesh
+			// kind, so the kind is taken from the object here.
+			if (go.GetComponent<TextMesh>() != null) {
+				localeText.SetLocaleTextID_TextMesh(id);
+			} else {
+				localeText.SetLocaleTextID_EasyTextMesh(id);
+			}
 			return;
 		}
 		if (localeText != null) {

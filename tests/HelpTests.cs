@@ -145,6 +145,17 @@ public class HelpTests : IDisposable {
 		Assert.False(help.Find("helpContainer_2").gameObject.activeSelf);
 	}
 
+	// In another language the clown help takes its texts from their ids and its clown still steps through its faces.
+	[Fact]
+	public void TheClownHelpInGermanShowsItsTextsAndMovesItsClown() {
+		LocaleManager.instance.ChangeLocale(LocaleManager.Locales.DE);
+		game.StartLevel(host, 14);
+		Transform help = GameObject.Find("p_behaviourHelp").transform;
+		Assert.Equal(LocaleManager.instance.GetLocaleString("help_clown_1"), help.Find("helpContainer/text_1").GetComponent<TextMesh>().text);
+		host.Run("wait 1");
+		Assert.Equal("bubbleClown-2", help.Find("bg/icon").GetComponent<tk2dSprite>().CurrentSprite.name);
+	}
+
 	// The special-bubble helps play their demo until it has run once, then continue starts the level.
 	[Theory]
 	[InlineData(8, "p_skullDynamiteHelp")]
