@@ -249,9 +249,17 @@ public class PopupManager : MonoBehaviour
 
 	/// <summary>
 	/// Blocks every tap for delay seconds: a screen-wide collider in front of the UI camera catches them.
+	/// Every screen that listens to the tap being handled still gets it: blocking starts with the next tap.
 	/// </summary>
 	public void disableClick(float delay = 1f)
 	{
+		clickEnabledTime = Mathf.Max(clickEnabledTime, Time.realtimeSinceStartup + delay);
+		StartCoroutine(blockClicks());
+	}
+
+	IEnumerator blockClicks()
+	{
+		yield return new WaitForEndOfFrame();
 		if (clickBlocker == null)
 		{
 			clickBlocker = new GameObject("ClickBlocker");
@@ -259,7 +267,6 @@ public class PopupManager : MonoBehaviour
 			clickBlocker.transform.parent = UICamera.transform;
 			clickBlocker.transform.localPosition = new Vector3(0f, 0f, 1f);
 		}
-		clickEnabledTime = Mathf.Max(clickEnabledTime, Time.realtimeSinceStartup + delay);
 		clickBlocker.SetActive(true);
 	}
 

@@ -208,6 +208,7 @@ public class GooglePlayTests : IDisposable {
 		host.Run("wait 4");
 		Assert.True(PlayGameServices.isSignedIn());
 		Assert.Equal(Text("g_LoginSuccess"), Message());
+		Assert.DoesNotContain(PopupManager.sScreenFlowStack, s => s.name == "google_signIn");
 		host.Run("quit");
 
 		// Signed in, later launches sign in by themselves and do not ask again.
