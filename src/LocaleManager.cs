@@ -27,7 +27,8 @@ public class LocaleManager
 
 	/// <summary>
 	/// Called once by the loading scene. Reads the saved language (English on first launch) and counts
-	/// the launch: the main screen offers the language prompt on the second launch.
+	/// the launch: the main screen offers the language prompt on the second launch, and the rating prompt
+	/// on every third (AppLaunchCountForReview).
 	/// </summary>
 	public static void init()
 	{
@@ -43,6 +44,7 @@ public class LocaleManager
 		if (launchCount == 2) {
 			instance.showLanguagePopup = 1;
 		}
+		PlayerPrefs.SetInt("AppLaunchCountForReview", PlayerPrefs.GetInt("AppLaunchCountForReview", 0) + 1);
 	}
 
 	void LoadLocale(Locales locale)

@@ -161,7 +161,7 @@ public class SettingsTests : IDisposable {
 		Assert.Equal("Spielen", Text("p_mainscreen", "buttons/middle_plane/btn_classic/txt"));
 	}
 
-	// The main menu asks past level 15 while the game is not rated, once a session; yes rates, and then it asks no more.
+	// The main menu asks past level 15 while the game is not rated, once a session at one launch in three; yes rates, and then it asks no more.
 	[Fact]
 	public void TheRatePromptComesPastLevel15UntilTheGameIsRated() {
 		ToMainMenu().Run("quit");
@@ -180,6 +180,11 @@ public class SettingsTests : IDisposable {
 		Assert.Equal(0, PlayerPrefs.GetInt("rateusDone"));
 		GameObject.Find("p_mainscreen").GetComponent<s_mainscreen>().CallPopups();
 		Assert.Equal("p_mainscreen", host.TopScreen);
+		for (int i = 0; i < 2; i++) {
+			host.Run("quit");
+			host = game.Launch();
+			Assert.Equal("p_mainscreen", host.TopScreen);
+		}
 		host.Run("quit");
 
 		host = game.Launch();
