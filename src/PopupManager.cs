@@ -63,8 +63,9 @@ public class PopupManager : MonoBehaviour
 					pushScreen(SpawnObjectFromResource("prefabs", "p_pauseScreen"));
 				}
 			}
-			// The bar tutorial takes the back key itself (s_barHelp.Update), also after a pause over it turned back on.
-			else if (top == null || top.name != "p_BarHelp")
+			// The bar tutorial takes the back key itself (s_barHelp.Update), also after a pause over it turned back on;
+			// the level's result is left only through its buttons.
+			else if (top == null || top.name != "p_BarHelp" && !top.name.StartsWith("p_levelComplete"))
 			{
 				onBackButtonPressed();
 			}

@@ -25,8 +25,6 @@ public class s_levelcomplete : MonoBehaviour
 			bannerObject.transform.parent = transform;
 		}
 		Gesture.onShortTapE += shortTapEvent;
-		// The result is left only through its buttons.
-		PopupManager.sInstance.disableBackButton = true;
 		// The bonus button stays while the mega bonus runs (s_bonusTinypopup hides it once it is over).
 		transform.Find("container/btn_bonus").gameObject.SetActive(s_megaBonusManager.currentDay <= 28);
 	}
@@ -34,7 +32,6 @@ public class s_levelcomplete : MonoBehaviour
 	void OnDisable()
 	{
 		Gesture.onShortTapE -= shortTapEvent;
-		PopupManager.sInstance.disableBackButton = false;
 	}
 
 	public void Destroy_BannerObject()
@@ -210,7 +207,6 @@ public class s_levelcomplete : MonoBehaviour
 
 	void closeScreen()
 	{
-		PopupManager.sInstance.disableBackButton = false;
 		Destroy(PopupManager.sInstance.popScreen());
 	}
 

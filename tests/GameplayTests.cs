@@ -292,4 +292,20 @@ public class GameplayTests : IDisposable {
 		host.Run("wait 1");
 		Assert.Equal("p_mainscreen", host.TopScreen);
 	}
+
+	// The bonus popup over the result closes as it does anywhere; back on the result itself does nothing.
+	[Fact]
+	public void TheBonusPopupOverTheResultClosesAndTheResultKeepsBack() {
+		Win(2);
+		host.Run("tap btn_bonus");
+		host.Run("wait 1");
+		host.Run("tap close_bonus");
+		Assert.Equal("p_levelComplete", host.TopScreen);
+		host.Run("wait 1");
+		host.Run("tap btn_bonus");
+		host.Run("wait 1");
+		host.Run("back");
+		host.Run("back");
+		Assert.Equal("p_levelComplete", host.TopScreen);
+	}
 }
