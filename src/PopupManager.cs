@@ -63,6 +63,11 @@ public class PopupManager : MonoBehaviour
 					pushScreen(SpawnObjectFromResource("prefabs", "p_pauseScreen"));
 				}
 			}
+			else if (top != null && top.name == "p_Alllevelcomplete")
+			{
+				// Back after the last level leaves as the screen's menu button does: it and the finished level close.
+				top.SendMessage("OnYesClick");
+			}
 			// The bar tutorial takes the back key itself (s_barHelp.Update), also after a pause over it turned back on;
 			// the level's result is left only through its buttons.
 			else if (top == null || top.name != "p_BarHelp" && !top.name.StartsWith("p_levelComplete"))

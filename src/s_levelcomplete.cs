@@ -212,13 +212,14 @@ public class s_levelcomplete : MonoBehaviour
 
 	/// <summary>
 	/// The next level starts on the same gameplay screen; after the last level the all-levels-complete
-	/// screen comes instead.
+	/// screen comes instead, over the finished level that its buttons close with it.
 	/// </summary>
 	void OnNextClick()
 	{
 		if (Constants.CURRENT_LEVEL >= Constants.LAST_LEVEL)
 		{
 			closeScreen();
+			Constants.isGamePlayMode = false;
 			PopupManager.sInstance.pushScreen(PopupManager.sInstance.SpawnObjectFromResource("prefabs", "p_Alllevelcomplete"));
 			return;
 		}

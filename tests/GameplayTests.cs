@@ -293,6 +293,18 @@ public class GameplayTests : IDisposable {
 		Assert.Equal("p_mainscreen", host.TopScreen);
 	}
 
+	// Back there leaves as its menu button does: the finished level closes with it.
+	[Fact]
+	public void BackAfterTheLastLevelLeavesTheLevelForTheMainMenu() {
+		Win(60);
+		host.Run("tap btn_next");
+		host.Run("wait 1");
+		host.Run("back");
+		Assert.Equal("p_mainscreen", host.TopScreen);
+		Assert.Null(GameObject.Find("p_gameplay_classic"));
+		Assert.False(Constants.isGamePlayMode);
+	}
+
 	// The bonus popup over the result closes as it does anywhere; back on the result itself does nothing.
 	[Fact]
 	public void TheBonusPopupOverTheResultClosesAndTheResultKeepsBack() {
