@@ -142,7 +142,13 @@ public class LevelMapTests : IDisposable {
 		Assert.Equal("TryOtherGamesScreenLC", host.TopScreen);
 		Assert.Equal(1, PlayerPrefs.GetInt("SpotAdSingle"));
 		Assert.Equal(0, PlayerPrefs.GetInt("levelCompleteShowSpotAd"));
+		// Its backdrop takes a tap on the map under it.
+		host.Run("tap level_1");
+		host.Run("wait 2");
+		Assert.Equal("TryOtherGamesScreenLC", host.TopScreen);
+		Assert.Null(GameObject.Find("p_gameplay_classic"));
 		host.Run("back");
 		Assert.Equal("p_levelScreen", host.TopScreen);
 	}
+
 }
