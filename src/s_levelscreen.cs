@@ -319,6 +319,11 @@ public class s_levelscreen : MonoBehaviour
                         goNoEnergy.GetComponent<s_no_energy_left>().Location = "Energy_Complete";
                     }
                 }
+                else if (hit.transform.name == "btn_energy" && allow_touch)
+                {
+                    onButtonClick(hit.transform.gameObject);
+                    PopupManager.sInstance.pushScreen(PopupManager.sInstance.SpawnObjectFromResource("prefabs", "p_Want_More_Life"));
+                }
                 else if (hit.transform.name == "btn_close" && allow_touch)
                 {
                     Debug.Log("CloseButton");

@@ -151,4 +151,14 @@ public class LevelMapTests : IDisposable {
 		Assert.Equal("p_levelScreen", host.TopScreen);
 	}
 
+	// While lives are short the map's energy button offers more lives, as the main menu's does.
+	[Fact]
+	public void TheMapsEnergyButtonOpensWantMoreLives() {
+		PlayerPrefs.SetInt("isMapEnergyHelp", 1);
+		OpenMap(6);
+		Constants.energy = 3;
+		host.Run("tap btn_energy");
+		host.Run("wait 1");
+		Assert.Equal("p_Want_More_Life", host.TopScreen);
+	}
 }
