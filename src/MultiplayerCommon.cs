@@ -38,6 +38,18 @@ public class MultiplayerCommon
 		RealTimeMultiplayer.leaveRoom();
 	}
 
+	/// <summary>
+	/// The player leaves the dual level mid-play: the match is lost on this side. The opponent is told
+	/// and the room left; a life goes as for a lost match, and the coins, the stake taken, are saved.
+	/// </summary>
+	public static void quitMatch()
+	{
+		sendMessageToAll("Quit;", true);
+		leaveRoom();
+		GameObject.Find("p_gameplay_dual").GetComponent<s_classic_gameplay>().useLife();
+		PopupManager.sInstance.UpdateGameCurrencyFromConstans();
+	}
+
 	public static void sendMessageToAll(string message, bool reliable = false)
 	{
 		RealTimeMultiplayer.sendMessageToAll(reliable, message);

@@ -63,6 +63,7 @@ public class s_MultiplayerBanner : MonoBehaviour {
     /// returns to the main screen.
     /// </summary>
     void OnYesClick() {
+        MultiplayerCommon.quitMatch();
         PopupManager.sInstance.onBackButtonPressed();
         PopupManager.sInstance.disableClick(5f);
         Destroy(PopupManager.sInstance.popScreen());

@@ -119,7 +119,7 @@ public class s_classic_gameplay : MonoBehaviour
 	/// <summary>
 	/// One life is taken; when the lives were full the refill timer starts.
 	/// </summary>
-	void useLife()
+	public void useLife()
 	{
 		bool wasFull = Constants.energy >= Constants.FULL_ENERGY;
 		Constants.energy = Mathf.Max(Constants.energy - 1, 0);

@@ -126,10 +126,12 @@ public class MultiplayerTests : IDisposable {
 		Assert.True(MultiplayerCommon._isGameInProgress);
 	}
 
-	// Back pauses the dual level; its back button asks with the multiplayer banner, and yes seeks a new opponent.
+	// Back pauses the dual level; its back button asks with the multiplayer banner, and yes loses the match (the
+	// opponent is told and the room left, a life goes and the stake stays taken, both saved) and seeks a new opponent.
 	[Fact]
-	public void LeavingAMatchAsksFirstAndThenSeeksANewOpponent() {
-		StartMatch();
+	public void LeavingAMatchAsksFirstThenLosesItAndSeeksANewOpponent() {
+		int lives = Constants.energy, coins = Constants.COINS;
+		string opponent = StartMatch();
 		host.Run("tap bubble_1");
 		host.Run("back");
 		host.Run("wait 1");
@@ -137,8 +139,19 @@ public class MultiplayerTests : IDisposable {
 		host.Run("wait 1");
 		Assert.Equal("p_MultiplayerBanner", host.TopScreen);
 		Assert.Equal(LocaleManager.instance.GetLocaleFormattedTextID_TextMesh("quit_game_message_2", "###", "1"), Text("p_MultiplayerBanner", "msg_txt"));
-		host.Run("tap btn_Ok");
-		host.Run("wait 1");
+		TextWriter stderr = Console.Error;
+		StringWriter log = new StringWriter();
+		Console.SetError(log);
+		try {
+			host.Run("tap btn_Ok");
+			host.Run("wait 1");
+		} finally {
+			Console.SetError(stderr);
+		}
+		Assert.Contains("Real-time stand-in: left the room of " + opponent, log.ToString());
+		Assert.Contains("Real-time stand-in: " + opponent + " was told the player quit", log.ToString());
+		Assert.Equal(lives - 1, PlayerPrefs.GetInt("energy"));
+		Assert.Contains("<coins id=\"1\" value=\"" + (coins - 50) + "\"", File.ReadAllText(game.File("GameData.xml")));
 		Assert.Null(GameObject.Find("p_gameplay_dual"));
 		Assert.Equal("Loading1", host.TopScreen);
 		host.Run("wait 6");

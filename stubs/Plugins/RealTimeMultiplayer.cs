@@ -40,7 +40,10 @@ public static class RealTimeMultiplayer {
 
 	public static void leaveRoom() {
 		if (opponent != null) {
-			UnityEngine.Object.Destroy(opponent.gameObject);
+			Debug.Log("Real-time stand-in: left the room of " + opponent.playerName);
+			// Messages already sent still reach it.
+			StandInOpponent left = opponent;
+			left.After(MessageSeconds, () => UnityEngine.Object.Destroy(left.gameObject));
 			opponent = null;
 		}
 	}
@@ -51,7 +54,8 @@ public static class RealTimeMultiplayer {
 
 	internal static void Leave(StandInOpponent from) {
 		if (from != opponent) return;
-		leaveRoom();
+		opponent = null;
+		UnityEngine.Object.Destroy(from.gameObject);
 		Debug.Log("Real-time stand-in: " + from.playerName + " left the room");
 		if (peerLeftEvent != null) peerLeftEvent(from.playerId);
 	}
@@ -108,6 +112,7 @@ internal class StandInOpponent : MonoBehaviour {
 			});
 			break;
 		case "Quit":
+			Debug.Log("Real-time stand-in: " + playerName + " was told the player quit");
 			due.Clear();
 			break;
 		}
