@@ -919,10 +919,11 @@ public class s_classic_gameplay : MonoBehaviour
 	}
 
 	/// <summary>
-	/// A tapped skull bites: its points are taken away.
+	/// A tapped skull bites: its points are taken away and the tap counts as a bad bubble.
 	/// </summary>
 	void onSkullClick(Transform t)
 	{
+		Constants.CLASSIC_BADBUBBLES++;
 		UpdateScore_xml("Skull", "default", 1, 1);
 		showFloatingText(t, "-" + XMLParser.sInstance.mlist_mode1_score.Find(s => s.object_type == "Skull").default_score + ";0");
 	}

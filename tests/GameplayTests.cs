@@ -118,6 +118,20 @@ public class GameplayTests : IDisposable {
 		Assert.Null(GameObject.Find("p_goalCompleted"));
 	}
 
+	// Level 8: a skull. Each tap on it is a bad bubble, saved with the level and added to the game's total.
+	[Fact]
+	public void EachSkullTapIsABadBubbleSavedWithTheLevel() {
+		Start(8);
+		Transform skull = Bubbles(b => b.tag == "skull")[0];
+		Tap(skull);
+		Tap(skull);
+		Tap(Bubbles(b => b.tag == "Keybubble")[0]);
+		host.Run("wait 4");
+		Assert.Equal("p_levelComplete", host.TopScreen);
+		Assert.Equal("2", Saved(8).Attribute("badbubbles").Value);
+		Assert.Contains("gamedata id=\"1\" bubbles=\"1\" badbubbles=\"2\"", File.ReadAllText(game.File("GameData.xml")));
+	}
+
 	// The board is Level-design.xml's board: 8 rows of 6, 0 a gap, 1-5 a colour.
 	[Fact]
 	public void TheBoardFollowsTheLevelDesignAndHidesTheLevelsKeys() {
