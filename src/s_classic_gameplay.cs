@@ -314,7 +314,7 @@ public class s_classic_gameplay : MonoBehaviour
 			showFloatingText(t, coins + ";1");
 			UpdateScore_xml("Coin", column, 1, 0);
 		}
-		else if (!popSpecialBubble(t, tag, column, type))
+		else if (!popSpecialBubble(t, tag, kind, column, type))
 		{
 			UpdateScore_xml("Normal", column, 1, 0);
 		}
@@ -701,7 +701,7 @@ public class s_classic_gameplay : MonoBehaviour
 	/// <summary>
 	/// The points and the part of a special bubble that is popped; false for a plain one.
 	/// </summary>
-	bool popSpecialBubble(Transform t, string tag, string column, int type)
+	bool popSpecialBubble(Transform t, string tag, string kind, string column, int type)
 	{
 		if (tag.Contains("blast-bubble"))
 		{
@@ -719,7 +719,14 @@ public class s_classic_gameplay : MonoBehaviour
 		}
 		else if (tag.Contains("clown"))
 		{
-			UpdateScore_xml("Clown", column, 1, 0);
+			// A tap scores by the mood the clown shows (help.xml, level 14): happy its full points, calm a plain
+			// bubble's, sad costs its points and is a bad bubble. A power or a blast pops it for its points.
+			int mood = type == 0 ? clownMood(kind) : 1;
+			UpdateScore_xml(mood == 2 ? "Normal" : "Clown", column, 1, mood == 3 ? 1 : 0);
+			if (mood == 3)
+			{
+				Constants.CLASSIC_BADBUBBLES++;
+			}
 			Destroy(t.GetComponent<tk2dSpriteAnimator>());
 		}
 		else
@@ -837,6 +844,7 @@ public class s_classic_gameplay : MonoBehaviour
 		{
 			if (bubble.tag == "clown")
 			{
+				setSprite(bubble, "bubbleClown-3");
 				setAnimation(bubble, "Animations/clown_animation");
 			}
 		}
@@ -849,6 +857,33 @@ public class s_classic_gameplay : MonoBehaviour
 	{
 		CancelInvoke("onSpecialSecond");
 		InvokeRepeating("onSpecialSecond", 1f, 1f);
+		CancelInvoke("stepClowns");
+		InvokeRepeating("stepClowns", 0.8f, 0.8f);
+	}
+
+	/// <summary>
+	/// Every 0.8 s a clown whose animation plays shows its next mood, as the level-14 help's clown does:
+	/// bubbleClown-3, -2, -1, then -3 again.
+	/// </summary>
+	void stepClowns()
+	{
+		foreach (Transform bubble in Container)
+		{
+			tk2dSpriteAnimator animator = bubble.GetComponent<tk2dSpriteAnimator>();
+			if (bubble.tag == "clown" && animator != null && animator.IsPlaying)
+			{
+				int mood = clownMood(bubble.GetComponent<tk2dSprite>().CurrentSprite.name) - 1;
+				setSprite(bubble, "bubbleClown-" + (mood > 0 ? mood : 3));
+			}
+		}
+	}
+
+	/// <summary>
+	/// The mood a clown's sprite shows, numbered as the help's texts: 1 happy, 2 calm, 3 sad.
+	/// </summary>
+	static int clownMood(string sprite)
+	{
+		return int.Parse(sprite.Split('-')[1]);
 	}
 
 	/// <summary>

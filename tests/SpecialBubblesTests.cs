@@ -258,16 +258,34 @@ public class SpecialBubblesTests : IDisposable {
 		Assert.Equal(before == "clown", ice.GetComponent<tk2dSpriteAnimator>() != null);
 	}
 
+	// Level 14: a clown. Its face goes round as the level's help shows it (bubbleClown-3, -2, -1), and a tap
+	// scores by the face: 1 happy (Clown 40), 2 calm (Normal 10), 3 sad (the clown's 40 taken away, a bad bubble).
 	[Fact]
-	public void AClownPlaysItsAnimationAndScoresItsPoints() {
-		Start(18);
+	public void AClownsMoodGoesRoundAndATapScoresByTheMoodItShows() {
+		Start(14);
 		Transform clown = Assert.Single(Tagged("clown"));
 		Assert.True(clown.GetComponent<tk2dSpriteAnimator>().IsPlaying);
+		List<string> faces = new List<string> { Sprite(clown) };
+		for (int i = 0; i < 8; i++) {
+			host.Run("wait 0.4");
+			if (Sprite(clown) != faces.Last()) {
+				faces.Add(Sprite(clown));
+			}
+		}
+		string cycle = "bubbleClown-3 bubbleClown-2 bubbleClown-1 bubbleClown-3 bubbleClown-2 bubbleClown-1 ";
+		Assert.Contains(string.Join(" ", faces.Take(4)) + " ", cycle);
+		for (int i = 0; i < 5; i++) {
+			Tap(Level.Container.Cast<Transform>().First(b => Plain(b) && !Around(b, false).Any(x => x.tag == "chocolate")));
+		}
+		for (int i = 0; i < 30 && Sprite(clown) != "bubbleClown-3"; i++) {
+			host.Run("wait 0.1");
+		}
 		int cured = Around(clown, false).Count(b => b.tag == "chocolate");
 		Tap(clown);
 		host.Run("wait 0.1");
-		// Clown 40, and 35 for each infected bubble beside it that the tap cures.
-		Assert.Equal(40 + 35 * cured, Constants.CLASSIC_CURRENTSCORE);
+		// Five bubbles of 10, less the clown's 40, and 35 for each infected bubble beside it that the tap cures.
+		Assert.Equal(50 - 40 + 35 * cured, Constants.CLASSIC_CURRENTSCORE);
+		Assert.Equal(1, Constants.CLASSIC_BADBUBBLES);
 		Assert.Null(clown.GetComponent<tk2dSpriteAnimator>());
 	}
 
