@@ -501,6 +501,18 @@ public class s_classic_gameplay : MonoBehaviour
 		}
 	}
 
+	/// <summary>
+	/// The buttons show the powers bought in the shop once it is closed.
+	/// </summary>
+	IEnumerator showPowerCountsAfter(GameObject shop)
+	{
+		while (shop != null)
+		{
+			yield return null;
+		}
+		showPowerCounts();
+	}
+
 	void setPowerCount(int id, int count)
 	{
 		XMLParser.sInstance.mlist_PowerDetails[id - 1].count = count;
@@ -519,7 +531,11 @@ public class s_classic_gameplay : MonoBehaviour
 		{
 			GameObject shop = PopupManager.sInstance.SpawnObjectFromResource("prefabs", "p_shopscreen");
 			shop.GetComponent<s_shopscreen>().Location = "GamePlay_Power_Purchase";
+			// It opened on its first tab (OnEnable): it turns to the powers.
+			shop.GetComponent<s_shopscreen>().tab_display = 2;
+			shop.SendMessage("DisplayTab", 2);
 			PopupManager.sInstance.pushScreen(shop);
+			StartCoroutine(showPowerCountsAfter(shop));
 			return;
 		}
 		if ((id == 1 && onFire) || (id == 2 && timerFrozen) || (id == 3 && hammerReady))

@@ -128,15 +128,27 @@ public class SpecialBubblesTests : IDisposable {
 	}
 
 	[Fact]
-	public void APowerWithNoneLeftOpensTheShop() {
+	public void APowerWithNoneLeftOpensTheShopOnItsPowersAndTheButtonShowsWhatWasBought() {
 		Start(6);
 		host.Run("tap power_1");
 		host.Run("wait 11");
 		host.Run("tap power_1");
 		Assert.Contains("count=\"0\"", PowerCount(1));
+		Constants.COINS = 1000;
 		host.Run("tap power_1");
 		Assert.Equal("p_shopscreen", host.TopScreen);
-		Assert.Contains("count=\"0\"", PowerCount(1));
+		Assert.True(GameObject.Find("p_shopscreen").transform.Find("Tab_Power").gameObject.activeSelf);
+		Assert.False(GameObject.Find("p_shopscreen").transform.Find("Tab_BuyCoins").gameObject.activeSelf);
+		// The shop takes taps a second after it opens; the purchase's message is closed with back.
+		host.Run("wait 1");
+		host.Run("tap btnPower");
+		host.Run("wait 1");
+		host.Run("back");
+		host.Run("wait 1");
+		Assert.Contains("count=\"1\"", PowerCount(1));
+		host.Run("tap btnshop_Close");
+		Assert.Equal("p_gameplay_classic", host.TopScreen);
+		Assert.Equal("1", Level.power_container.Find("power_1/txt_count").GetComponent<TextMesh>().text);
 	}
 
 	// Level 6 gives an on-fire power when the bar is half full (InGamePowers progress 50 of a bar of 26).
