@@ -621,14 +621,17 @@ public class s_classic_gameplay : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Power 4, the key locator: s_hintPower, put on a hidden key, marks the bubbles around one bubble next to it.
+	/// Power 4, the key locator: s_hintPower, put on a hidden key (also one under an infected or a frozen
+	/// bubble), marks the bubbles around one bubble next to it.
 	/// </summary>
 	public void startHintPower()
 	{
+		List<bubbleDetails> covered = new List<bubbleDetails>(mlist_ChocolateBubbles);
+		covered.AddRange(mlist_FreezeAdjecentBubbles);
 		List<Transform> keys = new List<Transform>();
 		foreach (Transform bubble in Container)
 		{
-			if (bubble.tag == "Keybubble")
+			if (bubble.tag == "Keybubble" || (bubble.name.StartsWith("bubble_") && covered.Exists(b => b.bubbleTag == "Keybubble" && b.bubbleNumber == bubbleNumber(bubble))))
 			{
 				keys.Add(bubble);
 			}

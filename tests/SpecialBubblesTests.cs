@@ -127,6 +127,27 @@ public class SpecialBubblesTests : IDisposable {
 		Assert.DoesNotContain(Level.Container.Cast<Transform>(), b => b.name.StartsWith("hint_bubble_"));
 	}
 
+	// Level 18: two keys and a freeze bubble. The keys, put beside the freeze bubble, are frozen when it pops.
+	[Fact]
+	public void TheKeyLocatorFindsAKeyUnderAFrozenBubble() {
+		Constants.LAST_UNLOCKED_LEVEL = 24;
+		Start(18);
+		Transform freeze = Assert.Single(Tagged("freeze-bubble"));
+		List<Transform> keys = Tagged("Keybubble");
+		keys.ForEach(k => k.tag = "normal-active");
+		keys = Around(freeze, true).Where(Plain).Take(2).ToList();
+		keys.ForEach(k => k.tag = "Keybubble");
+		Tap(freeze);
+		host.Run("wait 0.5");
+		Assert.All(keys, k => Assert.Equal("freeze-active", k.tag));
+		host.Run("tap power_4");
+		host.Run("wait 1");
+		List<int> marked = Level.Container.Cast<Transform>().Where(b => b.name.StartsWith("hint_bubble_")).Select(b => int.Parse(b.name.Split('_')[2])).ToList();
+		Assert.NotEmpty(marked);
+		Assert.All(marked, m => Assert.Contains(keys, k => Math.Abs(m - int.Parse(k.name.Split('_')[1])) <= 12));
+		Assert.Contains("count=\"1\"", PowerCount(4));
+	}
+
 	[Fact]
 	public void APowerWithNoneLeftOpensTheShopOnItsPowersAndTheButtonShowsWhatWasBought() {
 		Start(6);
