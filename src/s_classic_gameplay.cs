@@ -314,7 +314,7 @@ public class s_classic_gameplay : MonoBehaviour
 			showFloatingText(t, coins + ";1");
 			UpdateScore_xml("Coin", column, 1, 0);
 		}
-		else if (!popSpecialBubble(t, tag, column, type))
+		else if (!popSpecialBubble(t, tag, kind, column, type))
 		{
 			UpdateScore_xml("Normal", column, 1, 0);
 		}
@@ -501,6 +501,18 @@ public class s_classic_gameplay : MonoBehaviour
 		}
 	}
 
+	/// <summary>
+	/// The buttons show the powers bought in the shop once it is closed.
+	/// </summary>
+	IEnumerator showPowerCountsAfter(GameObject shop)
+	{
+		while (shop != null)
+		{
+			yield return null;
+		}
+		showPowerCounts();
+	}
+
 	void setPowerCount(int id, int count)
 	{
 		XMLParser.sInstance.mlist_PowerDetails[id - 1].count = count;
@@ -519,7 +531,11 @@ public class s_classic_gameplay : MonoBehaviour
 		{
 			GameObject shop = PopupManager.sInstance.SpawnObjectFromResource("prefabs", "p_shopscreen");
 			shop.GetComponent<s_shopscreen>().Location = "GamePlay_Power_Purchase";
+			// It opened on its first tab (OnEnable): it turns to the powers.
+			shop.GetComponent<s_shopscreen>().tab_display = 2;
+			shop.SendMessage("DisplayTab", 2);
 			PopupManager.sInstance.pushScreen(shop);
+			StartCoroutine(showPowerCountsAfter(shop));
 			return;
 		}
 		if ((id == 1 && onFire) || (id == 2 && timerFrozen) || (id == 3 && hammerReady))
@@ -605,14 +621,17 @@ public class s_classic_gameplay : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Power 4, the key locator: s_hintPower, put on a hidden key, marks the bubbles around one bubble next to it.
+	/// Power 4, the key locator: s_hintPower, put on a hidden key (also one under an infected or a frozen
+	/// bubble), marks the bubbles around one bubble next to it.
 	/// </summary>
 	public void startHintPower()
 	{
+		List<bubbleDetails> covered = new List<bubbleDetails>(mlist_ChocolateBubbles);
+		covered.AddRange(mlist_FreezeAdjecentBubbles);
 		List<Transform> keys = new List<Transform>();
 		foreach (Transform bubble in Container)
 		{
-			if (bubble.tag == "Keybubble")
+			if (bubble.tag == "Keybubble" || (bubble.name.StartsWith("bubble_") && covered.Exists(b => b.bubbleTag == "Keybubble" && b.bubbleNumber == bubbleNumber(bubble))))
 			{
 				keys.Add(bubble);
 			}
@@ -701,7 +720,7 @@ public class s_classic_gameplay : MonoBehaviour
 	/// <summary>
 	/// The points and the part of a special bubble that is popped; false for a plain one.
 	/// </summary>
-	bool popSpecialBubble(Transform t, string tag, string column, int type)
+	bool popSpecialBubble(Transform t, string tag, string kind, string column, int type)
 	{
 		if (tag.Contains("blast-bubble"))
 		{
@@ -719,7 +738,14 @@ public class s_classic_gameplay : MonoBehaviour
 		}
 		else if (tag.Contains("clown"))
 		{
-			UpdateScore_xml("Clown", column, 1, 0);
+			// A tap scores by the mood the clown shows (help.xml, level 14): happy its full points, calm a plain
+			// bubble's, sad costs its points and is a bad bubble. A power or a blast pops it for its points.
+			int mood = type == 0 ? clownMood(kind) : 1;
+			UpdateScore_xml(mood == 2 ? "Normal" : "Clown", column, 1, mood == 3 ? 1 : 0);
+			if (mood == 3)
+			{
+				Constants.CLASSIC_BADBUBBLES++;
+			}
 			Destroy(t.GetComponent<tk2dSpriteAnimator>());
 		}
 		else
@@ -837,6 +863,7 @@ public class s_classic_gameplay : MonoBehaviour
 		{
 			if (bubble.tag == "clown")
 			{
+				setSprite(bubble, "bubbleClown-3");
 				setAnimation(bubble, "Animations/clown_animation");
 			}
 		}
@@ -849,6 +876,33 @@ public class s_classic_gameplay : MonoBehaviour
 	{
 		CancelInvoke("onSpecialSecond");
 		InvokeRepeating("onSpecialSecond", 1f, 1f);
+		CancelInvoke("stepClowns");
+		InvokeRepeating("stepClowns", 0.8f, 0.8f);
+	}
+
+	/// <summary>
+	/// Every 0.8 s a clown whose animation plays shows its next mood, as the level-14 help's clown does:
+	/// bubbleClown-3, -2, -1, then -3 again.
+	/// </summary>
+	void stepClowns()
+	{
+		foreach (Transform bubble in Container)
+		{
+			tk2dSpriteAnimator animator = bubble.GetComponent<tk2dSpriteAnimator>();
+			if (bubble.tag == "clown" && animator != null && animator.IsPlaying)
+			{
+				int mood = clownMood(bubble.GetComponent<tk2dSprite>().CurrentSprite.name) - 1;
+				setSprite(bubble, "bubbleClown-" + (mood > 0 ? mood : 3));
+			}
+		}
+	}
+
+	/// <summary>
+	/// The mood a clown's sprite shows, numbered as the help's texts: 1 happy, 2 calm, 3 sad.
+	/// </summary>
+	static int clownMood(string sprite)
+	{
+		return int.Parse(sprite.Split('-')[1]);
 	}
 
 	/// <summary>
@@ -919,10 +973,11 @@ public class s_classic_gameplay : MonoBehaviour
 	}
 
 	/// <summary>
-	/// A tapped skull bites: its points are taken away.
+	/// A tapped skull bites: its points are taken away and the tap counts as a bad bubble.
 	/// </summary>
 	void onSkullClick(Transform t)
 	{
+		Constants.CLASSIC_BADBUBBLES++;
 		UpdateScore_xml("Skull", "default", 1, 1);
 		showFloatingText(t, "-" + XMLParser.sInstance.mlist_mode1_score.Find(s => s.object_type == "Skull").default_score + ";0");
 	}

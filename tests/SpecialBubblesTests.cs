@@ -127,16 +127,49 @@ public class SpecialBubblesTests : IDisposable {
 		Assert.DoesNotContain(Level.Container.Cast<Transform>(), b => b.name.StartsWith("hint_bubble_"));
 	}
 
+	// Level 18: two keys and a freeze bubble. The keys, put beside the freeze bubble, are frozen when it pops.
 	[Fact]
-	public void APowerWithNoneLeftOpensTheShop() {
+	public void TheKeyLocatorFindsAKeyUnderAFrozenBubble() {
+		Constants.LAST_UNLOCKED_LEVEL = 24;
+		Start(18);
+		Transform freeze = Assert.Single(Tagged("freeze-bubble"));
+		List<Transform> keys = Tagged("Keybubble");
+		keys.ForEach(k => k.tag = "normal-active");
+		keys = Around(freeze, true).Where(Plain).Take(2).ToList();
+		keys.ForEach(k => k.tag = "Keybubble");
+		Tap(freeze);
+		host.Run("wait 0.5");
+		Assert.All(keys, k => Assert.Equal("freeze-active", k.tag));
+		host.Run("tap power_4");
+		host.Run("wait 1");
+		List<int> marked = Level.Container.Cast<Transform>().Where(b => b.name.StartsWith("hint_bubble_")).Select(b => int.Parse(b.name.Split('_')[2])).ToList();
+		Assert.NotEmpty(marked);
+		Assert.All(marked, m => Assert.Contains(keys, k => Math.Abs(m - int.Parse(k.name.Split('_')[1])) <= 12));
+		Assert.Contains("count=\"1\"", PowerCount(4));
+	}
+
+	[Fact]
+	public void APowerWithNoneLeftOpensTheShopOnItsPowersAndTheButtonShowsWhatWasBought() {
 		Start(6);
 		host.Run("tap power_1");
 		host.Run("wait 11");
 		host.Run("tap power_1");
 		Assert.Contains("count=\"0\"", PowerCount(1));
+		Constants.COINS = 1000;
 		host.Run("tap power_1");
 		Assert.Equal("p_shopscreen", host.TopScreen);
-		Assert.Contains("count=\"0\"", PowerCount(1));
+		Assert.True(GameObject.Find("p_shopscreen").transform.Find("Tab_Power").gameObject.activeSelf);
+		Assert.False(GameObject.Find("p_shopscreen").transform.Find("Tab_BuyCoins").gameObject.activeSelf);
+		// The shop takes taps a second after it opens; the purchase's message is closed with back.
+		host.Run("wait 1");
+		host.Run("tap btnPower");
+		host.Run("wait 1");
+		host.Run("back");
+		host.Run("wait 1");
+		Assert.Contains("count=\"1\"", PowerCount(1));
+		host.Run("tap btnshop_Close");
+		Assert.Equal("p_gameplay_classic", host.TopScreen);
+		Assert.Equal("1", Level.power_container.Find("power_1/txt_count").GetComponent<TextMesh>().text);
 	}
 
 	// Level 6 gives an on-fire power when the bar is half full (InGamePowers progress 50 of a bar of 26).
@@ -258,16 +291,34 @@ public class SpecialBubblesTests : IDisposable {
 		Assert.Equal(before == "clown", ice.GetComponent<tk2dSpriteAnimator>() != null);
 	}
 
+	// Level 14: a clown. Its face goes round as the level's help shows it (bubbleClown-3, -2, -1), and a tap
+	// scores by the face: 1 happy (Clown 40), 2 calm (Normal 10), 3 sad (the clown's 40 taken away, a bad bubble).
 	[Fact]
-	public void AClownPlaysItsAnimationAndScoresItsPoints() {
-		Start(18);
+	public void AClownsMoodGoesRoundAndATapScoresByTheMoodItShows() {
+		Start(14);
 		Transform clown = Assert.Single(Tagged("clown"));
 		Assert.True(clown.GetComponent<tk2dSpriteAnimator>().IsPlaying);
+		List<string> faces = new List<string> { Sprite(clown) };
+		for (int i = 0; i < 8; i++) {
+			host.Run("wait 0.4");
+			if (Sprite(clown) != faces.Last()) {
+				faces.Add(Sprite(clown));
+			}
+		}
+		string cycle = "bubbleClown-3 bubbleClown-2 bubbleClown-1 bubbleClown-3 bubbleClown-2 bubbleClown-1 ";
+		Assert.Contains(string.Join(" ", faces.Take(4)) + " ", cycle);
+		for (int i = 0; i < 5; i++) {
+			Tap(Level.Container.Cast<Transform>().First(b => Plain(b) && !Around(b, false).Any(x => x.tag == "chocolate")));
+		}
+		for (int i = 0; i < 30 && Sprite(clown) != "bubbleClown-3"; i++) {
+			host.Run("wait 0.1");
+		}
 		int cured = Around(clown, false).Count(b => b.tag == "chocolate");
 		Tap(clown);
 		host.Run("wait 0.1");
-		// Clown 40, and 35 for each infected bubble beside it that the tap cures.
-		Assert.Equal(40 + 35 * cured, Constants.CLASSIC_CURRENTSCORE);
+		// Five bubbles of 10, less the clown's 40, and 35 for each infected bubble beside it that the tap cures.
+		Assert.Equal(50 - 40 + 35 * cured, Constants.CLASSIC_CURRENTSCORE);
+		Assert.Equal(1, Constants.CLASSIC_BADBUBBLES);
 		Assert.Null(clown.GetComponent<tk2dSpriteAnimator>());
 	}
 
