@@ -25,8 +25,6 @@ public class s_levelcomplete : MonoBehaviour
 			bannerObject.transform.parent = transform;
 		}
 		Gesture.onShortTapE += shortTapEvent;
-		// The result is left only through its buttons.
-		PopupManager.sInstance.disableBackButton = true;
 		// The bonus button stays while the mega bonus runs (s_bonusTinypopup hides it once it is over).
 		transform.Find("container/btn_bonus").gameObject.SetActive(s_megaBonusManager.currentDay <= 28);
 	}
@@ -34,7 +32,6 @@ public class s_levelcomplete : MonoBehaviour
 	void OnDisable()
 	{
 		Gesture.onShortTapE -= shortTapEvent;
-		PopupManager.sInstance.disableBackButton = false;
 	}
 
 	public void Destroy_BannerObject()
@@ -210,19 +207,19 @@ public class s_levelcomplete : MonoBehaviour
 
 	void closeScreen()
 	{
-		PopupManager.sInstance.disableBackButton = false;
 		Destroy(PopupManager.sInstance.popScreen());
 	}
 
 	/// <summary>
 	/// The next level starts on the same gameplay screen; after the last level the all-levels-complete
-	/// screen comes instead.
+	/// screen comes instead, over the finished level that its buttons close with it.
 	/// </summary>
 	void OnNextClick()
 	{
 		if (Constants.CURRENT_LEVEL >= Constants.LAST_LEVEL)
 		{
 			closeScreen();
+			Constants.isGamePlayMode = false;
 			PopupManager.sInstance.pushScreen(PopupManager.sInstance.SpawnObjectFromResource("prefabs", "p_Alllevelcomplete"));
 			return;
 		}

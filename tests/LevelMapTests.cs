@@ -142,7 +142,23 @@ public class LevelMapTests : IDisposable {
 		Assert.Equal("TryOtherGamesScreenLC", host.TopScreen);
 		Assert.Equal(1, PlayerPrefs.GetInt("SpotAdSingle"));
 		Assert.Equal(0, PlayerPrefs.GetInt("levelCompleteShowSpotAd"));
+		// Its backdrop takes a tap on the map under it.
+		host.Run("tap level_1");
+		host.Run("wait 2");
+		Assert.Equal("TryOtherGamesScreenLC", host.TopScreen);
+		Assert.Null(GameObject.Find("p_gameplay_classic"));
 		host.Run("back");
 		Assert.Equal("p_levelScreen", host.TopScreen);
+	}
+
+	// While lives are short the map's energy button offers more lives, as the main menu's does.
+	[Fact]
+	public void TheMapsEnergyButtonOpensWantMoreLives() {
+		PlayerPrefs.SetInt("isMapEnergyHelp", 1);
+		OpenMap(6);
+		Constants.energy = 3;
+		host.Run("tap btn_energy");
+		host.Run("wait 1");
+		Assert.Equal("p_Want_More_Life", host.TopScreen);
 	}
 }
