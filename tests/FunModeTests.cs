@@ -45,8 +45,10 @@ public class FunModeTests : IDisposable {
 		Assert.Equal(0, Constants.CLASSIC_CURRENTSCORE);
 		host.Run("tap txt_continue");
 		Assert.Equal("p_gameplay_fun", host.TopScreen);
+		// Plain bubbles only: a skull or a sad clown would take the points away.
 		for (int n = 1; n <= 6; n++) {
-			if (s_classic_gameplay.sInstance.Container.Find("bubble_" + n).GetComponent<Collider>().enabled) {
+			Transform bubble = s_classic_gameplay.sInstance.Container.Find("bubble_" + n);
+			if (bubble.GetComponent<Collider>().enabled && bubble.tag == "normal-active") {
 				host.Run("tap bubble_" + n);
 			}
 		}

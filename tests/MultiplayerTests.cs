@@ -40,13 +40,17 @@ public class MultiplayerTests : IDisposable {
 		return opponent;
 	}
 
-	// The player taps the board's bubbles in order until every key is found, faster than the opponent.
+	// The player taps the board's bubbles in order until every key is found, faster than the opponent;
+	// a second pass finds a key that was frozen when its turn came.
 	[Fact]
 	public void AMatchThePlayerTapsThroughIsWonForTheStakeTwiceOver() {
 		int lives = Constants.energy, coins = Constants.COINS;
 		string opponent = StartMatch();
-		for (int n = 1; n <= 48 && host.TopScreen == "p_gameplay_dual"; n++) {
-			host.Run("tap bubble_" + n);
+		for (int n = 1; n <= 96 && host.TopScreen == "p_gameplay_dual"; n++) {
+			Transform bubble = s_classic_gameplay.sInstance.Container.Find("bubble_" + ((n - 1) % 48 + 1));
+			if (bubble != null && !bubble.tag.Contains("disable") && !bubble.tag.Contains("gap") && !bubble.tag.Contains("skull")) {
+				host.Run("tap " + bubble.name);
+			}
 		}
 		host.Run("wait 6");
 		Assert.Equal("p_losewinscreen", host.TopScreen);
