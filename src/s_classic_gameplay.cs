@@ -501,18 +501,6 @@ public class s_classic_gameplay : MonoBehaviour
 		}
 	}
 
-	/// <summary>
-	/// The buttons show the powers bought in the shop once it is closed.
-	/// </summary>
-	IEnumerator showPowerCountsAfter(GameObject shop)
-	{
-		while (shop != null)
-		{
-			yield return null;
-		}
-		showPowerCounts();
-	}
-
 	void setPowerCount(int id, int count)
 	{
 		XMLParser.sInstance.mlist_PowerDetails[id - 1].count = count;
@@ -535,7 +523,8 @@ public class s_classic_gameplay : MonoBehaviour
 			shop.GetComponent<s_shopscreen>().tab_display = 2;
 			shop.SendMessage("DisplayTab", 2);
 			PopupManager.sInstance.pushScreen(shop);
-			StartCoroutine(showPowerCountsAfter(shop));
+			// The buttons show the powers bought there once it is closed.
+			StartCoroutine(afterClosed(shop, showPowerCounts));
 			return;
 		}
 		if ((id == 1 && onFire) || (id == 2 && timerFrozen) || (id == 3 && hammerReady))
@@ -1293,17 +1282,21 @@ public class s_classic_gameplay : MonoBehaviour
 	{
 		stopTimerCall();
 		allowTouch = false;
-		StartCoroutine(showRescueAfter(PopupManager.sInstance.SpawnObjectFromResource("prefabs", "p_timeOut")));
+		GameObject banner = PopupManager.sInstance.SpawnObjectFromResource("prefabs", "p_timeOut");
+		PopupManager.sInstance.pushScreen(banner);
+		StartCoroutine(afterClosed(banner, () => PopupManager.sInstance.pushScreen(PopupManager.sInstance.SpawnObjectFromResource("prefabs", "p_rescuescreen"))));
 	}
 
-	IEnumerator showRescueAfter(GameObject banner)
+	/// <summary>
+	/// Waits until the screen is gone, then does what comes next.
+	/// </summary>
+	IEnumerator afterClosed(GameObject screen, System.Action next)
 	{
-		PopupManager.sInstance.pushScreen(banner);
-		while (banner != null)
+		while (screen != null)
 		{
 			yield return null;
 		}
-		PopupManager.sInstance.pushScreen(PopupManager.sInstance.SpawnObjectFromResource("prefabs", "p_rescuescreen"));
+		next();
 	}
 
 	/// <summary>
