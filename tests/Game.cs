@@ -54,6 +54,21 @@ public class Game : IDisposable {
 		host.Run("wait 1");
 	}
 
+	// What the game logs while the commands run.
+	public static string Logged(Host host, params string[] commands) {
+		TextWriter error = Console.Error;
+		StringWriter log = new StringWriter();
+		Console.SetError(log);
+		try {
+			foreach (string command in commands) {
+				host.Run(command);
+			}
+		} finally {
+			Console.SetError(error);
+		}
+		return log.ToString();
+	}
+
 	// A launch of Player.dll in its own process, as a person runs it, with the commands on standard input.
 	public string Play(params string[] commands) {
 		string dir = Path.GetDirectoryName(typeof(Host).Assembly.Location);

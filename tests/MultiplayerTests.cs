@@ -143,17 +143,9 @@ public class MultiplayerTests : IDisposable {
 		host.Run("wait 1");
 		Assert.Equal("p_MultiplayerBanner", host.TopScreen);
 		Assert.Equal(LocaleManager.instance.GetLocaleFormattedTextID_TextMesh("quit_game_message_2", "###", "1"), Text("p_MultiplayerBanner", "msg_txt"));
-		TextWriter stderr = Console.Error;
-		StringWriter log = new StringWriter();
-		Console.SetError(log);
-		try {
-			host.Run("tap btn_Ok");
-			host.Run("wait 1");
-		} finally {
-			Console.SetError(stderr);
-		}
-		Assert.Contains("Real-time stand-in: left the room of " + opponent, log.ToString());
-		Assert.Contains("Real-time stand-in: " + opponent + " was told the player quit", log.ToString());
+		string log = Game.Logged(host, "tap btn_Ok", "wait 1");
+		Assert.Contains("Real-time stand-in: left the room of " + opponent, log);
+		Assert.Contains("Real-time stand-in: " + opponent + " was told the player quit", log);
 		Assert.Equal(lives - 1, PlayerPrefs.GetInt("energy"));
 		Assert.Contains("<coins id=\"1\" value=\"" + (coins - 50) + "\"", File.ReadAllText(game.File("GameData.xml")));
 		Assert.Null(GameObject.Find("p_gameplay_dual"));

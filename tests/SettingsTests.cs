@@ -42,21 +42,6 @@ public class SettingsTests : IDisposable {
 		return GameObject.Find(screen).transform.Find(path).GetComponent<TextMesh>().text;
 	}
 
-	// The URLs the game opens while the commands run (the engine stand-in logs each one).
-	static string Opened(Host host, params string[] commands) {
-		TextWriter error = Console.Error;
-		StringWriter log = new StringWriter();
-		Console.SetError(log);
-		try {
-			foreach (string command in commands) {
-				host.Run(command);
-			}
-		} finally {
-			Console.SetError(error);
-		}
-		return log.ToString();
-	}
-
 	void SaveData(string node, string attribute, string value) {
 		XDocument doc = XDocument.Load(game.File("GameData.xml"));
 		doc.Root.Element(node).SetAttributeValue(attribute, value);
@@ -189,7 +174,7 @@ public class SettingsTests : IDisposable {
 
 		host = game.Launch();
 		Assert.Equal("p_reviewGame", host.TopScreen);
-		Assert.Contains(Constants.RATE_US_URL, Opened(host, "tap btn_yes"));
+		Assert.Contains(Constants.RATE_US_URL, Game.Logged(host, "tap btn_yes"));
 		Assert.Equal(1, PlayerPrefs.GetInt("rateusDone"));
 		Assert.Equal("p_mainscreen", host.TopScreen);
 		host.Run("quit");
@@ -207,7 +192,8 @@ public class SettingsTests : IDisposable {
 		Assert.Equal("p_mainscreen", host.TopScreen);
 		Assert.Null(GameObject.Find("TryOtherGamesScreen"));
 		host.Run("wait 1");
-		string opened = Opened(host, "tap rv_logo", "wait 1", "tap CookieBanner", "wait 1", "tap btn_rate");
+		// The engine stand-in logs each URL the game opens.
+		string opened = Game.Logged(host, "tap rv_logo", "wait 1", "tap CookieBanner", "wait 1", "tap btn_rate");
 		Assert.Contains("OpenURL: " + Constants.MORE_APPS_URL, opened);
 		Assert.Contains("OpenURL: " + Constants.Banner_URL, opened);
 		Assert.Contains("OpenURL: " + Constants.RATE_US_URL, opened);
