@@ -204,8 +204,7 @@ public class s_classic_gameplay : MonoBehaviour
 			bubble.tag = tag;
 			if (kind != null)
 			{
-				tk2dSprite sprite = bubble.GetComponent<tk2dSprite>();
-				sprite.spriteId = sprite.GetSpriteIdByName(kind + "_" + Constants.GamePlay_theme);
+				setSprite(bubble, kind + "_" + Constants.GamePlay_theme);
 			}
 		}
 	}
@@ -841,7 +840,8 @@ public class s_classic_gameplay : MonoBehaviour
 		hideUnder(plain, level.skull, "skull", "skull");
 		hideUnder(plain, level.blastBubble, "blast-bubble", "blast");
 		hideUnder(plain, level.freezeBubble, "freeze-bubble", "freeze");
-		hideUnder(plain, level.clownBubble, "clown", "clown");
+		// A clown shows its first face (below).
+		hideUnder(plain, level.clownBubble, "clown", null);
 		for (int i = 0; i < level.infectionBubble && plain.Count > 0; i++)
 		{
 			int index = Random.Range(0, plain.Count);
