@@ -261,8 +261,8 @@ public class CloudDataController : MonoBehaviour
                 cloudPowerNode[i].Attributes.GetNamedItem("count").Value = localPowerNode[i].Attributes.GetNamedItem("count").Value.ToString();
             }
             File.Delete(Application.persistentDataPath + "/GameData.xml");
-            yield return new WaitForSeconds(.5f);
             xmlCloudFile.Save(Application.persistentDataPath + "/GameData.xml");
+            yield return new WaitForSeconds(.5f);
             File.Delete(Application.persistentDataPath + "/GameData_Temp.xml");
             yield return new WaitForSeconds(.2f);
             xml_GameData.Load(Application.persistentDataPath + "/GameData.xml");
@@ -365,8 +365,8 @@ public class CloudDataController : MonoBehaviour
         if (CloudLastCompletedLevel > LocalLastCompletedLevel)
         {
             File.Delete(Application.persistentDataPath + "/LevelManager.xml");
-            yield return new WaitForSeconds(.2f);
             xmlCloudFile.Save(Application.persistentDataPath + "/LevelManager.xml");
+            yield return new WaitForSeconds(.2f);
             File.Delete(Application.persistentDataPath + "/LevelManager_Temp.xml");
             yield return new WaitForSeconds(.2f);
             xml_Level.Load(Application.persistentDataPath + "/LevelManager.xml");

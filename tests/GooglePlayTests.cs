@@ -229,7 +229,11 @@ public class GooglePlayTests : IDisposable {
 		GameDataManager.sInstance.setStatus_Gamedata("powerCount", "count", 1, 3);
 		host.Run("back");
 		host.Run("tap btn_login");
-		host.Run("wait 5");
+		// The files are replaced within a frame: a quit at any frame keeps the progress.
+		for (int frame = 0; frame < 150; frame++) {
+			EngineHost.RunFrame();
+			Assert.True(File.Exists(game.File("GameData.xml")) && File.Exists(game.File("LevelManager.xml")), "a data file is missing at frame " + frame);
+		}
 		Assert.Equal(Text("g_cloudSuccess"), Message());
 		Assert.Equal(5, Constants.LAST_UNLOCKED_LEVEL);
 		Assert.Equal(900, Constants.COINS);
