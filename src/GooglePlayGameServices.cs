@@ -834,14 +834,14 @@ public class GooglePlayGameServices : MonoBehaviour
 	{
         if (key == 0) {
             CloudResponseCount++;
-            if (data != null || data != string.Empty)
+            if (data != null && data != string.Empty)
             {
                 StartCoroutine(CloudDataController.CompareLocalStatusWithCloud_GameData(data));
             }
         }
         if (key == 1) {
             CloudResponseCount++;
-            if (data != null || data != string.Empty)
+            if (data != null && data != string.Empty)
             {
                 StartCoroutine(CloudDataController.CompareLocalStatusWithCloud_Level(data));
             }

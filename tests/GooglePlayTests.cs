@@ -282,6 +282,20 @@ public class GooglePlayTests : IDisposable {
 		Assert.Equal(650, Constants.COINS);
 	}
 
+	// A cloud save with nothing in it for either key is not compared: the local progress stays, and nothing fails.
+	[Fact]
+	public void AnEmptyCloudSaveLeavesTheLocalProgress() {
+		Host host = SignedOutDevice();
+		File.WriteAllText(game.File("cloud_0.txt"), "");
+		File.WriteAllText(game.File("cloud_1.txt"), "");
+		host.Run("back");
+		host.Run("tap btn_login");
+		host.Run("wait 5");
+		Assert.Equal(Text("g_cloudSuccess"), Message());
+		Assert.DoesNotContain("Exception", log.ToString());
+		Assert.False(File.Exists(game.File("GameData_Temp.xml")) || File.Exists(game.File("LevelManager_Temp.xml")));
+	}
+
 	[Fact]
 	public void ASignInThatFailsOrLoadsHalfTheCloudSaveSaysSo() {
 		Host host = SignedOutDevice();
