@@ -68,8 +68,13 @@ public class GooglePlayGameServices : MonoBehaviour
 
 	public void Logout()
 	{
-		// Logout clears all cached rows and queued images and stops both loops, so no stale data
-		// survives into the next account.
+		// Logout releases the downloaded pictures, clears all cached rows and queued images and stops
+		// both loops, so no stale data survives into the next account.
+		foreach (GoogleFriendsData data in GoogleLeaderboard_data) {
+			if (data.photoTexture != null) {
+				Destroy (data.photoTexture);
+			}
+		}
 		GoogleLeaderboard_data.Clear ();
 		FriendImages_data.Clear ();
 		isauthentication=false;
