@@ -52,7 +52,7 @@ public class LocaleManager
 		currentLocale = locale;
 		xDocLocale = XDocument.Parse(Resources.Load("Locale/" + locale).ToString());
 		XAttribute scale = xDocLocale.Root.Attribute("ScaleFactor");
-		currentLocaleScale = (scale != null) ? float.Parse(scale.Value) : 100;
+		currentLocaleScale = (scale != null) ? float.Parse(scale.Value, System.Globalization.CultureInfo.InvariantCulture) : 100;
 		isBoldTextRequired = !(locale == Locales.ZHsi || locale == Locales.ZHtr || locale == Locales.JA || locale == Locales.KO || locale == Locales.TH || locale == Locales.AR);
 	}
 

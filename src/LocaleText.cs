@@ -1,6 +1,7 @@
 using System.Xml.Linq;
 using System.Collections.Generic;
 using System.Linq;
+using System.Globalization;
 using UnityEngine;
 
 /// <summary>
@@ -190,8 +191,8 @@ public class LocaleText : MonoBehaviour
                 tMesh.fontSize = ((int)(textFontSize * (int)LocaleManager.instance.currentLocaleScale / 100));
 
                 // Every matched string element must carry a ScaleFactor attribute, or this throws.
-                // float.Parse reads it with the current culture's decimal separator.
-                var scale = float.Parse(_locaetxt.Attribute("ScaleFactor").Value);
+                // It is read with a dot as the decimal separator, whatever the device's culture.
+                var scale = float.Parse(_locaetxt.Attribute("ScaleFactor").Value, CultureInfo.InvariantCulture);
                 tMesh.fontSize = Mathf.RoundToInt(tMesh.fontSize * scale);
             }
             // Runs even when the lookup fails, so the bold or normal style still follows the
@@ -225,7 +226,7 @@ public class LocaleText : MonoBehaviour
                 textFontSize = ((textFontSize == 0) ? tMesh.fontSize : textFontSize);
                 tMesh.fontSize = ((int)(textFontSize * (int)LocaleManager.instance.currentLocaleScale / 100));
 
-                var scale = float.Parse(_locaetxt.Attribute("ScaleFactor").Value);
+                var scale = float.Parse(_locaetxt.Attribute("ScaleFactor").Value, CultureInfo.InvariantCulture);
                 tMesh.fontSize = Mathf.RoundToInt(tMesh.fontSize * scale);
                 Wraptext();
             }
@@ -259,7 +260,7 @@ public class LocaleText : MonoBehaviour
                 textFontSize = ((textFontSize == 0) ? tMesh.fontSize : textFontSize);
                 tMesh.fontSize = ((int)(textFontSize * (int)LocaleManager.instance.currentLocaleScale / 100));
 
-                var scale = float.Parse(_locaetxt.Attribute("ScaleFactor").Value);
+                var scale = float.Parse(_locaetxt.Attribute("ScaleFactor").Value, CultureInfo.InvariantCulture);
                 tMesh.fontSize = Mathf.RoundToInt(tMesh.fontSize * scale);
                 Wraptext();
             }
@@ -289,7 +290,7 @@ public class LocaleText : MonoBehaviour
                 eTextMesh.Size = textFontSize * (int)LocaleManager.instance.currentLocaleScale / 100;
                 eTextMesh.GetComponent<Renderer>().enabled = true;
 
-                var scale = float.Parse(_locaetxt.Attribute("ScaleFactor").Value);
+                var scale = float.Parse(_locaetxt.Attribute("ScaleFactor").Value, CultureInfo.InvariantCulture);
 
                 eTextMesh.Size = eTextMesh.Size * scale;
 
@@ -326,7 +327,7 @@ public class LocaleText : MonoBehaviour
                 eTextMesh.Size = textFontSize * (int)LocaleManager.instance.currentLocaleScale / 100;
                 eTextMesh.GetComponent<Renderer>().enabled = true;
 
-                var scale = float.Parse(_locaetxt.Attribute("ScaleFactor").Value);
+                var scale = float.Parse(_locaetxt.Attribute("ScaleFactor").Value, CultureInfo.InvariantCulture);
                 eTextMesh.Size = eTextMesh.Size * scale;
             }
         }
@@ -359,7 +360,7 @@ public class LocaleText : MonoBehaviour
                 eTextMesh.Size = textFontSize * (int)LocaleManager.instance.currentLocaleScale / 100;
                 eTextMesh.GetComponent<Renderer>().enabled = true;
 
-                var scale = float.Parse(_locaetxt.Attribute("ScaleFactor").Value);
+                var scale = float.Parse(_locaetxt.Attribute("ScaleFactor").Value, CultureInfo.InvariantCulture);
                 eTextMesh.Size = eTextMesh.Size * scale;
             }
         }
@@ -385,7 +386,7 @@ public class LocaleText : MonoBehaviour
             XElement _locaetxt = (from txt in LocaleManager.instance.xDocLocale.Descendants("string") where txt.Attribute("name").Value == _txtID select txt).FirstOrDefault();
             if (_locaetxt != null && _locaetxt.Value != string.Empty)
             {
-                var scale = float.Parse(_locaetxt.Attribute("ScaleFactor").Value);
+                var scale = float.Parse(_locaetxt.Attribute("ScaleFactor").Value, CultureInfo.InvariantCulture);
                 tMesh.fontSize = Mathf.RoundToInt(tMesh.fontSize * scale);
             }
         }
@@ -414,7 +415,7 @@ public class LocaleText : MonoBehaviour
             XElement _locaetxt = (from txt in LocaleManager.instance.xDocLocale.Descendants("string") where txt.Attribute("name").Value == _txtID select txt).FirstOrDefault();
             if (_locaetxt != null && _locaetxt.Value != string.Empty)
             {
-                var scale = float.Parse(_locaetxt.Attribute("ScaleFactor").Value);
+                var scale = float.Parse(_locaetxt.Attribute("ScaleFactor").Value, CultureInfo.InvariantCulture);
                 tMesh.fontSize = Mathf.RoundToInt(tMesh.fontSize * scale);
             }
         }
@@ -446,7 +447,7 @@ public class LocaleText : MonoBehaviour
             XElement _locaetxt = (from txt in LocaleManager.instance.xDocLocale.Descendants("string") where txt.Attribute("name").Value == _txtID select txt).FirstOrDefault();
             if (_locaetxt != null && _locaetxt.Value != string.Empty)
             {
-                var scale = float.Parse(_locaetxt.Attribute("ScaleFactor").Value);
+                var scale = float.Parse(_locaetxt.Attribute("ScaleFactor").Value, CultureInfo.InvariantCulture);
                 tMesh.fontSize = Mathf.RoundToInt(tMesh.fontSize * scale);
             }
         }
@@ -472,7 +473,7 @@ public class LocaleText : MonoBehaviour
                 XElement _locaetxt = (from txt in LocaleManager.instance.xDocLocale.Descendants("string") where txt.Attribute("name").Value == _txtID select txt).FirstOrDefault();
                 if (_locaetxt != null && _locaetxt.Value != string.Empty)
                 {
-                    var scale = float.Parse(_locaetxt.Attribute("ScaleFactor").Value);
+                    var scale = float.Parse(_locaetxt.Attribute("ScaleFactor").Value, CultureInfo.InvariantCulture);
                     eTextMesh.Size = eTextMesh.Size * scale;
                 }
             }
@@ -504,7 +505,7 @@ public class LocaleText : MonoBehaviour
                 XElement _locaetxt = (from txt in LocaleManager.instance.xDocLocale.Descendants("string") where txt.Attribute("name").Value == _txtID select txt).FirstOrDefault();
                 if (_locaetxt != null && _locaetxt.Value != string.Empty)
                 {
-                    var scale = float.Parse(_locaetxt.Attribute("ScaleFactor").Value);
+                    var scale = float.Parse(_locaetxt.Attribute("ScaleFactor").Value, CultureInfo.InvariantCulture);
                     eTextMesh.Size = eTextMesh.Size * scale;
                 }
             }
@@ -538,7 +539,7 @@ public class LocaleText : MonoBehaviour
                 XElement _locaetxt = (from txt in LocaleManager.instance.xDocLocale.Descendants("string") where txt.Attribute("name").Value == _txtID select txt).FirstOrDefault();
                 if (_locaetxt != null && _locaetxt.Value != string.Empty)
                 {
-                    var scale = float.Parse(_locaetxt.Attribute("ScaleFactor").Value);
+                    var scale = float.Parse(_locaetxt.Attribute("ScaleFactor").Value, CultureInfo.InvariantCulture);
                     eTextMesh.Size = eTextMesh.Size * scale;
                 }
             }
