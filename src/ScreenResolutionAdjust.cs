@@ -21,13 +21,16 @@ public class ScreenResolutionAdjust : MonoBehaviour {
 			topPanel.gameObject.SetActive(true);
 			bottomPanel.gameObject.SetActive(true);
 		} else {
-			// Side bars take the width beyond height/1.5; 1536x2048 gives 85.33 each.
+			// Side bars take the width beyond height/1.5; 1536x2048 gives 85.33 each. Between 1.5
+			// and 1.775 height per width there is no such width, and no bars.
 			delta = (Screen.width - Screen.height / 1.5f)/2f;
 			canvasScaler.referenceResolution = new Vector2(Screen.width, Screen.height);
-			leftPanel.sizeDelta = new Vector2(delta, Screen.height);
-			rightPanel.sizeDelta = new Vector2(delta, Screen.height);
-			leftPanel.gameObject.SetActive(true);
-			rightPanel.gameObject.SetActive(true);
+			if (delta > 0) {
+				leftPanel.sizeDelta = new Vector2(delta, Screen.height);
+				rightPanel.sizeDelta = new Vector2(delta, Screen.height);
+				leftPanel.gameObject.SetActive(true);
+				rightPanel.gameObject.SetActive(true);
+			}
 		}
 	}
 	
