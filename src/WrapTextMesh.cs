@@ -72,7 +72,10 @@ public class WrapTextMesh : MonoBehaviour {
 			}else{
 				
 				myEfTextMesh.Text = sbtemp;
+				Quaternion objRotation = myEfTextMesh.transform.rotation;
+				myEfTextMesh.transform.rotation = Quaternion.identity;
 				_meshWidth = myEfTextMesh.GetComponent<MeshRenderer>().bounds.size.x;
+				myEfTextMesh.transform.rotation = objRotation;
 				
 		}
 			//if current text mesh size > desired boundry append new line char
@@ -152,7 +155,10 @@ public class WrapTextMesh : MonoBehaviour {
 			}else{
 				
 				myEfTextMesh.Text = sbtemp;
+				Quaternion objRotation = myEfTextMesh.transform.rotation;
+				myEfTextMesh.transform.rotation = Quaternion.identity;
 				_meshWidth = myEfTextMesh.GetComponent<MeshRenderer>().bounds.size.x;
+				myEfTextMesh.transform.rotation = objRotation;
 				
 			}
 			//if current text mesh size > desired boundry append new line char
