@@ -13,6 +13,10 @@ public class s_Energy : MonoBehaviour
 
     //EnergyButton
     public  TextMesh txtEnergyButton;	
+
+    // Set once Start has read the energy and the refill interval; the resume call the engine makes at
+    // start-up, before Start, is left to Start.
+    bool isStarted;
 	
 	void Start()
 	{
@@ -25,7 +29,7 @@ public class s_Energy : MonoBehaviour
         initialtimer = 60 * Constants.ENERGY_REFILL_TIMER_MINS;
 		
 		ReadLocalTime();
-			
+		isStarted = true;
 	}
 	
 	/// <summary>
@@ -152,7 +156,7 @@ public class s_Energy : MonoBehaviour
 					
 			StopCoroutine("CallTimer");			
 		}
-		else
+		else if (isStarted)
 		{
 			//read our energy
 			PlayerPrefs.SetInt("energy",Constants.energy);
