@@ -150,6 +150,10 @@ public class s_megaBonusManager : MonoBehaviour {
 		}
 	}
 	void setnotifications(){
+		// The plugin is made once the privacy policy is agreed (CallOnEnable); until then nothing is
+		// scheduled.
+		if(localNotification == null)
+			return;
 		int _currentStamp = GetCurrentTimeStamp();
 		if(Camera.main.GetComponent<s_Energy>()!=null && Constants.energy < Constants.FULL_ENERGY){
 			// Seconds left until energy is full, counted from s_Energy.StartTime. It assumes one
@@ -240,7 +244,7 @@ public class s_megaBonusManager : MonoBehaviour {
 		{
 			// Repeats the notification handling from CallOnEnable, so the same rewards are
 			// processed when the app resumes from a notification.
-			if(localNotification.checkStartedFromNotification()){
+			if(localNotification != null && localNotification.checkStartedFromNotification()){
 				string rewardData = localNotification.getRewardData();
 				if(rewardData != null && rewardData != string.Empty){
 					string day_str = rewardData.Split ('|')[1];
