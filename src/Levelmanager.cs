@@ -216,9 +216,8 @@ public class Levelmanager : MonoBehaviour
 					inGamePowerElements = (from inGamePower in level_descendants.Descendants ("InGamePowersInapp") select inGamePower).First ();
 				}
 				int type, progress, id;
-				foreach (var _ninGamePower in inGamePowerElements.Nodes()) {
-					// Every child node must be an element. A comment or text node fails this cast
-					// and ends the loop.
+				foreach (var _ninGamePower in inGamePowerElements.Elements()) {
+					// Only child elements are read, so a comment among the powers is skipped.
 					XElement ninGamePower = (XElement)_ninGamePower;
 					type = int.Parse (ninGamePower.Attribute ("type").Value);
 					id = int.Parse (ninGamePower.Value);
@@ -257,12 +256,14 @@ public class Levelmanager : MonoBehaviour
 	/// This one is used for getting XML for help screen. (Parsing last level design whine user first time played 11-1 level design )
 	/// </summary>
 	public static void getValuesFromXMLForHelp(){
-		// Only the settings and board lists are rebuilt here. inGamePowerList keeps whatever the
-		// previous load left in it.
+		// The settings and board lists are rebuilt here, and the in-game power list is emptied, as
+		// "11-1" offers no powers.
 		LevelList =null;
 		leveldesignList=null;
+		inGamePowerList=null;
 		LevelList = new List<level_init_details> ();
 		leveldesignList=new List<leveldesign_details>();
+		inGamePowerList=new List<GamePowers>();
 		XDocument parent=null;
 		XDocument parentLevelDesign=null;
 		string levelFile=string.Empty;
