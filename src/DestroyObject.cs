@@ -19,9 +19,9 @@ public class DestroyObject : MonoBehaviour
             if(GetComponent<AudioSource>()!=null)
             GetComponent<AudioSource>().Play();
         }
-        // The tween exists only as a timer: it calls DespawnObject after Delay seconds, even while
-        // the game is paused.
-        iTween.MoveTo(gameObject, iTween.Hash("x", 0f, "time", Delay, "ignoretimescale", true, "oncomplete", "DespawnObject", "oncompletetarget", this.gameObject));
+        // The tween exists only as a timer: it moves to the x it is at and calls DespawnObject after
+        // Delay seconds, even while the game is paused.
+        iTween.MoveTo(gameObject, iTween.Hash("x", transform.position.x, "time", Delay, "ignoretimescale", true, "oncomplete", "DespawnObject", "oncompletetarget", this.gameObject));
     }    
 
     void DespawnObject()
