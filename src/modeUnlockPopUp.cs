@@ -65,9 +65,9 @@ public class modeUnlockPopUp : MonoBehaviour {
 					Camera.main.GetComponent<AudioSource>().Play();	
 				}								
 				
-				// OnYesClick runs once the 0.5 s punch finishes; ignoretimescale keeps it running
-				// while the game is paused.
-				iTween.PunchScale(hit.transform.gameObject, iTween.Hash("x", -1.5f, "y", 1.5, "time", 0.5f, "ignoretimescale",true, "oncomplete", "OnYesClick", "oncompletetarget", gameObject));
+				// OnYesClick runs once the 0.5 s punch finishes, with the button tapped (a later tap
+				// overwrites hit); ignoretimescale keeps it running while the game is paused.
+				iTween.PunchScale(hit.transform.gameObject, iTween.Hash("x", -1.5f, "y", 1.5, "time", 0.5f, "ignoretimescale",true, "oncomplete", "OnYesClick", "oncompletetarget", gameObject, "oncompleteparams", hit.transform.gameObject));
 			}	
             else if(hit.transform.name.Contains("btn_No") && allow_touch)
             {
@@ -77,20 +77,20 @@ public class modeUnlockPopUp : MonoBehaviour {
 					Camera.main.GetComponent<AudioSource>().Play();	
 				}								
 				
-				iTween.PunchScale(hit.transform.gameObject, iTween.Hash("x", -1.5f, "y", 1.5, "time", 0.5f, "ignoretimescale",true, "oncomplete", "OnNoClick", "oncompletetarget", gameObject));
+				iTween.PunchScale(hit.transform.gameObject, iTween.Hash("x", -1.5f, "y", 1.5, "time", 0.5f, "ignoretimescale",true, "oncomplete", "OnNoClick", "oncompletetarget", gameObject, "oncompleteparams", hit.transform.gameObject));
             }
 		}
 	}
 
-    void OnNoClick()
+    void OnNoClick(GameObject button)
     {
-        onButtonClick(hit.transform.gameObject);
+        onButtonClick(button);
         PopupManager.sInstance.onBackButtonPressed();
     }
 
-    void OnYesClick()
+    void OnYesClick(GameObject button)
     {
-        onButtonClick(hit.transform.gameObject);
+        onButtonClick(button);
         isVideoClicked = true;
         Invoke("OnWatchVideoBtnClick", 0.5f);
     }

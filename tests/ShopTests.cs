@@ -200,7 +200,14 @@ public class ShopTests : IDisposable {
 		Assert.Equal("p_mainscreen", host.TopScreen);
 		Assert.Equal(0, PlayerPrefs.GetInt("funModeUnlocked", 0));
 
-		Do("tap btn_funMode", "tap btn_freeUnlock");
+		// A second tap, on empty space, while the button's punch plays does not lose the first.
+		Do("tap btn_funMode");
+		EngineHost.FingerOn = GameObject.Find("ModeUnlockPopUp").transform.Find("btn_freeUnlock").gameObject;
+		Gesture.RaiseTap(new Vector2(0, 0));
+		EngineHost.RunFrame();
+		EngineHost.FingerOn = null;
+		Gesture.RaiseTap(new Vector2(0, 0));
+		Do("wait 1");
 		Assert.Equal("p_mainscreen", host.TopScreen);
 		Assert.Equal(2, PlayerPrefs.GetInt("funModeUnlocked", 0));
 		Assert.Equal(0, PlayerPrefs.GetInt("multiplayerUnlocked", 0));
