@@ -30,6 +30,7 @@ public class s_bonusPopup : MonoBehaviour
 	void OnDisable()
 	{
 		Gesture.onShortTapE -= shortTapEvent;
+		timer_running = false;
 	}
 
 	void onButtonClick(GameObject Go)
@@ -248,7 +249,7 @@ public class s_bonusPopup : MonoBehaviour
 				    transform.Find("timertext_2").gameObject.SetActive(false);
 					found_first = 1;
 				}
-				else if(current_time > time_claimed+24*3600) {
+				else if(current_time >= time_claimed+24*3600) {
 					transform.Find("bonus_container_"+i+"/bonus_design/Red-Ribbon").gameObject.SetActive(false);
 				    tk2dSprite sprite = transform.Find("bonus_container_"+i+"/bonus_design/over_btn").GetComponent<tk2dSprite>();
 				    sprite.transform.gameObject.SetActive(true);
@@ -331,8 +332,8 @@ public class s_bonusPopup : MonoBehaviour
 	    transform.Find("timertext_2").gameObject.SetActive(true);
 		TextMesh timer_text = transform.Find("timertext_2").GetComponent<TextMesh>();
 		while(time_difference > 0) {
-		    // Set each tick but never cleared, so later checkForTimer passes only update
-		    // time_difference and do not start a new coroutine.
+		    // Set each tick and cleared when the countdown ends or the popup is disabled, so while
+		    // it runs later checkForTimer passes only update time_difference.
 		    timer_running = true;
 			TimeSpan duration = TimeSpan.FromSeconds(time_difference);
 			// Lets the dynamic font rebuild its texture before new glyphs are drawn.
@@ -341,6 +342,7 @@ public class s_bonusPopup : MonoBehaviour
 			yield return new WaitForSeconds(1);
 			time_difference--;
 			if(time_difference <= 0) {
+			   timer_running = false;
 			   checkForTimer();
 			   break;
 			}

@@ -297,6 +297,14 @@ public class LivesAndBonusTests : IDisposable {
 		Do("pause", "resume");
 		Assert.True(Shown("p_bonusPopup/timertext_2"));
 		Assert.Matches("^11:5[89]:[0-5][0-9]$", Text("p_bonusPopup/timertext_2"));
+		// A countdown that runs out with the popup up leaves the next one ticking: two and a half days on, the seventh day's.
+		Set(FirstLaunchAgo(3 * 86400 - 2));
+		Do("wait 1", "pause", "resume", "wait 3");
+		Set(FirstLaunchAgo(6.5 * 86400 + 60));
+		Do("pause", "resume");
+		string clock = Text("p_bonusPopup/timertext_2");
+		Do("wait 2");
+		Assert.NotEqual(clock, Text("p_bonusPopup/timertext_2"));
 		Do("tap close_bonus", "wait 1", "quit");
 
 		// Four days on, the third day's bonus was missed; the seventh is next.
