@@ -18,7 +18,7 @@ public class s_no_energy_left : MonoBehaviour
 
 	TextMesh energyTimer;
 
-	bool clickedButton;
+	bool clickedButton = true;
 
 	List<TextFormation> txt_;
 
@@ -207,9 +207,6 @@ public class s_no_energy_left : MonoBehaviour
 				allow_touch = false;
 				onButtonClick(hit.transform.gameObject);
 				iTween.PunchScale (hit.transform.gameObject, iTween.Hash ("x", -1.5f, "y", 1.5, "time", .5f, "ignoretimescale", true, "oncomplete", "Ask_Energy", "oncompletetarget", transform.gameObject));
-				// Ask_Energy runs at once and again when the animation ends, so the screen it
-				// opens is pushed twice.
-				Ask_Energy();
 			}
 			else if(hit.transform.name.Contains("Reload_Energy") && allow_touch == true) {
 				allow_touch = false;
