@@ -32,12 +32,12 @@ public class s_keyHelp : MonoBehaviour {
 	/// sprite from "up" to "down" and back, 0.1s each, to mimic a press.
 	/// </summary>
 	IEnumerator thumbANimation(int bubble){
-		yield return new WaitForSeconds(0.1f);
+		yield return StartCoroutine(WaitRealtime(0.1f));
 		tk2dSprite sprite = thumb_2.GetComponent<tk2dSprite>();
 		// Relies on the thumb sprite names differing only by "up"/"down"; a name without either
 		// part yields the same id.
 		sprite.spriteId = sprite.GetSpriteIdByName(sprite.CurrentSprite.name.Replace("up","down"));
-		yield return new WaitForSeconds(0.1f);
+		yield return StartCoroutine(WaitRealtime(0.1f));
 
 		sprite.spriteId = sprite.GetSpriteIdByName(sprite.CurrentSprite.name.Replace("down","up"));
 		OnBubbleClickEvent(bubble);
@@ -97,12 +97,12 @@ public class s_keyHelp : MonoBehaviour {
 		Particle_trail.parent = transform;
 		Particle_trail.transform.position = new Vector3(key_obj.transform.position.x,key_obj.transform.position.y,key_obj.transform.position.z - 0.1f);
 		Particle_trail.gameObject.SetActive (true);
-		// This tween has no "ignoretimescale", so it stalls while time scale is zero;
-		// WaitForSeconds also uses scaled time.
-		iTween.MoveTo(Particle_trail.gameObject, iTween.Hash("x", (1.5f),"y",(4.5f),"time" , 0.5f, "easeType", iTween.EaseType.linear));
-		yield return new WaitForSeconds (1f);
+		// This tween and the waits run on real time, as the thumb's tweens do, so the loop goes on
+		// while time scale is zero.
+		iTween.MoveTo(Particle_trail.gameObject, iTween.Hash("x", (1.5f),"y",(4.5f),"time" , 0.5f, "easeType", iTween.EaseType.linear, "ignoretimescale",true));
+		yield return StartCoroutine(WaitRealtime(1f));
 		Destroy (Particle_trail.gameObject);
-		yield return new WaitForSeconds (1f);
+		yield return StartCoroutine(WaitRealtime(1f));
 		tk2dSprite sprite = null;
 		for (int i=1; i<=9; i++) {
 			sprite = Bubble_container.Find ("bubble_fire_"+i).GetComponent<tk2dSprite>();
@@ -111,10 +111,19 @@ public class s_keyHelp : MonoBehaviour {
 		for (int i=1; i<=9; i++) {
 			Bubble_container.Find ("key_"+i).gameObject.SetActive (true);
 		}
-		yield return new WaitForSeconds (1f);
+		yield return StartCoroutine(WaitRealtime(1f));
 		Thumb.gameObject.SetActive (true);
 		iTween.MoveTo(Thumb.gameObject, iTween.Hash("x", (bubble_1.position.x+0.2f),"y",(bubble_1.position.y+0.2f),"speed" , 7, "easeType", iTween.EaseType.linear,"oncomplete", "thumbANimation", "oncompletetarget", this.gameObject, "oncompleteparams", 1, "ignoretimescale",true));
 
+	}
+	/// <summary>
+	/// Waits in real time, so the demo's steps still come while Time.timeScale is 0.
+	/// </summary>
+	IEnumerator WaitRealtime(float seconds){
+		float pauseEndTime = Time.realtimeSinceStartup + seconds;
+		while (Time.realtimeSinceStartup < pauseEndTime) {
+			yield return 0;
+		}
 	}
 	/// <summary>
 	/// offset shifts along y and zoffset along z; the default -0.2 places the effect in front of
