@@ -29,9 +29,13 @@ public class s_GoalCompleted : MonoBehaviour {
     IEnumerator playAudio() {
         yield return new WaitForSeconds(0f);
 
-        // The sound plays only when goalcompleted is false, after half a second.
+        // The sound plays only when goalcompleted is false, after half a second of real time, as
+        // the hold in RemovePopup waits.
         if (!goalcompleted) {
-            yield return new WaitForSeconds(0.5f);
+            float soundTime = Time.realtimeSinceStartup + 0.5f;
+            while (Time.realtimeSinceStartup < soundTime) {
+                yield return 0;
+            }
             if (Constants.SOUND_STATUS == 1 && transform.transform.GetComponent<AudioSource>() != null) {
                 transform.GetComponent<AudioSource>().Play();
             }
