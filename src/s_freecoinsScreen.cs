@@ -400,9 +400,8 @@ public class s_freecoinsScreen : MonoBehaviour
         MoreTaskDone_Count -=-1;
         PlayerPrefs.SetInt("MoreCoinsCount", MoreTaskDone_Count);
 
-        // clicked_value is the amount from the most recent tap, which may be from a different
-        // button than the one being rewarded.
-        Constants.COINS += clicked_value;
+        // The amount is read from the rewarded button's own label, not from the most recent tap.
+        Constants.COINS += int.Parse(Go.Find("btn_enable").Find("txt_value").GetComponent<TextMesh>().text);
         PopupManager.sInstance.UpdateGameCurrencyFromConstans();
     }
 
