@@ -124,9 +124,8 @@ public class s_infectionHelp : MonoBehaviour
 			callParticle ("infected generate", bubble_go.transform, 0, -0.2f);
 			iTween.ScaleTo (bubble_go.gameObject, iTween.Hash ("delay", 0.4f, "x", 1, "y", 1, "time", 0.3f));
 
-			// Plays only when SOUND_STATUS is 0, the opposite of the continue click, which needs
-			// 1.
-			if (Constants.SOUND_STATUS == 0) {
+			// Plays only when SOUND_STATUS is 1 (sound on), as the continue click does.
+			if (Constants.SOUND_STATUS == 1) {
 				transform.GetComponent<AudioSource> ().clip = infection_generation;
 				transform.GetComponent<AudioSource> ().Play ();
 			}
@@ -144,7 +143,7 @@ public class s_infectionHelp : MonoBehaviour
 
 			callParticle ("infected generate", bubble_go.transform, 0, -0.2f);
 			iTween.ScaleTo (bubble_go.gameObject, iTween.Hash ("delay", 0.4f, "x", 1, "y", 1, "time", 0.3f));
-			if (Constants.SOUND_STATUS == 0) {
+			if (Constants.SOUND_STATUS == 1) {
 				transform.GetComponent<AudioSource> ().clip = infection_generation;
 				transform.GetComponent<AudioSource> ().Play ();
 			}
@@ -162,7 +161,7 @@ public class s_infectionHelp : MonoBehaviour
 
 			callParticle ("infected generate", bubble_go.transform, 0, -0.2f);
 			iTween.ScaleTo (bubble_go.gameObject, iTween.Hash ("delay", 0.4f, "x", 1, "y", 1, "time", 0.3f));
-			if (Constants.SOUND_STATUS == 0) {
+			if (Constants.SOUND_STATUS == 1) {
 				transform.GetComponent<AudioSource> ().clip = infection_generation;
 				transform.GetComponent<AudioSource> ().Play ();
 			}
@@ -180,7 +179,7 @@ public class s_infectionHelp : MonoBehaviour
 
 			callParticle ("infected generate", bubble_go.transform, 0, -0.2f);
 			iTween.ScaleTo (bubble_go.gameObject, iTween.Hash ("delay", 0.4f, "x", 1, "y", 1, "time", 0.3f));
-			if (Constants.SOUND_STATUS == 0) {
+			if (Constants.SOUND_STATUS == 1) {
 				transform.GetComponent<AudioSource> ().clip = infection_generation;
 				transform.GetComponent<AudioSource> ().Play ();
 			}
