@@ -74,6 +74,9 @@ public class s_onfireHelpPower : MonoBehaviour {
 			iTween.MoveTo (Thumb.gameObject, iTween.Hash ("x", (onfire_obj_6.transform.position.x), "y", (onfire_obj_6.transform.position.y), "time", 1f, "easeType", iTween.EaseType.linear, "oncomplete", "thumbANimation", "oncompletetarget", this.gameObject, "oncompleteparams", 6, "ignoretimescale",true));
 			unicorn.eulerAngles = new Vector3 (0,0,0);
 		}else{
+			// The collider goes off with the trail, so the move back to the first waypoint burns
+			// nothing, as on the first loop.
+			Thumb.GetComponent<Collider> ().enabled = false;
 			Thumb.transform.Find ("touch trail").gameObject.SetActive (false);
 			Thumb.transform.Find ("unicorn").gameObject.SetActive (false);
 			iTween.RotateTo(thumb_2, iTween.Hash("y",0 ,"time", 0.3f,"easeType", iTween.EaseType.linear,"ignoretimescale",true));
