@@ -72,9 +72,9 @@ public class s_settingscreen : MonoBehaviour {
 
         System.TimeSpan t= System.TimeSpan.FromSeconds(totalSeconds);
         
-        // Only the Hours and Minutes parts of the TimeSpan are shown, each as two digits. For
-        // example, 3725 seconds shows as "01h:02m".
-        transform.Find("text_container").Find("timePlayedCount").GetComponent<TextMesh>().text = string.Format("{0:D2}h:{1:D2}m", t.Hours, t.Minutes);
+        // The whole hours and the Minutes part are shown, each as at least two digits. For
+        // example, 3725 seconds shows as "01h:02m" and 90000 seconds as "25h:00m".
+        transform.Find("text_container").Find("timePlayedCount").GetComponent<TextMesh>().text = string.Format("{0:D2}h:{1:D2}m", (int)t.TotalHours, t.Minutes);
         transform.Find("text_container").Find("levelfailedCount").GetComponent<TextMesh>().text = levelFailed.ToString();
 
         tk2dSprite restore_btn = transform.Find("buttons/restore_text/restore").GetComponent<tk2dSprite>();
@@ -130,7 +130,7 @@ public class s_settingscreen : MonoBehaviour {
         music_btn.spriteId = music_btn.GetSpriteIdByName(Constants.MUSIC_STATUS == 1 ? music_btn.CurrentSprite.name.Replace("disable", "active") : music_btn.CurrentSprite.name.Replace("active", "disable"));
 
         brag_btn = buttons.Find("brag_text/FB_brag").GetComponent<tk2dSprite>();
-        brag_btn.spriteId = brag_btn.GetSpriteIdByName(PlayerPrefs.GetInt("brag_status", 0) == 1 ? "disable" : "enable");
+        brag_btn.spriteId = brag_btn.GetSpriteIdByName(PlayerPrefs.GetInt("AllowBrag", 0) == 1 ? "disable" : "enable");
 
         restore_btn = buttons.Find("restore_text/restore").GetComponent<tk2dSprite>();
 
@@ -327,7 +327,7 @@ public class s_settingscreen : MonoBehaviour {
                 PlayerPrefs.SetInt("Quettra", PlayerPrefs.GetInt("Quettra") == 0 ? 1 : 0);
                 tk2dSprite policy = hit.transform.GetComponent<tk2dSprite>();
                 policy.spriteId = policy.GetSpriteIdByName(PlayerPrefs.GetInt("Quettra") == 0 ? "enable" : "disable");
-                hit.transform.GetComponent<tk2dSprite>().color = PlayerPrefs.GetInt("Quettra") == 0 ? new Color(255, 255, 255, 255) : new Color(255, 255, 255, 200);
+                hit.transform.GetComponent<tk2dSprite>().color = PlayerPrefs.GetInt("Quettra") == 0 ? new Color(1f, 1f, 1f, 1f) : new Color(1f, 1f, 1f, 200f / 255f);
                 Invoke("onQuettraClick", delay / 2);
             }
             else if (hit.transform.name.Contains("changeLnaguage") && allow_touch) {
@@ -526,7 +526,7 @@ public class s_settingscreen : MonoBehaviour {
             GameObject.Find("p_mainscreen").transform.Find("buttons/bottom_panel/btn_fb").gameObject.SetActive(false);
         }
         PopupManager.logFlurryEvent("Social", "2_Facebook_Login", "Setting_Screen");
-        LocaleManager.instance.SetLocaleTextID(fb_text.gameObject, "google_signin_screen_msg_7");
+        LocaleManager.instance.SetLocaleTextID(fb_text.gameObject, "common_popup_message_5");
         FB_Container.Find("Login_First").gameObject.SetActive(false);
         FB_Container.Find("player_image").gameObject.SetActive(true);
 
