@@ -66,6 +66,8 @@ public class s_automatchscreen : MonoBehaviour
 	void OnDisable()
 	{
 		Gesture.onShortTapE-=new Gesture.ShortTapHandler (shortTapEvent);
+		// Also left when the avatar downloads never finish or never start (other markets).
+		GPGManager.profileImageLoadedAtPathEvent -= HandleprofileImageLoadedAtPathEvent;
 	}
 	void shortTapEvent(Vector2 pos)
 	{
@@ -454,7 +456,7 @@ public class s_automatchscreen : MonoBehaviour
 		
 		FriendCounter=0;
 		// The handler stays subscribed until GoogleDownloadImages runs out of URLs, then it
-		// unsubscribes itself.
+		// unsubscribes itself; closing the screen unsubscribes it too.
 		GPGManager.profileImageLoadedAtPathEvent += HandleprofileImageLoadedAtPathEvent;
 		GoogleDownloadImages ();	
 
