@@ -89,6 +89,7 @@ public class s_selectLanguage : MonoBehaviour {
 	/// </summary>
 	void OnDisable(){
 		Gesture.onShortTapE-=shortTapEvent;
+		LocaleManager.OnLocaleChangedEvent -= HandleOnLocaleChangedEvent;
 		if(GameObject.Find("p_settingscreen")!=null)
 		{
 			tk2dSprite spr = GameObject.Find("p_settingscreen").transform.Find("buttons/changeLnaguage/flag").GetComponent<tk2dSprite>();
