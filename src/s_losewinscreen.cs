@@ -874,6 +874,7 @@ public class s_losewinscreen : MonoBehaviour
 						if (pre_level != item.level)
 						{
 							kk++;
+							pre_level = (int)item.level;
 						}
 
 						if (kk == 0)
