@@ -235,6 +235,8 @@ public class s_FBAskEnergy : MonoBehaviour
 			FBLoadingbar = PopupManager.sInstance.SpawnObjectFromResource ("Prefabs", "Loading");
 			FBLoadingbar.transform.parent = transform;
 			FBLoadingbar.transform.localPosition = new Vector3(0,0,-2);
+			// Only the friends ticked now are asked, not those of an earlier request.
+			friends_id.Clear();
 			foreach(FriendsData data in lstCheckedFriendData)
 			{
 				friends_id.Add(data.friendUid); 
@@ -354,8 +356,9 @@ public class s_FBAskEnergy : MonoBehaviour
 				// The page rotates between visits. The start index is kept in PlayerPrefs and the
 				// next start is written back. With 120 friends and a start of 100, rows 100..119
 				// are taken and then 30 more from index 0, so the next start is 30. With a start
-				// of 0, rows 0..49 are taken and the next start is 50.
-				int startIndex = PlayerPrefs.GetInt ("InviteDispalyList", 0);
+				// of 0, rows 0..49 are taken and the next start is 50. A start past a list that has
+				// since shrunk wraps round it.
+				int startIndex = PlayerPrefs.GetInt ("InviteDispalyList", 0) % FacebookHelper.fb_InviteData.Count;
 				if (FacebookHelper.fb_InviteData.Count - startIndex >= AskLifeFriendCount)
 				{
 					inviteData = FacebookHelper.fb_InviteData.GetRange (startIndex, AskLifeFriendCount);
