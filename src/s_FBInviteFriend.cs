@@ -251,6 +251,8 @@ public class s_FBInviteFriend : MonoBehaviour {
             FBLoadingbar = PopupManager.sInstance.SpawnObjectFromResource("Prefabs", "Loading");
             FBLoadingbar.transform.parent = transform;
             FBLoadingbar.transform.localPosition = new Vector3(0, 0, -2f);
+            // Only the friends ticked now are invited, not those of an earlier invite.
+            friends_id.Clear();
             foreach (FriendsData selectFriend in lstSelectedData)
             {
                 friends_id.Add(selectFriend.friendUid);
@@ -411,8 +413,9 @@ public class s_FBInviteFriend : MonoBehaviour {
             {
                 // InviteDispalyList holds where the next fifty-friend page starts, so each rebuild
                 // shows a new slice. For example, with 120 friends and a stored 100, entries 100
-                // to 119 are taken, 30 more wrap from the start, and 30 is stored.
-                int lastindex = PlayerPrefs.GetInt("InviteDispalyList", 0);
+                // to 119 are taken, 30 more wrap from the start, and 30 is stored. A stored start
+                // past a list that has since shrunk wraps round it.
+                int lastindex = PlayerPrefs.GetInt("InviteDispalyList", 0) % FacebookHelper.fb_InviteData.Count;
 
                 if (FacebookHelper.fb_InviteData.Count - lastindex >= InviteFriendCount)
                 {
