@@ -45,7 +45,8 @@ public class s_FBSendEnergy : MonoBehaviour {
         // The search runs only when the trimmed text differs from the last search and no earlier
         // search is still building rows. SearchLength starts as "0", so an empty first search
         // still runs.
-        if (isTextChangesDone && SearchLength != textResult.Trim()) {
+        // Nothing is searched before Display_FBContainer has built the lists.
+        if (isTextChangesDone && lstFriendData != null && SearchLength != textResult.Trim()) {
             SearchLength = textResult.Trim();
             isTextChangesDone = false;
 
@@ -336,6 +337,8 @@ public class s_FBSendEnergy : MonoBehaviour {
             FBLoadingbar = PopupManager.sInstance.SpawnObjectFromResource("Prefabs", "Loading");
             FBLoadingbar.transform.parent = transform;
             FBLoadingbar.transform.localPosition = new Vector3(0, 0, -2);
+            // Only the friends ticked now are sent energy, not those of an earlier send.
+            friends_id.Clear();
             foreach (FriendsData data in lstFriendtoInvite) {
                 friends_id.Add(data.friendUid);
             }
@@ -433,9 +436,10 @@ public class s_FBSendEnergy : MonoBehaviour {
 
             // Friend lists over fifty are paged. The start offset is kept in PlayerPrefs, so each
             // opening shows the next fifty. For example, with 120 friends and a stored offset of
-            // 50, rows 50 to 99 are shown and 100 is stored.
+            // 50, rows 50 to 99 are shown and 100 is stored. A stored offset past a list that has
+            // since shrunk wraps round it.
             if (FacebookHelper.fb_InviteData.Count > SendLifeFriendCount) {
-                int getInt = PlayerPrefs.GetInt("InviteDispalyList", 0);
+                int getInt = PlayerPrefs.GetInt("InviteDispalyList", 0) % FacebookHelper.fb_InviteData.Count;
                 if (FacebookHelper.fb_InviteData.Count - getInt >= SendLifeFriendCount) {
                     inviteData = FacebookHelper.fb_InviteData.GetRange(getInt, SendLifeFriendCount);
                 } else {
@@ -537,18 +541,22 @@ public class s_FBSendEnergy : MonoBehaviour {
     }
 
     private void SelectAll_Friend() {
-        // Only unticked friends are changed. Each friend's Index is used as the child position in
-        // the container, so child order must match lstFriendData order.
+        // Only unticked friends are changed, in both lists. A friend's row is found by uid among the
+        // shown rows (the search may show fewer), and its position there is its child position.
         List<FriendsData> lstFriendtoInvite = lstFriendData.FindAll(data => data.Id == 0);
         int count = lstFriendtoInvite.Count;
         if (count > 0) {
             PopupManager.sInstance.AddButtonTapEffect(transform.Find("btn-selectall").gameObject, .5f);
             GameObject fbMoveContainer = FBDetails.transform.Find("FBMoveContainer").GetChild(0).gameObject;
             foreach (FriendsData data in lstFriendtoInvite) {
-                GameObject Friend = fbMoveContainer.transform.GetChild(data.Index).gameObject;
                 data.Id = 1;
-                tk2dSprite sprite = Friend.transform.Find("check_bg").GetComponent<tk2dSprite>();
-                sprite.spriteId = sprite.GetSpriteIdByName("enable");
+                int row = DisplayFriendData.FindIndex(f => f.friendUid == data.friendUid);
+                if (row > -1) {
+                    DisplayFriendData[row].Id = 1;
+                    GameObject Friend = fbMoveContainer.transform.GetChild(row).gameObject;
+                    tk2dSprite sprite = Friend.transform.Find("check_bg").GetComponent<tk2dSprite>();
+                    sprite.spriteId = sprite.GetSpriteIdByName("enable");
+                }
             }
             CheckSelectAll();
         }
