@@ -39,9 +39,9 @@ public class s_FBInviteFriend1 : MonoBehaviour
         {
             isTextClear = true;
         }
-        // Only one rebuild runs at a time. Text changes that arrive while a rebuild is in progress
-        // are dropped, not queued.
-        if (isTextChangesDone)
+        // Only one rebuild runs at a time. Text changes that arrive while a rebuild is in progress,
+        // or before Display_FBContainer has built the lists, are dropped, not queued.
+        if (isTextChangesDone && lstFriendData != null)
         {
             // The trimmed text is compared with the last search, so adding or removing only spaces
             // does not rebuild the rows.
@@ -63,8 +63,8 @@ public class s_FBInviteFriend1 : MonoBehaviour
                     {
                         GameObject.Destroy(child.gameObject);
                     }
-                    // DisplayFriendData is created in Display_FBContainer, so searching before
-                    // that coroutine has filled it would find it null.
+                    // DisplayFriendData is created in Display_FBContainer, before which no search
+                    // runs.
                     DisplayFriendData.Clear();
                     List<FriendsData> lstSubFriendData = new List<FriendsData>();
                     lstSubFriendData.Clear();
@@ -349,6 +349,8 @@ public class s_FBInviteFriend1 : MonoBehaviour
             FBLoadingbar = PopupManager.sInstance.SpawnObjectFromResource("Prefabs", "Loading");
             FBLoadingbar.transform.parent = transform;
             FBLoadingbar.transform.localPosition = new Vector3(0, 0, -2f);
+            // Only the friends ticked now are invited, not those of an earlier invite.
+            friends_id.Clear();
             foreach(FriendsData f in lstSelect)
             {
                 friends_id.Add(f.friendUid);
@@ -580,12 +582,17 @@ public class s_FBInviteFriend1 : MonoBehaviour
             GameObject FBMoveContainter = FBDetails.transform.Find("FBMoveContainer").GetChild(0).gameObject;
             foreach (FriendsData sdata in lstSelect)
             {
-                // The row is found by sdata.Index as a child position, which assumes the rows are
-                // built in full-list order.
-                GameObject FBData = FBMoveContainter.transform.GetChild(sdata.Index).gameObject;
                 sdata.Id = 1;
-                tk2dSprite sprite = FBData.transform.Find("check_bg").GetComponent<tk2dSprite>();
-                sprite.spriteId = sprite.GetSpriteIdByName("enable");
+                // The row is found by uid among the shown rows (a search may show fewer), and its
+                // position there is its child position; both lists are ticked.
+                int row = DisplayFriendData.FindIndex(f => f.friendUid == sdata.friendUid);
+                if (row > -1)
+                {
+                    DisplayFriendData[row].Id = 1;
+                    GameObject FBData = FBMoveContainter.transform.GetChild(row).gameObject;
+                    tk2dSprite sprite = FBData.transform.Find("check_bg").GetComponent<tk2dSprite>();
+                    sprite.spriteId = sprite.GetSpriteIdByName("enable");
+                }
             }
             CheckSelectAll();
         }
@@ -599,12 +606,17 @@ public class s_FBInviteFriend1 : MonoBehaviour
             GameObject FBMoveContainter = FBDetails.transform.Find("FBMoveContainer").GetChild(0).gameObject;
             foreach (FriendsData sdata in lstSelect)
             {
-                GameObject FBData = FBMoveContainter.transform.GetChild(sdata.Index).gameObject;
                 sdata.Id = 0;
-                tk2dSprite sprite = FBData.transform.GetChild(0).GetComponent<tk2dSprite>();
-                sprite.spriteId = sprite.GetSpriteIdByName("box-disable");
-                sprite = FBData.transform.GetChild(0).GetChild(0).GetComponent<tk2dSprite>();
-                sprite.color = new Color(0.13f, 0.11f, 0.10f);
+                int row = DisplayFriendData.FindIndex(f => f.friendUid == sdata.friendUid);
+                if (row > -1)
+                {
+                    DisplayFriendData[row].Id = 0;
+                    GameObject FBData = FBMoveContainter.transform.GetChild(row).gameObject;
+                    tk2dSprite sprite = FBData.transform.GetChild(0).GetComponent<tk2dSprite>();
+                    sprite.spriteId = sprite.GetSpriteIdByName("box-disable");
+                    sprite = FBData.transform.GetChild(0).GetChild(0).GetComponent<tk2dSprite>();
+                    sprite.color = new Color(0.13f, 0.11f, 0.10f);
+                }
             }
         }
         // This runs even when nothing was selected, so the button states are always refreshed.
