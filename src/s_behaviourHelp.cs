@@ -98,7 +98,7 @@ public class s_behaviourHelp : MonoBehaviour {
 			// Continue plays the camera's click sound only when sound is on, and closes 0.1 s
 			// later so the click can start first.
 			if(hit.transform.name.Contains ("txt_continue")) {
-				if((int)Constants.SOUND_STATUS == 1 && Camera.main.GetComponent<AudioSource>() != null) {
+				if(Constants.SOUND_STATUS == 1 && Camera.main.GetComponent<AudioSource>() != null) {
 			        Camera.main.GetComponent<AudioSource>().Play ();	
 		      }
 				Invoke ("onContinueClick",0.1f);

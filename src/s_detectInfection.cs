@@ -85,7 +85,7 @@ public class s_detectInfection : MonoBehaviour {
 			tk2dSprite detectedBubbleSprite = other.GetComponent<tk2dSprite>();
 			
 			// storing data which can be changed in reults-screen
-			s_classic_gameplay.sInstance.mlist_FreezeAdjecentBubbles.Add(new bubbleDetails(freezeBubbleNumber, other.tag, int.Parse(other.name.Split(new char[]{'_'})[1].ToString()), detectedBubbleSprite.spriteId));
+			s_classic_gameplay.sInstance.mlist_FreezeAdjecentBubbles.Add(new bubbleDetails(freezeBubbleNumber, other.tag, int.Parse(other.name.Split(new char[]{'_'})[1]), detectedBubbleSprite.spriteId));
 			
 			// in case if this is a skull box then removing the skull box particles and mechanism
 			if(s_classic_gameplay.sInstance.mlist_SkullGeneration.Contains(int.Parse(other.name.Split(new char[]{'_'})[1]))){

@@ -54,7 +54,7 @@ public class s_freezeHelp : MonoBehaviour {
 		mask = ~mask;
 		if(Physics.Raycast (ray, out hit, 20.0f, mask)) {
 			if(hit.transform.name.Contains ("txt_continue")) {
-				if((int)Constants.SOUND_STATUS == 1 && Camera.main.GetComponent<AudioSource>() != null) {
+				if(Constants.SOUND_STATUS == 1 && Camera.main.GetComponent<AudioSource>() != null) {
 			        Camera.main.GetComponent<AudioSource>().Play ();	
 		      }
 				Invoke ("onContinueClick",0.1f);
@@ -120,7 +120,7 @@ public class s_freezeHelp : MonoBehaviour {
 	/// </summary>
 	IEnumerator StartFreezeSounds () 
 	{
-		if((int)Constants.SOUND_STATUS == 1) {
+		if(Constants.SOUND_STATUS == 1) {
 			GetComponent<AudioSource>().clip = ice_1;
 			GetComponent<AudioSource>().Play ();
 			yield return new WaitForSeconds(GetComponent<AudioSource>().clip.length);

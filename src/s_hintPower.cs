@@ -50,7 +50,7 @@ public class s_hintPower : MonoBehaviour {
 				if(s_classic_gameplay.sInstance.Container.Find("hint_bubble_" + other.name.Split('_')[1])  == null) {
 					s_classic_gameplay.sInstance.mlist_keyAdjecentBubble.Add (new bubbleDetails(bubble_number,other.tag,int.Parse(other.name.Split('_')[1]),other.GetComponent<tk2dSprite>().spriteId));
 					
-					Transform hint = (Transform)Instantiate(s_classic_gameplay.sInstance.GO_hint);
+					Transform hint = Instantiate(s_classic_gameplay.sInstance.GO_hint);
 					hint.name = "hint_bubble_" + other.name.Split('_')[1];
 					hint.transform.parent = s_classic_gameplay.sInstance.Container;
 					hint.transform.position = other.transform.position;
