@@ -176,10 +176,10 @@ public class s_freezeHelp : MonoBehaviour {
 	private void callParticle (string particle_name, Transform Go, float offset = 0.0f, float zoffset = -0.2f)
 	{
 		
-		Transform pool = s_classic_gameplay.sInstance.ParticlePool.Spawn (s_classic_gameplay.sInstance.ParticlePool.prefabs[particle_name]);
-		pool.transform.position = new Vector3 (Go.position.x,Go.position.y + offset,Go.position.z + zoffset);
-		pool.gameObject.SetActive(true);
-		s_classic_gameplay.sInstance.despawnParticleForFreezeHelp (pool);
+		Transform particle = s_classic_gameplay.sInstance.ParticlePool.Spawn (s_classic_gameplay.sInstance.ParticlePool.prefabs[particle_name]);
+		particle.transform.position = new Vector3 (Go.position.x,Go.position.y + offset,Go.position.z + zoffset);
+		particle.gameObject.SetActive(true);
+		s_classic_gameplay.sInstance.despawnParticleForFreezeHelp (particle);
 	}
 	
 	private void onContinueClick () {

@@ -224,10 +224,10 @@ public class s_infectionHelp : MonoBehaviour
 
 	private void callParticle (string particle_name, Transform Go, float offset = 0, float zoffset = -0.2f)
 	{
-		Transform p = s_classic_gameplay.sInstance.ParticlePool.Spawn (s_classic_gameplay.sInstance.ParticlePool.prefabs [particle_name]);
-		p.transform.position = new Vector3 (Go.position.x, Go.position.y + offset, Go.position.z + zoffset);
-		p.gameObject.SetActive (true);
-		s_classic_gameplay.sInstance.despawnParticleForFreezeHelp (p);
+		Transform particle = s_classic_gameplay.sInstance.ParticlePool.Spawn (s_classic_gameplay.sInstance.ParticlePool.prefabs [particle_name]);
+		particle.transform.position = new Vector3 (Go.position.x, Go.position.y + offset, Go.position.z + zoffset);
+		particle.gameObject.SetActive (true);
+		s_classic_gameplay.sInstance.despawnParticleForFreezeHelp (particle);
 	}
 
 	/// <summary>

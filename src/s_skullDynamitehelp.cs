@@ -331,18 +331,18 @@ public class s_skullDynamitehelp : MonoBehaviour
     /// </summary>
     void callParticle(string particle_name, Transform Go, float offset = 0, float zoffset = -0.2f)
     {
-        Transform t = s_classic_gameplay.sInstance.ParticlePool.Spawn(s_classic_gameplay.sInstance.ParticlePool.prefabs[particle_name]);
-        t.transform.position = new Vector3(Go.position.x, Go.position.y + offset, Go.position.z + zoffset);
-        t.gameObject.SetActive(true);
-        StartCoroutine(despawnparticle(t, t.GetComponent<ParticleSystem>().duration));
+        Transform particle = s_classic_gameplay.sInstance.ParticlePool.Spawn(s_classic_gameplay.sInstance.ParticlePool.prefabs[particle_name]);
+        particle.transform.position = new Vector3(Go.position.x, Go.position.y + offset, Go.position.z + zoffset);
+        particle.gameObject.SetActive(true);
+        StartCoroutine(despawnparticle(particle, particle.GetComponent<ParticleSystem>().duration));
     }
 
-    IEnumerator despawnparticle(Transform cubeInstance, float time)
+    IEnumerator despawnparticle(Transform particle, float time)
     {
         yield return new WaitForSeconds(time);
         // Unparents the particle before despawning so it leaves the pool with no parent.
-        cubeInstance.parent = null;
-        s_classic_gameplay.sInstance.ParticlePool.Despawn(cubeInstance.transform);
+        particle.parent = null;
+        s_classic_gameplay.sInstance.ParticlePool.Despawn(particle.transform);
 
     }
 }
