@@ -10,7 +10,7 @@ public class s_chocolate : MonoBehaviour
 {
 	public Transform chocolate_bubble;
 
-	int go_name;
+	int bubbleNumber;
 	
 	void OnEnable()
 	{
@@ -33,9 +33,9 @@ public class s_chocolate : MonoBehaviour
 		if(other.name.Contains("bubble") && !other.tag.Contains("disable") && other.tag != "chocolate" && !other.tag.Contains("bubble-gap") && !other.tag.Contains("blast"))
 		{
 			// Keeps only the digits of the name. A name with no digits makes Int32.Parse throw.
-			go_name = Int32.Parse(Regex.Replace(other.name, "[^0-9]+", string.Empty));
+			bubbleNumber = Int32.Parse(Regex.Replace(other.name, "[^0-9]+", string.Empty));
 			// This list allows duplicates, so a bubble whose trigger fires twice is added twice.
-			transform.root.GetComponent<s_classic_gameplay>().mlist_ChocolateAdjecentBubbles.Add(go_name);
+			transform.root.GetComponent<s_classic_gameplay>().mlist_ChocolateAdjecentBubbles.Add(bubbleNumber);
 		}
 	}
 }
