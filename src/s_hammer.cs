@@ -13,15 +13,15 @@ public class s_hammer : MonoBehaviour {
             // entry gives index -1 and the lookup below throws.
             int index = s_classic_gameplay.sInstance.mlist_ChocolateBubbles.FindIndex(details => details.bubbleNumber == int.Parse(other.name.Split('_')[1]));
 
-			tk2dSprite tempsprite = other.GetComponent<tk2dSprite>();
+			tk2dSprite infectedBubbleSprite = other.GetComponent<tk2dSprite>();
 			s_classic_gameplay.sInstance.UpdateScore_xml("Infection","default",1,0);
         if(s_classic_gameplay.sInstance.mlist_ChocolateBubbles[index].bubbleSprite == 0)
         {
-				tempsprite.spriteId = tempsprite.GetSpriteIdByName("active_"+UnityEngine.Random.Range(1,3)+"_"+Constants.GamePlay_theme);
-				tempsprite.tag = "normal-active";
+				infectedBubbleSprite.spriteId = infectedBubbleSprite.GetSpriteIdByName("active_"+UnityEngine.Random.Range(1,3)+"_"+Constants.GamePlay_theme);
+				infectedBubbleSprite.tag = "normal-active";
         }else{
-            tempsprite.spriteId = s_classic_gameplay.sInstance.mlist_ChocolateBubbles[index].bubbleSprite;
-					tempsprite.transform.tag = s_classic_gameplay.sInstance.mlist_ChocolateBubbles[index].bubbleTag;
+            infectedBubbleSprite.spriteId = s_classic_gameplay.sInstance.mlist_ChocolateBubbles[index].bubbleSprite;
+					infectedBubbleSprite.transform.tag = s_classic_gameplay.sInstance.mlist_ChocolateBubbles[index].bubbleTag;
         }
         s_classic_gameplay.sInstance.mlist_ChocolateBubbles.RemoveAt(index);
         }
