@@ -22,9 +22,9 @@ public class s_hintPower : MonoBehaviour {
 		yield return new WaitForSeconds (0.2f);
 		transform.GetComponent<Collider>().enabled = false;
 		if (mlist_keyBubbles != null && mlist_keyBubbles.Count > 0) {
-			int temp = UnityEngine.Random.Range (0, mlist_keyBubbles.Count);
-			transform.position = s_classic_gameplay.sInstance.Container.Find ("bubble_" + mlist_keyBubbles [temp]).position;
-			key_bubble = mlist_keyBubbles [temp];
+			int randomIndex = UnityEngine.Random.Range (0, mlist_keyBubbles.Count);
+			transform.position = s_classic_gameplay.sInstance.Container.Find ("bubble_" + mlist_keyBubbles [randomIndex]).position;
+			key_bubble = mlist_keyBubbles [randomIndex];
 			mlist_keyBubbles.Clear ();
 			key_selected = true;
 			transform.GetComponent<Collider>().enabled = true;
