@@ -104,8 +104,8 @@ public class s_freezeHelp : MonoBehaviour {
 		
 		StartCoroutine (StartFreezeSounds());
 		yield return new WaitForSeconds(0.2f);
-		tk2dSprite sprite1 = thumb_2.GetComponent<tk2dSprite> ();
-		sprite1.spriteId = sprite1.GetSpriteIdByName (sprite1.CurrentSprite.name.Replace ("down","up"));
+		tk2dSprite thumbSprite = thumb_2.GetComponent<tk2dSprite> ();
+		thumbSprite.spriteId = thumbSprite.GetSpriteIdByName (thumbSprite.CurrentSprite.name.Replace ("down","up"));
 		Thumb.SetActive (false);
 		// The thumb is hidden 0.2 s after the press; the frozen state stays for 3 s before the
 		// reset.
