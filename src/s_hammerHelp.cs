@@ -37,7 +37,7 @@ public class s_hammerHelp : MonoBehaviour
 	/// <summary>
 	/// Called by iTween by name through oncomplete, so renaming it silently stops the loop.
 	/// </summary>
-	private IEnumerator thumbANimation (int bubble)
+	private IEnumerator thumbANimation (int step)
 	{
 
 		yield return new WaitForSeconds (0.1f);
@@ -50,23 +50,23 @@ public class s_hammerHelp : MonoBehaviour
 		yield return new WaitForSeconds (0.1f);
 		sprite.spriteId = sprite.GetSpriteIdByName (sprite.CurrentSprite.name.Replace ("down", "up")); 
 		
-		StartCoroutine (startHammerAnimation (bubble));
+		StartCoroutine (startHammerAnimation (step));
 	}
 
 	/// <summary>
-	/// Any step outside 1 to 4 leaves Go null, so only the reset runs and no hammer spawns.
+	/// Any step outside 1 to 4 leaves targetBubble null, so only the reset runs and no hammer spawns.
 	/// </summary>
-	private IEnumerator startHammerAnimation (int i)
+	private IEnumerator startHammerAnimation (int step)
 	{
-		Transform Go = null;
-		if (i == 1)
-			Go = Bubble_container.FindChild ("bubble_fire_15");
-		else if (i == 2)
-			Go = Bubble_container.FindChild ("bubble_fire_8");
-		else if (i == 3)
-			Go = Bubble_container.FindChild ("bubble_fire_21");
-		else if (i == 4)
-			Go = Bubble_container.FindChild ("bubble_fire_4");
+		Transform targetBubble = null;
+		if (step == 1)
+			targetBubble = Bubble_container.FindChild ("bubble_fire_15");
+		else if (step == 2)
+			targetBubble = Bubble_container.FindChild ("bubble_fire_8");
+		else if (step == 3)
+			targetBubble = Bubble_container.FindChild ("bubble_fire_21");
+		else if (step == 4)
+			targetBubble = Bubble_container.FindChild ("bubble_fire_4");
 		else {
 			StartCoroutine (ResetBubbles ());
 		}
@@ -74,44 +74,44 @@ public class s_hammerHelp : MonoBehaviour
 		// Runs on every step, the reset step included.
 		iTween.RotateTo (thumb_2, iTween.Hash ("y", 0, "time", 0.3f, "easeType", iTween.EaseType.linear));
 
-		if (Go != null) {
+		if (targetBubble != null) {
 			Transform hammer_hitter = PopupManager.sInstance.SpawnObjectFromResource ("prefabs", "Hammer-hitter").transform;
 			hammer_hitter.transform.FindChild ("CounterText").gameObject.SetActive (false);
 			hammer_hitter.transform.FindChild ("Sprite").gameObject.SetActive (false);
 			hammer_hitter.transform.parent = transform;
 			// The hammer sits 0.71 below and 0.2 nearer the camera than the target bubble.
-			hammer_hitter.position = new Vector3 (Go.transform.position.x, Go.transform.position.y - 0.71f, Go.transform.position.z - 0.2f);
+			hammer_hitter.position = new Vector3 (targetBubble.transform.position.x, targetBubble.transform.position.y - 0.71f, targetBubble.transform.position.z - 0.2f);
 
 			// Scaled wait: if timeScale is 0 this coroutine stalls here even though the thumb
 			// tweens run on unscaled time.
 			yield return new WaitForSeconds (0.5f);
 
 			// Impact effect fires after the wait, then the hammer is removed.
-			callParticle ("hammer power", Go, 0, -0.2f);
+			callParticle ("hammer power", targetBubble, 0, -0.2f);
 
 			Destroy (hammer_hitter.gameObject);
 
-			if (i == 1) {
+			if (step == 1) {
 				Transform sendObj = Bubble_container.FindChild ("bubble_fire_8");
 				// The next move starts before the bubbles clear, so the thumb travels while the
 				// pops play.
 				iTween.MoveTo (Thumb.gameObject, iTween.Hash ("x", sendObj.position.x, "y", sendObj.position.y, "speed", 7, "easeType", iTween.EaseType.linear, "oncomplete", "thumbANimation", "oncompletetarget", transform.gameObject, "oncompleteparams", 2, "ignoretimescale", true));
-				destroyBubbles (i);
+				destroyBubbles (step);
 
-			} else if (i == 2) {
+			} else if (step == 2) {
 				
 				Transform sendObj = Bubble_container.FindChild ("bubble_fire_21");
 				iTween.MoveTo (Thumb.gameObject, iTween.Hash ("x", sendObj.position.x, "y", sendObj.position.y, "speed", 7, "easeType", iTween.EaseType.linear, "oncomplete", "thumbANimation", "oncompletetarget", transform.gameObject, "oncompleteparams", 3, "ignoretimescale", true));
-				destroyBubbles (i);
+				destroyBubbles (step);
 
-			} else if (i == 3) {
+			} else if (step == 3) {
 
 				Transform sendObj = Bubble_container.FindChild ("bubble_fire_4");
 				iTween.MoveTo (Thumb.gameObject, iTween.Hash ("x", sendObj.position.x, "y", sendObj.position.y, "speed", 7, "easeType", iTween.EaseType.linear, "oncomplete", "thumbANimation", "oncompletetarget", transform.gameObject, "oncompleteparams", 4, "ignoretimescale", true));
-				destroyBubbles (i);
+				destroyBubbles (step);
 
-			} else if (i == 4) {
-				destroyBubbles (i);
+			} else if (step == 4) {
+				destroyBubbles (step);
 
 				// Step 5 goes straight into the reset branch instead of another thumb move.
 				StartCoroutine (startHammerAnimation (5));
@@ -147,10 +147,10 @@ public class s_hammerHelp : MonoBehaviour
 	/// Each step clears a fixed group: 1 breaks the frozen 11 to 19, 2 pops 5 to 10 plus 20 and 23,
 	/// 3 pops 20 to 25, 4 pops 1 to 4. Other values do nothing.
 	/// </summary>
-	private void destroyBubbles (int bubble_no)
+	private void destroyBubbles (int step)
 	{
 		tk2dSprite sprite;
-		if (bubble_no == 1) {
+		if (step == 1) {
 			for (int i = 11; i <= 19; i++) {
 
 				sprite = Bubble_container.FindChild ("bubble_fire_" + i).GetComponent<tk2dSprite> ();
@@ -158,7 +158,7 @@ public class s_hammerHelp : MonoBehaviour
 				callParticle ("glass break", sprite.transform, 0, -0.2f);
 				
 			}
-		} else if (bubble_no == 2) {
+		} else if (step == 2) {
 			
 			for (int i = 5; i <= 10; i++) {
 
@@ -174,7 +174,7 @@ public class s_hammerHelp : MonoBehaviour
 			sprite.spriteId = sprite.GetSpriteIdByName ("disable_1_0");
 			callParticle ("pop effect", sprite.transform, 0, -0.2f);
 
-		} else if (bubble_no == 3) {
+		} else if (step == 3) {
 			
 			for (int i = 20; i <= 25; i++) {
 
@@ -183,7 +183,7 @@ public class s_hammerHelp : MonoBehaviour
 				callParticle ("pop effect", sprite.transform, 0, -0.2f);
 
 			}
-		} else if (bubble_no == 4) {
+		} else if (step == 4) {
 			
 			for (int i = 1; i <= 4; i++) {
 				
