@@ -27,12 +27,12 @@ public class s_onfirehelpTrigger : MonoBehaviour {
 				// The trigger's parent is expected to be the bubble container holding the
 				// neighbours 14, 15 and 9 that the blast burns.
 				GameObject parent = transform.parent.gameObject;
-				tk2dSprite clone_sprite = parent.transform.Find ("bubble_fire_14").GetComponent<tk2dSprite>();
-				clone_sprite.spriteId = clone_sprite.GetSpriteIdByName ("disable_1_0");
-				clone_sprite = parent.transform.Find ("bubble_fire_15").GetComponent<tk2dSprite>();
-				clone_sprite.spriteId = clone_sprite.GetSpriteIdByName ("disable_1_0");
-				clone_sprite = parent.transform.Find ("bubble_fire_9").GetComponent<tk2dSprite>();
-				clone_sprite.spriteId = clone_sprite.GetSpriteIdByName ("disable_1_0");
+				tk2dSprite neighbour_sprite = parent.transform.Find ("bubble_fire_14").GetComponent<tk2dSprite>();
+				neighbour_sprite.spriteId = neighbour_sprite.GetSpriteIdByName ("disable_1_0");
+				neighbour_sprite = parent.transform.Find ("bubble_fire_15").GetComponent<tk2dSprite>();
+				neighbour_sprite.spriteId = neighbour_sprite.GetSpriteIdByName ("disable_1_0");
+				neighbour_sprite = parent.transform.Find ("bubble_fire_9").GetComponent<tk2dSprite>();
+				neighbour_sprite.spriteId = neighbour_sprite.GetSpriteIdByName ("disable_1_0");
 			}else if (other.name.Contains ("bubble_fire_29")) {
 				Transform skull_blast = PopupManager.sInstance.SpawnObjectFromResource ("Particles", "Skull_Blast").transform;
 				skull_blast.transform.parent = other.transform;
