@@ -36,7 +36,7 @@ public class s_GoalCompleted : MonoBehaviour {
             while (Time.realtimeSinceStartup < soundTime) {
                 yield return 0;
             }
-            if (Constants.SOUND_STATUS == 1 && transform.transform.GetComponent<AudioSource>() != null) {
+            if (Constants.SOUND_STATUS == 1 && transform.GetComponent<AudioSource>() != null) {
                 transform.GetComponent<AudioSource>().Play();
             }
         }

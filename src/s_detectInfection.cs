@@ -26,7 +26,7 @@ public class s_detectInfection : MonoBehaviour {
 			
 			//...counting infection as an objective...
 			s_classic_gameplay.sInstance.UpdateScore_xml("Infection", "default",1, 0);
-			s_classic_gameplay.sInstance.callParticle("infected die", other.transform.transform, 0f, -0.2f);
+			s_classic_gameplay.sInstance.callParticle("infected die", other.transform, 0f, -0.2f);
 			
 			if(Constants.GAMEMODETYPE == 1)
 			{
