@@ -115,14 +115,14 @@ public class s_infectionHelp : MonoBehaviour
 		if (bubble == 6) {
 			StartCoroutine (infectionAnim (Thumb.transform.parent.FindChild ("bubble_fire_5")));
 
-			tk2dSprite bubble_go = Thumb.transform.parent.FindChild ("bubble_fire_6").GetComponent<tk2dSprite> ();
+			tk2dSprite bubble_sprite = Thumb.transform.parent.FindChild ("bubble_fire_6").GetComponent<tk2dSprite> ();
 
-			bubble_go.spriteId = bubble_go.GetSpriteIdByName ("bubble-chocolate");
+			bubble_sprite.spriteId = bubble_sprite.GetSpriteIdByName ("bubble-chocolate");
 			// Starts at zero scale; after 0.4 seconds it grows to full size over 0.3.
-			bubble_go.transform.localScale = new Vector3 (0, 0, 1);
+			bubble_sprite.transform.localScale = new Vector3 (0, 0, 1);
 
-			callParticle ("infected generate", bubble_go.transform, 0, -0.2f);
-			iTween.ScaleTo (bubble_go.gameObject, iTween.Hash ("delay", 0.4f, "x", 1, "y", 1, "time", 0.3f));
+			callParticle ("infected generate", bubble_sprite.transform, 0, -0.2f);
+			iTween.ScaleTo (bubble_sprite.gameObject, iTween.Hash ("delay", 0.4f, "x", 1, "y", 1, "time", 0.3f));
 
 			// Plays only when SOUND_STATUS is 1 (sound on), as the continue click does.
 			if (Constants.SOUND_STATUS == 1) {
@@ -131,61 +131,61 @@ public class s_infectionHelp : MonoBehaviour
 			}
 
 			yield return new WaitForSeconds (0.1f);
-			StartCoroutine (infectionAnim (bubble_go.transform));
+			StartCoroutine (infectionAnim (bubble_sprite.transform));
 			StartCoroutine (StartInfection (15, 1.2f));
 		} else if (bubble == 15) {
 			StartCoroutine (infectionAnim (Thumb.transform.parent.FindChild ("bubble_fire_20")));
 
-			tk2dSprite bubble_go = Thumb.transform.parent.FindChild ("bubble_fire_15").GetComponent<tk2dSprite> ();
+			tk2dSprite bubble_sprite = Thumb.transform.parent.FindChild ("bubble_fire_15").GetComponent<tk2dSprite> ();
 
-			bubble_go.spriteId = bubble_go.GetSpriteIdByName ("bubble-chocolate");
-			bubble_go.transform.localScale = new Vector3 (0, 0, 1);
+			bubble_sprite.spriteId = bubble_sprite.GetSpriteIdByName ("bubble-chocolate");
+			bubble_sprite.transform.localScale = new Vector3 (0, 0, 1);
 
-			callParticle ("infected generate", bubble_go.transform, 0, -0.2f);
-			iTween.ScaleTo (bubble_go.gameObject, iTween.Hash ("delay", 0.4f, "x", 1, "y", 1, "time", 0.3f));
+			callParticle ("infected generate", bubble_sprite.transform, 0, -0.2f);
+			iTween.ScaleTo (bubble_sprite.gameObject, iTween.Hash ("delay", 0.4f, "x", 1, "y", 1, "time", 0.3f));
 			if (Constants.SOUND_STATUS == 1) {
 				transform.GetComponent<AudioSource> ().clip = infection_generation;
 				transform.GetComponent<AudioSource> ().Play ();
 			}
 
 			yield return new WaitForSeconds (0.1f);
-			StartCoroutine (infectionAnim (bubble_go.transform));		
+			StartCoroutine (infectionAnim (bubble_sprite.transform));		
 			StartCoroutine (StartInfection (8, 1.2f));
 		} else if (bubble == 21) {
 			StartCoroutine (infectionAnim (Thumb.transform.parent.FindChild ("bubble_fire_20")));
 
-			tk2dSprite bubble_go = Thumb.transform.parent.FindChild ("bubble_fire_21").GetComponent<tk2dSprite> ();
+			tk2dSprite bubble_sprite = Thumb.transform.parent.FindChild ("bubble_fire_21").GetComponent<tk2dSprite> ();
 
-			bubble_go.spriteId = bubble_go.GetSpriteIdByName ("bubble-chocolate");
-			bubble_go.transform.localScale = new Vector3 (0, 0, 1);
+			bubble_sprite.spriteId = bubble_sprite.GetSpriteIdByName ("bubble-chocolate");
+			bubble_sprite.transform.localScale = new Vector3 (0, 0, 1);
 
-			callParticle ("infected generate", bubble_go.transform, 0, -0.2f);
-			iTween.ScaleTo (bubble_go.gameObject, iTween.Hash ("delay", 0.4f, "x", 1, "y", 1, "time", 0.3f));
+			callParticle ("infected generate", bubble_sprite.transform, 0, -0.2f);
+			iTween.ScaleTo (bubble_sprite.gameObject, iTween.Hash ("delay", 0.4f, "x", 1, "y", 1, "time", 0.3f));
 			if (Constants.SOUND_STATUS == 1) {
 				transform.GetComponent<AudioSource> ().clip = infection_generation;
 				transform.GetComponent<AudioSource> ().Play ();
 			}
 
 			yield return new WaitForSeconds (0.1f);
-			StartCoroutine (infectionAnim (bubble_go.transform));
+			StartCoroutine (infectionAnim (bubble_sprite.transform));
 			StartCoroutine (StartInfection (0, 1.2f));
 		} else if (bubble == 8) {
 			StartCoroutine (infectionAnim (Thumb.transform.parent.FindChild ("bubble_fire_5")));
 
-			tk2dSprite bubble_go = Thumb.transform.parent.FindChild ("bubble_fire_8").GetComponent<tk2dSprite> ();
+			tk2dSprite bubble_sprite = Thumb.transform.parent.FindChild ("bubble_fire_8").GetComponent<tk2dSprite> ();
 
-			bubble_go.spriteId = bubble_go.GetSpriteIdByName ("bubble-chocolate");
-			bubble_go.transform.localScale = new Vector3 (0, 0, 1);
+			bubble_sprite.spriteId = bubble_sprite.GetSpriteIdByName ("bubble-chocolate");
+			bubble_sprite.transform.localScale = new Vector3 (0, 0, 1);
 
-			callParticle ("infected generate", bubble_go.transform, 0, -0.2f);
-			iTween.ScaleTo (bubble_go.gameObject, iTween.Hash ("delay", 0.4f, "x", 1, "y", 1, "time", 0.3f));
+			callParticle ("infected generate", bubble_sprite.transform, 0, -0.2f);
+			iTween.ScaleTo (bubble_sprite.gameObject, iTween.Hash ("delay", 0.4f, "x", 1, "y", 1, "time", 0.3f));
 			if (Constants.SOUND_STATUS == 1) {
 				transform.GetComponent<AudioSource> ().clip = infection_generation;
 				transform.GetComponent<AudioSource> ().Play ();
 			}
 
 			yield return new WaitForSeconds (0.1f);
-			StartCoroutine (infectionAnim (bubble_go.transform));
+			StartCoroutine (infectionAnim (bubble_sprite.transform));
 			StartCoroutine (StartInfection (21, 1.2f));
 		} else if (bubble == 0) {
 			Thumb.gameObject.SetActive (true);
