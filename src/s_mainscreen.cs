@@ -543,16 +543,16 @@ public class s_mainscreen : MonoBehaviour
 	}
 		
 	// called when gplus login response comes to mainscreen
-	private void onLoginResposeEvent (bool LoginCompleted, string obj)
+	private void onLoginResposeEvent (bool LoginCompleted, string loginLocation)
 	{
 		if (LoginCompleted) {
 			if (Constants.MarketPlace == "google" || Constants.MarketPlace == "samsung") {
 				// The response string names the view that was asked for before sign-in, so a login
 				// started from leaderboards or achievements opens that view once it succeeds.
-				if (obj != null && obj != string.Empty) {
-					if (obj.Contains ("leaderboards")) {
+				if (loginLocation != null && loginLocation != string.Empty) {
+					if (loginLocation.Contains ("leaderboards")) {
 						PlayGameServices.showLeaderboards ();
-					} else if (obj.Contains ("achievements")) {
+					} else if (loginLocation.Contains ("achievements")) {
 						PlayGameServices.showAchievements ();
 					}
 				}
@@ -633,10 +633,10 @@ public class s_mainscreen : MonoBehaviour
 
 	void OnFunModeClick ()
 	{
-		tk2dSprite funModeClick = Buttons.Find ("middle_plane").Find ("btn_funMode").Find ("icon").GetComponent<tk2dSprite> ();
+		tk2dSprite funModeIcon = Buttons.Find ("middle_plane").Find ("btn_funMode").Find ("icon").GetComponent<tk2dSprite> ();
 		// Lock state is read from the icon sprite that manage_buttons sets, so the two must stay
 		// in agreement.
-		if (funModeClick.spriteId == funModeClick.GetSpriteIdByName ("lock")) {
+		if (funModeIcon.spriteId == funModeIcon.GetSpriteIdByName ("lock")) {
 			ModeName = "FunMode";
 			GameObject popmsg = PopupManager.sInstance.SpawnObjectFromResource ("prefabs", "ModeUnlockPopUp");
 			PopupManager.sInstance.pushScreen (popmsg);
@@ -658,8 +658,7 @@ public class s_mainscreen : MonoBehaviour
 				PlayerPrefs.SetInt ("levelfun", 601);
 			}
 
-			int randomlevel = UnityEngine.Random.Range (601, 606);
-			Constants.CURRENT_LEVEL = randomlevel;
+			Constants.CURRENT_LEVEL = UnityEngine.Random.Range (601, 606);
 			// This replaces the random pick made just above, so the stored level decides which
 			// level runs.
 			Constants.CURRENT_LEVEL = PlayerPrefs.GetInt ("levelfun", 601);
@@ -694,8 +693,8 @@ public class s_mainscreen : MonoBehaviour
 			PopupManager.sInstance.onBackButtonPressed ();
 		}
 		if (PopupManager.sInstance.isInternetAvailable()) {
-			tk2dSprite dualClick = Buttons.Find ("middle_plane").Find ("btn_dual").Find ("icon").GetComponent<tk2dSprite> ();
-			if (dualClick.spriteId == dualClick.GetSpriteIdByName ("lock")) {
+			tk2dSprite dualModeIcon = Buttons.Find ("middle_plane").Find ("btn_dual").Find ("icon").GetComponent<tk2dSprite> ();
+			if (dualModeIcon.spriteId == dualModeIcon.GetSpriteIdByName ("lock")) {
 				this.ModeName = "MultiPlayerMode";
 				GameObject popmsg = PopupManager.sInstance.SpawnObjectFromResource ("prefabs", "ModeUnlockPopUp");
 				PopupManager.sInstance.pushScreen (popmsg);
