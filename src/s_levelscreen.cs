@@ -64,8 +64,8 @@ public class s_levelscreen : MonoBehaviour
             // level in the checkpoint is unlocked.
             foreach (Transform line in lineContainer)
             {
-                tk2dSprite re = ((tk2dSprite)line.GetComponent(typeof(tk2dSprite)));
-                re.color = alpha;
+                tk2dSprite lineSprite = ((tk2dSprite)line.GetComponent(typeof(tk2dSprite)));
+                lineSprite.color = alpha;
             }
 
             foreach (Transform child in levelContainer)
@@ -81,7 +81,7 @@ public class s_levelscreen : MonoBehaviour
                 // Children are expected to be named "level_N". For example, "level_7" parses to 7.
                 int levelNo = int.Parse(child.name.Split('_')[1]);
                 Debug.Log("Level_no==" + last_unlock_level);
-                int LevelStart = GameDataManager.sInstance.getStatus(GameDataManager.xDocLevelData,"level","ratings", levelNo);
+                int levelStars = GameDataManager.sInstance.getStatus(GameDataManager.xDocLevelData,"level","ratings", levelNo);
                 if (last_unlock_level >= levelNo)
                 {
                     tk2dSprite spr = ((tk2dSprite)child.GetComponent(typeof(tk2dSprite)));
@@ -93,26 +93,26 @@ public class s_levelscreen : MonoBehaviour
 
                     foreach (Transform line in lineContainer)
                     {
-                        tk2dSprite re = ((tk2dSprite)line.GetComponent(typeof(tk2dSprite)));
-                        re.color = noalpha;
+                        tk2dSprite lineSprite = ((tk2dSprite)line.GetComponent(typeof(tk2dSprite)));
+                        lineSprite.color = noalpha;
                     }
 
                     //Hack for last_unlock_level
-                    if (levelNo < last_unlock_level && LevelStart == 0)
+                    if (levelNo < last_unlock_level && levelStars == 0)
                     {
-                        LevelStart = UnityEngine.Random.Range(1, 4);
-                        Debug.Log("Level_No==>" + levelNo + "Start==>" + LevelStart);
+                        levelStars = UnityEngine.Random.Range(1, 4);
+                        Debug.Log("Level_No==>" + levelNo + "Start==>" + levelStars);
                     }
 
                     child.GetComponent<BoxCollider>().enabled = true;
                     foreach (Transform stars in child)
                     {
                         stars.GetComponent<Renderer>().enabled = true;
-                        Debug.Log("LeveStart==" + LevelStart + "  LEVELnO===" + levelNo);
+                        Debug.Log("LeveStart==" + levelStars + "  LEVELnO===" + levelNo);
                         if (stars.transform.name.Contains("star"))
                         {
                             tk2dSprite star_Sprite = ((tk2dSprite)stars.GetComponent(typeof(tk2dSprite)));
-                            switch (LevelStart)
+                            switch (levelStars)
                             {
                                 case 1:
                                     if (stars.transform.name.Contains("star1"))                                    
@@ -134,13 +134,13 @@ public class s_levelscreen : MonoBehaviour
         }
 
         //Start Winding
-        int W_To_Up = (int) Mathf.Ceil(last_unlock_level/5f);
-        if (W_To_Up != 1)
+        int targetCheckpoint = (int) Mathf.Ceil(last_unlock_level/5f);
+        if (targetCheckpoint != 1)
         {
             // Taps on the map are blocked while the tween runs. startScroll turns them back on
             // when it finishes.
             transform.GetComponent<BoxCollider>().enabled = false;
-            iTween.MoveTo(LevelContainer.gameObject, iTween.Hash("y", ((W_To_Up - 1) * 4), "time", 3f, "easeType", iTween.EaseType.easeOutQuad, "oncomplete", "startScroll", "oncompletetarget", gameObject));
+            iTween.MoveTo(LevelContainer.gameObject, iTween.Hash("y", ((targetCheckpoint - 1) * 4), "time", 3f, "easeType", iTween.EaseType.easeOutQuad, "oncomplete", "startScroll", "oncompletetarget", gameObject));
         }
         OnScrolling(true);
 		
@@ -380,7 +380,7 @@ public class s_levelscreen : MonoBehaviour
     GameObject go_power;
     GameObject go_energy;
 
-    void onPowerClick(GameObject go)
+    void onPowerClick(GameObject powerButton)
     {
         GameObject.Find("power_1").GetComponent<BoxCollider>().enabled = true;
         GameObject.Find("power_2").GetComponent<BoxCollider>().enabled = true;
@@ -388,7 +388,7 @@ public class s_levelscreen : MonoBehaviour
         GameObject.Find("power_4").GetComponent<BoxCollider>().enabled = true;
         // The tapped power is disabled so that a second tap does not respawn the same tip. Any
         // earlier tip is replaced.
-        go.GetComponent<BoxCollider>().enabled = false;
+        powerButton.GetComponent<BoxCollider>().enabled = false;
 
         if (go_power != null)
         {
@@ -396,12 +396,12 @@ public class s_levelscreen : MonoBehaviour
         }
 
         // All non-digits are stripped, so "power_3" becomes 3.
-        int powerNo = int.Parse(Regex.Replace(go.transform.name, "[^0-9]+", string.Empty));
+        int powerNo = int.Parse(Regex.Replace(powerButton.transform.name, "[^0-9]+", string.Empty));
         if (powerNo == 1)
         {
             go_power = PopupManager.sInstance.SpawnObjectFromResource("prefabs/Help", "p_mapPowerHelp");
-            go_power.transform.parent = go.transform.parent;
-            go_power.transform.position = new Vector3(go.transform.position.x, go.transform.position.y + 0.6f, go.transform.position.z - 0.01f);
+            go_power.transform.parent = powerButton.transform.parent;
+            go_power.transform.position = new Vector3(powerButton.transform.position.x, powerButton.transform.position.y + 0.6f, powerButton.transform.position.z - 0.01f);
             tk2dSprite img = go_power.transform.Find("bg/icon").transform.GetComponent<tk2dSprite>();
             // The prefab icon shows "p3" by default. The name is swapped to pick the icon for this
             // power.
@@ -415,8 +415,8 @@ public class s_levelscreen : MonoBehaviour
         else if (powerNo == 2)
         {
             go_power = PopupManager.sInstance.SpawnObjectFromResource("prefabs/Help", "p_mapPowerHelp");
-            go_power.transform.parent = go.transform.parent;
-            go_power.transform.position = new Vector3(go.transform.position.x, go.transform.position.y + 0.6f, go.transform.position.z - 0.01f);
+            go_power.transform.parent = powerButton.transform.parent;
+            go_power.transform.position = new Vector3(powerButton.transform.position.x, powerButton.transform.position.y + 0.6f, powerButton.transform.position.z - 0.01f);
             tk2dSprite img = go_power.transform.Find("bg/icon").transform.GetComponent<tk2dSprite>();
             img.spriteId = img.GetSpriteIdByName(img.CurrentSprite.name.Replace("p3", "p2"));
 
@@ -428,8 +428,8 @@ public class s_levelscreen : MonoBehaviour
         else if (powerNo == 3)
         {
             go_power = PopupManager.sInstance.SpawnObjectFromResource("prefabs/Help", "p_mapPowerHelp");
-            go_power.transform.parent = go.transform.parent;
-            go_power.transform.position = new Vector3(go.transform.position.x, go.transform.position.y + 0.6f, go.transform.position.z - 0.01f);
+            go_power.transform.parent = powerButton.transform.parent;
+            go_power.transform.position = new Vector3(powerButton.transform.position.x, powerButton.transform.position.y + 0.6f, powerButton.transform.position.z - 0.01f);
             tk2dSprite img = go_power.transform.Find("bg/icon").transform.GetComponent<tk2dSprite>();
             img.spriteId = img.GetSpriteIdByName(img.CurrentSprite.name.Replace("p3", "p3"));
 
@@ -441,8 +441,8 @@ public class s_levelscreen : MonoBehaviour
         else if (powerNo == 4)
         {
             go_power = PopupManager.sInstance.SpawnObjectFromResource("prefabs/Help", "p_mapPowerHelp");
-            go_power.transform.parent = go.transform.parent;
-            go_power.transform.position = new Vector3(go.transform.position.x, go.transform.position.y + 0.6f, go.transform.position.z - 0.01f);
+            go_power.transform.parent = powerButton.transform.parent;
+            go_power.transform.position = new Vector3(powerButton.transform.position.x, powerButton.transform.position.y + 0.6f, powerButton.transform.position.z - 0.01f);
             tk2dSprite img = go_power.transform.Find("bg/icon").transform.GetComponent<tk2dSprite>();
             img.spriteId = img.GetSpriteIdByName(img.CurrentSprite.name.Replace("p3", "p4"));
 
@@ -526,7 +526,7 @@ public class s_levelscreen : MonoBehaviour
             transform.Find("BG").Find("btn_energy").GetComponent<Collider>().enabled = false;
         }
         // The same integer division gives 0 here.
-        PopupManager.sInstance.AddButtonTapEffect(Go, (int)(delay / 2));
+        PopupManager.sInstance.AddButtonTapEffect(Go, delay / 2);
         PopupManager.sInstance.disableClick(delay);
         // Level taps keep input locked for 2.5 seconds, long enough to cover the one-second
         // OnLevelClick delay and the level start.
@@ -560,7 +560,7 @@ public class s_levelscreen : MonoBehaviour
         {
 
             int IncrementValue = 5; //Group of level
-            int itrNo;
+            int groupCount;
             int last_Level = 0;
             GameObject fbPhoto_go;
             Transform levelContainer = transform.Find("levelContainer");
@@ -585,34 +585,34 @@ public class s_levelscreen : MonoBehaviour
             fb_index = FacebookHelper.fb_Data.FindIndex(f => f.id == FacebookHelper.MeId);
             // Integer division: LAST_LEVEL 60 gives 12 groups, matching the 12 checkpoints. Any
             // levels beyond the last full group of five are not covered.
-            itrNo = (Constants.LAST_LEVEL / IncrementValue);
-            for (int i = 1; i <= itrNo; i++)
+            groupCount = (Constants.LAST_LEVEL / IncrementValue);
+            for (int i = 1; i <= groupCount; i++)
             {
                 int EndLevel = i * IncrementValue;
                 int StartLevel = EndLevel - IncrementValue;
                 // Group i covers levels from EndLevel-4 to EndLevel. For i = 3 that is levels 11
                 // to 15, which live under checkpoint_3.
-                List<FacebookHelper.FacebookFriendsData> mList = FacebookHelper.fb_Data.FindAll(data => data.level > StartLevel && data.level <= EndLevel);
-                foreach (FacebookHelper.FacebookFriendsData MyList in mList)
+                List<FacebookHelper.FacebookFriendsData> groupFriends = FacebookHelper.fb_Data.FindAll(data => data.level > StartLevel && data.level <= EndLevel);
+                foreach (FacebookHelper.FacebookFriendsData friendData in groupFriends)
                 {
                     // After the first entry for a level has placed a photo, the remaining entries
                     // with the same level are skipped.
-                    if (last_Level != MyList.level)
+                    if (last_Level != friendData.level)
                     {
-                        last_Level = MyList.level;
-                        int itrCount = FacebookHelper.fb_Data.FindAll(data => data.level == MyList.level).Count;
-                        int fb_index_inside = FacebookHelper.fb_Data.FindIndex(f => f.id == MyList.id);
+                        last_Level = friendData.level;
+                        int friendsOnLevel = FacebookHelper.fb_Data.FindAll(data => data.level == friendData.level).Count;
+                        int fb_index_inside = FacebookHelper.fb_Data.FindIndex(f => f.id == friendData.id);
 
-                        if (itrCount > 1)
+                        if (friendsOnLevel > 1)
                         {
                             fbPhoto_go = PopupManager.sInstance.SpawnObjectFromResource("Prefabs", "FBLevelMultiFRImg");
                             // The name carries the friend count and the shared level, for example
                             // "FBLevelFRImg_3_12". onFBFriendPhotoClick reads both parts back by
                             // splitting on '_'.
-                            fbPhoto_go.name = "FBLevelFRImg_" + itrCount + "_" + MyList.level;
-                            if (MyList.isImageLoaded)
+                            fbPhoto_go.name = "FBLevelFRImg_" + friendsOnLevel + "_" + friendData.level;
+                            if (friendData.isImageLoaded)
                             {
-                                fbPhoto_go.transform.GetChild(0).GetChild(0).GetComponent<MeshRenderer>().material.mainTexture = MyList.photoTexture;
+                                fbPhoto_go.transform.GetChild(0).GetChild(0).GetComponent<MeshRenderer>().material.mainTexture = friendData.photoTexture;
                             }
                         }
                         else
@@ -623,14 +623,14 @@ public class s_levelscreen : MonoBehaviour
                             // list order must not change between building the photos and tapping
                             // them.
                             fbPhoto_go.name = "FBLevelFRImg_" + 1 + "_" + fb_index_inside;
-                            if (MyList.isImageLoaded)
+                            if (friendData.isImageLoaded)
                             {
-                                fbPhoto_go.transform.GetChild(0).GetComponent<MeshRenderer>().material.mainTexture = MyList.photoTexture;
+                                fbPhoto_go.transform.GetChild(0).GetComponent<MeshRenderer>().material.mainTexture = friendData.photoTexture;
                             }
                         }
                         // The target level must sit under checkpoint i. That holds only while each
                         // checkpoint holds exactly five levels.
-                        Transform parentLevel = levelContainer.Find("checkpoint_" + i + "/container/levelContainer/level_" + MyList.level);
+                        Transform parentLevel = levelContainer.Find("checkpoint_" + i + "/container/levelContainer/level_" + friendData.level);
                         fbPhoto_go.transform.parent = parentLevel;
                         // The prefab's spawn position is reused as its offset from the level icon.
                         fbPhoto_go.transform.localPosition = fbPhoto_go.transform.position;
@@ -667,19 +667,19 @@ public class s_levelscreen : MonoBehaviour
     GameObject smallPopup;
     void onFBFriendPhotoClick(Transform hitObject)
     {
-        string[] ss = hitObject.name.Split('_');
-        // A count above 1 means a group photo. In that case ss[2] is a level number for the friend
+        string[] nameParts = hitObject.name.Split('_');
+        // A count above 1 means a group photo. In that case nameParts[2] is a level number for the friend
         // list popup, not a list index.
-        if (int.Parse(ss[1]) > 1)
+        if (int.Parse(nameParts[1]) > 1)
         {
             DestorySmallPopup();
             smallPopup = PopupManager.sInstance.SpawnObjectFromResource("Prefabs", "MapFBFriendPopup");
             smallPopup.transform.parent = hitObject.parent;
-            smallPopup.GetComponent<s_MapFBFriendPopup>().MapFBFriend(int.Parse(ss[2]));
+            smallPopup.GetComponent<s_MapFBFriendPopup>().MapFBFriend(int.Parse(nameParts[2]));
             smallPopup.transform.localScale = new Vector3(1f, 1f, 0.1f);
             // Groups beyond level 5 and those at level 5 or below use the same placement. Only the
             // screen side changes where the popup goes.
-            if (int.Parse(ss[2]) > 5)
+            if (int.Parse(nameParts[2]) > 5)
             {
                 // Photos on the left half open the popup to the right and the other way round. The
                 // pointer child is moved to face the photo.
@@ -716,7 +716,7 @@ public class s_levelscreen : MonoBehaviour
             {
                 // This index comes from the photo name and is only right for the fb_Data order
                 // used when the photos were built.
-                FB_HelpFriendId = FacebookHelper.fb_Data[int.Parse(ss[2])].id;
+                FB_HelpFriendId = FacebookHelper.fb_Data[int.Parse(nameParts[2])].id;
                 // Tapping your own photo opens nothing and clears the stored friend id.
                 if (FB_HelpFriendId != FacebookHelper.MeId)
                 {
@@ -727,7 +727,7 @@ public class s_levelscreen : MonoBehaviour
                     smallPopup.GetComponent<s_MapFBPopup>().Set_DisplayData(FB_HelpFriendId);
                     // From level 6 the popup opens above the photo. Lower levels flip the border
                     // 180 degrees and open it below, so it stays on screen.
-                    if (FacebookHelper.fb_Data[int.Parse(ss[2])].level > 5)
+                    if (FacebookHelper.fb_Data[int.Parse(nameParts[2])].level > 5)
                     {
                         if (hitObject.position.x < 0)
                         {
@@ -766,16 +766,16 @@ public class s_levelscreen : MonoBehaviour
 
     void onMultiFriendPhoto(Transform hitObject)
     {
-        string[] ss = hitObject.name.Split('_');
-        FB_HelpFriendId = FacebookHelper.fb_Data[int.Parse(ss[2])].id;
+        string[] nameParts = hitObject.name.Split('_');
+        FB_HelpFriendId = FacebookHelper.fb_Data[int.Parse(nameParts[2])].id;
         if (FB_HelpFriendId != FacebookHelper.MeId)
         {
             // The popup is attached four levels up, so it sits outside the scrolling friend list
             // that was tapped.
-            Transform hitobject = hitObject.parent.parent.parent.parent;
-            Debug.Log(hitobject.name);
+            Transform popupParent = hitObject.parent.parent.parent.parent;
+            Debug.Log(popupParent.name);
             smallPopup = PopupManager.sInstance.SpawnObjectFromResource("Prefabs", "MapFBPopup");
-            smallPopup.transform.parent = hitobject;
+            smallPopup.transform.parent = popupParent;
             smallPopup.transform.localScale = new Vector3(1f, 1f, 0.1f);
             smallPopup.GetComponent<s_MapFBPopup>().Set_DisplayData(FB_HelpFriendId);
             if (hitObject.position.x < 0)
@@ -905,10 +905,10 @@ public class s_levelscreen : MonoBehaviour
         tempObj = null;
 
         FacebookHelper.MeId = "123455";
-        List<FacebookHelper.FacebookFriendsData> mList = FacebookHelper.fb_Data.FindAll(data => data.level > Constants.LAST_LEVEL);
-        foreach (FacebookHelper.FacebookFriendsData MyList in mList)
+        List<FacebookHelper.FacebookFriendsData> pastLastLevel = FacebookHelper.fb_Data.FindAll(data => data.level > Constants.LAST_LEVEL);
+        foreach (FacebookHelper.FacebookFriendsData friendData in pastLastLevel)
         {
-            MyList.level = Constants.LAST_LEVEL;
+            friendData.level = Constants.LAST_LEVEL;
         }
         FacebookHelper.fb_Data = FacebookHelper.fb_Data.OrderByDescending(data => data.level).ToList();
     }
