@@ -2,7 +2,7 @@ using UnityEngine;
 
 public class s_levelscreenscroll : MonoBehaviour {
 
-	float[] temp = new float[]{-0.3f,-0.4f,0.4f,0.3f};
+	float[] torqueImpulses = new float[]{-0.3f,-0.4f,0.4f,0.3f};
 
 	void OnEnable () {
 		// Unsubscribed in OnDisable, so inactive objects ignore scrolling.
@@ -10,11 +10,11 @@ public class s_levelscreenscroll : MonoBehaviour {
 		
 	}
 	
-	void OnScrollEvent(bool obj)
+	void OnScrollEvent(bool scrolling)
 	{
 		GetComponent<Rigidbody>().angularVelocity=Vector3.zero;
 		// Zeroing spin first makes each impulse start from rest, so scrolls never accumulate spin.
-		GetComponent<Rigidbody>().AddTorque(0,0,temp[Random.Range(0,temp.Length)],ForceMode.Impulse);
+		GetComponent<Rigidbody>().AddTorque(0,0,torqueImpulses[Random.Range(0,torqueImpulses.Length)],ForceMode.Impulse);
 	}
 
 	void OnDisable()
