@@ -23,18 +23,18 @@ public class modeUnlockPopUp : MonoBehaviour {
         {
             ModeName = "FunMode";
             transform.Find("ModeName_txt").GetComponent<LocaleText>().SetLocaleTextID("funmode_button_text");
-            string DummySt = transform.Find("msg_txt").GetComponent<TextMesh>().text;
+            string message = transform.Find("msg_txt").GetComponent<TextMesh>().text;
             // Fills the "###" placeholder in the message text for this mode.
-            DummySt = DummySt.Replace("###", "7");
-            transform.Find("msg_txt").GetComponent<TextMesh>().text = DummySt;
+            message = message.Replace("###", "7");
+            transform.Find("msg_txt").GetComponent<TextMesh>().text = message;
         }
         else if(s_mainscreen.instance.ModeName == "MultiPlayerMode")
         {
             ModeName = "MultiPlayerMode";
             transform.Find("ModeName_txt").GetComponent<LocaleText>().SetLocaleTextID("main_screen_3");
-            string DummySt = transform.Find("msg_txt").GetComponent<TextMesh>().text;
-            DummySt = DummySt.Replace("###", "10");
-            transform.Find("msg_txt").GetComponent<TextMesh>().text = DummySt;
+            string message = transform.Find("msg_txt").GetComponent<TextMesh>().text;
+            message = message.Replace("###", "10");
+            transform.Find("msg_txt").GetComponent<TextMesh>().text = message;
         }
 
         // Consumed here so the next popup does not inherit this mode. If neither mode matched,
