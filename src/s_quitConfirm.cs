@@ -86,25 +86,25 @@ public class s_quitConfirm : MonoBehaviour {
 	/// </summary>
 	void OnYesClick(){
 		PopupManager.sInstance.onBackButtonPressed();
-		GameObject tempGO = GameObject.Find("p_pauseScreen");
-		if(tempGO!=null)
+		GameObject pauseScreen = GameObject.Find("p_pauseScreen");
+		if(pauseScreen!=null)
 		{
 			if(LevelRetry)
 			{
 				// With no energy left a retry turns into a quit followed by the no-energy popup.
 				if(Constants.energy>0)
 				{
-					tempGO.GetComponent<s_pauseScreen>().OnReLoadClick();
+					pauseScreen.GetComponent<s_pauseScreen>().OnReLoadClick();
 				}
 				else
 				{
-					tempGO.GetComponent<s_pauseScreen>().OnQuitClick();
+					pauseScreen.GetComponent<s_pauseScreen>().OnQuitClick();
 					PopupManager.sInstance.callpopuponDelay("p_No_Energy_Left");
 				}
 			}
 			else
 			{
-				tempGO.GetComponent<s_pauseScreen>().OnQuitClick();
+				pauseScreen.GetComponent<s_pauseScreen>().OnQuitClick();
 			}
 
 		}
