@@ -30,10 +30,10 @@ public class s_settingscreen : MonoBehaviour {
         allow_touch = true;
 
         SetValues();
-        tk2dSprite f = transform.Find("buttons/analytics_tab/analytics").GetComponent<tk2dSprite>();
+        tk2dSprite analytics_btn = transform.Find("buttons/analytics_tab/analytics").GetComponent<tk2dSprite>();
 
         // Analytics Button
-        f.spriteId = f.GetSpriteIdByName(PlayerPrefs.GetInt("Quettra") == 0 ? "enable" : "disable");
+        analytics_btn.spriteId = analytics_btn.GetSpriteIdByName(PlayerPrefs.GetInt("Quettra") == 0 ? "enable" : "disable");
         StartCoroutine("setText");
 
     }
@@ -70,11 +70,11 @@ public class s_settingscreen : MonoBehaviour {
         // rest of SetValues does not run. No levels gives a total of 0.
         int totalSeconds = GameDataManager.xDocLevelData.Descendants("level").Attributes("time").Select(nd => int.Parse(nd.Value)).Sum();
 
-        System.TimeSpan t= System.TimeSpan.FromSeconds(totalSeconds);
+        System.TimeSpan timePlayed= System.TimeSpan.FromSeconds(totalSeconds);
         
         // The whole hours and the Minutes part are shown, each as at least two digits. For
         // example, 3725 seconds shows as "01h:02m" and 90000 seconds as "25h:00m".
-        transform.Find("text_container").Find("timePlayedCount").GetComponent<TextMesh>().text = string.Format("{0:D2}h:{1:D2}m", (int)t.TotalHours, t.Minutes);
+        transform.Find("text_container").Find("timePlayedCount").GetComponent<TextMesh>().text = string.Format("{0:D2}h:{1:D2}m", (int)timePlayed.TotalHours, timePlayed.Minutes);
         transform.Find("text_container").Find("levelfailedCount").GetComponent<TextMesh>().text = levelFailed.ToString();
 
         tk2dSprite restore_btn = transform.Find("buttons/restore_text/restore").GetComponent<tk2dSprite>();
@@ -153,8 +153,8 @@ public class s_settingscreen : MonoBehaviour {
             int index = FacebookHelper.fb_Data.FindIndex(f => f.id == FacebookHelper.MeId);
             if (index > -1) {
                 if (FacebookHelper.fb_Data[index].name != null && FacebookHelper.fb_Data[index].name.Trim() != string.Empty) {
-                    string[] firstName = FacebookHelper.fb_Data[index].name.Split(' ');
-                    string meName = firstName[0];
+                    string[] nameParts = FacebookHelper.fb_Data[index].name.Split(' ');
+                    string meName = nameParts[0];
                     // First word only, cut to 7 characters plus ".." once it is longer than 8. For
                     // example, "ABCDEFGHIJ" becomes "ABCDEFG..".
                     if (meName.Trim().Length > 8)
@@ -172,8 +172,8 @@ public class s_settingscreen : MonoBehaviour {
         else {
             // FBFirstLogin 0 keeps the first-login offer, including its Amount, visible. Any other
             // value hides the amount and shows plain connect text.
-            int flag = GameDataManager.sInstance.getStatus(GameDataManager.xDocGameData, "FBFirstLogin", "value", 1);
-            if (flag == 0) {
+            int fbFirstLogin = GameDataManager.sInstance.getStatus(GameDataManager.xDocGameData, "FBFirstLogin", "value", 1);
+            if (fbFirstLogin == 0) {
                 FB_Container.Find("Login_First").gameObject.SetActive(true);
             }
             else {
@@ -210,7 +210,7 @@ public class s_settingscreen : MonoBehaviour {
         levelfailed_txt.text = "00";
     }
 
-    void HandleOnLocaleChangedEvent(LocaleManager.Locales obj) {
+    void HandleOnLocaleChangedEvent(LocaleManager.Locales locale) {
         StartCoroutine("setText");
     }
 
@@ -413,7 +413,7 @@ public class s_settingscreen : MonoBehaviour {
     /// A Google login result from the sign-in flow. On success the values are refreshed and the
     /// main screen buttons are updated if that screen exists.
     /// </summary>
-    void onLoginResposeEvent(bool LoginCompleted, string obj) {
+    void onLoginResposeEvent(bool LoginCompleted, string loginLocation) {
         if (LoginCompleted) {
             LocaleManager.instance.SetLocaleTextID(google_text.gameObject, "common_popup_message_5");
             LocaleManager.instance.SetLocaleTextID(google_text2.gameObject, "common_popup_message_5");
@@ -479,9 +479,9 @@ public class s_settingscreen : MonoBehaviour {
                     GameObject.Find("p_mainscreen").transform.Find("buttons/bottom_panel/btn_fb").gameObject.SetActive(true);
                 }
                 PopupManager.sInstance.UICamera.GetComponent<FacebookHelper>().Logout();
-                int flag = GameDataManager.sInstance.getStatus(GameDataManager.xDocGameData, "FBFirstLogin", "value", 1);
+                int fbFirstLogin = GameDataManager.sInstance.getStatus(GameDataManager.xDocGameData, "FBFirstLogin", "value", 1);
                 FB_Container.Find("Login_First").gameObject.SetActive(true);
-                if (flag == 0) {
+                if (fbFirstLogin == 0) {
                     FB_Container.Find("player_image").gameObject.SetActive(false);
                 }
                 else {
@@ -536,8 +536,8 @@ public class s_settingscreen : MonoBehaviour {
             // The login button moves aside to make room for the player image.
             FB_Container.Find("FB_login").localPosition = new Vector3(1.5f, -2.65f, 0);
             if (FacebookHelper.fb_Data[index].name != null && FacebookHelper.fb_Data[index].name.Trim() != string.Empty) {
-                string[] firstName = FacebookHelper.fb_Data[index].name.Split(' ');
-                string meName = firstName[0];
+                string[] nameParts = FacebookHelper.fb_Data[index].name.Split(' ');
+                string meName = nameParts[0];
                 if (meName.Trim().Length > 8)
                     meName = meName.Substring(0, 7) + "..";
                 FB_Container.Find("player_image").Find("player_name").GetComponent<TextMesh>().text = meName;
@@ -548,8 +548,8 @@ public class s_settingscreen : MonoBehaviour {
                 FB_Container.Find("player_image").Find("FBLevelFRImg").GetComponent<MeshRenderer>().material.mainTexture = FacebookHelper.fb_Data[index].photoTexture;
         }
         else if (FacebookHelper.MeId.Length > 2) {
-            string[] firstName = FacebookHelper.MeName.Split(' ');
-            string meName = firstName[0];
+            string[] nameParts = FacebookHelper.MeName.Split(' ');
+            string meName = nameParts[0];
             if (meName.Trim().Length > 8)
                 meName = meName.Substring(0, 7) + "..";
             FB_Container.Find("player_image").Find("player_name").GetComponent<TextMesh>().text = meName;
