@@ -25,32 +25,32 @@ public class s_selectLanguage : MonoBehaviour {
 		float Y_POS_OF_BUTTONS = 1.89F;
 		// Every enum name must have a matching container/btn_NAME child with a txt TextMesh, or
 		// Find returns null here.
-		string[] levelNames = Enum.GetNames(typeof(LocaleManager.Locales));
+		string[] localeNames = Enum.GetNames(typeof(LocaleManager.Locales));
 		float[] X_POS = new float[]{-2.2f,-0.75f,0.735f,2.18f};
 		int count=0;
-		for(int i=0;i<levelNames.Length;i++)
+		for(int i=0;i<localeNames.Length;i++)
 		{
 			// A label with zero rendered width is hidden, as is AR; only visible buttons consume a
 			// grid slot.
-			if(transform.Find("container/btn_"+levelNames[i]+"/txt").GetComponent<TextMesh>().GetComponent<MeshRenderer>().bounds.size.x>0 
-			   && levelNames[i]!="AR"
+			if(transform.Find("container/btn_"+localeNames[i]+"/txt").GetComponent<TextMesh>().GetComponent<MeshRenderer>().bounds.size.x>0 
+			   && localeNames[i]!="AR"
 			   )
 			{
 
 				// The store checks hide one locale per market before it takes a slot, so later
 				// buttons move up to fill the gap.
-				if(Constants.MarketPlace=="ios" && levelNames[i]=="TH")
+				if(Constants.MarketPlace=="ios" && localeNames[i]=="TH")
 				{
-					transform.Find("container/btn_"+levelNames[i]).gameObject.SetActive(false);
+					transform.Find("container/btn_"+localeNames[i]).gameObject.SetActive(false);
 					
 				}
-				else if(Constants.MarketPlace == "google" && levelNames[i]=="ZHsi")
+				else if(Constants.MarketPlace == "google" && localeNames[i]=="ZHsi")
 				{
-					transform.Find("container/btn_"+levelNames[i]).gameObject.SetActive(false);
+					transform.Find("container/btn_"+localeNames[i]).gameObject.SetActive(false);
 				}
 				else
 				{
-					transform.Find("container/btn_"+levelNames[i]).transform.localPosition=new Vector3(X_POS[count],Y_POS_OF_BUTTONS,0.0F);
+					transform.Find("container/btn_"+localeNames[i]).transform.localPosition=new Vector3(X_POS[count],Y_POS_OF_BUTTONS,0.0F);
 					count++;
 					// After four buttons the column index wraps and the row drops by 1.61, e.g.
 					// the fifth button sits at (-2.2, 0.28).
@@ -63,7 +63,7 @@ public class s_selectLanguage : MonoBehaviour {
 			}
 			else
 			{
-				transform.Find("container/btn_"+levelNames[i]).gameObject.SetActive(false);
+				transform.Find("container/btn_"+localeNames[i]).gameObject.SetActive(false);
 				
 			}
 			
@@ -73,12 +73,12 @@ public class s_selectLanguage : MonoBehaviour {
 
 	}
 
-	void HandleOnLocaleChangedEvent (LocaleManager.Locales obj)
+	void HandleOnLocaleChangedEvent (LocaleManager.Locales locale)
 	{
 		if(check_mark!=null){
 			// The check mark is re-parented under the active button, so its local offset stays in
 			// the same place on every button.
-			check_mark.parent = transform.Find("container/btn_" + LocaleManager.instance.currentLocale + "");
+			check_mark.parent = transform.Find("container/btn_" + LocaleManager.instance.currentLocale);
 			check_mark.localPosition = new Vector3(0.35f, -0.25f, -0.01f);
 		}
 	}
