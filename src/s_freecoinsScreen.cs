@@ -242,8 +242,8 @@ public class s_freecoinsScreen : MonoBehaviour
     IEnumerator StartThresholdTimer()
     {
         // A 20 s real-time cap so the spinner cannot stay up if a callback never returns.
-        float pauseEndTime1 = Time.realtimeSinceStartup + 20f;
-        while (Time.realtimeSinceStartup < pauseEndTime1)
+        float pauseEndTime = Time.realtimeSinceStartup + 20f;
+        while (Time.realtimeSinceStartup < pauseEndTime)
         {
             yield return 0;
         }
@@ -267,8 +267,8 @@ public class s_freecoinsScreen : MonoBehaviour
     IEnumerator OnTW_Tweet()
     {
         // Waits in real time, so the delay still passes when Time.timeScale is 0.
-        float pauseEndTime1 = Time.realtimeSinceStartup + delay / 2;
-        while (Time.realtimeSinceStartup < pauseEndTime1)
+        float pauseEndTime = Time.realtimeSinceStartup + delay / 2;
+        while (Time.realtimeSinceStartup < pauseEndTime)
         {
             yield return 0;
         }
@@ -320,8 +320,8 @@ public class s_freecoinsScreen : MonoBehaviour
     }
     IEnumerator OnYouTube_click()
     {
-        float pauseEndTime1 = Time.realtimeSinceStartup + delay / 2;
-        while (Time.realtimeSinceStartup < pauseEndTime1)
+        float pauseEndTime = Time.realtimeSinceStartup + delay / 2;
+        while (Time.realtimeSinceStartup < pauseEndTime)
         {
             yield return 0;
         }
@@ -340,8 +340,8 @@ public class s_freecoinsScreen : MonoBehaviour
 
     IEnumerator On_TW_Follow()
     {
-        float pauseEndTime1 = Time.realtimeSinceStartup + delay / 2;
-        while (Time.realtimeSinceStartup < pauseEndTime1)
+        float pauseEndTime = Time.realtimeSinceStartup + delay / 2;
+        while (Time.realtimeSinceStartup < pauseEndTime)
         {
             yield return 0;
         }
@@ -396,8 +396,7 @@ public class s_freecoinsScreen : MonoBehaviour
         setStatus(Go,1);
 
         int MoreTaskDone_Count = PlayerPrefs.GetInt("MoreCoinsCount",0);
-        // Subtracting -1 adds one to the count.
-        MoreTaskDone_Count -=-1;
+        MoreTaskDone_Count += 1;
         PlayerPrefs.SetInt("MoreCoinsCount", MoreTaskDone_Count);
 
         // The amount is read from the rewarded button's own label, not from the most recent tap.
@@ -408,8 +407,8 @@ public class s_freecoinsScreen : MonoBehaviour
 
     IEnumerator closePopup()
     {
-        float pauseEndTime1 = Time.realtimeSinceStartup + delay / 2;
-        while (Time.realtimeSinceStartup < pauseEndTime1)
+        float pauseEndTime = Time.realtimeSinceStartup + delay / 2;
+        while (Time.realtimeSinceStartup < pauseEndTime)
         {
             yield return 0;
         }
@@ -426,8 +425,8 @@ public class s_freecoinsScreen : MonoBehaviour
 
     IEnumerator Enable_Click()
     {
-        float pauseEndTime1 = Time.realtimeSinceStartup + delay / 2;
-        while (Time.realtimeSinceStartup < pauseEndTime1)
+        float pauseEndTime = Time.realtimeSinceStartup + delay / 2;
+        while (Time.realtimeSinceStartup < pauseEndTime)
         {
             yield return 0;
         }
