@@ -409,8 +409,8 @@ public class s_automatchscreen : MonoBehaviour
 		MultiplayerCommon.sendMessageToAll(msg_player_url,false);
 		
 		
-		// Waits so the opponent's playerInfoName message can arrive before names are shown. Line
-		// 416 sets the name again after 3 more seconds in case it came late.
+		// Waits so the opponent's playerInfoName message can arrive before names are shown. The end
+		// of this coroutine sets the name again after 3 more seconds in case it came late.
 		yield return new WaitForSeconds(1.5f);
 
 		transform.Find("player1").transform.Find("txt_name").GetComponent<TextMesh>().text=shortName(playerInfo.name);
@@ -502,19 +502,19 @@ public class s_automatchscreen : MonoBehaviour
 		
 	}
 	
-	void HandleprofileImageLoadedAtPathEvent (string obj)
+	void HandleprofileImageLoadedAtPathEvent (string imagePath)
 	{
 		// Cancels the timeout so it cannot clear the next URL. FriendCounter tells whether this
 		// file belongs to player 1 (0) or player 2 (1).
 		StopCoroutine("GoogleDownloadImagesCounter");
-		byte[] fileData = File.ReadAllBytes(obj);
+		byte[] fileData = File.ReadAllBytes(imagePath);
 		Texture2D profilePhoto = new Texture2D(96,96, TextureFormat.RGBA32, false);
 		profilePhoto.LoadImage(fileData);
-		string frameIndex="player1";
+		string playerFrameName="player1";
 		string profileFrameName="key_container";
 		if(FriendCounter==1)
 		{
-			frameIndex="player2";	
+			playerFrameName="player2";	
 			profileFrameName="key_container2";
 		}
 		
@@ -531,12 +531,12 @@ public class s_automatchscreen : MonoBehaviour
 			s_classic_gameplay.Player_2=profilePhoto;		
 		}
 		
-		transform.Find(frameIndex).Find("texture_frame").GetComponent<MeshRenderer>().material.mainTexture=profilePhoto;
+		transform.Find(playerFrameName).Find("texture_frame").GetComponent<MeshRenderer>().material.mainTexture=profilePhoto;
 		GameObject p_gameplay_dual=GameObject.Find("p_gameplay_dual").gameObject;
 		p_gameplay_dual.transform.Find(profileFrameName).Find("texture_frame").GetComponent<MeshRenderer>().material.mainTexture=profilePhoto;
 
 		// The downloaded file is read and then deleted, so each path is handled once.
-		File.Delete(obj);
+		File.Delete(imagePath);
 		
 		GoogleDownloadImages();
 		
