@@ -170,7 +170,7 @@ public class s_automatchscreen : MonoBehaviour
 		{
 			Destroy (PopupManager.sInstance.popScreen());
 			Destroy (PopupManager.sInstance.popScreen());
-			PopupManager.sInstance.pushScreen (PopupManager.sInstance.SpawnObjectFromResource ("prefabs", "p_mainscreen") as GameObject);
+			PopupManager.sInstance.pushScreen (PopupManager.sInstance.SpawnObjectFromResource ("prefabs", "p_mainscreen"));
 		}
 	}
 	
@@ -370,7 +370,7 @@ public class s_automatchscreen : MonoBehaviour
 		
 		Destroy (PopupManager.sInstance.popScreen());
 		Destroy (PopupManager.sInstance.popScreen());
-		PopupManager.sInstance.pushScreen (PopupManager.sInstance.SpawnObjectFromResource ("prefabs", "p_mainscreen") as GameObject);
+		PopupManager.sInstance.pushScreen (PopupManager.sInstance.SpawnObjectFromResource ("prefabs", "p_mainscreen"));
 		GameObject.Find("p_mainscreen").SendMessage("OnXDualClick");
 		
 	}
