@@ -13,7 +13,7 @@ public class s_bonusPopup : MonoBehaviour
 	Ray ray;
 
 	public int bonus_idToShow;
-	int reward_container;
+	int claimable_day;
 	bool timer_running;
 	int time_difference;
 	/// <summary>
@@ -92,9 +92,9 @@ public class s_bonusPopup : MonoBehaviour
 	   // on top of this one.
 	   PopupManager.sInstance.onBackButtonPressed();
 	   GameObject bonus_tiny_popUp = PopupManager.sInstance.SpawnObjectFromResource("prefabs", "p_bonusTinyPopup");
-	   // reward_container is the day value chosen by the last checkForTimer pass; before any pass
+	   // claimable_day is the day value chosen by the last checkForTimer pass; before any pass
 	   // marks a day claimable it is still 0.
-	   bonus_tiny_popUp.GetComponent<s_bonusTinypopup>().bonus_idToShow = reward_container;
+	   bonus_tiny_popUp.GetComponent<s_bonusTinypopup>().bonus_idToShow = claimable_day;
        PopupManager.sInstance.pushScreen(bonus_tiny_popUp);
 	}
 	
@@ -163,7 +163,7 @@ public class s_bonusPopup : MonoBehaviour
 				// The claim window is [time, time + 86400). For example, a time of 1000 gives a
 				// window that runs up to 87399.
 				if(current_time < (time_claimed+24*3600) && current_time >= time_claimed) {
-				    reward_container = s_megaBonusManager.sInstance.mlist_days[i-1];
+				    claimable_day = s_megaBonusManager.sInstance.mlist_days[i-1];
 					transform.Find("bonus_container_"+i+"/bonus_design/bg_gift_3").gameObject.SetActive(true);
 				    transform.Find("claim_bonus").gameObject.SetActive(true);
 					transform.Find("timertext").gameObject.SetActive(false);
@@ -239,7 +239,7 @@ public class s_bonusPopup : MonoBehaviour
 				int time_claimed = Int32.Parse(PlayerPrefs.GetString("day"+s_megaBonusManager.sInstance.mlist_days[i-1]+"_Time",string.Empty));
 				int current_time = s_megaBonusManager.sInstance.GetCurrentTimeStamp();
 				if(current_time < (time_claimed+24*3600) && current_time >= time_claimed) {
-				    reward_container = s_megaBonusManager.sInstance.mlist_days[i-1];		
+				    claimable_day = s_megaBonusManager.sInstance.mlist_days[i-1];		
 				    // The first day found open inside its window is marked claimable (state 1)
 				    // here, so later passes take the state-1 branch.
 				    PlayerPrefs.SetInt ( "reward_Day_"+s_megaBonusManager.sInstance.mlist_days[i-1]+"_got", 1);
