@@ -41,7 +41,7 @@ public class s_bonusTinypopup : MonoBehaviour
     /// reward_id is the 1-based container index. Each one switches between lock and unlock text
     /// against its own level threshold.
     /// </summary>
-    void SetLocalizedText(int reward_id,Transform Go)
+    void SetLocalizedText(int reward_id,Transform container)
     {
 		int isUnlock = 0;
 		switch(reward_id) {
@@ -80,19 +80,19 @@ public class s_bonusTinypopup : MonoBehaviour
 		}
 		
 		if(isUnlock == 1) {
-			if(Go.Find("text_lock")) {
-				Go.Find("text_lock").gameObject.SetActive(false);
+			if(container.Find("text_lock")) {
+				container.Find("text_lock").gameObject.SetActive(false);
 			}
-			Go.Find("text_unlock").gameObject.SetActive(true);
+			container.Find("text_unlock").gameObject.SetActive(true);
 		}
 		else {
-			if(Go.Find("text_lock")) {
-				Go.Find("text_lock").gameObject.SetActive(true);
-				Go.Find("text_unlock").gameObject.SetActive(false);
+			if(container.Find("text_lock")) {
+				container.Find("text_lock").gameObject.SetActive(true);
+				container.Find("text_unlock").gameObject.SetActive(false);
 			}
 			else {
 				// Containers without a lock text always show the unlock text.
-				Go.Find("text_unlock").gameObject.SetActive(true);
+				container.Find("text_unlock").gameObject.SetActive(true);
 			}
 		}
     }
