@@ -41,7 +41,7 @@ public class s_gameover : MonoBehaviour {
 		target_time += extraTime;
 		// First() throws if no level element has an id equal to CURRENT_LEVEL; a non-numeric id
 		// makes int.Parse throw.
-		XElement level_data = GameDataManager.xDocLevelData.Descendants("level").Where(levelIndex =>int.Parse(levelIndex.Attribute("id").Value) ==Constants.CURRENT_LEVEL).First();
+		XElement level_data = GameDataManager.xDocLevelData.Descendants("level").Where(level =>int.Parse(level.Attribute("id").Value) ==Constants.CURRENT_LEVEL).First();
 		// Accumulates seconds spent across attempts into the level's "time" attribute, then saves
 		// before the cloud upload below reads the files.
 		level_data.Attribute("time").Value = (int.Parse(level_data.Attribute("time").Value)+(target_time-remainingTime)).ToString();
@@ -65,14 +65,14 @@ public class s_gameover : MonoBehaviour {
 			iTween.ScaleTo(transform.Find("gameover").gameObject, iTween.Hash("delay",1.0f,"x",1, "y",1, "time",0.5f,"easeType",iTween.EaseType.easeOutBounce));
 		}
 	
-		int levelFailedArraySize = GameDataManager.sInstance.getStatus(GameDataManager.xDocGameData, "levelFailed", "failedCount", 1);
-		GameDataManager.sInstance.setStatus_Gamedata("levelFailed", "failedCount", 1, levelFailedArraySize + 1);
+		int failedCount = GameDataManager.sInstance.getStatus(GameDataManager.xDocGameData, "levelFailed", "failedCount", 1);
+		GameDataManager.sInstance.setStatus_Gamedata("levelFailed", "failedCount", 1, failedCount + 1);
 
 		// Groups levels in fives rounding up: levels 1-5 give 1, 16-20 give 4, so the retry count
 		// only grows from level 16 on.
-		int floorValue = (int)Mathf.Ceil(Constants.CURRENT_LEVEL / 5.0f);
+		int levelGroup = (int)Mathf.Ceil(Constants.CURRENT_LEVEL / 5.0f);
 	
-		if (floorValue > 3) {
+		if (levelGroup > 3) {
 			int retryCount = PlayerPrefs.GetInt("AD_RetryCount",0);
 				retryCount++;
 			
@@ -98,12 +98,12 @@ public class s_gameover : MonoBehaviour {
 	
 		// Reads both files back from persistentDataPath so the uploads carry the counters and time
 		// just saved above; 0 and 1 select which data set is sent.
-		XmlDocument xDoc = new XmlDocument ();
-		xDoc.Load (Application.persistentDataPath + "/GameData.xml");
-		StartCoroutine(CloudDataController.UpdateLevelData (xDoc.InnerXml,0));
-		XmlDocument xDoc1 = new XmlDocument ();
-		xDoc1.Load (Application.persistentDataPath + "/LevelManager.xml");
-		StartCoroutine(CloudDataController.UpdateLevelData (xDoc1.InnerXml,1));
+		XmlDocument gameDataDoc = new XmlDocument ();
+		gameDataDoc.Load (Application.persistentDataPath + "/GameData.xml");
+		StartCoroutine(CloudDataController.UpdateLevelData (gameDataDoc.InnerXml,0));
+		XmlDocument levelDataDoc = new XmlDocument ();
+		levelDataDoc.Load (Application.persistentDataPath + "/LevelManager.xml");
+		StartCoroutine(CloudDataController.UpdateLevelData (levelDataDoc.InnerXml,1));
 	
 	}
 
@@ -219,9 +219,9 @@ public class s_gameover : MonoBehaviour {
 	void OnPlayAgainButton() {
 		
 		if(Constants.energy <= 0){
-			GameObject obj = PopupManager.sInstance.SpawnObjectFromResource("prefabs","p_No_Energy_Left");						
-			PopupManager.sInstance.pushScreen(obj);
-			obj.GetComponent<s_no_energy_left>().Location = "Energy_Complete";
+			GameObject noEnergyPopup = PopupManager.sInstance.SpawnObjectFromResource("prefabs","p_No_Energy_Left");						
+			PopupManager.sInstance.pushScreen(noEnergyPopup);
+			noEnergyPopup.GetComponent<s_no_energy_left>().Location = "Energy_Complete";
 		}
 		else{
 			Destroy(PopupManager.sInstance.popScreen());
@@ -235,9 +235,9 @@ public class s_gameover : MonoBehaviour {
 	void Onnextbutton()
 	{
 		if(Constants.energy <= 0){
-			GameObject obj = PopupManager.sInstance.SpawnObjectFromResource("prefabs","p_No_Energy_Left");						
-			PopupManager.sInstance.pushScreen(obj);
-			obj.GetComponent<s_no_energy_left>().Location = "Energy_Complete";
+			GameObject noEnergyPopup = PopupManager.sInstance.SpawnObjectFromResource("prefabs","p_No_Energy_Left");						
+			PopupManager.sInstance.pushScreen(noEnergyPopup);
+			noEnergyPopup.GetComponent<s_no_energy_left>().Location = "Energy_Complete";
 		}
 		else{
 			Destroy(PopupManager.sInstance.popScreen());
@@ -250,9 +250,9 @@ public class s_gameover : MonoBehaviour {
 	}
 	void OnShopButton()
 	{
-		GameObject obj = PopupManager.sInstance.SpawnObjectFromResource("prefabs","p_shopscreen");						
-		PopupManager.sInstance.pushScreen(obj);
-		obj.GetComponent<s_shopscreen>().Location = "Level_Fail";
+		GameObject shopScreen = PopupManager.sInstance.SpawnObjectFromResource("prefabs","p_shopscreen");						
+		PopupManager.sInstance.pushScreen(shopScreen);
+		shopScreen.GetComponent<s_shopscreen>().Location = "Level_Fail";
 	}
 	/// <summary>
 	/// Pops two screens, this one and the gameplay under it, before pushing the main screen; input
