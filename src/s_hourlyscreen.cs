@@ -39,10 +39,10 @@ public class s_hourlyscreen : MonoBehaviour {
 		}
 	}
 	
-	void onSuccess(Transform enable,Transform disable) {
-		Destroy (enable.parent.gameObject.GetComponent<BoxCollider>());
-		enable.gameObject.SetActive (false);
-		disable.gameObject.SetActive(true);
+	void onSuccess(Transform toHide,Transform toShow) {
+		Destroy (toHide.parent.gameObject.GetComponent<BoxCollider>());
+		toHide.gameObject.SetActive (false);
+		toShow.gameObject.SetActive(true);
 	}
 
 	void closePopup() {
