@@ -18,9 +18,9 @@ public class s_no_energy_left : MonoBehaviour
 
 	TextMesh energyTimer;
 
-	bool clickedButton = true;
+	bool logCloseOnDisable = true;
 
-	List<TextFormation> txt_;
+	List<TextFormation> textFormations;
 
 	int requiredToReload = 200;
 
@@ -30,7 +30,7 @@ public class s_no_energy_left : MonoBehaviour
 		// and none of the analytics events below are logged.
 		if(PlayerPrefs.GetInt("freeEnergy_given", 0) == 0)
 		{
-			clickedButton= false;
+			logCloseOnDisable= false;
 			PopupManager.sInstance.Call_freeLifePopup();
 		}
 		else
@@ -61,17 +61,17 @@ public class s_no_energy_left : MonoBehaviour
 			transform.Find("BG/lower_border").localPosition = new Vector3(0f, -2.2f, 0.1f);
 		}
 
-		txt_ = new List<TextFormation>();
-		txt_.Add(new TextFormation("###", Constants.FULL_ENERGY.ToString()));
-		txt_.Add(new TextFormation("@@@", requiredToReload.ToString()));
-		LocaleManager.instance.SetLocaleFormattedTextID(transform.Find("txt").gameObject, "out_of_energy_message_1", txt_);
+		textFormations = new List<TextFormation>();
+		textFormations.Add(new TextFormation("###", Constants.FULL_ENERGY.ToString()));
+		textFormations.Add(new TextFormation("@@@", requiredToReload.ToString()));
+		LocaleManager.instance.SetLocaleFormattedTextID(transform.Find("txt").gameObject, "out_of_energy_message_1", textFormations);
 		// The list is rebuilt for the second message because the first call already used its
 		// placeholder values.
-		txt_.Clear(); txt_ = null;
+		textFormations.Clear(); textFormations = null;
 
-		txt_ = new List<TextFormation>();
-		txt_.Add(new TextFormation("###",  "0")); txt_.Add(new TextFormation("@@@", "  "));
-		string str = LocaleManager.instance.GetLocaleFormattedTextID_TextMesh("out_of_energy_message_2", txt_);
+		textFormations = new List<TextFormation>();
+		textFormations.Add(new TextFormation("###",  "0")); textFormations.Add(new TextFormation("@@@", "  "));
+		string str = LocaleManager.instance.GetLocaleFormattedTextID_TextMesh("out_of_energy_message_2", textFormations);
 		if(LocaleManager.instance.currentLocale == LocaleManager.Locales.FR || LocaleManager.instance.currentLocale == LocaleManager.Locales.EN)
 		{
 			transform.Find("vedioalternate/txt1").GetComponent<TextMesh>().text = str;
@@ -175,9 +175,9 @@ public class s_no_energy_left : MonoBehaviour
 
 	void OnDisable()
 	{
-		// clickedButton is set to false before a coin refill, so only other closes are logged as
+		// logCloseOnDisable is set to false before a coin refill, so only other closes are logged as
 		// "Close".
-		if(clickedButton)
+		if(logCloseOnDisable)
 		{
 			PopupManager.logFlurryEvent("Energy","6_Energy_Refill_With","Close");
 		}
@@ -243,8 +243,8 @@ public class s_no_energy_left : MonoBehaviour
 		isVideoEndCalled = false;
 		// Energy is set to full, so the polling coroutine closes the popup on its next pass.
 		Constants.energy = Constants.FULL_ENERGY;
-		GameObject objPrefab = PopupManager.sInstance.SpawnObjectFromResource("UIPrefabs", "Life_reward");
-		objPrefab.transform.localPosition = new Vector3(0f, -2f, -8.1f);
+		GameObject lifeReward = PopupManager.sInstance.SpawnObjectFromResource("UIPrefabs", "Life_reward");
+		lifeReward.transform.localPosition = new Vector3(0f, -2f, -8.1f);
 	}
 
 	/// <summary>
@@ -259,7 +259,7 @@ public class s_no_energy_left : MonoBehaviour
 		if(Constants.COINS >= requiredToReload)
 		{
 			Constants.COINS -= 	requiredToReload;
-			clickedButton= false;
+			logCloseOnDisable= false;
 			PopupManager.logFlurryEvent("Energy","6_Energy_Refill_With","Coins");
 			PopupManager.sInstance.UpdateGameCurrencyFromConstans();
 			Constants.energy = Constants.FULL_ENERGY;
@@ -300,10 +300,10 @@ public class s_no_energy_left : MonoBehaviour
 	{
 		allow_touch = true;
 		PopupManager.sInstance.onBackButtonPressed ();	
-		GameObject objOpenFreeCoinsPopup = PopupManager.sInstance.SpawnObjectFromResource("prefabs", "p_askenergyscreen");
-		objOpenFreeCoinsPopup.GetComponent<s_FBAskEnergy>().called_screen="FreeCoins";
-		PopupManager.sInstance.pushScreen (objOpenFreeCoinsPopup);
-		objOpenFreeCoinsPopup = null; 
+		GameObject askEnergyPopup = PopupManager.sInstance.SpawnObjectFromResource("prefabs", "p_askenergyscreen");
+		askEnergyPopup.GetComponent<s_FBAskEnergy>().called_screen="FreeCoins";
+		PopupManager.sInstance.pushScreen (askEnergyPopup);
+		askEnergyPopup = null; 
 	}
 
 	/// <summary>
