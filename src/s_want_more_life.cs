@@ -14,7 +14,7 @@ public class s_want_more_life : MonoBehaviour
 	private TextMesh energyTimer;
 	int current_energy;
 	private TextMesh msg_txt;
-	List<TextFormation> txt_;
+	List<TextFormation> textFormations;
 	bool isVideoClicked, isVideoEndCalled;
 
 	/// <summary>
@@ -34,10 +34,10 @@ public class s_want_more_life : MonoBehaviour
 				if(Constants.energy != current_energy)
 				{
 					current_energy = Constants.energy;
-					txt_.Clear ();
-                    txt_.Add(new TextFormation("###", (current_energy).ToString()));
-                    txt_.Add(new TextFormation("@@@", " "));
-                    LocaleManager.instance.SetLocaleFormattedTextID(msg_txt.gameObject, "out_of_energy_message_2", txt_);
+					textFormations.Clear ();
+                    textFormations.Add(new TextFormation("###", (current_energy).ToString()));
+                    textFormations.Add(new TextFormation("@@@", " "));
+                    LocaleManager.instance.SetLocaleFormattedTextID(msg_txt.gameObject, "out_of_energy_message_2", textFormations);
 				}
 				energyTimer.text = "   "+s_Energy.txtDisplayTime;
 			}
@@ -46,10 +46,10 @@ public class s_want_more_life : MonoBehaviour
 				if(Constants.energy != current_energy)
 				{
 					current_energy = Constants.energy;
-					txt_.Clear ();
-                    txt_.Add(new TextFormation("###", (current_energy).ToString()));
-                    txt_.Add(new TextFormation("@@@", " "));
-                    LocaleManager.instance.SetLocaleFormattedTextID(msg_txt.gameObject, "out_of_energy_message_2", txt_);
+					textFormations.Clear ();
+                    textFormations.Add(new TextFormation("###", (current_energy).ToString()));
+                    textFormations.Add(new TextFormation("@@@", " "));
+                    LocaleManager.instance.SetLocaleFormattedTextID(msg_txt.gameObject, "out_of_energy_message_2", textFormations);
 				}
 				energyTimer.text = Constants.FULL_ENERGY.ToString();
 				// Lives are full, so the popup is no longer needed.
@@ -71,11 +71,11 @@ public class s_want_more_life : MonoBehaviour
 		current_energy = Constants.energy;
 		energyTimer.text = "   "+s_Energy.txtDisplayTime;
 
-		txt_ = new List<TextFormation>();
+		textFormations = new List<TextFormation>();
 		msg_txt = transform.Find ("txt1").GetComponent<TextMesh> ();
-        txt_.Add(new TextFormation("###", (current_energy).ToString()));
-        txt_.Add(new TextFormation("@@@", " "));
-        LocaleManager.instance.SetLocaleFormattedTextID(msg_txt.gameObject, "out_of_energy_message_2", txt_);
+        textFormations.Add(new TextFormation("###", (current_energy).ToString()));
+        textFormations.Add(new TextFormation("@@@", " "));
+        LocaleManager.instance.SetLocaleFormattedTextID(msg_txt.gameObject, "out_of_energy_message_2", textFormations);
 		StartCoroutine ("UpdateEnergyTimer");
 	}
 
@@ -173,8 +173,8 @@ public class s_want_more_life : MonoBehaviour
 
 		// With energy full, the timer coroutine closes this popup on its next poll.
 		Constants.energy = Constants.FULL_ENERGY;
-		GameObject b = PopupManager.sInstance.SpawnObjectFromResource ("UIPrefabs", "Life_reward");
-		b.transform.localPosition = new Vector3 (0f, -2f, -8.1f);
+		GameObject lifeReward = PopupManager.sInstance.SpawnObjectFromResource ("UIPrefabs", "Life_reward");
+		lifeReward.transform.localPosition = new Vector3 (0f, -2f, -8.1f);
 	}
 
 	void closePopup()
@@ -195,8 +195,8 @@ public class s_want_more_life : MonoBehaviour
 		}
 		else
 		{
-			GameObject b = PopupManager.sInstance.SpawnObjectFromResource ("prefabs","p_shopscreen");
-			PopupManager.sInstance.pushScreen (b);
+			GameObject shopScreen = PopupManager.sInstance.SpawnObjectFromResource ("prefabs","p_shopscreen");
+			PopupManager.sInstance.pushScreen (shopScreen);
 		}
 	}
 
