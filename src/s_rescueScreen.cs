@@ -22,8 +22,7 @@ public class s_rescueScreen : MonoBehaviour {
 	int requiredToReload = 200;
 
 	void Start(){
-		GameObject go=transform.Find ("buttons/btn_continue").gameObject;
-		iTween.ScaleTo (go ,iTween.Hash ("ignoretimescale", true,"x", 1.02f,"y", 0.99f, "speed",0.12f ,"loopType",iTween.LoopType.pingPong,"easeType",iTween.EaseType.linear));
+		iTween.ScaleTo (transform.Find ("buttons/btn_continue").gameObject ,iTween.Hash ("ignoretimescale", true,"x", 1.02f,"y", 0.99f, "speed",0.12f ,"loopType",iTween.LoopType.pingPong,"easeType",iTween.EaseType.linear));
 		if(Constants.SOUND_STATUS==1)GetComponent<AudioSource>().Play();
 	}
 	void OnEnable()
@@ -241,8 +240,8 @@ public class s_rescueScreen : MonoBehaviour {
 		}
 		else
 		{
-			GameObject SHOP = PopupManager.sInstance.SpawnObjectFromResource("prefabs","p_shopscreen");
-			 PopupManager.sInstance.pushScreen(SHOP) ;
+			GameObject shopScreen = PopupManager.sInstance.SpawnObjectFromResource("prefabs","p_shopscreen");
+			 PopupManager.sInstance.pushScreen(shopScreen) ;
 			allowTouch=true;
 		}
 		
