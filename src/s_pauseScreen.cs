@@ -286,7 +286,7 @@ public class s_pauseScreen : MonoBehaviour
 		if(Constants.GAMEMODETYPE != 3)//Added for challenge not to update the LevelData
 		{
 			// First() throws if the current level has no entry in the level data.
-			var data = GameDataManager.xDocLevelData.Descendants("level").Where(levelIndex => int.Parse(levelIndex.Attribute("id").Value) == Constants.CURRENT_LEVEL).First();
+			var data = GameDataManager.xDocLevelData.Descendants("level").Where(level => int.Parse(level.Attribute("id").Value) == Constants.CURRENT_LEVEL).First();
 			data.Attribute("time").Value = (int.Parse(data.Attribute("time").Value)+(timerValue - s_classic_gameplay.sInstance.time_value)).ToString();
 			GameDataManager.xDocLevelData.Save(GameDataManager.levelDataURL);
 		}
