@@ -77,8 +77,8 @@ public class s_losewinscreen : MonoBehaviour
 			{
 
 				transform.Find("btn_share").gameObject.SetActive(false);
-				Transform tr = transform.Find("btn_rematch");
-				tr.localPosition = new Vector3(0, tr.localPosition.y, tr.localPosition.z);
+				Transform rematchButton = transform.Find("btn_rematch");
+				rematchButton.localPosition = new Vector3(0, rematchButton.localPosition.y, rematchButton.localPosition.z);
 				switch (UnityEngine.Random.Range(1, 3))
 				{
 					case 1:
@@ -198,7 +198,7 @@ public class s_losewinscreen : MonoBehaviour
 
 	public void set_Data(bool isWin, int coins, int bubbles, int badBubbles, int accuracy, int level, int remainingTime, int keys)
 	{
-		GameObject obj = GameObject.Find("p_gameplay_dual").gameObject;
+		GameObject gameplayDual = GameObject.Find("p_gameplay_dual").gameObject;
 		string opponentName = MultiplayerCommon.playerInfoName.Split(' ')[0];
 		if (opponentName.Length > 8)
 		{
@@ -221,7 +221,7 @@ public class s_losewinscreen : MonoBehaviour
 				}
 			}
 			playMyAudio(false);
-			txt_loser_name.text = obj.transform.Find("key_container/txt_title1").GetComponent<TextMesh>().text;
+			txt_loser_name.text = gameplayDual.transform.Find("key_container/txt_title1").GetComponent<TextMesh>().text;
 			txt_winner_name.text = opponentName;
 
 			transform.Find("BG/LOSE_header").gameObject.SetActive(true);
@@ -235,7 +235,7 @@ public class s_losewinscreen : MonoBehaviour
 			PlayerPrefs.SetInt("win_for_Gplus", PlayerPrefs.GetInt("win_for_Gplus", 0) + 1);
 			playMyAudio(true);
 			txt_loser_name.text = opponentName;
-			txt_winner_name.text = obj.transform.Find("key_container/txt_title1").GetComponent<TextMesh>().text;
+			txt_winner_name.text = gameplayDual.transform.Find("key_container/txt_title1").GetComponent<TextMesh>().text;
 
 			transform.Find("BG/LOSE_header").gameObject.SetActive(false);
 			transform.Find("BG/WIN_header").gameObject.SetActive(true);
@@ -260,7 +260,7 @@ public class s_losewinscreen : MonoBehaviour
 		MultiplayerCommon.playerInfoName = string.Empty;
 	}
 
-	void xxx()
+	void showReviewPopup()
 	{
 		GameObject p_reviewGame_popup = PopupManager.sInstance.SpawnObjectFromResource("prefabs", "p_reviewGame");
 		p_reviewGame_popup.transform.position = new Vector3(0, 0, -7.5f);
@@ -714,16 +714,16 @@ public class s_losewinscreen : MonoBehaviour
 			LocaleManager.instance.SetLocaleTextID(transform.Find("counter/bg/txt_desc").gameObject, "multiplayer_message_1");
 			transform.Find("counter/btn_rematch").gameObject.SetActive(false);
 			transform.Find("counter/btn_quit").gameObject.SetActive(false);
-			Transform tr = transform.Find("counter/bg/icon").transform;
-			tr.localPosition = new Vector3(0, tr.localPosition.y, tr.localPosition.z);
+			Transform icon = transform.Find("counter/bg/icon").transform;
+			icon.localPosition = new Vector3(0, icon.localPosition.y, icon.localPosition.z);
 			myrematch_counter++;
 		}
 		else
 		{
 			transform.Find("counter/btn_rematch").gameObject.SetActive(true);
 			LocaleManager.instance.SetLocaleTextID(transform.Find("counter/bg/txt_desc").gameObject, "multiplayer_message_9");
-			Transform tr = transform.Find("counter/bg/icon").transform;
-			tr.localPosition = new Vector3(-1, tr.localPosition.y, tr.localPosition.z);
+			Transform icon = transform.Find("counter/bg/icon").transform;
+			icon.localPosition = new Vector3(-1, icon.localPosition.y, icon.localPosition.z);
 		}
 
 		txt_message.text = message;
@@ -800,17 +800,17 @@ public class s_losewinscreen : MonoBehaviour
 
 		if (google_Data.Count > 0)
 		{
-			List<GoogleFriendsData> Temp1 = new List<GoogleFriendsData>();
+			List<GoogleFriendsData> modeData = new List<GoogleFriendsData>();
 			for (int i = 0; i < 3; i++)
 			{
 				Transform scrollcontainer = null;
-				Temp1.Clear();
+				modeData.Clear();
 				int mode_id = 103 + i;
-				Temp1 = google_Data.FindAll(f => f.ModeId == mode_id);
+				modeData = google_Data.FindAll(f => f.ModeId == mode_id);
 				if (i == 0 && !isTodaydata)
 				{
 
-					if (Temp1.Count > 0)
+					if (modeData.Count > 0)
 					{
 						isTodaydata = true;
 						scrollcontainer = transform.Find("Data_container_53/scroll_container").transform;
@@ -819,7 +819,7 @@ public class s_losewinscreen : MonoBehaviour
 				}
 				else if (i == 1 && !isWeeklydata)
 				{
-					if (Temp1.Count > 0)
+					if (modeData.Count > 0)
 					{
 						isWeeklydata = true;
 						scrollcontainer = transform.Find("Data_container_54/scroll_container").transform;
@@ -829,7 +829,7 @@ public class s_losewinscreen : MonoBehaviour
 				}
 				else if (i == 2 && !isOverAllData)
 				{
-					if (Temp1.Count > 0)
+					if (modeData.Count > 0)
 					{
 						isOverAllData = true;
 						scrollcontainer = transform.Find("Data_container_55/scroll_container").transform;
@@ -839,20 +839,20 @@ public class s_losewinscreen : MonoBehaviour
 				}
 				else
 				{
-					Temp1.Clear();
+					modeData.Clear();
 				}
-				if (Temp1.Count > 0)
+				if (modeData.Count > 0)
 				{
-					Temp1 = Temp1.OrderByDescending(data => data.level).ToList();
+					modeData = modeData.OrderByDescending(data => data.level).ToList();
 					float x_pos = 0, y_pos = y_pos_init;
 					GameObject GoogleContainer;
-					int j = 0, count = Temp1.Count;
+					int j = 0, count = modeData.Count;
 					if (count > 25)
 						count = 25;
 					scrollcontainer.transform.parent.GetComponent<tk2dUIScrollableArea>().ContentLength = count * 1;
 
-					int pre_level = 0, kk = 0;
-					foreach (GoogleFriendsData item in Temp1)
+					int pre_level = 0, rank = 0;
+					foreach (GoogleFriendsData item in modeData)
 					{
 						if (j >= 25)
 							break;
@@ -870,21 +870,21 @@ public class s_losewinscreen : MonoBehaviour
 						GoogleContainer.transform.Find("name_txt").GetComponent<TextMesh>().text = friendName;
 
 						GoogleContainer.transform.Find("troffy").gameObject.SetActive(false);
-						string targetScore = string.Empty; ;
+						string targetScore = string.Empty;
 						if (pre_level != item.level)
 						{
-							kk++;
+							rank++;
 							pre_level = (int)item.level;
 						}
 
-						if (kk == 0)
+						if (rank == 0)
 						{
 							GoogleContainer.transform.Find("troffy").gameObject.SetActive(true);
 						}
-						else if (kk < 4)
+						else if (rank < 4)
 						{
 							GoogleContainer.transform.Find("troffy").gameObject.SetActive(true);
-							GoogleContainer.transform.Find("troffy").GetComponent<tk2dSprite>().spriteId = GoogleContainer.transform.Find("troffy").GetComponent<tk2dSprite>().GetSpriteIdByName("trofi_" + kk);
+							GoogleContainer.transform.Find("troffy").GetComponent<tk2dSprite>().spriteId = GoogleContainer.transform.Find("troffy").GetComponent<tk2dSprite>().GetSpriteIdByName("trofi_" + rank);
 						}
 
 						if (item.level != 0)
@@ -907,7 +907,7 @@ public class s_losewinscreen : MonoBehaviour
 					GoogleContainer = null;
 				}
 			}
-			Temp1 = null;
+			modeData = null;
 		}
 		isLeaderboardDataLoaded = true;
 		google_Data = null;
