@@ -403,10 +403,8 @@ public class s_automatchscreen : MonoBehaviour
 	{
 		GPGPlayerInfo playerInfo=PlayGameServices.getLocalPlayerInfo();
 		
-		string msg_player_name="playerInfoName;"+playerInfo.name;
-		MultiplayerCommon.sendMessageToAll(msg_player_name,false);
-		string msg_player_url="playerInfoUrl;"+playerInfo.avatarUri;
-		MultiplayerCommon.sendMessageToAll(msg_player_url,false);
+		MultiplayerCommon.sendMessageToAll("playerInfoName;"+playerInfo.name,false);
+		MultiplayerCommon.sendMessageToAll("playerInfoUrl;"+playerInfo.avatarUri,false);
 		
 		
 		// Waits so the opponent's playerInfoName message can arrive before names are shown. The end
