@@ -11,8 +11,7 @@ public class s_MultiplayerBanner : MonoBehaviour {
         Gesture.onShortTapE += shortTapEvent;
 
         // Replaces the ### placeholder in the localized quit message with 1.
-        string msgStr = LocaleManager.instance.GetLocaleFormattedTextID_TextMesh("quit_game_message_2", "###", "1");
-        transform.Find("msg_txt").GetComponent<TextMesh>().text = msgStr;
+        transform.Find("msg_txt").GetComponent<TextMesh>().text = LocaleManager.instance.GetLocaleFormattedTextID_TextMesh("quit_game_message_2", "###", "1");
         // Wrapping is optional; it runs only if the text object has a WrapTextMesh.
         if (transform.Find("msg_txt").GetComponent<WrapTextMesh>()) {
             transform.Find("msg_txt").GetComponent<WrapTextMesh>().Wrap();
