@@ -668,8 +668,7 @@ public class s_losewinscreen : MonoBehaviour
 		Destroy(PopupManager.sInstance.popScreen());
 		Destroy(PopupManager.sInstance.popScreen());
 
-		GameObject mainscreen = PopupManager.sInstance.SpawnObjectFromResource("prefabs", "p_mainscreen");
-		PopupManager.sInstance.pushScreen(mainscreen);
+		PopupManager.sInstance.pushScreen(PopupManager.sInstance.SpawnObjectFromResource("prefabs", "p_mainscreen"));
 		GameObject.Find("p_mainscreen").SendMessage("OnXDualClick");
 	}
 
