@@ -305,8 +305,8 @@ public class s_pauseScreen : MonoBehaviour
 		if(GameObject.Find("p_txt_anim")) { Destroy(GameObject.Find("p_txt_anim")); }
 
 		// Mode 1 returns to the level list; every other mode returns to the main screen.
-		if(Constants.GAMEMODETYPE == 1) { GameObject objLevelPopup = PopupManager.sInstance.SpawnObjectFromResource("prefabs", "p_levelScreen"); 	PopupManager.sInstance.pushScreen (objLevelPopup); }
-		else { GameObject objGameScreenPopup = PopupManager.sInstance.SpawnObjectFromResource("prefabs", "p_mainscreen"); PopupManager.sInstance.pushScreen (objGameScreenPopup); }
+		if(Constants.GAMEMODETYPE == 1) { PopupManager.sInstance.pushScreen (PopupManager.sInstance.SpawnObjectFromResource("prefabs", "p_levelScreen")); }
+		else { PopupManager.sInstance.pushScreen (PopupManager.sInstance.SpawnObjectFromResource("prefabs", "p_mainscreen")); }
 	}
 	
 	void OnResumeClick()
