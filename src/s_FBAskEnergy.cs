@@ -473,20 +473,20 @@ public class s_FBAskEnergy : MonoBehaviour
 	{
 		// Only unselected rows are changed. If every row is already selected, the tap does
 		// nothing.
-		List<FriendsData> lstCheckedFriendData = lstFriendData.FindAll(data=>data.Id == 0);
-		if(lstCheckedFriendData.Count > 0)
+		List<FriendsData> lstUncheckedFriendData = lstFriendData.FindAll(data=>data.Id == 0);
+		if(lstUncheckedFriendData.Count > 0)
 		{
 			PopupManager.sInstance.AddButtonTapEffect(transform.Find("btn-selectall").gameObject, 0.5f);
 			GameObject FBMoveContainer = FBDetails.transform.Find("FBMoveContainer").GetChild(0).
 				gameObject;
-			foreach(FriendsData data in lstCheckedFriendData)
+			foreach(FriendsData data in lstUncheckedFriendData)
 			{
 				// This assumes child order under the content object matches FriendsData.Index,
 				// which holds because rows are spawned in Index order.
-				GameObject data_1 = FBMoveContainer.transform.GetChild(data.Index).
+				GameObject row = FBMoveContainer.transform.GetChild(data.Index).
 					gameObject;
 				data.Id = 1;
-				tk2dSprite sprite = data_1.transform.Find("check_bg").GetComponent<tk2dSprite>();
+				tk2dSprite sprite = row.transform.Find("check_bg").GetComponent<tk2dSprite>();
 				sprite.spriteId = sprite.GetSpriteIdByName("enable");
 			}
 			CheckSelectAll();
