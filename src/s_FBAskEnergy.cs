@@ -5,8 +5,8 @@ using System.Collections.Generic;
 
 /// <summary>
 /// Popup that lists friends fifty at a time and sends them an energy request. Each row's selection
-/// lives in lstFriendData[i].Id: 0 means not selected, 1 means selected, and other values can't be
-/// toggled.
+/// lives in lstFriendData[i].CheckState: 0 means not selected, 1 means selected, and other values
+/// can't be toggled.
 /// </summary>
 public class s_FBAskEnergy : MonoBehaviour
 {
@@ -22,7 +22,7 @@ public class s_FBAskEnergy : MonoBehaviour
 	
 	public class FriendsData
 	{
-		public int Id;
+		public int CheckState;
 		public int Index;
 		public string friendUid;
 		public string friendName;
@@ -30,10 +30,10 @@ public class s_FBAskEnergy : MonoBehaviour
 		public Texture2D UserPhoto;
 		
 		
-		public FriendsData(int index,int id, string uid, string fname, bool isimagedownload, Texture2D userphoto)
+		public FriendsData(int index,int checkState, string uid, string fname, bool isimagedownload, Texture2D userphoto)
 		{
 			Index = index;
-			Id = id;
+			CheckState = checkState;
 			friendUid = uid;
 			friendName = fname;
 			isImageDownload = isimagedownload;
@@ -98,14 +98,14 @@ public class s_FBAskEnergy : MonoBehaviour
                     // part is the index into lstFriendData. Renaming the prefab or adding an
                     // underscore breaks this parse.
                     int index = int.Parse(hit.transform.name.Split('_')[2]);
-                    // Only rows with Id 0 or 1 can be toggled.
-                    if (lstFriendData[index].Id <= 1)
+                    // Only rows with CheckState 0 or 1 can be toggled.
+                    if (lstFriendData[index].CheckState <= 1)
                     {
                         PopupManager.sInstance.AddButtonTapEffect(hit.transform.Find("check_bg").gameObject, 0.5f);
                         PopupManager.sInstance.disableClick(delay);
                         tk2dSprite sprite = hit.transform.Find("check_bg").GetComponent<tk2dSprite>();
-                        sprite.spriteId = sprite.GetSpriteIdByName(lstFriendData[index].Id == 1 ? "disable" : "enable");
-                        lstFriendData[index].Id = lstFriendData[index].Id == 0 ? 1 : 0;
+                        sprite.spriteId = sprite.GetSpriteIdByName(lstFriendData[index].CheckState == 1 ? "disable" : "enable");
+                        lstFriendData[index].CheckState = lstFriendData[index].CheckState == 0 ? 1 : 0;
                         CheckSelectAll();
                     }
                     allowClick = true;
@@ -188,7 +188,7 @@ public class s_FBAskEnergy : MonoBehaviour
 	/// </summary>
 	void CheckSelectAll()
 	{
-		List<FriendsData> lstCheckedFriendData = lstFriendData.FindAll(f=>f.Id == 1);
+		List<FriendsData> lstCheckedFriendData = lstFriendData.FindAll(f=>f.CheckState == 1);
 		int selctedCount = lstCheckedFriendData.Count;
 		tk2dSprite selectall = transform.Find("btn-selectall").GetComponent<tk2dSprite>();
 		if(selctedCount == lstFriendData.Count)
@@ -225,7 +225,7 @@ public class s_FBAskEnergy : MonoBehaviour
 	
 	void AskLifeFriend()
 	{
-		List<FriendsData> lstCheckedFriendData = lstFriendData.FindAll(f=>f.Id == 1);
+		List<FriendsData> lstCheckedFriendData = lstFriendData.FindAll(f=>f.CheckState == 1);
 		
 		int selctedCount = lstCheckedFriendData.Count;
 		// isAskLifeFriend blocks a second request until AskLife_Callback runs.
@@ -438,14 +438,14 @@ public class s_FBAskEnergy : MonoBehaviour
 					FBData.transform.Find("FBLevelFRImg").GetComponent<MeshRenderer>().material.mainTexture = FBInfo.UserPhoto;
 					FBData.transform.Find("FBLevelFRImg").gameObject.SetActive(true);
 				}
-				if (FBInfo.Id == 0)
+				if (FBInfo.CheckState == 0)
 				{
 					check = 1;
 				} else {
 					check = 2;
 				}
-				// Every row in lstFriendSort was built with Id 0, so check is 1 here and each row
-				// starts out selected. Container is both the row index here and the number in the
+				// Every row in lstFriendSort was built with CheckState 0, so check is 1 here and each
+				// row starts out selected. Container is both the row index here and the number in the
 				// row's object name.
 				lstFriendData.Add(new FriendsData(Container,check, FBInfo.friendUid, FBInfo.friendName, FBInfo.isImageDownload, FBInfo.UserPhoto));
 				
@@ -473,7 +473,7 @@ public class s_FBAskEnergy : MonoBehaviour
 	{
 		// Only unselected rows are changed. If every row is already selected, the tap does
 		// nothing.
-		List<FriendsData> lstUncheckedFriendData = lstFriendData.FindAll(data=>data.Id == 0);
+		List<FriendsData> lstUncheckedFriendData = lstFriendData.FindAll(data=>data.CheckState == 0);
 		if(lstUncheckedFriendData.Count > 0)
 		{
 			PopupManager.sInstance.AddButtonTapEffect(transform.Find("btn-selectall").gameObject, 0.5f);
@@ -485,7 +485,7 @@ public class s_FBAskEnergy : MonoBehaviour
 				// which holds because rows are spawned in Index order.
 				GameObject row = FBMoveContainer.transform.GetChild(data.Index).
 					gameObject;
-				data.Id = 1;
+				data.CheckState = 1;
 				tk2dSprite sprite = row.transform.Find("check_bg").GetComponent<tk2dSprite>();
 				sprite.spriteId = sprite.GetSpriteIdByName("enable");
 			}
