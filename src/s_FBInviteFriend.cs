@@ -270,18 +270,18 @@ public class s_FBInviteFriend : MonoBehaviour {
 
         // Only the first space-separated part of MeName is used. A name with no space is used
         // whole.
-        string FriendName = FacebookHelper.MeName.Split(' ')[0] + " has sent you a Finger Slayer request:";
+        string Title = FacebookHelper.MeName.Split(' ')[0] + " has sent you a Finger Slayer request:";
 
         string FriendMsg = "Come on its time to join Finger Slayer. Play the best reaction time game ever.";
 
         isSendInviteFriend = true;
-        List<string> challengedUsers = new List<string>();
+        List<string> filters = new List<string>();
 
-        FacebookHelper.appRequests(FriendName, FriendMsg, friendId, "invite", string.Empty, challengedUsers, invite_Callback);
+        FacebookHelper.appRequests(Title, FriendMsg, friendId, "invite", string.Empty, filters, invite_Callback);
 
-        challengedUsers.Clear();
-        challengedUsers = null;
-        FriendName = null;
+        filters.Clear();
+        filters = null;
+        Title = null;
         FriendMsg = null;
     }
 
@@ -548,16 +548,16 @@ public class s_FBInviteFriend : MonoBehaviour {
 
     void SelectAll_InviteFriend()
     {
-        List<FriendsData> lstSelectedData = lstFriendData.FindAll(data => data.Id == 0);
+        List<FriendsData> lstUnselectedData = lstFriendData.FindAll(data => data.Id == 0);
 
-        if (lstSelectedData.Count > 0)
+        if (lstUnselectedData.Count > 0)
         {
             PopupManager.sInstance.AddButtonTapEffect(transform.Find("btn-selectall").gameObject, 0.5f);
 
             // Content-FBFriends must stay the first child of FBMoveContainer, and GetChild(Index)
             // needs the rows in the order they were spawned.
             GameObject FBGroup = FBDetails.transform.Find("FBMoveContainer").GetChild(0).gameObject;
-            foreach (FriendsData selectFriend in lstSelectedData)
+            foreach (FriendsData selectFriend in lstUnselectedData)
             {
                 GameObject selectedGmObj = FBGroup.transform.GetChild(selectFriend.Index).gameObject;
                 selectFriend.Id = 1;
