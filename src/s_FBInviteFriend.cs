@@ -89,16 +89,16 @@ public class s_FBInviteFriend : MonoBehaviour {
                     // index into lstFriendData. An extra underscore in the prefix would shift it.
                     int clickedIndex=int.Parse(hit.transform.name.Split('_')[2]);
 
-                    if (lstFriendData[clickedIndex].Id < 2)
+                    if (lstFriendData[clickedIndex].CheckState < 2)
                     {
                       PopupManager.sInstance.AddButtonTapEffect(hit.transform.gameObject, 0.5f);
                       PopupManager.sInstance.disableClick(delay);
                       tk2dSprite bgCheckobj = hit.transform.Find("check_bg").GetComponent<tk2dSprite>();
                       // The sprite is chosen from the state before the flip on the next line, so a
-                      // ticked row (Id 1) shows "disable" and becomes 0. Reversing these two lines
-                      // would make the sprite and the state disagree.
-                      bgCheckobj.spriteId = bgCheckobj.GetSpriteIdByName(lstFriendData[clickedIndex].Id == 1 ? "disable" : "enable");
-                      lstFriendData[clickedIndex].Id = lstFriendData[clickedIndex].Id == 0 ? 1 : 0;
+                      // ticked row (CheckState 1) shows "disable" and becomes 0. Reversing these two
+                      // lines would make the sprite and the state disagree.
+                      bgCheckobj.spriteId = bgCheckobj.GetSpriteIdByName(lstFriendData[clickedIndex].CheckState == 1 ? "disable" : "enable");
+                      lstFriendData[clickedIndex].CheckState = lstFriendData[clickedIndex].CheckState == 0 ? 1 : 0;
                       CheckSelectAll();
                     }
                     allowClick = true;
@@ -195,7 +195,7 @@ public class s_FBInviteFriend : MonoBehaviour {
 	
     void CheckSelectAll()
     {
-        List<FriendsData> lstSelectedData = lstFriendData.FindAll(f => f.Id == 1);
+        List<FriendsData> lstSelectedData = lstFriendData.FindAll(f => f.CheckState == 1);
         int selectedCount=lstSelectedData.Count;
         tk2dSprite selectAll_Obj = transform.Find("btn-selectall").GetComponent<tk2dSprite>();
         // With an empty list, selectedCount equals Count because both are zero, so select-all
@@ -241,7 +241,7 @@ public class s_FBInviteFriend : MonoBehaviour {
 
     void InviteFriend()
     {
-        List<FriendsData> lstSelectedData = lstFriendData.FindAll(f => f.Id == 1);
+        List<FriendsData> lstSelectedData = lstFriendData.FindAll(f => f.CheckState == 1);
         int selectedCount = lstSelectedData.Count;
         // isSendInviteFriend stays true until invite_Callback runs, so a second request cannot
         // start while one is pending. It is reset whether or not the request was sent.
@@ -503,7 +503,7 @@ public class s_FBInviteFriend : MonoBehaviour {
                     FBData.transform.Find("FBLevelFRImg").GetComponent<MeshRenderer>().material.mainTexture = fData.UserPhoto;
                     FBData.transform.Find("FBLevelFRImg").gameObject.SetActive(true);
                 }
-                if (fData.Id == 0)
+                if (fData.CheckState == 0)
                 {
                     FBSpriteStatus = 1;
                 }
@@ -512,8 +512,8 @@ public class s_FBInviteFriend : MonoBehaviour {
                     FBSpriteStatus = 2;
                 }
                   
-                // Every entry in lstFriendSort is built with Id 0, so FBSpriteStatus is always 1
-                // here and every row starts ticked. Each row's Index matches its position in
+                // Every entry in lstFriendSort is built with CheckState 0, so FBSpriteStatus is
+                // always 1 here and every row starts ticked. Each row's Index matches its position in
                 // lstFriendData, its spawn order under Content-FBFriends and its name suffix. The
                 // tap handler and the select-all methods rely on all three agreeing.
                 lstFriendData.Add(new FriendsData(Container, FBSpriteStatus, fData.friendUid, fData.friendName, fData.isImageDownload, fData.UserPhoto));
@@ -548,7 +548,7 @@ public class s_FBInviteFriend : MonoBehaviour {
 
     void SelectAll_InviteFriend()
     {
-        List<FriendsData> lstUnselectedData = lstFriendData.FindAll(data => data.Id == 0);
+        List<FriendsData> lstUnselectedData = lstFriendData.FindAll(data => data.CheckState == 0);
 
         if (lstUnselectedData.Count > 0)
         {
@@ -560,7 +560,7 @@ public class s_FBInviteFriend : MonoBehaviour {
             foreach (FriendsData selectFriend in lstUnselectedData)
             {
                 GameObject selectedGmObj = FBGroup.transform.GetChild(selectFriend.Index).gameObject;
-                selectFriend.Id = 1;
+                selectFriend.CheckState = 1;
                 tk2dSprite bgCheckobj = selectedGmObj.transform.Find("check_bg").GetComponent<tk2dSprite>();
                 bgCheckobj.spriteId = bgCheckobj.GetSpriteIdByName("enable");
             }
@@ -570,7 +570,7 @@ public class s_FBInviteFriend : MonoBehaviour {
 
     void UnSelectAll_InviteFriend()
     {
-        List<FriendsData> lstSelectedData = lstFriendData.FindAll(data => data.Id == 1);
+        List<FriendsData> lstSelectedData = lstFriendData.FindAll(data => data.CheckState == 1);
 
         if (lstSelectedData.Count > 0)
         {
@@ -578,7 +578,7 @@ public class s_FBInviteFriend : MonoBehaviour {
             foreach (FriendsData selectFriend in lstSelectedData)
             {
                 GameObject selectedGmObj = FBGroup.transform.GetChild(selectFriend.Index).gameObject;
-                selectFriend.Id = 0;
+                selectFriend.CheckState = 0;
                 // This relies on the row's first child being the check background and that child's
                 // first child being the tick mark.
                 tk2dSprite bgCheckobj = selectedGmObj.transform.GetChild(0).GetComponent<tk2dSprite>();
@@ -595,19 +595,19 @@ public class s_FBInviteFriend : MonoBehaviour {
     public class FriendsData{
 
         /// <summary>
-        /// Id is the tick state, 1 ticked and 0 unticked. The tap handler toggles only rows with Id
-        /// below 2, and the select-all methods touch only 0 and 1.
+        /// CheckState is the tick state, 1 ticked and 0 unticked. The tap handler toggles only rows
+        /// with CheckState below 2, and the select-all methods touch only 0 and 1.
         /// </summary>
-        public int Id;
+        public int CheckState;
         public int Index;
         public string friendUid;
         public string friendName;
         public bool isImageDownload;
         public Texture2D UserPhoto;
-        public FriendsData(int index,int id,string uid,string fname,bool isimagedownload, Texture2D userphoto)
+        public FriendsData(int index,int checkState,string uid,string fname,bool isimagedownload, Texture2D userphoto)
         {
             Index = index;
-            Id = id;
+            CheckState = checkState;
             friendUid=uid;
             friendName=fname;
             isImageDownload = isimagedownload;
