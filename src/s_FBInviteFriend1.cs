@@ -16,7 +16,7 @@ public class s_FBInviteFriend1 : MonoBehaviour
     private bool allowClick = true;
     private List<FriendsData> lstFriendData;
     private List<FriendsData> DisplayFriendData;
-    private string SearchLength = "0";
+    private string lastSearchText = "0";
     private bool isTextChangesDone = true;
     private bool isSendInviteFriend = false;
     private bool isDragging = false;
@@ -45,9 +45,9 @@ public class s_FBInviteFriend1 : MonoBehaviour
         {
             // The trimmed text is compared with the last search, so adding or removing only spaces
             // does not rebuild the rows.
-            if (SearchLength != textResult.Trim())
+            if (lastSearchText != textResult.Trim())
             {
-                SearchLength = textResult.Trim();
+                lastSearchText = textResult.Trim();
                 isTextChangesDone = false;
                 FBDetails = this.gameObject;
                 GameObject FBLoadingbar = PopupManager.sInstance.SpawnObjectFromResource("Prefabs", "Loading");
@@ -100,17 +100,17 @@ public class s_FBInviteFriend1 : MonoBehaviour
                         FBData.transform.parent = FBMoveContainer.transform;
                         FBData.transform.localPosition = new Vector3(XPosition, Yposition, 0f);
 
-                        string firstName = f.friendName;
+                        string shownName = f.friendName;
                         // Names longer than 18 characters are cut to 17 characters plus "..", for
                         // example a 25-character name shows as 19 characters.
-                        if (firstName.Length > 18)
+                        if (shownName.Length > 18)
                         {
-                            firstName = firstName.Substring(0, 17) + "..";
+                            shownName = shownName.Substring(0, 17) + "..";
                         }
                         TextMesh textControl = FBData.transform.Find("fr_name").GetComponent<TextMesh>();
-                        textControl.text = firstName;
+                        textControl.text = shownName;
                         textControl = null;
-                        firstName = string.Empty;
+                        shownName = string.Empty;
                         if (f.isImageDownload)
                         {
                             FBData.transform.Find("FBLevelFRImg").GetComponent<MeshRenderer>().material.mainTexture = f.UserPhoto;
@@ -143,9 +143,9 @@ public class s_FBInviteFriend1 : MonoBehaviour
                     transform.Find("txtDisplayMsg").gameObject.SetActive(true);
                     transform.Find("txtDisplayMsg").transform.GetComponent<TextWrap>().Wrapping();
                     transform.Find("btn-selectall").gameObject.SetActive(false);
-                    tk2dSprite closebutton = transform.Find("btn-invitefriend").GetComponent<tk2dSprite>();
-                    closebutton.color = new Color(1f, 1f, 1f, 0.3f);
-                    closebutton.GetComponent<Collider>().enabled = false;
+                    tk2dSprite inviteButton = transform.Find("btn-invitefriend").GetComponent<tk2dSprite>();
+                    inviteButton.color = new Color(1f, 1f, 1f, 0.3f);
+                    inviteButton.GetComponent<Collider>().enabled = false;
                 }
                 GameObject.Destroy(FBLoadingbar);
                 isTextChangesDone = true;
@@ -181,12 +181,12 @@ public class s_FBInviteFriend1 : MonoBehaviour
 
     private void HandleOnUpEvent(Vector2 pos)
     {
-        Ray r = PopupManager.sInstance.UICamera.ScreenPointToRay(pos);
+        Ray ray = PopupManager.sInstance.UICamera.ScreenPointToRay(pos);
         RaycastHit hitobj;
         // The ray skips layer 9 and reaches any other layer within 20 units.
         int layerMask = (1 << 9);
         layerMask = ~layerMask;
-        if (Physics.Raycast(r, out hitobj, 20, layerMask))
+        if (Physics.Raycast(ray, out hitobj, 20, layerMask))
         {
             // A release at the end of a drag does not toggle a row, which lets the list scroll
             // without changing the selection.
@@ -252,10 +252,10 @@ public class s_FBInviteFriend1 : MonoBehaviour
 
     private void OnShortTapEvent(Vector2 pos)
     {
-        Ray r = PopupManager.sInstance.UICamera.ScreenPointToRay(pos);
+        Ray ray = PopupManager.sInstance.UICamera.ScreenPointToRay(pos);
         RaycastHit hitobj;
         // Unlike the release handler, this ray tests all layers.
-        if (Physics.Raycast(r, out hitobj, 20))
+        if (Physics.Raycast(ray, out hitobj, 20))
         {
             if (hitobj.transform.name == "btn-invitefriend" && allowClick)
             {
@@ -306,18 +306,18 @@ public class s_FBInviteFriend1 : MonoBehaviour
             sprite.spriteId = sprite.GetSpriteIdByName("enable");
         else
             sprite.spriteId = sprite.GetSpriteIdByName("disable");
-        tk2dSprite Closebutton = transform.Find("btn-invitefriend").GetComponent<tk2dSprite>();
+        tk2dSprite inviteButton = transform.Find("btn-invitefriend").GetComponent<tk2dSprite>();
         // With nothing selected, the invite button is dimmed and its collider is turned off, so it
         // cannot be pressed.
         if (count == 0)
         {
-            Closebutton.color = new Color(1f, 1f, 1f, 0.5f);
-            Closebutton.GetComponent<Collider>().enabled = false;
+            inviteButton.color = new Color(1f, 1f, 1f, 0.5f);
+            inviteButton.GetComponent<Collider>().enabled = false;
         }
         else
         {
-            Closebutton.color = new Color(1f, 1f, 1f, 1f);
-            Closebutton.GetComponent<Collider>().enabled = true;
+            inviteButton.color = new Color(1f, 1f, 1f, 1f);
+            inviteButton.GetComponent<Collider>().enabled = true;
         }
     }
 
@@ -355,10 +355,10 @@ public class s_FBInviteFriend1 : MonoBehaviour
             {
                 friends_id.Add(f.friendUid);
             }
-            List<string> results = new List<string>();
+            List<string> selectedIds = new List<string>();
             // A copy is passed so the request holds its own list of ids.
-            results = friends_id.GetRange(0, friends_id.Count);
-            Fb_InviteFriend(results);
+            selectedIds = friends_id.GetRange(0, friends_id.Count);
+            Fb_InviteFriend(selectedIds);
         }
     }
 
@@ -490,11 +490,11 @@ public class s_FBInviteFriend1 : MonoBehaviour
             float Yposition = 2.7f;
             GameObject FBData;
             int Container = 0;
-            foreach (FacebookHelper.FacebookFriendsData iterator in FacebookHelper.fb_InviteData)
+            foreach (FacebookHelper.FacebookFriendsData friend in FacebookHelper.fb_InviteData)
             {
                 // Every entry starts with Index 0 and Id 0. The real index and checked state are
                 // set in the loop below.
-                lstFriendSort.Add(new FriendsData(0, 0, iterator.id, iterator.name, iterator.isImageLoaded, iterator.photoTexture,0));
+                lstFriendSort.Add(new FriendsData(0, 0, friend.id, friend.name, friend.isImageLoaded, friend.photoTexture,0));
             }
             // Scroll length grows a little faster than the row count as the list gets longer. For
             // example, 10 rows give 10, 15 rows give ceil(16.5) = 17, 30 rows give 36 and 40 rows
@@ -508,26 +508,26 @@ public class s_FBInviteFriend1 : MonoBehaviour
             else
                 FBMoveContainer.transform.parent.GetComponent<tk2dUIScrollableArea>().ContentLength = Mathf.Ceil(lstFriendSort.Count * 1.28f);
 
-            foreach (FriendsData iterator in lstFriendSort)
+            foreach (FriendsData friend in lstFriendSort)
             {
                 FBData = PopupManager.sInstance.SpawnObjectFromResource("Prefabs", "FB_InviteContainer");
                 FBData.name = "FB_InviteContainer_" + Container;
                 FBData.transform.parent = FBMoveContainer.transform;
                 FBData.transform.localPosition = new Vector3(XPosition, Yposition, 0f);
                 
-                string firstName = iterator.friendName;
-                if (firstName.Length > 18)
+                string shownName = friend.friendName;
+                if (shownName.Length > 18)
                 {
-                    firstName = firstName.Substring(0, 17) + "..";
+                    shownName = shownName.Substring(0, 17) + "..";
                 }
                 TextMesh textControl = FBData.transform.Find("fr_name").GetComponent<TextMesh>();
-                textControl.text = firstName;
+                textControl.text = shownName;
                 textControl = null;
-                firstName = string.Empty;
+                shownName = string.Empty;
                 int id = 2;
-                if (iterator.isImageDownload)
+                if (friend.isImageDownload)
                 {
-                    FBData.transform.Find("FBLevelFRImg").GetComponent<MeshRenderer>().material.mainTexture = iterator.UserPhoto;
+                    FBData.transform.Find("FBLevelFRImg").GetComponent<MeshRenderer>().material.mainTexture = friend.UserPhoto;
                     FBData.transform.Find("FBLevelFRImg").gameObject.SetActive(true);
                 }
                 // Only the first 50 rows start checked (Container 0 to 49). Every later row starts
@@ -545,8 +545,8 @@ public class s_FBInviteFriend1 : MonoBehaviour
                 
                 // The full list and the displayed list get separate objects, so changing one does
                 // not change the other.
-                lstFriendData.Add(new FriendsData(Container, id, iterator.friendUid, iterator.friendName, iterator.isImageDownload, iterator.UserPhoto,0));
-                DisplayFriendData.Add(new FriendsData(Container, id, iterator.friendUid, iterator.friendName, iterator.isImageDownload, iterator.UserPhoto,0));
+                lstFriendData.Add(new FriendsData(Container, id, friend.friendUid, friend.friendName, friend.isImageDownload, friend.UserPhoto,0));
+                DisplayFriendData.Add(new FriendsData(Container, id, friend.friendUid, friend.friendName, friend.isImageDownload, friend.UserPhoto,0));
                 Container++;
                 Yposition -= 1.3f;
             }
@@ -564,9 +564,9 @@ public class s_FBInviteFriend1 : MonoBehaviour
             transform.Find("txtDisplayMsg").gameObject.SetActive(true);
             transform.Find("txtDisplayMsg").transform.GetComponent<TextWrap>().Wrapping();
             transform.Find("btn-selectall").gameObject.SetActive(false);
-            tk2dSprite closebutton = transform.Find("btn-invitefriend").GetComponent<tk2dSprite>();
-            closebutton.color = new Color(1f, 1f, 1f, 0.3f);
-            closebutton.GetComponent<Collider>().enabled = false;
+            tk2dSprite inviteButton = transform.Find("btn-invitefriend").GetComponent<tk2dSprite>();
+            inviteButton.color = new Color(1f, 1f, 1f, 0.3f);
+            inviteButton.GetComponent<Collider>().enabled = false;
         }
         GameObject.Destroy(FBLoadingbar);
     }
