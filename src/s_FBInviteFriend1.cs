@@ -439,7 +439,7 @@ public class s_FBInviteFriend1 : MonoBehaviour
                     int PromoGiftCoin = 20000;
                     Constants.COINS += PromoGiftCoin;
                     PopupManager.sInstance.UpdateGameCurrencyFromConstans();
-                    PopupManager.sInstance.ShowMessage("You've Earned FREE " + PromoGiftCoin + " Coins.", "Congratulations", string.Empty, 0);
+                    PopupManager.sInstance.ShowMessage("You've Earned FREE " + PromoGiftCoin + " Coins.", "Congratulations", string.Empty, (int)MESSAGETYPE.Ok);
                 }
             }
             // The list is rebuilt after a successful send. A failed send keeps the rows on screen.
