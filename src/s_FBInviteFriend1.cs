@@ -80,7 +80,7 @@ public class s_FBInviteFriend1 : MonoBehaviour
                     List<FriendsData> lstFriends = lstFriendData.FindAll(f => f.friendName.Contains(textResult.Trim()));
                     foreach (FriendsData f in lstFriends)
                     {
-                        lstSubFriendData.Add(new FriendsData(f.Index, f.Id, f.friendUid, f.friendName, f.isImageDownload, f.UserPhoto, f.Priority));
+                        lstSubFriendData.Add(new FriendsData(f.Index, f.CheckState, f.friendUid, f.friendName, f.isImageDownload, f.UserPhoto, f.Priority));
                     }
                     // Same length steps as the full list, applied to the filtered count. For
                     // example, 20 matches give ceil(22.0) = 22.
@@ -118,7 +118,7 @@ public class s_FBInviteFriend1 : MonoBehaviour
                         }
                         // The checkbox shows the stored selection, not the default one used by the
                         // initial build.
-                        if (f.Id == 1)
+                        if (f.CheckState == 1)
                         {
                             FBData.transform.Find("check_bg").GetComponent<tk2dSprite>().spriteId = FBData.transform.Find("check_bg").GetComponent<tk2dSprite>().GetSpriteIdByName("enable");
                         }
@@ -129,7 +129,7 @@ public class s_FBInviteFriend1 : MonoBehaviour
 
                         // Container restarts at 0 for filtered rows, so the DisplayFriendData
                         // index always equals the number in the row's name.
-                        DisplayFriendData.Add(new FriendsData(Container, f.Id, f.friendUid, f.friendName, f.isImageDownload, f.UserPhoto, 0));
+                        DisplayFriendData.Add(new FriendsData(Container, f.CheckState, f.friendUid, f.friendName, f.isImageDownload, f.UserPhoto, 0));
                         Container++;
                         Yposition -= 1.3f;
                     }
@@ -200,8 +200,8 @@ public class s_FBInviteFriend1 : MonoBehaviour
                 // name. "FB_InviteContainer_7" gives 7, which indexes DisplayFriendData, so row
                 // names and DisplayFriendData order must stay in step.
                 int objIndex = int.Parse(hitobj.transform.name.Split('_')[2]);
-                // Only Id 0 or 1 toggles. Other Id values leave the row inert.
-                if (DisplayFriendData[objIndex].Id <= 1)
+                // Only CheckState 0 or 1 toggles. Other CheckState values leave the row inert.
+                if (DisplayFriendData[objIndex].CheckState <= 1)
                 {
                     // The match is by friendUid, because the index of a filtered row differs from
                     // its index in the full list.
@@ -209,18 +209,18 @@ public class s_FBInviteFriend1 : MonoBehaviour
                     PopupManager.sInstance.AddButtonTapEffect(hitobj.transform.Find("check_bg").gameObject, 0.5f);
                     PopupManager.sInstance.disableClick(delay);
                     tk2dSprite Checkbox = hitobj.transform.Find("check_bg").GetComponent<tk2dSprite>();
-                    Checkbox.spriteId = (DisplayFriendData[objIndex].Id == 1) ? Checkbox.GetSpriteIdByName("disable") : Checkbox.GetSpriteIdByName("enable");
+                    Checkbox.spriteId = (DisplayFriendData[objIndex].CheckState == 1) ? Checkbox.GetSpriteIdByName("disable") : Checkbox.GetSpriteIdByName("enable");
                     lstFriendData[index].Priority = 0; DisplayFriendData[objIndex].Priority = 0;
                     // Priority becomes 1 only when a row goes from unchecked to checked while the
                     // search box holds text. Any other toggle resets it to 0.
-                    if (!isTextClear && DisplayFriendData[objIndex].Id == 0)
+                    if (!isTextClear && DisplayFriendData[objIndex].CheckState == 0)
                     {
                         lstFriendData[index].Priority = 1; DisplayFriendData[objIndex].Priority = 1;
                     }
                     // Both copies flip so the full list and the displayed list agree on the
                     // selection.
-                    lstFriendData[index].Id = (lstFriendData[index].Id == 0) ? 1 : 0;
-                    DisplayFriendData[objIndex].Id = (DisplayFriendData[objIndex].Id == 0) ? 1 : 0;
+                    lstFriendData[index].CheckState = (lstFriendData[index].CheckState == 0) ? 1 : 0;
+                    DisplayFriendData[objIndex].CheckState = (DisplayFriendData[objIndex].CheckState == 0) ? 1 : 0;
                     CheckSelectAll();
                 }
                 allowClick = true;
@@ -297,7 +297,7 @@ public class s_FBInviteFriend1 : MonoBehaviour
 
     private void CheckSelectAll()
     {
-        List<FriendsData> lstSelect = lstFriendData.FindAll(f => f.Id == 1);
+        List<FriendsData> lstSelect = lstFriendData.FindAll(f => f.CheckState == 1);
         int count = lstSelect.Count;
         tk2dSprite sprite = transform.Find("btn-selectall").GetComponent<tk2dSprite>();
         // Select-all shows as enabled only when every friend in the full list is checked, whatever
@@ -340,7 +340,7 @@ public class s_FBInviteFriend1 : MonoBehaviour
         // Higher Priority comes first, so friends ticked while a search filter was active are
         // added to the invite list first.
         lstFriendData = lstFriendData.OrderByDescending(s => s.Priority).ToList<FriendsData>();
-        List<FriendsData> lstSelect = lstFriendData.FindAll(f => f.Id == 1);
+        List<FriendsData> lstSelect = lstFriendData.FindAll(f => f.CheckState == 1);
         int count = lstSelect.Count;
         // isSendInviteFriend blocks a second request until invite_Callback clears it.
         if (count > 0 && !isSendInviteFriend)
@@ -492,8 +492,8 @@ public class s_FBInviteFriend1 : MonoBehaviour
             int Container = 0;
             foreach (FacebookHelper.FacebookFriendsData friend in FacebookHelper.fb_InviteData)
             {
-                // Every entry starts with Index 0 and Id 0. The real index and checked state are
-                // set in the loop below.
+                // Every entry starts with Index 0 and CheckState 0. The real index and checked state
+                // are set in the loop below.
                 lstFriendSort.Add(new FriendsData(0, 0, friend.id, friend.name, friend.isImageLoaded, friend.photoTexture,0));
             }
             // Scroll length grows a little faster than the row count as the list gets longer. For
@@ -524,7 +524,7 @@ public class s_FBInviteFriend1 : MonoBehaviour
                 textControl.text = shownName;
                 textControl = null;
                 shownName = string.Empty;
-                int id = 2;
+                int checkState = 2;
                 if (friend.isImageDownload)
                 {
                     FBData.transform.Find("FBLevelFRImg").GetComponent<MeshRenderer>().material.mainTexture = friend.UserPhoto;
@@ -534,19 +534,19 @@ public class s_FBInviteFriend1 : MonoBehaviour
                 // unchecked, so a full list of 60 opens with 50 selected.
                 if (Container < 50)
                 {
-                    id = 1;
+                    checkState = 1;
                     FBData.transform.Find("check_bg").GetComponent<tk2dSprite>().spriteId = FBData.transform.Find("check_bg").GetComponent<tk2dSprite>().GetSpriteIdByName("enable");
                 }
                 else
                 {
-                    id = 0;
+                    checkState = 0;
                     FBData.transform.Find("check_bg").GetComponent<tk2dSprite>().spriteId = FBData.transform.Find("check_bg").GetComponent<tk2dSprite>().GetSpriteIdByName("disable");
                 }
                 
                 // The full list and the displayed list get separate objects, so changing one does
                 // not change the other.
-                lstFriendData.Add(new FriendsData(Container, id, friend.friendUid, friend.friendName, friend.isImageDownload, friend.UserPhoto,0));
-                DisplayFriendData.Add(new FriendsData(Container, id, friend.friendUid, friend.friendName, friend.isImageDownload, friend.UserPhoto,0));
+                lstFriendData.Add(new FriendsData(Container, checkState, friend.friendUid, friend.friendName, friend.isImageDownload, friend.UserPhoto,0));
+                DisplayFriendData.Add(new FriendsData(Container, checkState, friend.friendUid, friend.friendName, friend.isImageDownload, friend.UserPhoto,0));
                 Container++;
                 Yposition -= 1.3f;
             }
@@ -575,20 +575,20 @@ public class s_FBInviteFriend1 : MonoBehaviour
     {
         // Only unchecked friends are changed. If everyone is already selected, nothing happens and
         // there is no tap effect.
-        List<FriendsData> lstSelect = lstFriendData.FindAll(data => data.Id == 0);
+        List<FriendsData> lstSelect = lstFriendData.FindAll(data => data.CheckState == 0);
         if (lstSelect.Count > 0)
         {
             PopupManager.sInstance.AddButtonTapEffect(transform.Find("btn-selectall").gameObject, 0.5f);
             GameObject FBMoveContainter = FBDetails.transform.Find("FBMoveContainer").GetChild(0).gameObject;
             foreach (FriendsData sdata in lstSelect)
             {
-                sdata.Id = 1;
+                sdata.CheckState = 1;
                 // The row is found by uid among the shown rows (a search may show fewer), and its
                 // position there is its child position; both lists are ticked.
                 int row = DisplayFriendData.FindIndex(f => f.friendUid == sdata.friendUid);
                 if (row > -1)
                 {
-                    DisplayFriendData[row].Id = 1;
+                    DisplayFriendData[row].CheckState = 1;
                     GameObject FBData = FBMoveContainter.transform.GetChild(row).gameObject;
                     tk2dSprite sprite = FBData.transform.Find("check_bg").GetComponent<tk2dSprite>();
                     sprite.spriteId = sprite.GetSpriteIdByName("enable");
@@ -600,17 +600,17 @@ public class s_FBInviteFriend1 : MonoBehaviour
 
     private void UnSelectAll_InviteFriend()
     {
-        List<FriendsData> lstSelect = lstFriendData.FindAll(data => data.Id == 1);
+        List<FriendsData> lstSelect = lstFriendData.FindAll(data => data.CheckState == 1);
         if (lstSelect.Count > 0)
         {
             GameObject FBMoveContainter = FBDetails.transform.Find("FBMoveContainer").GetChild(0).gameObject;
             foreach (FriendsData sdata in lstSelect)
             {
-                sdata.Id = 0;
+                sdata.CheckState = 0;
                 int row = DisplayFriendData.FindIndex(f => f.friendUid == sdata.friendUid);
                 if (row > -1)
                 {
-                    DisplayFriendData[row].Id = 0;
+                    DisplayFriendData[row].CheckState = 0;
                     GameObject FBData = FBMoveContainter.transform.GetChild(row).gameObject;
                     tk2dSprite sprite = FBData.transform.GetChild(0).GetComponent<tk2dSprite>();
                     sprite.spriteId = sprite.GetSpriteIdByName("box-disable");
@@ -623,22 +623,22 @@ public class s_FBInviteFriend1 : MonoBehaviour
         CheckSelectAll();
     }
     /// <summary>
-    /// Id is the selection state, where 1 is checked and 0 is unchecked. Index is the row position,
-    /// and Priority orders the sends.
+    /// CheckState is the selection state, where 1 is checked and 0 is unchecked. Index is the row
+    /// position, and Priority orders the sends.
     /// </summary>
     public class FriendsData
     {
-        public int Id;
+        public int CheckState;
         public int Priority;
         public int Index;
         public string friendUid;
         public string friendName;
         public bool isImageDownload;
         public Texture2D UserPhoto;
-        public FriendsData(int index, int id, string uid, string fname, bool isimagedownload, Texture2D userphoto,int priority = 0)
+        public FriendsData(int index, int checkState, string uid, string fname, bool isimagedownload, Texture2D userphoto,int priority = 0)
         {
             this.Index = index;
-            this.Id = id;
+            this.CheckState = checkState;
             this.friendUid = uid;
             this.friendName = fname;
             this.isImageDownload = isimagedownload;
