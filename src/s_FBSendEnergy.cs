@@ -43,11 +43,11 @@ public class s_FBSendEnergy : MonoBehaviour {
             isTextClear = true;
         }
         // The search runs only when the trimmed text differs from the last search and no earlier
-        // search is still building rows. SearchLength starts as "0", so an empty first search
+        // search is still building rows. lastSearchText starts as "0", so an empty first search
         // still runs.
         // Nothing is searched before Display_FBContainer has built the lists.
-        if (isTextChangesDone && lstFriendData != null && SearchLength != textResult.Trim()) {
-            SearchLength = textResult.Trim();
+        if (isTextChangesDone && lstFriendData != null && lastSearchText != textResult.Trim()) {
+            lastSearchText = textResult.Trim();
             isTextChangesDone = false;
 
             FBDetails = gameObject;
@@ -171,7 +171,7 @@ public class s_FBSendEnergy : MonoBehaviour {
         }
 
     }
-    private string SearchLength = "0";
+    private string lastSearchText = "0";
     bool isTextChangesDone = true;
 
     /// <summary>
@@ -209,27 +209,27 @@ public class s_FBSendEnergy : MonoBehaviour {
                 // The row name "FB_SendContainer_N" splits on '_' into three parts, and the third
                 // part is the DisplayFriendData index. Renaming the prefab rows would break this
                 // parse.
-                int id = int.Parse(hit.transform.name.Split('_')[2]);
+                int row = int.Parse(hit.transform.name.Split('_')[2]);
                 // Only Id 0 (not selected) and Id 1 (selected) toggle. Each tap flips the state in
                 // both lists, which are matched by uid, because search rows use different indices
                 // from the full list.
-                if (DisplayFriendData[id].Id <= 1) {
-                    int index = lstFriendData.FindIndex(f => f.friendUid == DisplayFriendData[id].friendUid);
+                if (DisplayFriendData[row].Id <= 1) {
+                    int index = lstFriendData.FindIndex(f => f.friendUid == DisplayFriendData[row].friendUid);
                     PopupManager.sInstance.AddButtonTapEffect(hit.transform.Find("check_bg").gameObject, .5f);
                     PopupManager.sInstance.disableClick(delay);
                     tk2dSprite sprite = hit.transform.Find("check_bg").GetComponent<tk2dSprite>();
-                    sprite.spriteId = sprite.GetSpriteIdByName(DisplayFriendData[id].Id == 1 ? "disable" : "enable");
+                    sprite.spriteId = sprite.GetSpriteIdByName(DisplayFriendData[row].Id == 1 ? "disable" : "enable");
 
                     lstFriendData[index].Priority = 0;
-                    DisplayFriendData[id].Priority = 0;
+                    DisplayFriendData[row].Priority = 0;
                     // Friends ticked while a search filter is active get Priority 1.
                     // SendLifeFriend then sorts them ahead of the rest.
-                    if (!isTextClear && DisplayFriendData[id].Id == 0) {
+                    if (!isTextClear && DisplayFriendData[row].Id == 0) {
                         lstFriendData[index].Priority = 1;
-                        DisplayFriendData[id].Priority = 1;
+                        DisplayFriendData[row].Priority = 1;
                     }
                     lstFriendData[index].Id = lstFriendData[index].Id == 0 ? 1 : 0;
-                    DisplayFriendData[id].Id = DisplayFriendData[id].Id == 0 ? 1 : 0;
+                    DisplayFriendData[row].Id = DisplayFriendData[row].Id == 0 ? 1 : 0;
                     CheckSelectAll();
                 }
 
@@ -343,10 +343,10 @@ public class s_FBSendEnergy : MonoBehaviour {
                 friends_id.Add(data.friendUid);
             }
 
-            List<string> GetFriendId = new List<string>();
+            List<string> selectedIds = new List<string>();
             // GetRange passes a copy of the uid list to the request, not friends_id itself.
-            GetFriendId = friends_id.GetRange(0, friends_id.Count);
-            Fb_SendLifeFriend(GetFriendId);
+            selectedIds = friends_id.GetRange(0, friends_id.Count);
+            Fb_SendLifeFriend(selectedIds);
 
         }
 
@@ -359,9 +359,9 @@ public class s_FBSendEnergy : MonoBehaviour {
         string message = FacebookHelper.MeName.Split(' ')[0] + " Sent You An Energy In Last Heroes! Have Fun Killing Zombies.";
 
         isSendLifeFriend = true;
-        List<string> requestData = new List<string>();
-        FacebookHelper.appRequests(title, message, friendId, "life", string.Empty, requestData, SendLife_Callback);
-        requestData.Clear();
+        List<string> filters = new List<string>();
+        FacebookHelper.appRequests(title, message, friendId, "life", string.Empty, filters, SendLife_Callback);
+        filters.Clear();
     }
     private void Device_Callback() {
         Transform fbMoveContainer = FBDetails.transform.Find("FBMoveContainer").Find("Content-FBFriends");
@@ -439,11 +439,11 @@ public class s_FBSendEnergy : MonoBehaviour {
             // 50, rows 50 to 99 are shown and 100 is stored. A stored offset past a list that has
             // since shrunk wraps round it.
             if (FacebookHelper.fb_InviteData.Count > SendLifeFriendCount) {
-                int getInt = PlayerPrefs.GetInt("InviteDispalyList", 0) % FacebookHelper.fb_InviteData.Count;
-                if (FacebookHelper.fb_InviteData.Count - getInt >= SendLifeFriendCount) {
-                    inviteData = FacebookHelper.fb_InviteData.GetRange(getInt, SendLifeFriendCount);
+                int startIndex = PlayerPrefs.GetInt("InviteDispalyList", 0) % FacebookHelper.fb_InviteData.Count;
+                if (FacebookHelper.fb_InviteData.Count - startIndex >= SendLifeFriendCount) {
+                    inviteData = FacebookHelper.fb_InviteData.GetRange(startIndex, SendLifeFriendCount);
                 } else {
-                    inviteData = FacebookHelper.fb_InviteData.GetRange(getInt, FacebookHelper.fb_InviteData.Count - getInt);
+                    inviteData = FacebookHelper.fb_InviteData.GetRange(startIndex, FacebookHelper.fb_InviteData.Count - startIndex);
                 }
                 foreach (FacebookHelper.FacebookFriendsData data in inviteData) {
                     lstFriendSort.Add(new FriendsData(0, 0, data.id, data.name, data.isImageLoaded, data.photoTexture));
@@ -459,7 +459,7 @@ public class s_FBSendEnergy : MonoBehaviour {
                     }
                     RangeValue = diffrence;
                 } else {
-                    RangeValue = getInt + SendLifeFriendCount;
+                    RangeValue = startIndex + SendLifeFriendCount;
                 }
 
                 PlayerPrefs.SetInt("InviteDispalyList", RangeValue);
