@@ -7,18 +7,18 @@ using UnityEngine;
 public class s_FBSendEnergy : MonoBehaviour {
     private List<FriendsData> lstFriendData, DisplayFriendData;
     /// <summary>
-    /// Id is the checkbox state: 0 is unticked, 1 is ticked, and 2 cannot be toggled. Index is the
-    /// row position, and Priority sets the send order.
+    /// CheckState is the checkbox state: 0 is unticked, 1 is ticked, and 2 cannot be toggled. Index
+    /// is the row position, and Priority sets the send order.
     /// </summary>
     public class FriendsData {
-        public int Id, Priority, Index;
+        public int CheckState, Priority, Index;
         public string friendUid, friendName;
         public bool isImageDownload;
         public Texture2D UserPhoto;
-        public FriendsData(int index, int id, string uid, string fname, bool isimagedownload, Texture2D userphoto, int priority = 0) {
+        public FriendsData(int index, int checkState, string uid, string fname, bool isimagedownload, Texture2D userphoto, int priority = 0) {
 
             Index = index;
-            Id = id;
+            CheckState = checkState;
             friendUid = uid; friendName = fname;
             isImageDownload = isimagedownload; UserPhoto = userphoto;
             Priority = priority;
@@ -80,7 +80,7 @@ public class s_FBSendEnergy : MonoBehaviour {
                 List<FriendsData> inviteData = lstFriendData.FindAll(f => f.friendName.Contains(textResult.Trim()));
 
                 foreach (FriendsData data in inviteData) {
-                    lstFriendSort.Add(new FriendsData(data.Index, data.Id, data.friendUid, data.friendName, data.isImageDownload, data.UserPhoto, data.Priority));
+                    lstFriendSort.Add(new FriendsData(data.Index, data.CheckState, data.friendUid, data.friendName, data.isImageDownload, data.UserPhoto, data.Priority));
                 }
 
 
@@ -121,7 +121,7 @@ public class s_FBSendEnergy : MonoBehaviour {
                         FBData.transform.Find("FBLevelFRImg").GetComponent<MeshRenderer>().material.mainTexture = FBFriendData.UserPhoto;
                         FBData.transform.Find("FBLevelFRImg").gameObject.SetActive(true);
                     }
-                    if (FBFriendData.Id == 1) {
+                    if (FBFriendData.CheckState == 1) {
                         tk2dSprite sprite = FBData.transform.Find("check_bg").GetComponent<tk2dSprite>();
                         sprite.spriteId = sprite.GetSpriteIdByName("enable");
                     } else {
@@ -130,7 +130,7 @@ public class s_FBSendEnergy : MonoBehaviour {
                     }
                     // Search rows are renumbered from 0, so the tap handler's row index points
                     // into DisplayFriendData, not into lstFriendData.
-                    DisplayFriendData.Add(new FriendsData(Container, FBFriendData.Id, FBFriendData.friendUid, FBFriendData.friendName, FBFriendData.isImageDownload, FBFriendData.UserPhoto, 0));
+                    DisplayFriendData.Add(new FriendsData(Container, FBFriendData.CheckState, FBFriendData.friendUid, FBFriendData.friendName, FBFriendData.isImageDownload, FBFriendData.UserPhoto, 0));
 
 
 
@@ -210,26 +210,26 @@ public class s_FBSendEnergy : MonoBehaviour {
                 // part is the DisplayFriendData index. Renaming the prefab rows would break this
                 // parse.
                 int row = int.Parse(hit.transform.name.Split('_')[2]);
-                // Only Id 0 (not selected) and Id 1 (selected) toggle. Each tap flips the state in
-                // both lists, which are matched by uid, because search rows use different indices
-                // from the full list.
-                if (DisplayFriendData[row].Id <= 1) {
+                // Only CheckState 0 (not selected) and CheckState 1 (selected) toggle. Each tap flips
+                // the state in both lists, which are matched by uid, because search rows use different
+                // indices from the full list.
+                if (DisplayFriendData[row].CheckState <= 1) {
                     int index = lstFriendData.FindIndex(f => f.friendUid == DisplayFriendData[row].friendUid);
                     PopupManager.sInstance.AddButtonTapEffect(hit.transform.Find("check_bg").gameObject, .5f);
                     PopupManager.sInstance.disableClick(delay);
                     tk2dSprite sprite = hit.transform.Find("check_bg").GetComponent<tk2dSprite>();
-                    sprite.spriteId = sprite.GetSpriteIdByName(DisplayFriendData[row].Id == 1 ? "disable" : "enable");
+                    sprite.spriteId = sprite.GetSpriteIdByName(DisplayFriendData[row].CheckState == 1 ? "disable" : "enable");
 
                     lstFriendData[index].Priority = 0;
                     DisplayFriendData[row].Priority = 0;
                     // Friends ticked while a search filter is active get Priority 1.
                     // SendLifeFriend then sorts them ahead of the rest.
-                    if (!isTextClear && DisplayFriendData[row].Id == 0) {
+                    if (!isTextClear && DisplayFriendData[row].CheckState == 0) {
                         lstFriendData[index].Priority = 1;
                         DisplayFriendData[row].Priority = 1;
                     }
-                    lstFriendData[index].Id = lstFriendData[index].Id == 0 ? 1 : 0;
-                    DisplayFriendData[row].Id = DisplayFriendData[row].Id == 0 ? 1 : 0;
+                    lstFriendData[index].CheckState = lstFriendData[index].CheckState == 0 ? 1 : 0;
+                    DisplayFriendData[row].CheckState = DisplayFriendData[row].CheckState == 0 ? 1 : 0;
                     CheckSelectAll();
                 }
 
@@ -289,11 +289,11 @@ public class s_FBSendEnergy : MonoBehaviour {
         PopupManager.sInstance.onCloseButtonPressed();
     }
     /// <summary>
-    /// Select-all shows as ticked only when every friend has Id 1. With an empty list, count 0
-    /// equals 0, so it shows ticked while send stays disabled.
+    /// Select-all shows as ticked only when every friend has CheckState 1. With an empty list, count
+    /// 0 equals 0, so it shows ticked while send stays disabled.
     /// </summary>
     private void CheckSelectAll() {
-        List<FriendsData> lstFriendtoInvite = lstFriendData.FindAll(f => f.Id == 1);
+        List<FriendsData> lstFriendtoInvite = lstFriendData.FindAll(f => f.CheckState == 1);
         int count = lstFriendtoInvite.Count;
 
         tk2dSprite selectAllSprite = transform.Find("btn-selectall").GetComponent<tk2dSprite>();
@@ -328,7 +328,7 @@ public class s_FBSendEnergy : MonoBehaviour {
         // OrderByDescending is a stable sort, so friends with equal priority keep their list
         // order. A friend ticked during a search is sent first.
         lstFriendData = lstFriendData.OrderByDescending(s => s.Priority).ToList();
-        List<FriendsData> lstFriendtoInvite = lstFriendData.FindAll(f => f.Id == 1);
+        List<FriendsData> lstFriendtoInvite = lstFriendData.FindAll(f => f.CheckState == 1);
         int count = lstFriendtoInvite.Count;
         // isSendLifeFriend blocks a second request until SendLife_Callback clears it.
         if (count > 0 && !isSendLifeFriend) {
@@ -501,21 +501,21 @@ public class s_FBSendEnergy : MonoBehaviour {
                 txt_name = null;
                 strName = string.Empty;
 
-                int value = 2;
+                int checkState = 2;
                 if (FBFriendData.isImageDownload) {
                     FBData.transform.Find("FBLevelFRImg").GetComponent<MeshRenderer>().material.mainTexture = FBFriendData.UserPhoto;
                     FBData.transform.Find("FBLevelFRImg").gameObject.SetActive(true);
                 }
-                // Every row built here has Id 0, so each one enters the lists as Id 1, the
-                // selected state that the tap and send code read. Id 2 rows are never toggled by a
-                // tap.
-                if (FBFriendData.Id == 0) {
-                    value = 1;
+                // Every row built here has CheckState 0, so each one enters the lists as CheckState 1,
+                // the selected state that the tap and send code read. CheckState 2 rows are never
+                // toggled by a tap.
+                if (FBFriendData.CheckState == 0) {
+                    checkState = 1;
                 } else {
-                    value = 2;
+                    checkState = 2;
                 }
-                lstFriendData.Add(new FriendsData(Container, value, FBFriendData.friendUid, FBFriendData.friendName, FBFriendData.isImageDownload, FBFriendData.UserPhoto));
-                DisplayFriendData.Add(new FriendsData(Container, value, FBFriendData.friendUid, FBFriendData.friendName, FBFriendData.isImageDownload, FBFriendData.UserPhoto));
+                lstFriendData.Add(new FriendsData(Container, checkState, FBFriendData.friendUid, FBFriendData.friendName, FBFriendData.isImageDownload, FBFriendData.UserPhoto));
+                DisplayFriendData.Add(new FriendsData(Container, checkState, FBFriendData.friendUid, FBFriendData.friendName, FBFriendData.isImageDownload, FBFriendData.UserPhoto));
                 Container++;
                 Yposition -= 1.3f;
 
@@ -543,16 +543,16 @@ public class s_FBSendEnergy : MonoBehaviour {
     private void SelectAll_Friend() {
         // Only unticked friends are changed, in both lists. A friend's row is found by uid among the
         // shown rows (the search may show fewer), and its position there is its child position.
-        List<FriendsData> lstFriendtoInvite = lstFriendData.FindAll(data => data.Id == 0);
+        List<FriendsData> lstFriendtoInvite = lstFriendData.FindAll(data => data.CheckState == 0);
         int count = lstFriendtoInvite.Count;
         if (count > 0) {
             PopupManager.sInstance.AddButtonTapEffect(transform.Find("btn-selectall").gameObject, .5f);
             GameObject fbMoveContainer = FBDetails.transform.Find("FBMoveContainer").GetChild(0).gameObject;
             foreach (FriendsData data in lstFriendtoInvite) {
-                data.Id = 1;
+                data.CheckState = 1;
                 int row = DisplayFriendData.FindIndex(f => f.friendUid == data.friendUid);
                 if (row > -1) {
-                    DisplayFriendData[row].Id = 1;
+                    DisplayFriendData[row].CheckState = 1;
                     GameObject Friend = fbMoveContainer.transform.GetChild(row).gameObject;
                     tk2dSprite sprite = Friend.transform.Find("check_bg").GetComponent<tk2dSprite>();
                     sprite.spriteId = sprite.GetSpriteIdByName("enable");
