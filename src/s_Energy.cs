@@ -36,7 +36,7 @@ public class s_Energy : MonoBehaviour
 	/// The stored value is the binary form of the local time; the addition moves it forward to now,
 	/// so this saves the current time.
 	/// </summary>
-	void ReadSavedTime()
+	void SaveCurrentTime()
 	{
 		 // try and get the timestamp from PlayerPrefs string 
         long lastTimeStamp =  long.Parse(PlayerPrefs.GetString("LocalTime","0")); 
@@ -60,7 +60,7 @@ public class s_Energy : MonoBehaviour
 		{
             if(PlayerPrefs.GetString("LocalTime","0")=="0")
 			{
-				ReadSavedTime();
+				SaveCurrentTime();
 				
 			}			
 		
@@ -176,7 +176,7 @@ public class s_Energy : MonoBehaviour
 		StopTimer ();
 		StartTime = initialtimer;
 		// The first life lost starts the interval now, so time spent with full lives earns none.
-		ReadSavedTime();
+		SaveCurrentTime();
 
 		StartCoroutine("CallTimer");
 	}
@@ -243,7 +243,7 @@ public class s_Energy : MonoBehaviour
 					
 					// Saves now as the stamp so the next offline refill counts from this gained
 					// point.
-					ReadSavedTime();
+					SaveCurrentTime();
 				}
 			}//if ( Constants.energy < Constants.FULL_ENERGY )
 			else
