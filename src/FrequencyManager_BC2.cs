@@ -54,8 +54,8 @@ public class FrequencyManager_BC2 : MonoBehaviour {
 	/// <summary>
 	/// Om sesseion update
 	/// </summary>
-	/// <param name="obj">Object.</param>
-	private void OnSessionUpdate(int obj)
+	/// <param name="sessionCount">Session count.</param>
+	private void OnSessionUpdate(int sessionCount)
 	{
 		//No need to user currently
 	}
@@ -328,7 +328,7 @@ public class FrequencyManager_BC2 : MonoBehaviour {
 	/// HandledidFinishInterstitialEvent
 	/// </summary>
 	/// <param name="message">Message.</param>
-	private void HandledidFinishInterstitialEvent(string location , string obj)
+	private void HandledidFinishInterstitialEvent(string location , string action)
 	{
 		if(CB_onScreen==1)
 			CB_onScreen = 0;
@@ -342,7 +342,7 @@ public class FrequencyManager_BC2 : MonoBehaviour {
 
 		// A click clears nothing; each close adds one to the saved ignore count, which is logged
 		// on the next click.
-		if(obj.ToUpper().Contains("CLICK")){
+		if(action.ToUpper().Contains("CLICK")){
 			//Yes
 			if(location != string.Empty)
 			{
