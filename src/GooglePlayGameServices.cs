@@ -177,19 +177,19 @@ public class GooglePlayGameServices : MonoBehaviour
 			for (int i = 0; i <  count; i++) {
 				
 				
-				int GIndex = GoogleLeaderboard_data.FindIndex (delegate(GoogleFriendsData f)
+				int rowIndex = GoogleLeaderboard_data.FindIndex (delegate(GoogleFriendsData f)
 				                                               {
 					// A row is unique per player, mode and time scope, so the same player can
 					// appear once in each of the Today, Week and AllTime lists.
 					return ((f.id == scores [i].playerId) && (f.ModeId == ModeId) && (f.timeScope == fatchTimeScope));
 				});
 				
-				if (GIndex > -1) {
-					GoogleLeaderboard_data [GIndex].level = scores [i].value;
+				if (rowIndex > -1) {
+					GoogleLeaderboard_data [rowIndex].level = scores [i].value;
 					
 					// An existing row only queues an avatar download while it still has no
 					// texture, so repeated loads do not download the same picture again.
-					if (!GoogleLeaderboard_data [GIndex].isImageLoaded && scores [i].avatarUrl != null) {
+					if (!GoogleLeaderboard_data [rowIndex].isImageLoaded && scores [i].avatarUrl != null) {
 						GoogleFriendsImages gData = new GoogleFriendsImages (scores [i].playerId, scores [i].avatarUrl, ModeId, fatchTimeScope);
 						FriendImages_data.Add (gData);
 					}
@@ -656,38 +656,38 @@ public class GooglePlayGameServices : MonoBehaviour
 				// If the same player already has a loaded picture in a mode 0 row, that texture is
 				// reused and no download is made.
 				if (FriendImages_data [0].modeid != 0) {
-					int GIndex = GoogleLeaderboard_data.FindIndex (delegate(GoogleFriendsData f) {
+					int modeZeroIndex = GoogleLeaderboard_data.FindIndex (delegate(GoogleFriendsData f) {
 						return ((f.id == FriendImages_data [0].id) && (f.ModeId == 0));
 					});
-					if (GIndex > -1) {
-						int GIndex2= GoogleLeaderboard_data.FindIndex (delegate(GoogleFriendsData f) {
+					if (modeZeroIndex > -1) {
+						int queuedRowIndex= GoogleLeaderboard_data.FindIndex (delegate(GoogleFriendsData f) {
 							return ((f.id == FriendImages_data [0].id) && (f.ModeId == FriendImages_data [0].modeid) && (f.timeScope == FriendImages_data [0].timeScope));
 						});
 						
-						if(GIndex2 > -1)
+						if(queuedRowIndex > -1)
 						{
-							if (GoogleLeaderboard_data [GIndex].isImageLoaded) {
+							if (GoogleLeaderboard_data [modeZeroIndex].isImageLoaded) {
 								isImageFound = true;
-								GoogleLeaderboard_data [GIndex2].photoTexture = GoogleLeaderboard_data [GIndex].photoTexture;
-								GoogleLeaderboard_data [GIndex2].isImageLoaded = true;
+								GoogleLeaderboard_data [queuedRowIndex].photoTexture = GoogleLeaderboard_data [modeZeroIndex].photoTexture;
+								GoogleLeaderboard_data [queuedRowIndex].isImageLoaded = true;
 							}
 						}
 					}
 				} else if (FriendImages_data [0].timeScope != 0) {
-					int GIndex = GoogleLeaderboard_data.FindIndex (delegate(GoogleFriendsData f) {
+					int modeZeroIndex = GoogleLeaderboard_data.FindIndex (delegate(GoogleFriendsData f) {
 						return ((f.id == FriendImages_data [0].id) && (f.ModeId == 0));
 					});
-					if (GIndex > -1) {
-						int GIndex2= GoogleLeaderboard_data.FindIndex(delegate(GoogleFriendsData f) {
+					if (modeZeroIndex > -1) {
+						int queuedRowIndex= GoogleLeaderboard_data.FindIndex(delegate(GoogleFriendsData f) {
 							return ((f.id == FriendImages_data [0].id) && (f.ModeId == FriendImages_data [0].modeid) && (f.timeScope == FriendImages_data [0].timeScope));
 						});
 						
-						if(GIndex2 > -1)
+						if(queuedRowIndex > -1)
 						{
-							if (GoogleLeaderboard_data [GIndex].isImageLoaded) {
+							if (GoogleLeaderboard_data [modeZeroIndex].isImageLoaded) {
 								isImageFound = true;
-								GoogleLeaderboard_data [GIndex2].photoTexture = GoogleLeaderboard_data [GIndex].photoTexture;
-								GoogleLeaderboard_data [GIndex2].isImageLoaded = true;
+								GoogleLeaderboard_data [queuedRowIndex].photoTexture = GoogleLeaderboard_data [modeZeroIndex].photoTexture;
+								GoogleLeaderboard_data [queuedRowIndex].isImageLoaded = true;
 							}
 						}
 					}
@@ -737,13 +737,13 @@ public class GooglePlayGameServices : MonoBehaviour
 		
 		yield return www;
 		
-		bool isresultnull = false;
+		bool isDownloaded = false;
 		if (www.error == null) {
 
 			List<GoogleFriendsData> foundDataList = GoogleLeaderboard_data.FindAll( delegate(GoogleFriendsData f) { return ((f.id == FriendImages_data [0].id)); } );
 			
 			
-			isresultnull = true;
+			isDownloaded = true;
 
 			foreach(GoogleFriendsData data in foundDataList)
 			{
@@ -758,7 +758,7 @@ public class GooglePlayGameServices : MonoBehaviour
 		}
 
 		// On a failed download only the head item is dropped, so the queue still moves forward.
-		if (FriendImages_data.Count > 0 && (!isresultnull)) {
+		if (FriendImages_data.Count > 0 && (!isDownloaded)) {
 			FriendImages_data.RemoveAt (0);
 		}
 		
@@ -777,14 +777,14 @@ public class GooglePlayGameServices : MonoBehaviour
 	/// The plugin reports a file path. Every row for that player gets the texture, and every queued
 	/// request for that id is removed, so one download serves all modes and scopes.
 	/// </summary>
-	private void HandleprofileImageLoadedAtPathEvent (string obj)
+	private void HandleprofileImageLoadedAtPathEvent (string imagePath)
 	{
 		StopCoroutine ("GoogleDownloadImagesCounter");
 		
 		if (PlayGameServices.isSignedIn()) {
 			
 			
-			byte[] fileData = File.ReadAllBytes (obj);
+			byte[] fileData = File.ReadAllBytes (imagePath);
 			// LoadImage replaces the size and format with those of the file, so 96x96 is only the
 			// starting size.
 			Texture2D _tex = new Texture2D (96, 96,TextureFormat.RGBA32,false);
@@ -806,7 +806,7 @@ public class GooglePlayGameServices : MonoBehaviour
 			
 
 			// The temporary file is deleted once it has been read into the texture.
-			File.Delete(obj);
+			File.Delete(imagePath);
 			StartCoroutine ("GoogleDownloadImages");
 		}
 	}
