@@ -430,7 +430,7 @@ public class GooglePlayGameServices : MonoBehaviour
                     }
                     else if (status == 1 && data.progress == 0)
                     {
-                        PlayGameServices.incrementAchievement (data.achievementId, int.Parse(data.numberOfSteps.ToString()));
+                        PlayGameServices.incrementAchievement (data.achievementId, data.numberOfSteps);
                     }
                     else if (status == 0 && data.progress == 0)
                     {
@@ -439,9 +439,9 @@ public class GooglePlayGameServices : MonoBehaviour
                         // local count to 5.
                         if (totalcount > data.completedSteps)
                         {
-                            int dif = totalcount - int.Parse(data.completedSteps.ToString());
+                            int dif = totalcount - data.completedSteps;
 
-                            PlayGameServices.incrementAchievement(data.achievementId.ToString(), (int)dif);
+                            PlayGameServices.incrementAchievement(data.achievementId, dif);
                         }
                         else
                         {
