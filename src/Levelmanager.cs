@@ -216,12 +216,11 @@ public class Levelmanager : MonoBehaviour
 					inGamePowerElements = (from inGamePower in level_descendants.Descendants ("InGamePowersInapp") select inGamePower).First ();
 				}
 				int type, progress, id;
-				foreach (var _ninGamePower in inGamePowerElements.Elements()) {
+				foreach (var powerElement in inGamePowerElements.Elements()) {
 					// Only child elements are read, so a comment among the powers is skipped.
-					XElement ninGamePower = (XElement)_ninGamePower;
-					type = int.Parse (ninGamePower.Attribute ("type").Value);
-					id = int.Parse (ninGamePower.Value);
-					progress=int.Parse (ninGamePower.Attribute ("progress").Value);
+					type = int.Parse (powerElement.Attribute ("type").Value);
+					id = int.Parse (powerElement.Value);
+					progress=int.Parse (powerElement.Attribute ("progress").Value);
 					inGamePowerList.Add (new GamePowers (type, progress, id));
 				}
 			}
