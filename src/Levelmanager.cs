@@ -196,7 +196,7 @@ public class Levelmanager : MonoBehaviour
 			// Missing board numbers are skipped, so gaps give fewer entries. Every entry carries
 			// the same totalBoard value.
 			if (leveldesign_descendants.Attribute ("board_" + i) != null)
-				leveldesignList.Add (new leveldesign_details (int.Parse(leveldesign_descendants.Attribute ("totalBoard").Value), leveldesign_descendants.Attribute ("board_" + i).Value.ToString ()));
+				leveldesignList.Add (new leveldesign_details (int.Parse(leveldesign_descendants.Attribute ("totalBoard").Value), leveldesign_descendants.Attribute ("board_" + i).Value));
 		}
 		
 		//In Game power
@@ -228,25 +228,25 @@ public class Levelmanager : MonoBehaviour
 		
 		//for getting design detail which is not present in level-design
 		LevelList.Add (new level_init_details (
-			int.Parse (level_descendants.Attribute ("time").Value.ToString ()),
-			int.Parse (level_descendants.Attribute ("keys").Value.ToString ()),
-			int.Parse (level_descendants.Attribute ("skull").Value.ToString ()),
-			int.Parse (level_descendants.Attribute ("skullMove").Value.ToString ()),
-			int.Parse (level_descendants.Attribute ("refillBubble").Value.ToString ()),
-			int.Parse (level_descendants.Attribute ("barFillValue").Value.ToString ()),
-			int.Parse (level_descendants.Attribute ("timeaddbubble").Value.ToString ()),
-			int.Parse (level_descendants.Attribute ("timeontap").Value.ToString ()),
-			int.Parse (level_descendants.Attribute ("doublebubble").Value.ToString ()),
-			int.Parse (level_descendants.Attribute ("joker").Value.ToString ()),
-			int.Parse (level_descendants.Attribute ("infectionTime").Value.ToString ()),
-			int.Parse (level_descendants.Attribute ("infectionBubble").Value.ToString ()),
-			int.Parse (level_descendants.Attribute ("freezeBubble").Value.ToString ()),
-			int.Parse (level_descendants.Attribute ("clownBubble").Value.ToString ()),
-			int.Parse (level_descendants.Attribute ("totalBoard").Value.ToString ()),
-			int.Parse (level_descendants.Attribute ("statBoard").Value.ToString ()),
-			int.Parse (level_descendants.Attribute ("blastBubble").Value.ToString ()),
-			int.Parse (level_descendants.Attribute ("coinBubble").Value.ToString ()),
-			int.Parse (level_descendants.Attribute ("coinValue").Value.ToString ())
+			int.Parse (level_descendants.Attribute ("time").Value),
+			int.Parse (level_descendants.Attribute ("keys").Value),
+			int.Parse (level_descendants.Attribute ("skull").Value),
+			int.Parse (level_descendants.Attribute ("skullMove").Value),
+			int.Parse (level_descendants.Attribute ("refillBubble").Value),
+			int.Parse (level_descendants.Attribute ("barFillValue").Value),
+			int.Parse (level_descendants.Attribute ("timeaddbubble").Value),
+			int.Parse (level_descendants.Attribute ("timeontap").Value),
+			int.Parse (level_descendants.Attribute ("doublebubble").Value),
+			int.Parse (level_descendants.Attribute ("joker").Value),
+			int.Parse (level_descendants.Attribute ("infectionTime").Value),
+			int.Parse (level_descendants.Attribute ("infectionBubble").Value),
+			int.Parse (level_descendants.Attribute ("freezeBubble").Value),
+			int.Parse (level_descendants.Attribute ("clownBubble").Value),
+			int.Parse (level_descendants.Attribute ("totalBoard").Value),
+			int.Parse (level_descendants.Attribute ("statBoard").Value),
+			int.Parse (level_descendants.Attribute ("blastBubble").Value),
+			int.Parse (level_descendants.Attribute ("coinBubble").Value),
+			int.Parse (level_descendants.Attribute ("coinValue").Value)
 			));
 		
 	}
@@ -321,30 +321,30 @@ public class Levelmanager : MonoBehaviour
 			for(int i=1;i<=int.Parse(leveldesign_descendants.LastAttribute.Name.LocalName.Split(new char[]{'_'})[1]);i++)
 			{
 				if (leveldesign_descendants.Attribute ("board_" + i) != null)
-					leveldesignList.Add (new leveldesign_details (int.Parse(leveldesign_descendants.Attribute ("totalBoard").Value), leveldesign_descendants.Attribute ("board_" + i).Value.ToString ()));
+					leveldesignList.Add (new leveldesign_details (int.Parse(leveldesign_descendants.Attribute ("totalBoard").Value), leveldesign_descendants.Attribute ("board_" + i).Value));
 			}
 			
 			//for getting design detail which is not present in level-design
 			LevelList.Add (new level_init_details (
-				int.Parse (level_descendants.Attribute ("time").Value.ToString ()),
-				int.Parse (level_descendants.Attribute ("keys").Value.ToString ()),
-				int.Parse (level_descendants.Attribute ("skull").Value.ToString ()),
-				int.Parse (level_descendants.Attribute ("skullMove").Value.ToString ()),
-				int.Parse (level_descendants.Attribute ("refillBubble").Value.ToString ()),
-				int.Parse (level_descendants.Attribute ("barFillValue").Value.ToString ()),
-				int.Parse (level_descendants.Attribute ("timeaddbubble").Value.ToString ()),
-				int.Parse (level_descendants.Attribute ("timeontap").Value.ToString ()),
-				int.Parse (level_descendants.Attribute ("doublebubble").Value.ToString ()),
-				int.Parse (level_descendants.Attribute ("joker").Value.ToString ()),
-				int.Parse (level_descendants.Attribute ("infectionTime").Value.ToString ()),
-				int.Parse (level_descendants.Attribute ("infectionBubble").Value.ToString ()),
-				int.Parse (level_descendants.Attribute ("freezeBubble").Value.ToString ()),
-				int.Parse (level_descendants.Attribute ("clownBubble").Value.ToString ()),
-				int.Parse (level_descendants.Attribute ("totalBoard").Value.ToString ()),
-				int.Parse (level_descendants.Attribute ("statBoard").Value.ToString ()),
-				int.Parse (level_descendants.Attribute ("blastBubble").Value.ToString ()),
-				int.Parse (level_descendants.Attribute ("coinBubble").Value.ToString ()),
-				int.Parse (level_descendants.Attribute ("coinValue").Value.ToString ())
+				int.Parse (level_descendants.Attribute ("time").Value),
+				int.Parse (level_descendants.Attribute ("keys").Value),
+				int.Parse (level_descendants.Attribute ("skull").Value),
+				int.Parse (level_descendants.Attribute ("skullMove").Value),
+				int.Parse (level_descendants.Attribute ("refillBubble").Value),
+				int.Parse (level_descendants.Attribute ("barFillValue").Value),
+				int.Parse (level_descendants.Attribute ("timeaddbubble").Value),
+				int.Parse (level_descendants.Attribute ("timeontap").Value),
+				int.Parse (level_descendants.Attribute ("doublebubble").Value),
+				int.Parse (level_descendants.Attribute ("joker").Value),
+				int.Parse (level_descendants.Attribute ("infectionTime").Value),
+				int.Parse (level_descendants.Attribute ("infectionBubble").Value),
+				int.Parse (level_descendants.Attribute ("freezeBubble").Value),
+				int.Parse (level_descendants.Attribute ("clownBubble").Value),
+				int.Parse (level_descendants.Attribute ("totalBoard").Value),
+				int.Parse (level_descendants.Attribute ("statBoard").Value),
+				int.Parse (level_descendants.Attribute ("blastBubble").Value),
+				int.Parse (level_descendants.Attribute ("coinBubble").Value),
+				int.Parse (level_descendants.Attribute ("coinValue").Value)
 				));
 		}else{
 			// Reached only when CURRENT_LEVEL is not 12.
