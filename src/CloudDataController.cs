@@ -118,14 +118,14 @@ public class CloudDataController : MonoBehaviour
                     if (key == 0 && CloudDataController.xml_GameData != null)
                     {
                         XMLData_GameData = xml_GameData.InnerXml;
-                        PlayGameServices.setStateData(XMLData_GameData.ToString(), key);
-                        Debug.Log("Service-0" + XMLData_GameData.ToString());
+                        PlayGameServices.setStateData(XMLData_GameData, key);
+                        Debug.Log("Service-0" + XMLData_GameData);
                     }
                     else if (key == 1 && xml_Level != null)
                     {
                         XMLData_Level = xml_Level.InnerXml;
-                        PlayGameServices.setStateData(XMLData_Level.ToString(), key);
-                        Debug.Log("Service-1" + XMLData_Level.ToString());
+                        PlayGameServices.setStateData(XMLData_Level, key);
+                        Debug.Log("Service-1" + XMLData_Level);
                     }
                 }
             }
@@ -146,23 +146,23 @@ public class CloudDataController : MonoBehaviour
 		if(key == 0)
 		{
 			XMLData_GameData = xml_GameData.InnerXml;
-			PlayGameServices.setStateData(XMLData_GameData.ToString(), key);
-			Debug.LogError("Saveadata-0"+XMLData_GameData.ToString());	
+			PlayGameServices.setStateData(XMLData_GameData, key);
+			Debug.LogError("Saveadata-0"+XMLData_GameData);	
 		}
 		else if(key == 1)
 		{
 			XMLData_Level = xml_Level.InnerXml;
-			PlayGameServices.setStateData(XMLData_Level.ToString(), key);		
-			Debug.LogError("Saveadata-1"+XMLData_Level.ToString());	
+			PlayGameServices.setStateData(XMLData_Level, key);		
+			Debug.LogError("Saveadata-1"+XMLData_Level);	
 		}
 		else
 		{
 			XMLData_GameData = xml_GameData.InnerXml;
-			PlayGameServices.setStateData(XMLData_GameData.ToString(), key);
+			PlayGameServices.setStateData(XMLData_GameData, key);
 
 			XMLData_Level = xml_Level.InnerXml;
-			PlayGameServices.setStateData(XMLData_Level.ToString(), key);
-            Debug.LogError("Saveadata-else" + XMLData_Level.ToString());	
+			PlayGameServices.setStateData(XMLData_Level, key);
+            Debug.LogError("Saveadata-else" + XMLData_Level);	
 		}
     }
 
@@ -258,7 +258,7 @@ public class CloudDataController : MonoBehaviour
             // Assumes the local file has at least as many powerCount nodes as the cloud file.
             for (int i = 0; i < cloudPowerNode.Count; i++)
             {
-                cloudPowerNode[i].Attributes.GetNamedItem("count").Value = localPowerNode[i].Attributes.GetNamedItem("count").Value.ToString();
+                cloudPowerNode[i].Attributes.GetNamedItem("count").Value = localPowerNode[i].Attributes.GetNamedItem("count").Value;
             }
             File.Delete(Application.persistentDataPath + "/GameData.xml");
             xmlCloudFile.Save(Application.persistentDataPath + "/GameData.xml");
@@ -296,7 +296,7 @@ public class CloudDataController : MonoBehaviour
                     if (PlayGameServices.isSignedIn() && CloudDataController.xml_GameData != null)
                     {
                         XMLData_GameData = CloudDataController.xml_GameData.InnerXml;
-                        PlayGameServices.setStateData(XMLData_GameData.ToString(), 0);
+                        PlayGameServices.setStateData(XMLData_GameData, 0);
                     }
                 }
             }
@@ -310,7 +310,7 @@ public class CloudDataController : MonoBehaviour
                 if (PlayGameServices.isSignedIn() && CloudDataController.xml_GameData != null)
                 {
                     XMLData_GameData = CloudDataController.xml_GameData.InnerXml;
-                    PlayGameServices.setStateData(XMLData_GameData.ToString(), 0);
+                    PlayGameServices.setStateData(XMLData_GameData, 0);
                 }
             }
         }
@@ -340,7 +340,7 @@ public class CloudDataController : MonoBehaviour
         {
             // Takes the position of the first level with status 0; e.g. levels 1-4 done and level
             // 5 at 0 gives 5. If none is 0, it stays 0 and cloud data is never applied.
-            if (int.Parse(cloudLevelNode[i].Attributes.GetNamedItem("status").Value.ToString()) == 0)
+            if (int.Parse(cloudLevelNode[i].Attributes.GetNamedItem("status").Value) == 0)
             {
                 CloudLastCompletedLevel = (i + 1);// Gets the last completed level.
                 break;
@@ -448,7 +448,7 @@ public class CloudDataController : MonoBehaviour
                     if (PlayGameServices.isSignedIn() && CloudDataController.xml_Level != null)
                     {
                         XMLData_Level = CloudDataController.xml_Level.InnerXml;
-                        PlayGameServices.setStateData(XMLData_Level.ToString(), 1);
+                        PlayGameServices.setStateData(XMLData_Level, 1);
                     }
                 }
             }
@@ -461,8 +461,8 @@ public class CloudDataController : MonoBehaviour
                 if (PlayGameServices.isSignedIn() && CloudDataController.xml_Level != null)
                 {
                     XMLData_Level = CloudDataController.xml_Level.InnerXml;
-                    PlayGameServices.setStateData(XMLData_Level.ToString(), 1);
-                    Debug.LogError("XmlDta.." + XMLData_Level.ToString());
+                    PlayGameServices.setStateData(XMLData_Level, 1);
+                    Debug.LogError("XmlDta.." + XMLData_Level);
                 }
             }
         }
