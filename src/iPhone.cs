@@ -351,7 +351,7 @@ public class XMLParser : MonoBehaviour
 		
 		doc = XDocument.Parse(Resources.Load("DataFiles/GameDataXML/Messages").ToString());
 		// First throws if no Message has id 1.
-		messageNode=doc.Descendants("Message").Where(Index=>int.Parse(Index.Attribute("id").Value.ToString())==1).First();
+		messageNode=doc.Descendants("Message").Where(Index=>int.Parse(Index.Attribute("id").Value)==1).First();
 		doc=null;
 	}//end of score_parser()
 	#endregion
@@ -364,7 +364,7 @@ public class XMLParser : MonoBehaviour
 	/// </summary>
 	public int getLevelNode (int levelNode)
 	{
-		currentHelpNode = help_node.Descendants("levelHelp").Where(Index=> int.Parse(Index.Attribute("id").Value.ToString())==levelNode).FirstOrDefault();
+		currentHelpNode = help_node.Descendants("levelHelp").Where(Index=> int.Parse(Index.Attribute("id").Value)==levelNode).FirstOrDefault();
 		if (currentHelpNode != null)
 		{
 			return 1;
@@ -411,7 +411,7 @@ public class XMLParser : MonoBehaviour
 		if (leaderBoard_node != null)
 		{
 			currentHelpNode = leaderBoard_node.Descendants("leaderboard").Where(Index=> 
-                                     Index.Attribute("id"+Constants.MarketPlace).Value.ToString()==leaderboardKey).FirstOrDefault();
+                                     Index.Attribute("id"+Constants.MarketPlace).Value==leaderboardKey).FirstOrDefault();
 			if (currentHelpNode != null)
 			{
              int retValue = int.Parse(currentHelpNode.Attribute("id").Value);
@@ -431,16 +431,16 @@ public class XMLParser : MonoBehaviour
 		{
 			if (levelid != 103)
 			{
-				currentHelpNode = leaderBoard_node.Descendants ("leaderboard").Where (Index => int.Parse (Index.Attribute ("id").Value.ToString ()) == levelid).FirstOrDefault();
+				currentHelpNode = leaderBoard_node.Descendants ("leaderboard").Where (Index => int.Parse (Index.Attribute ("id").Value) == levelid).FirstOrDefault();
 			}
 			else
 			{
 				currentHelpNode = leaderBoard_node.Descendants ("leaderboard").
-					Where (Index => int.Parse (Index.Attribute ("id").Value.ToString ()) == 103).FirstOrDefault();
+					Where (Index => int.Parse (Index.Attribute ("id").Value) == 103).FirstOrDefault();
 			}
 			if (currentHelpNode != null)
 				{
-					string retValue = currentHelpNode.Attribute ("id" + Constants.MarketPlace + string.Empty).Value.ToString();
+					string retValue = currentHelpNode.Attribute ("id" + Constants.MarketPlace + string.Empty).Value;
 					if (retValue != null && retValue != string.Empty) {
 							return retValue;
 					} else {
