@@ -414,8 +414,7 @@ public class XMLParser : MonoBehaviour
                                      Index.Attribute("id"+Constants.MarketPlace).Value==leaderboardKey).FirstOrDefault();
 			if (currentHelpNode != null)
 			{
-             int retValue = int.Parse(currentHelpNode.Attribute("id").Value);
-			return retValue;
+			return int.Parse(currentHelpNode.Attribute("id").Value);
 			}
 		}
 		return -1;
