@@ -362,9 +362,9 @@ public class XMLParser : MonoBehaviour
 	/// Returns 1 and keeps the match in currentHelpNode when help exists for the level, otherwise 0
 	/// with currentHelpNode set to null.
 	/// </summary>
-	public int getLevelNode (int levelNode)
+	public int getLevelNode (int levelId)
 	{
-		currentHelpNode = help_node.Descendants("levelHelp").Where(Index=> int.Parse(Index.Attribute("id").Value)==levelNode).FirstOrDefault();
+		currentHelpNode = help_node.Descendants("levelHelp").Where(Index=> int.Parse(Index.Attribute("id").Value)==levelId).FirstOrDefault();
 		if (currentHelpNode != null)
 		{
 			return 1;
