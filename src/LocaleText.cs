@@ -149,7 +149,7 @@ public class LocaleText : MonoBehaviour
     /// Always re-applies TxtID. Text set via SetLocaleString or SetLocaleFormatted* is replaced on
     /// the next locale change, and placeholder values are lost.
     /// </summary>
-    private void OnLocaleChanged(LocaleManager.Locales obj) { SetLocaleTextID(TxtID); }
+    private void OnLocaleChanged(LocaleManager.Locales locale) { SetLocaleTextID(TxtID); }
 
     public string GetLocaleString(string _txtID)
     {
