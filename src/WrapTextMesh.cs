@@ -57,8 +57,8 @@ public class WrapTextMesh : MonoBehaviour {
 			float _meshWidth;
 			if(isTextmesh){
 				
-				// The label is rewritten with each partial line so it can be measured. Line 90
-				// replaces that text with the wrapped result.
+				// The label is rewritten with each partial line so it can be measured. The end
+				// of Wrap replaces that text with the wrapped result.
 				myMesh.text = sbtemp;
 				//save mesh rotation
 				Quaternion objRotation = myMesh.transform.rotation;
