@@ -18,8 +18,7 @@ public class s_megaBonusManager : MonoBehaviour {
 	}
 	public int GetCurrentTimeStamp(){
 		// Seconds since 1970 UTC, kept in an int. This stays in range until early 2038.
-		int _currentStamp = ((int)(DateTime.UtcNow.Subtract(new DateTime(1970,1,1))).TotalSeconds);
-		return _currentStamp;
+		return ((int)(DateTime.UtcNow.Subtract(new DateTime(1970,1,1))).TotalSeconds);
 	}
 	void Awake(){
 		timer_called = true;
@@ -349,8 +348,7 @@ public class s_megaBonusManager : MonoBehaviour {
 			}
 		}
 		if (GameObject.Find("p_bonusTinyPopup")!=null) {
-			int newT = sInstance.GetCurrentTimeStamp();
-			int n_currentDay = (newT - int.Parse(PlayerPrefs.GetString("LastLaunchTime",string.Empty)))/86400;
+			int n_currentDay = (sInstance.GetCurrentTimeStamp() - int.Parse(PlayerPrefs.GetString("LastLaunchTime",string.Empty)))/86400;
 			// A tiny popup left over from an earlier day is removed, because it no longer matches
 			// the current day count.
 			if(GameObject.Find("p_bonusTinyPopup").GetComponent<s_bonusTinypopup>().bonus_idToShow != n_currentDay) {
