@@ -169,10 +169,10 @@ public class s_megaBonusManager : MonoBehaviour {
 		// The fun-mode reminder is scheduled only for early players who have not yet opened a
 		// fun-mode notification, and only while its unlock time is still in the future.
 		if(Constants.LAST_UNLOCKED_LEVEL <= 6 && remainingTimeForfunMode > 0 && PlayerPrefs.GetInt("day_unlock_responce1",0) == 0){
-			localNotification.setNotification(int.Parse(remainingTimeForfunMode.ToString()),"Bubble Crusher 2",LocaleManager.instance.GetLocaleString("notofication_1_funmode"),"FUNMODE","1","FUNMODE","lannolin_bubblecrusher2","Default",1,true);
+			localNotification.setNotification(remainingTimeForfunMode,"Bubble Crusher 2",LocaleManager.instance.GetLocaleString("notofication_1_funmode"),"FUNMODE","1","FUNMODE","lannolin_bubblecrusher2","Default",1,true);
 		}
 		if(Constants.LAST_UNLOCKED_LEVEL <= 9 && Constants.COINS >= 100 && remainingTimeForMultiplayerMode > 0 && PlayerPrefs.GetInt("day_unlock_responce2",0) == 0){
-			localNotification.setNotification(int.Parse(remainingTimeForMultiplayerMode.ToString()),"Bubble Crusher 2",LocaleManager.instance.GetLocaleString("notofication_2_multiplayer"),"MULTIPLAYER","1","MULTIPLAYER","lannolin_bubblecrusher2","Default",1,true);
+			localNotification.setNotification(remainingTimeForMultiplayerMode,"Bubble Crusher 2",LocaleManager.instance.GetLocaleString("notofication_2_multiplayer"),"MULTIPLAYER","1","MULTIPLAYER","lannolin_bubblecrusher2","Default",1,true);
 		}
 
 		// The bonus loop schedules a reminder only for rewards whose stamp is still ahead and that
@@ -194,7 +194,7 @@ public class s_megaBonusManager : MonoBehaviour {
 						}else {
 						if(PlayerPrefs.GetInt("multiplayerUnlocked")>0 || PlayerPrefs.GetInt("day_unlock_responce2",0)>0){
 							int remainingTimeForMultiClasicourNewMode = (int.Parse(PlayerPrefs.GetString("day3_Time",string.Empty))+(86400*2)) - _currentStamp;
-							localNotification.setNotification(float.Parse(remainingTimeForMultiClasicourNewMode.ToString()),"Bubble Crusher 2",LocaleManager.instance.GetLocaleString("notofication_5_multiplayer_play"),"NEWMULTI","5","NEWMULTI","lannolin_bubblecrusher2","Default",1,true);
+							localNotification.setNotification(remainingTimeForMultiClasicourNewMode,"Bubble Crusher 2",LocaleManager.instance.GetLocaleString("notofication_5_multiplayer_play"),"NEWMULTI","5","NEWMULTI","lannolin_bubblecrusher2","Default",1,true);
 							}
 						}
 					}
@@ -215,7 +215,7 @@ public class s_megaBonusManager : MonoBehaviour {
 						if(LocaleManager.instance.currentLocale != LocaleManager.Locales.EN)
 							msg = LocaleManager.instance.GetLocaleString ("Message Local Notification");
 
-						localNotification.setNotification(float.Parse(remainingTimeForPernewReward.ToString()),
+						localNotification.setNotification(remainingTimeForPernewReward,
 							"Bubble Crusher 2", msg,"Bonus",mlist_days[i-1].ToString(),"Bonus"
 							,"lannolin_bubblecrusher2","Default",1,true);
 					}
