@@ -126,6 +126,14 @@ public class FrequencyManager_BC2 : MonoBehaviour {
 		isAdViewed=false;
 	}
 
+	// The gap from one time of day to a later one. Only times of day are stored, so a gap that
+	// crosses midnight comes out negative and is counted from the day before.
+	private TimeSpan timeOfDayGap(string now, string then)
+	{
+		TimeSpan difference = DateTime.Parse(now).Subtract(DateTime.Parse(then));
+		return (difference.TotalSeconds < 0) ? difference.Add(TimeSpan.FromDays(1)) : difference;
+	}
+
 	public void ShowVideoAd(float delay , bool InterstitialIfNoVideo, bool ignoreThreashHoldDuration,bool ignoremaxVideosInSession,string FlurryEvent = "")
 		{
 			StartCoroutine(ShowVideoAdAfterDelay(delay ,InterstitialIfNoVideo,ignoreThreashHoldDuration,ignoremaxVideosInSession,FlurryEvent));
@@ -148,9 +156,7 @@ public class FrequencyManager_BC2 : MonoBehaviour {
 				// Only the time of day is stored, so both values are parsed as times on today's
 				// date; a video seen late yesterday gives a negative gap, e.g. 00:05:00 minus
 				// 23:50:00 is -85500 s, which is counted from yesterday as 900 s.
-				TimeSpan difference = DateTime.Parse(currentTime).Subtract(DateTime.Parse(sessionOldTime));
-				if(difference.TotalSeconds < 0)
-					difference = difference.Add(TimeSpan.FromDays(1));
+				TimeSpan difference = timeOfDayGap(currentTime, sessionOldTime);
 				int totalVideosInSession = PlayerPrefs.GetInt("totalVideosInSession" , 0);
 				// With the defaults, the gap must be at least 120 s, and after 3 videos the cap
 				// lifts only after more than 360 s.
@@ -202,9 +208,7 @@ public class FrequencyManager_BC2 : MonoBehaviour {
 		bool isVideoInSession = true;
 		string currentTime =  DateTime.Now.Hour + ":" + DateTime.Now.Minute.ToString("00") + ":" + DateTime.Now.Second.ToString("00");
 		string sessionOldTime = PlayerPrefs.GetString("lastvideoseentime", "00:00:00");
-		TimeSpan difference = DateTime.Parse(currentTime).Subtract(DateTime.Parse(sessionOldTime));
-		if(difference.TotalSeconds < 0)
-			difference = difference.Add(TimeSpan.FromDays(1));
+		TimeSpan difference = timeOfDayGap(currentTime, sessionOldTime);
 		int totalVideosInSession = PlayerPrefs.GetInt("totalVideosInSession" , 0);
 		if(difference.TotalSeconds < videoAdInterval)
 		{
@@ -292,9 +296,7 @@ public class FrequencyManager_BC2 : MonoBehaviour {
 			string oldTime = PlayerPrefs.GetString("applicationPauseTime" , "00:00:00");
 			// The pause time holds only the time of day, so a resume after midnight gives a
 			// negative gap, which is counted from the day before.
-			TimeSpan difference = DateTime.Parse(resumeTime).Subtract(DateTime.Parse(oldTime));
-			if(difference.TotalSeconds < 0)
-				difference = difference.Add(TimeSpan.FromDays(1));
+			TimeSpan difference = timeOfDayGap(resumeTime, oldTime);
 			resumed = "Application Resumed After " + difference.TotalSeconds + " Seconds at " + resumeTime;
 			// A pause longer than 240 s by default begins a new session and resets its video
 			// count.
